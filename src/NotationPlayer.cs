@@ -1,0 +1,703 @@
+using DG.Tweening;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using PridaVia;
+
+internal class HitBlock
+{
+	public NoteItem baseData;
+	public List<BaseNote> uiElements = new List<BaseNote>();
+	public Transform parent;
+
+    public void Hit(bool success)
+    {
+        for (int i = 0; i < uiElements.Count; i++)
+        {
+			if (!success)
+			{
+				uiElements[i].HideBullet();
+			}
+            uiElements[i].SetColor(success ? Color.green : Color.red);
+        }
+    }
+}
+
+public class NotationPlayer : MonoBehaviour
+{
+    [SerializeField]
+    private RectTransform root;
+    [SerializeField]
+    private RectTransform connect;
+
+    [SerializeField]
+    private Transform prefab_1;
+    [SerializeField]
+    private Transform prefab_2;
+    [SerializeField]
+    private Transform prefab_4;
+    [SerializeField]
+    private Transform prefab_8;
+    [SerializeField]
+    private Transform prefab_16;
+    [SerializeField]
+    private Transform prefab_32;
+    [SerializeField]
+    private Transform setionLine;
+
+    [SerializeField]
+    private RectTransform ballAnimaNode;
+
+    [SerializeField]
+    private float speed = 1f;
+
+    [SerializeField]
+    private float startX = 0;
+
+    [SerializeField]
+    private RectTransform ball;
+
+	[SerializeField]
+	private RectTransform failedPrefab;
+
+	[SerializeField]
+	private AudioClip failClip;
+
+	private List<RectTransform> faObj = new List<RectTransform>();
+	[SerializeField]
+	private RectTransform faildRect;
+
+    private int _4_width = 256;
+    private float startOffset = 0;
+	[SerializeField]
+	private NotationPlayerEndurance PlayerEndurance;
+	private Queue messageQueue = new Queue();
+
+	private float Value
+	{
+		get
+		{
+			// Scroll progress from 0 to 1: the content's leftward shift from startX divided by its
+			// width.
+			return (((RectTransform)connect.transform).localPosition.x * -1f + startX) / connect.rect.width;
+		}
+		set
+		{
+			var posx = Mathf.Clamp(value, 0, 1) * (((float)connect.rect.width) * -1f) + startX;
+			var pos = new Vector2(posx, ((RectTransform)connect.transform).localPosition.y);
+			((RectTransform)connect.transform).localPosition = pos;
+		}
+	}
+
+	/// <summary>
+	/// Distance scrolled left from startX. Setting it moves the notes and the fail-mark layer
+	/// together, so the fail marks scroll with the score.
+	/// </summary>
+	private float moveX
+	{
+		get
+		{
+			return startX - ((RectTransform)connect.transform).localPosition.x;
+		}
+		set
+		{
+			var posx = startX - value;
+			var pos = new Vector3(posx, ((RectTransform)connect.transform).localPosition.y);
+			((RectTransform)connect.transform).localPosition = pos;
+			((RectTransform)faildRect.transform).localPosition = pos;
+		}
+	}
+	/// <summary>
+	/// Taps are queued and handled in Update, one per frame, not in the input callback.
+	/// </summary>
+	public void MidiEventOn()
+    {
+        messageQueue.Enqueue(1);
+
+        if (PlayerEndurance != null)
+        {
+            PlayerEndurance.MidiEventOn();
+        }
+    }
+
+    private List<HitBlock> allHits = new List<HitBlock>();
+    private List<HitBlock> willHits = new List<HitBlock>();
+    private List<HitBlock> beenHits = new List<HitBlock>();
+
+    private float totalTime;
+
+	private void SetMoveX()
+	{
+		moveX = (totalTime - startOffset) * speed;
+	}
+
+	int checkCount = 0;
+
+    int showBulletIndex = 0;
+
+	int rollClickCount = 0;
+
+	private void Update()
+	{
+        // Song clock is audio time plus the stored MIDI delay in ms, converted to seconds.
+        totalTime = PridaVia.GameEntry.Audio.BgTime + PridaVia.GameEntry.Data.Cache.MidiDelay / 1000f;
+        SetMoveX();
+
+        if (messageQueue != null && messageQueue.Count > 0)
+        {
+            messageQueue.Dequeue();
+            OnClickCheckHit();
+
+			if (AlienGameManager.Instance)
+			{				
+				AlienGameManager.Instance.OnBeatFrame();
+			}
+		}
+        var pos = ballAnimaNode.anchoredPosition;
+        // The ball completes one bounce per beat. GetEase is 0 at whole beats, so the ball is at
+        // the bottom on each beat. Height runs 0 to 100.
+        pos.y = GetEase((totalTime - startOffset) * (BPM / 60f)) * 100;
+        ballAnimaNode.anchoredPosition = pos;
+
+        // Only the front of the queue is judged. Once its window has passed it counts as a miss,
+        // which advances the queue.
+        if (willHits != null && willHits.Count > 0)
+        {
+            var data = willHits[0];
+
+            if (AlienGameManager.Instance)//检查节奏流失
+            {
+				if (data.baseData.isRoll)
+				{
+					// Tick length in seconds, so a roll stays open until its written length ends.
+					float rollTimeLen = (int)data.baseData.length * tick2second;
+
+					if (totalTime - startOffset > data.baseData.time + rollTimeLen)
+					{
+						BeHit(false);
+						AlienGameManager.Instance.MissCount++;
+
+						if (AlienGameManager.Instance.AlienPlayer)
+						{
+							AlienGameManager.Instance.AlienPlayer.AnimHurt();
+						}
+					}
+				}
+				else
+				{
+					if (totalTime - startOffset > data.baseData.time + AlienGameManager.Instance.NormalTime)
+					{
+						BeHit(false);
+						AlienGameManager.Instance.MissCount++;
+
+						if (AlienGameManager.Instance.AlienPlayer)
+						{
+							AlienGameManager.Instance.AlienPlayer.AnimHurt();
+						}
+
+					}
+				}
+			}
+        
+            // Every 11th frame, bullets are shown for notes within 258/BPM seconds. At 120 BPM
+            // that is 2.15 s ahead.
+            checkCount++;
+            if (checkCount > 10)
+            {
+                checkCount = 0;
+
+                for (int i = showBulletIndex; i < willHits.Count; i++)
+                {
+                    if (totalTime - startOffset > willHits[i].baseData.time - 258.0 / BPM)
+                    {
+                        for (int j = 0; j < willHits[i].uiElements.Count; j++)
+                        {
+                            if (willHits[i].uiElements[j].IsShowBullet() && !willHits[i].uiElements[j].HasShowedBullet())
+                            {
+                                willHits[i].uiElements[j].ShowBullet();
+                            }
+                        }
+
+                        showBulletIndex = i;
+                    }
+                    else
+                    {
+                        break;
+                    }
+                }
+            }
+        }
+    }
+
+    private void ReSetPos()
+    {
+        var pos = ballAnimaNode.anchoredPosition;
+        pos.y = 0;
+        ballAnimaNode.anchoredPosition = pos;
+    }
+
+    /// <summary>
+    /// Shifted by three quarters of a period, so the value is 0 on whole numbers and 1 on half
+    /// numbers. Range is 0 to 1.
+    /// </summary>
+    public static float GetEase(float v)
+    {
+        v += 0.75f;
+        v *= Mathf.PI * 2;
+        v = Mathf.Sin(v);
+        v = v * 0.5f + 0.5f;
+        return v;
+    }
+
+    /// <summary>
+    /// Judges the front block and moves it to beenHits. The bullet scan index goes back one because
+    /// the list has shifted. The roll tap count always resets.
+    /// </summary>
+    private void BeHit(bool success)
+    {
+        if (willHits != null && willHits.Count > 0)
+        {
+            var data = willHits[0];
+            data.Hit(success);
+            willHits.Remove(data);
+            beenHits.Add(data);
+
+			showBulletIndex--;
+			if (showBulletIndex < 0)
+			{
+				showBulletIndex = 0;
+			}
+		}
+
+		rollClickCount = 0;
+	}
+
+	private IEnumerator ShowExplode(Transform parent, Vector3 pos)
+	{
+		// On bad input this only logs, then continues and still loads the effect.
+		if (parent == null || pos == Vector3.zero)
+		{
+			GameEntry.LogError("explore info is null");
+			yield return null;
+		}
+
+		GameEntry.Resource.LoadAsset<GameObject>(ResourceCategory.GamePrefab, "Animator/Prefab/expo", (go) => 
+		{
+			if (go == null)
+			{
+				GameEntry.LogError("note Animator/Prefab/expo 不存在");
+				return;
+			}
+
+			var obj = GameObject.Instantiate(go);
+			obj.transform.SetParent(parent);
+			obj.transform.localRotation = Quaternion.identity;
+			obj.transform.localPosition = pos;
+			return;
+		});
+
+		yield return null;
+	}
+
+    private void OnClickCheckHit()
+    {
+        if (willHits != null && willHits.Count > 0)
+        {
+            var data = willHits[0];
+
+            // Rolls count taps inside [time − NormalTime, time + roll length]. A quarter needs 8
+            // taps and an eighth needs 4. Until then each tap shows a fail mark but does not count
+            // as an error.
+            if (data.baseData.isRoll)
+            {
+				float rollTimeLen = (int)data.baseData.length * tick2second;
+
+				float startTime = totalTime - startOffset;
+
+				float min = (data.baseData.time - AlienGameManager.Instance.NormalTime);
+				float max = (data.baseData.time + rollTimeLen);
+
+				if (startTime >= min && startTime <= max)
+				{
+					rollClickCount++;
+				}
+
+				// Rolls of any other length can never finish by taps. They end only as a miss in
+				// Update.
+				if ((data.baseData.length == LengthType._4L && rollClickCount >= 8) || (data.baseData.length == LengthType._8L && rollClickCount >= 4))
+				{
+					AlienGameManager.Instance.PerfectCount++;
+
+					for (int i = 0; i < data.uiElements.Count; i++)
+					{
+						if (data.uiElements[i].IsShowBullet())
+						{
+							if (this.gameObject.activeSelf)
+							{
+								StartCoroutine(ShowExplode(data.uiElements[i].BulletParent, data.uiElements[i].BulletLocalPosition));
+							}
+							data.uiElements[i].HideBullet();
+						}
+					}
+
+					BeHit(true);
+				}
+				else
+				{
+					ShowClickFailed();
+				}
+			}
+            else
+			{
+				// Signed offset from the note time. Outside ±NormalTime is an error and the note
+				// stays queued. The open windows Perfect, then Good, then Normal are checked in
+				// that order, so they should be nested.
+				float offsetTime = totalTime - startOffset - data.baseData.time;
+				if (offsetTime < -AlienGameManager.Instance.NormalTime || offsetTime > AlienGameManager.Instance.NormalTime)
+				{
+					AlienGameManager.Instance.ErrorCount++;
+					ShowClickFailed();
+					return;
+				}
+
+				if (offsetTime > -AlienGameManager.Instance.PerfectTime && offsetTime < AlienGameManager.Instance.PerfectTime)
+				{
+					AlienGameManager.Instance.PerfectCount++;
+				}
+				else if (offsetTime > -AlienGameManager.Instance.GoodTime && offsetTime < AlienGameManager.Instance.GoodTime)
+				{
+					AlienGameManager.Instance.GoodCount++;
+				}
+				else
+				{
+					AlienGameManager.Instance.NormalCount++;
+				}
+
+				//命中提示
+				for (int i = 0; i < data.uiElements.Count; i++)
+				{
+					if (data.uiElements[i].IsShowBullet())
+					{
+						if (this.gameObject.activeSelf)
+						{
+							StartCoroutine(ShowExplode(data.uiElements[i].BulletParent, data.uiElements[i].BulletLocalPosition));
+						}
+						data.uiElements[i].HideBullet();
+					}
+				}
+
+				BeHit(true);
+			}
+		}
+        else
+        {
+			// A tap with nothing left to hit counts as an error.
+			AlienGameManager.Instance.ErrorCount++;
+        }
+    }
+
+    private void ShowClickFailed()
+    {
+        var obj = CreateFailed();
+
+        var rect = faildRect;
+
+        // The fail mark goes at the ball's x and is parented to faildRect, so it scrolls with the
+        // score.
+        obj.transform.position = new Vector3(ball.transform.position.x, rect.transform.position.y, 0);
+        obj.transform.SetParent(rect.transform);
+
+        faObj.Add(obj);
+
+		if (failSource != null && failSource.clip != null)
+		{
+			failSource.time = 0;
+		}
+	}
+
+    private void DestroyFailed(RectTransform obj)
+    {
+        GameObject.Destroy(obj.gameObject);
+    }
+
+	private RectTransform CreateFailed()
+    {
+        return GameObject.Instantiate(failedPrefab);
+    }
+
+    public int TotalHits
+    {
+        get
+        {
+            return totalHits;
+        }
+    }
+
+    float BPM;
+
+    private int totalHits;
+
+    float tick2second;
+
+	AudioSource failSource;
+
+	/// <summary>
+	/// Rebuilds the score. Bar markers become bar lines. Every piece gets a note prefab. A tied
+	/// chain of pieces forms one HitBlock, judged on its first piece's data.
+	/// </summary>
+	public void CreateNotation(NoteData data)
+    {
+        messageQueue.Clear();
+
+        if (data == null)
+            return;
+
+        showBulletIndex = 0;
+
+		allHits.Clear();
+        willHits.Clear();
+        beenHits.Clear();
+        messageQueue.Clear();
+
+        for (int i = 0; i < faObj.Count; i++)
+        {
+            DestroyFailed(faObj[i]);
+        }
+        faObj.Clear();
+
+        var data2 = data.noteList;
+
+        BaseNote lastC = null;
+        HitBlock tmpHitBlock = new HitBlock();
+        BaseNote tmpNoteStart = null;
+        BaseNote tmpNoteStart3 = null;
+
+        for (int i = 0; i < data2.Length; i++)
+        {
+            if (data2[i] == null)
+            {
+                var line = GameObject.Instantiate(setionLine);
+                line.SetParent(connect, false);
+            }
+            else
+            {
+                var src = data2[i];
+                Transform obj = null;
+                switch (src.length)
+                {
+                    case LengthType._1L:
+                        obj = GameObject.Instantiate(prefab_1);
+                        break;
+                    case LengthType._2_3:
+                    case LengthType._2_F:
+                    case LengthType._2L:
+                        obj = GameObject.Instantiate(prefab_2);
+                        break;
+                    case LengthType._4_3:
+                    case LengthType._4_F:
+                    case LengthType._4L:
+                        obj = GameObject.Instantiate(prefab_4);
+                        break;
+                    case LengthType._8_3:
+                    case LengthType._8_F:
+                    case LengthType._8L:
+                        obj = GameObject.Instantiate(prefab_8);
+                        break;
+                    case LengthType._16_3:
+                    case LengthType._16_F:
+                    case LengthType._16L:
+                        obj = GameObject.Instantiate(prefab_16);
+                        break;
+                    case LengthType._32L:
+                        obj = GameObject.Instantiate(prefab_32);
+                        break;
+                }
+
+                // A LengthType not listed above leaves obj null, so this throws.
+                obj.SetParent(connect, false);
+
+                var item = obj.GetComponent<BaseNote>();
+
+                NoteItem next = null;
+                if (i + 1 < data2.Length)
+                {
+                    next = data2[i + 1];
+                }
+
+                NoteItem last = null;
+                if (i - 1 >= 0)
+                {
+                    last = data2[i - 1];
+                }
+
+                // Value passed to each note for grouping: 6/8 uses 720, a dotted quarter.
+                // Everything else uses 480.
+                int denominatorInt = 480;
+                if (data.numerator == 6 && data.denominator == 8)
+                {
+                    denominatorInt = 720;
+                }
+
+                item.Init(src, last, next, lastC, denominatorInt);
+                lastC = item;
+
+                if (!src.isRest)
+                {
+                    // While a tie is open (tmpNoteStart set), pieces join the current block
+                    // instead of starting a new one.
+                    if (tmpNoteStart == null)
+                    {
+                        tmpHitBlock = new HitBlock();
+                        allHits.Add(tmpHitBlock);
+                        willHits.Add(tmpHitBlock);
+
+                        tmpHitBlock.baseData = src;
+                    }
+
+                    tmpHitBlock.uiElements.Add(item);
+                }
+
+                if (src.connectLine == ConnectLine.Start)
+                {
+                    if (src.connectLineType == ConnectLineType.None)
+                    {
+                        tmpNoteStart = item;
+                    }
+                    else
+                    {
+                        tmpNoteStart3 = item;
+                    }
+                }
+                else if (src.connectLine == ConnectLine.End)
+                {
+                    if (src.connectLineType == ConnectLineType.None)
+                    {
+                        if (tmpNoteStart != null)
+                        {
+                            tmpNoteStart.FromConnectLine(item);
+
+                            tmpNoteStart = null;
+                        }
+                    }
+                    else
+                    {
+                        if (tmpNoteStart3 != null)
+                        {
+                            tmpNoteStart3.FromConnectLine3(item);
+
+                            tmpNoteStart3 = null;
+                        }
+                    }
+                }
+            }
+        }
+
+        BPM = data.bpm;
+
+        int denominator = 0;
+
+        // Scroll width per beat scales with the beat unit: a quarter is 256 units. tick2second
+        // uses ticks per beat, so at 120 BPM in x/4 it is 0.5 / 480 s. Denominators not listed
+        // leave speed 0 and keep the previous tick2second.
+        switch (data.denominator)
+        {
+            case 1:
+                denominator = _4_width * 4;
+                tick2second = (60f / BPM) / 1920f;
+                break;
+            case 2:
+                denominator = _4_width * 2;
+                tick2second = (60f / BPM) / 960f;
+                break;
+            case 4:
+                denominator = _4_width;
+                tick2second = (60f / BPM) / 480f;
+                break;
+            case 8:
+                denominator = _4_width / 2;
+                tick2second = (60f / BPM) / 240f;
+                break;
+            case 16:
+                denominator = _4_width / 4;
+                tick2second = (60f / BPM) / 120f;
+                break;
+            case 32:
+                denominator = _4_width / 8;
+                tick2second = (60f / BPM) / 60f;
+                break;
+        }
+
+        this.faildRect.sizeDelta = this.connect.sizeDelta;
+
+        // Width per second = beats per second × width per beat. At 120 BPM in 4/4 that is 2 × 256
+        // = 512.
+        speed = (data.bpm / 60) * denominator;
+        startOffset = data.offset;
+        totalTime = 0;
+
+        SetMoveX();
+
+        ReSetPos();
+
+        // Counts hit blocks, so tied pieces count once.
+        totalHits = willHits.Count;
+
+        if (PlayerEndurance != null)
+        {
+            PlayerEndurance.SetLoop(false);
+            PlayerEndurance.CreateNotation(data);
+        }
+    }
+
+    public void ClearNotation()
+    {
+        // Children are collected first, then destroyed, so destroying does not shift the indices
+        // being read.
+        int count = connect.childCount;
+        Transform[] trans = new Transform[count];
+        for (int i = 0; i < count; i++)
+        {
+            trans[i] = connect.GetChild(i);
+        }
+
+        for (int i = 0; i < count; i++)
+        {
+            GameObject.Destroy(trans[i].gameObject);
+        }
+
+        allHits.Clear();
+        willHits.Clear();
+        beenHits.Clear();
+
+        ReSetPos();
+
+        if (PlayerEndurance != null)
+        {
+            PlayerEndurance.ClearNotation();
+        }
+    }
+
+    bool isPlay = false;
+    public void Play()
+    {
+        isPlay = true;
+        if (PlayerEndurance != null)
+        {
+            PlayerEndurance.Play();
+        }
+    }
+
+    public void Pause()
+    {
+        isPlay = false;
+        if (PlayerEndurance != null)
+        {
+            PlayerEndurance.Pause();
+        }
+    }
+
+    private void Awake()
+    {
+    }
+}

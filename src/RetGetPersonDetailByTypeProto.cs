@@ -1,0 +1,67 @@
+using PridaVia;
+using LitJson;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Personal progress grouped by level, with course entries inside each level object.
+/// </summary>
+public struct RetGetPersonDetailByTypeProto {
+    public int Size;
+    public int courseType;
+    public int gameType;
+    public List<RetGetPersonDetailByTypeProto.PersonDetailByTypeItem> list;
+
+    [System.Serializable]
+    public struct PersonDetailByTypeItem {
+        public int Size;
+        public int level;
+        public string courseLevelName;
+        public List<RetGetPersonDetailByTypeProto.courseDetailItem> courseDetail;
+    }
+
+    [System.Serializable]
+    public struct courseDetailItem {
+        public int courseLevelId;
+        public string courseName;
+    }
+
+    public static void GetEntity(string value, BaseAction<RetGetPersonDetailByTypeProto> onComplete) {
+        RetGetPersonDetailByTypeProto info = new RetGetPersonDetailByTypeProto();
+        if (!string.IsNullOrEmpty(value)) {
+            JsonData data = JsonMapper.ToObject(value);
+            // ToJson keeps the quotes on string values, so these fields must come as JSON numbers
+            // for int.Parse to work.
+            info.gameType = int.Parse(data["gameType"].ToJson());
+            info.courseType = int.Parse(data["courseType"].ToJson());
+            var courseDetails = JsonMapper.ToObject(data["list"].ToJson());
+            info.Size = courseDetails.Count;
+            info.list = new List<PersonDetailByTypeItem>();
+            for (int j = 0; j < courseDetails.Count; j++) {
+                PersonDetailByTypeItem item = new PersonDetailByTypeItem();
+                var data1 = JsonMapper.ToObject(courseDetails[j].ToJson());
+                item.level = int.Parse(courseDetails[j]["level"].ToJson());
+                // ToJson keeps the surrounding quotes, so a name "A" is stored as "\"A\"".
+                item.courseLevelName = courseDetails[j]["courseLevelName"].ToJson();
+                // The inner count is the number of keys or elements in the level object itself,
+                // level and courseLevelName included, not the length of a course array.
+                item.Size = data1.Count;
+                item.courseDetail = new List<courseDetailItem>();
+                int q = 0;
+                while (q < data1.Count) {
+                    courseDetailItem courseDetail = new courseDetailItem();
+                    // Entries are read by position from the level object, so each one must map
+                    // onto courseLevelId and courseName.
+                    courseDetail = JsonMapper.ToObject<courseDetailItem>(data1[q].ToJson());
+                    item.courseDetail.Add(courseDetail);
+                    q++;
+                }
+                info.list.Add(item);
+            }
+        }
+
+        if (onComplete != null) {
+            onComplete(info);
+        }
+    }
+}

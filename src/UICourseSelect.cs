@@ -1,0 +1,146 @@
+using PridaVia;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Course level picker: asks the server which of the four levels are unlocked and shows a lock icon
+/// on each locked one.
+/// </summary>
+public class UICourseSelect : UIFormBase, ILoadSprite {
+    [SerializeField]
+    Text TxtCourseSelectTitle;
+
+    [SerializeField]
+    Text TxtInitiation;
+
+    [SerializeField]
+    Text TxtPrimary;
+
+    [SerializeField]
+    Text TxtMiddle;
+
+    [SerializeField]
+    Text TxtHigh;
+
+    [SerializeField]
+    Text TxtTrackInitiation;
+
+    [SerializeField]
+    Text TxtTrackPrimary;
+
+    [SerializeField]
+    Text TxtTrackMiddle;
+
+    [SerializeField]
+    Text TxtTrackHigh;
+
+    [SerializeField]
+    Text TxtPrimaryLock;
+
+    [SerializeField]
+    Text TxtMiddleLock;
+
+    [SerializeField]
+    Text TxtHighLock;
+
+    [SerializeField]
+    Image ImgLockInitiation;
+
+    [SerializeField]
+    Image ImgLockPrimary;
+
+    [SerializeField]
+    Image ImgLockMiddle;
+
+    [SerializeField]
+    Image ImgLockHigh;
+
+    protected override void OnBeforeDestroy () {
+        base.OnBeforeDestroy ();
+    }
+
+    protected override void OnOpen (object userData) {
+        base.OnOpen (userData);
+        // The request is sent before the labels are set, but the lock icons change only in the
+        // callback, so they keep their scene state until the reply arrives.
+        GameEntry.Http.SendProto (new CourseLevelProto () { UserId = GameEntry.Data.User.AccountId }, OnMusicListPackage);
+        TxtCourseSelectTitle.SetText (GameEntry.Localization.GetString ("CourseSelect.CourseSelectTitle"));
+        TxtInitiation.SetText (GameEntry.Localization.GetString ("CourseSelect.Initiation"));
+        TxtPrimary.SetText (GameEntry.Localization.GetString ("CourseSelect.Primary"));
+        TxtMiddle.SetText (GameEntry.Localization.GetString ("CourseSelect.Middle"));
+        TxtHigh.SetText (GameEntry.Localization.GetString ("CourseSelect.High"));
+        TxtTrackInitiation.SetText (GameEntry.Localization.GetString ("CourseSelect.TextbookTrack"));
+        TxtTrackPrimary.SetText (GameEntry.Localization.GetString ("CourseSelect.TextbookTrack"));
+        TxtTrackMiddle.SetText (GameEntry.Localization.GetString ("CourseSelect.TextbookTrack"));
+        TxtTrackHigh.SetText (GameEntry.Localization.GetString ("CourseSelect.TextbookTrack"));
+        // The primary lock label uses the Initiation lock key, unlike the middle and high labels.
+        TxtPrimaryLock.SetText (GameEntry.Localization.GetString ("CourseSelect.InitiationLock"));
+        TxtMiddleLock.SetText (GameEntry.Localization.GetString ("CourseSelect.MiddleLock"));
+        TxtHighLock.SetText (GameEntry.Localization.GetString ("CourseSelect.HighLock"));
+    }
+
+    private void OnMusicListPackage (HttpCallBackArgs args) {
+        RetValue.Pass (args, (value) => {
+            RetCourseLevelProto.GetEntity (value, proto => {
+                // levelId 1 to 4 map to Initiation, Primary, Middle and High; other ids are
+                // ignored, and a level missing from the list keeps its current icon state.
+                for (int i = 0; i < proto.Size; i++) {
+                    if (proto.CourseList[i].levelId == 1) {
+                        if (proto.CourseList[i].unlock) {
+                            ImgLockInitiation.gameObject.SetActive (false);
+                        } else {
+                            ImgLockInitiation.gameObject.SetActive (true);
+                        }
+                    } else if (proto.CourseList[i].levelId == 2) {
+                        if (proto.CourseList[i].unlock) {
+                            ImgLockPrimary.gameObject.SetActive (false);
+                        } else {
+                            ImgLockPrimary.gameObject.SetActive (true);
+                        }
+                    } else if (proto.CourseList[i].levelId == 3) {
+                        if (proto.CourseList[i].unlock) {
+                            ImgLockMiddle.gameObject.SetActive (false);
+                        } else {
+                            ImgLockMiddle.gameObject.SetActive (true);
+                        }
+                    } else if (proto.CourseList[i].levelId == 4) {
+                        if (proto.CourseList[i].unlock) {
+                            ImgLockHigh.gameObject.SetActive (false);
+                        } else {
+                            ImgLockHigh.gameObject.SetActive (true);
+                        }
+                    }
+                }
+            });
+        });
+    }
+    protected override void OnBtnClick (GameObject go) {
+        base.OnBtnClick (go);
+        switch (go.name) {
+            case "BtnInitiation":
+                // The cache id and the int passed to the unit form are the same level number and
+                // must stay in step.
+                GameEntry.Data.Cache.CourseLevelId = 1;
+                GameEntry.UI.OpenUIForm (UIFormId.UICourseUnitForm, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (1));
+                break;
+            case "BtnPrimary":
+                GameEntry.Data.Cache.CourseLevelId = 2;
+                GameEntry.UI.OpenUIForm (UIFormId.UICourseUnitForm, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (2));
+                break;
+            case "BtnMiddle":
+                GameEntry.Data.Cache.CourseLevelId = 3;
+                GameEntry.UI.OpenUIForm (UIFormId.UICourseUnitForm, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (3));
+                break;
+            case "BtnHigh":
+                GameEntry.Data.Cache.CourseLevelId = 4;
+                GameEntry.UI.OpenUIForm (UIFormId.UICourseUnitForm, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (4));
+                break;
+            // The "top" object and the close button both go back to the main teaching form.
+            case "top":
+            case "BtnClose":
+                //返回主界面
+                GameEntry.UI.OpenUIForm (UIFormId.TeachMainForm);
+                break;
+        }
+    }
+}
