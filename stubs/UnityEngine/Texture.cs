@@ -1,0 +1,167 @@
+// Stand-in for the Unity engine (part: textures and sprites): Texture2D holds real pixels (PNG/JPEG decoded by
+// StbImageSharp, PNG written by StbImageWriteSharp), Sprite, TextAsset.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+    public class Texture : Object
+    {
+        internal int m_width;
+        internal int m_height;
+
+        public virtual int width { get { return m_width; } set { m_width = value; } }
+        public virtual int height { get { return m_height; } set { m_height = value; } }
+    }
+
+    public sealed class Texture2D : Texture
+    {
+        /// <summary>Row by row from the bottom-left corner, as Unity stores them.</summary>
+        internal Color32[] m_pixels;
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            m_width = width;
+            m_height = height;
+            format = textureFormat;
+            m_pixels = new Color32[Math.Max(0, width * height)];
+            for (int i = 0; i < m_pixels.Length; i++) m_pixels[i] = new Color32(205, 205, 205, 255);
+        }
+
+        public TextureFormat format { get; private set; }
+
+        public Color32[] GetPixels32() { return (Color32[])m_pixels.Clone(); }
+        public Color[] GetPixels() { return GetPixels(0, 0, m_width, m_height); }
+
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            if (x < 0 || y < 0 || blockWidth < 0 || blockHeight < 0 || x + blockWidth > m_width || y + blockHeight > m_height)
+                throw new UnityException("Texture rectangle is out of bounds");
+            var result = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++)
+            {
+                for (int i = 0; i < blockWidth; i++) result[j * blockWidth + i] = m_pixels[(y + j) * m_width + x + i];
+            }
+            return result;
+        }
+
+        public Color GetPixel(int x, int y) { return m_pixels[Mathf.Clamp(y, 0, m_height - 1) * m_width + Mathf.Clamp(x, 0, m_width - 1)]; }
+        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_width && y < m_height) m_pixels[y * m_width + x] = color; }
+
+        public void SetPixels(Color[] colors)
+        {
+            if (colors == null || colors.Length != m_pixels.Length) throw new UnityException("SetPixels: wrong number of pixels");
+            for (int i = 0; i < colors.Length; i++) m_pixels[i] = colors[i];
+        }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            if (colors == null || colors.Length != m_pixels.Length) throw new UnityException("SetPixels32: wrong number of pixels");
+            Array.Copy(colors, m_pixels, colors.Length);
+        }
+
+        /// <summary>There is no rendered screen: the area read is plain white.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            for (int j = 0; j < (int)source.height; j++)
+            {
+                for (int i = 0; i < (int)source.width; i++) SetPixel(destX + i, destY + j, Color.white);
+            }
+        }
+
+        public void Apply() { }
+
+        internal bool Decode(byte[] data)
+        {
+            if (data == null || data.Length == 0) return false;
+            StbImageSharp.ImageResult img;
+            try
+            {
+                img = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            m_width = img.Width;
+            m_height = img.Height;
+            m_pixels = new Color32[m_width * m_height];
+            for (int y = 0; y < m_height; y++)
+            {
+                int src = (m_height - 1 - y) * m_width * 4;
+                for (int x = 0; x < m_width; x++, src += 4)
+                    m_pixels[y * m_width + x] = new Color32(img.Data[src], img.Data[src + 1], img.Data[src + 2], img.Data[src + 3]);
+            }
+            return true;
+        }
+
+        internal byte[] Encode()
+        {
+            var rgba = new byte[m_width * m_height * 4];
+            for (int y = 0; y < m_height; y++)
+            {
+                int dst = (m_height - 1 - y) * m_width * 4;
+                for (int x = 0; x < m_width; x++, dst += 4)
+                {
+                    Color32 c = m_pixels[y * m_width + x];
+                    rgba[dst] = c.r;
+                    rgba[dst + 1] = c.g;
+                    rgba[dst + 2] = c.b;
+                    rgba[dst + 3] = c.a;
+                }
+            }
+            using (var ms = new MemoryStream())
+            {
+                new StbImageWriteSharp.ImageWriter().WritePng(rgba, m_width, m_height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
+                return ms.ToArray();
+            }
+        }
+
+        internal override Object CloneAsset()
+        {
+            var copy = (Texture2D)base.CloneAsset();
+            copy.m_pixels = (Color32[])m_pixels.Clone();
+            return copy;
+        }
+    }
+
+    public static class ImageConversion
+    {
+        public static bool LoadImage(this Texture2D tex, byte[] data) { return tex.Decode(data); }
+        public static byte[] EncodeToPNG(this Texture2D tex) { return tex.Encode(); }
+    }
+
+    public sealed class Sprite : Object
+    {
+        private Sprite() { }
+
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+        public Texture2D texture { get; private set; }
+        public float pixelsPerUnit { get { return 100f; } }
+
+        /// <summary>The sprite takes the texture's name (in Unity it is empty), so the console can show it.</summary>
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            if (texture == null) return null;
+            return new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), m_name = texture.name };
+        }
+
+        internal static Sprite Blank(string name)
+        {
+            return new Sprite { rect = new Rect(0, 0, 100, 100), pivot = new Vector2(50, 50), m_name = name };
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        public TextAsset() { }
+        public TextAsset(string text) { this.text = text; }
+        public string text { get; private set; } = "";
+        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
+    }
+}
