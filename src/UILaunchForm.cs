@@ -35,10 +35,10 @@ public class UILaunchForm : UIFormBase
             ImgLogo.sprite = SpriteLogoEn;
         }
         BtnExit.onClick.AddListener(OnExit);
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnLaunchError, OnLaunchError);
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnPreloadBegin, OnPreloadBegin);
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnPreloadUpdate, OnPreloadUpdate);
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnPreloadComplete, OnPreloadComplete);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.HideLaunchPanel, OnLaunchError);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.PreloadStart, OnPreloadBegin);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.PreloadProgress, OnPreloadUpdate);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.PreloadComplete, OnPreloadComplete);
 
         string url = "";
         string[] args = System.Environment.GetCommandLineArgs();
@@ -106,7 +106,7 @@ public class UILaunchForm : UIFormBase
         {
             if(Logined)
             {
-                GameEntry.UI.OpenUIForm(UIFormId.StartPanel);
+                GameEntry.UI.OpenUIForm(UIFormId.UIMain);
                 GameEntry.Procedure.ChangeState(ProcedureState.WorldMap);
             }
         }
@@ -122,10 +122,10 @@ public class UILaunchForm : UIFormBase
     {
         base.OnBeforeDestroy();
         BtnExit.onClick.RemoveListener(OnExit);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnLaunchError, OnLaunchError);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnPreloadBegin, OnPreloadBegin);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnPreloadUpdate, OnPreloadUpdate);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnPreloadComplete, OnPreloadComplete);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.HideLaunchPanel, OnLaunchError);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.PreloadStart, OnPreloadBegin);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.PreloadProgress, OnPreloadUpdate);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.PreloadComplete, OnPreloadComplete);
     }
 
     private void OnLaunchError(object userData)

@@ -62,10 +62,9 @@ namespace PridaVia
             mHttpManager.SendData(url, callBack, true, isPost, isGetData, dict);
         }
         /// <summary>
-        /// Same request with the loading indicator off. isPost and isGetData must be given
-        /// explicitly here.
+        /// Same request with the loading indicator off; without the flags it is a GET.
         /// </summary>
-        public void SendDataNoneBlocking(string url, HttpSendDataCallBack callBack, bool isPost, bool isGetData, Dictionary<string, object> dict = null)
+        public void SendDataNoneBlocking(string url, HttpSendDataCallBack callBack, bool isPost = false, bool isGetData = false, Dictionary<string, object> dict = null)
         {
             mHttpManager.SendData(url, callBack, false, isPost, isGetData, dict);
         }

@@ -12,7 +12,7 @@ namespace PridaVia
         public override void OnEnter()
         {
             base.OnEnter();
-            GameEntry.UI.OpenUIForm(UIFormId.LogOn);
+            GameEntry.UI.OpenUIForm(UIFormId.UILogOn);
         }
 
         public override void OnLeave()

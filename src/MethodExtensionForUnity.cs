@@ -1,0 +1,43 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace PridaVia.Manager
+{
+}
+
+namespace UnityMethodExtension
+{
+}
+
+/// <summary>
+/// Extension methods on engine types used by every form.
+/// </summary>
+public static class MethodExtensionForUnity
+{
+    public static void SetText(this Text text, string value, bool isAnimation = false)
+    {
+        text.text = value;
+    }
+
+    public static T GetOrAddComponent<T>(this GameObject go) where T : Component
+    {
+        T component = go.GetComponent<T>();
+        if (component == null)
+        {
+            component = go.AddComponent<T>();
+        }
+        return component;
+    }
+
+    /// <summary>
+    /// Sets every element to null; a null array is ignored.
+    /// </summary>
+    public static void SetNull(this Array arr)
+    {
+        if (arr != null)
+        {
+            Array.Clear(arr, 0, arr.Length);
+        }
+    }
+}

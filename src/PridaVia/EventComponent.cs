@@ -1,0 +1,21 @@
+namespace PridaVia
+{
+    /// <summary>
+    /// Holds the event buses, created on wake.
+    /// </summary>
+    public class EventComponent : ADBaseComponent
+    {
+        public CommonEvent CommonEvent { get; private set; }
+
+        protected override void OnAwake()
+        {
+            base.OnAwake();
+            CommonEvent = new CommonEvent();
+        }
+
+        public override void ShutDown()
+        {
+            CommonEvent.Dispose();
+        }
+    }
+}

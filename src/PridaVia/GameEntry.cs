@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace PridaVia
+{
+    /// <summary>
+    /// Static access point to every component. Each component registers itself on wake, so the
+    /// typed accessors are set at registration time, before any Start runs.
+    /// </summary>
+    public class GameEntry : MonoBehaviour
+    {
+        public static DataComponent Data { get; private set; }
+        public static LocalizationComponent Localization { get; private set; }
+        public static UIComponent UI { get; private set; }
+        public static EventComponent Event { get; private set; }
+        public static HttpComponent Http { get; private set; }
+        public static AudioComponent Audio { get; private set; }
+        public static PoolComponent Pool { get; private set; }
+        public static ResourceComponent Resource { get; private set; }
+        public static ProcedureComponent Procedure { get; private set; }
+        public static DataTableComponent DataTable { get; private set; }
+        public static TimeComponent Time { get; private set; }
+
+        /// <summary>
+        /// Initialised statically, because components can register before GameEntry's own Awake.
+        /// </summary>
+        private static readonly LinkedList<ADBaseComponent> mBaseComponents = new LinkedList<ADBaseComponent>();
+        private static readonly LinkedList<IUpdateComponent> mUpdateComponents = new LinkedList<IUpdateComponent>();
+
+        public static void RegisterBaseComponent(ADBaseComponent component)
+        {
+            mBaseComponents.AddLast(component);
+            switch (component)
+            {
+                case DataComponent c: Data = c; break;
+                case LocalizationComponent c: Localization = c; break;
+                case UIComponent c: UI = c; break;
+                case EventComponent c: Event = c; break;
+                case HttpComponent c: Http = c; break;
+                case AudioComponent c: Audio = c; break;
+                case PoolComponent c: Pool = c; break;
+                case ResourceComponent c: Resource = c; break;
+                case ProcedureComponent c: Procedure = c; break;
+                case DataTableComponent c: DataTable = c; break;
+                case TimeComponent c: Time = c; break;
+            }
+        }
+
+        public static void RegisterUpdateComponent(IUpdateComponent component)
+        {
+            mUpdateComponents.AddLast(component);
+        }
+
+        public static void RemoveUpdateComponent(IUpdateComponent component)
+        {
+            mUpdateComponents.Remove(component);
+        }
+
+        public static void Log(LogCategory category, string message, params object[] args)
+        {
+            Debug.Log("[" + category + "] " + (args != null && args.Length > 0 ? string.Format(message, args) : message));
+        }
+
+        public static void LogError(string message)
+        {
+            Debug.LogError(message);
+        }
+
+        private void Update()
+        {
+            // A copy, because an update may register or remove components.
+            foreach (IUpdateComponent component in new List<IUpdateComponent>(mUpdateComponents))
+            {
+                component.OnUpdate();
+            }
+        }
+
+        private void OnDestroy()
+        {
+            foreach (ADBaseComponent component in mBaseComponents)
+            {
+                component.ShutDown();
+            }
+            mBaseComponents.Clear();
+            mUpdateComponents.Clear();
+        }
+    }
+}

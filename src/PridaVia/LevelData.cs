@@ -1,0 +1,11 @@
+using System;
+
+namespace PridaVia
+{
+    public class LevelData : IDisposable
+    {
+        public void Dispose()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace PridaVia
+{
+    public class SettingData : IDisposable
+    {
+        public void Dispose()
+        {
+        }
+    }
+}

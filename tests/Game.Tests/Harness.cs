@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// A child process whose output lines are collected as they come.
+    /// </summary>
+    public abstract class ChildProcess : IDisposable
+    {
+        private readonly List<string> mLines = new List<string>();
+        protected Process Process;
+
+        public static string RepoRoot
+        {
+            get
+            {
+                string dir = AppContext.BaseDirectory;
+                while (!File.Exists(Path.Combine(dir, "Program.sln")))
+                {
+                    dir = Path.GetDirectoryName(dir);
+                }
+                return dir;
+            }
+        }
+
+        protected void Start(string dll, string args)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + dll + "\" " + args)
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+                WorkingDirectory = Path.GetDirectoryName(dll)
+            };
+            Process = Process.Start(info);
+            Process.OutputDataReceived += (s, e) => { if (e.Data != null) { lock (mLines) { mLines.Add(e.Data); } } };
+            Process.ErrorDataReceived += (s, e) => { if (e.Data != null) { lock (mLines) { mLines.Add(e.Data); } } };
+            Process.BeginOutputReadLine();
+            Process.BeginErrorReadLine();
+        }
+
+        public string[] Lines
+        {
+            get { lock (mLines) { return mLines.ToArray(); } }
+        }
+
+        /// <summary>
+        /// Waits until a line from index on contains the text; returns that line's index.
+        /// </summary>
+        public int WaitForLine(string text, int from = 0, double seconds = 30)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < end)
+            {
+                string[] lines = Lines;
+                for (int i = from; i < lines.Length; i++)
+                {
+                    if (lines[i].Contains(text))
+                    {
+                        return i;
+                    }
+                }
+                Thread.Sleep(50);
+            }
+            throw new TimeoutException("no line with \"" + text + "\" in:\n" + string.Join("\n", Lines.Skip(from)));
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                if (!Process.HasExited)
+                {
+                    Process.Kill(true);
+                }
+            }
+            catch (InvalidOperationException)
+            {
+            }
+            Process.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The server stand-in on a loopback port.
+    /// </summary>
+    public sealed class ServerProcess : ChildProcess
+    {
+        public string Url { get; private set; }
+
+        public ServerProcess(int port = 0)
+        {
+            Url = "http://127.0.0.1:" + (port == 0 ? FreePort() : port);
+            Start(Path.Combine(RepoRoot, "stubs", "GameServer", "bin", "Debug", "net10.0", "GameServer.dll"), "--urls " + Url);
+            WaitForLine("Now listening");
+        }
+
+        public static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+
+    /// <summary>
+    /// The game as the README starts it, driven through its console.
+    /// </summary>
+    public sealed class GameProcess : ChildProcess
+    {
+        public string SaveDir { get; private set; }
+
+        public GameProcess(string serverUrl, string saveDir = null, string extraArgs = "")
+        {
+            SaveDir = saveDir ?? Directory.CreateTempSubdirectory("game-save").FullName;
+            Start(Path.Combine(RepoRoot, "start", "bin", "Debug", "net10.0", "Start.dll"), "--server " + serverUrl + " --save \"" + SaveDir + "\" " + extraArgs);
+        }
+
+        public void Send(string command)
+        {
+            Process.StandardInput.WriteLine(command);
+            Process.StandardInput.Flush();
+        }
+
+        /// <summary>
+        /// What the console's show prints, between its first and last line.
+        /// </summary>
+        public string Show()
+        {
+            int from = Lines.Length;
+            Send("show");
+            int start = WaitForLine("== show ==", from);
+            int end = WaitForLine("== end ==", start);
+            return string.Join("\n", Lines.Skip(start + 1).Take(end - start - 1));
+        }
+
+        /// <summary>
+        /// Shows until the screen holds the text; returns that screen.
+        /// </summary>
+        public string WaitForScreen(string text, double seconds = 30)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            string screen = string.Empty;
+            while (DateTime.Now < end)
+            {
+                screen = Show();
+                if (screen.Contains(text))
+                {
+                    return screen;
+                }
+                Thread.Sleep(200);
+            }
+            throw new TimeoutException("no \"" + text + "\" on the screen:\n" + screen);
+        }
+
+        public void Quit()
+        {
+            Send("quit");
+            Process.WaitForExit(10000);
+        }
+    }
+}
