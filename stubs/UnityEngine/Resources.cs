@@ -214,7 +214,8 @@ namespace UnityEngine
                 if (typeof(Object).IsAssignableFrom(ft))
                 {
                     if (f.GetValue(script) is Object existing && existing) continue;
-                    object v = FieldObject(b, go, f.Name, ft, depth);
+                    JsonElement named = Prop(Prop(spec, "fields"), f.Name);
+                    object v = FieldObject(b, go, named.ValueKind == JsonValueKind.String ? named.GetString() : f.Name, ft, depth);
                     if (v != null) f.SetValue(script, v);
                     continue;
                 }
