@@ -20,6 +20,18 @@ public static class MethodExtensionForUnity
         text.text = value;
     }
 
+    /// <summary>
+    /// setNativeSize also sizes the image to the sprite.
+    /// </summary>
+    public static void SetImage(this Image image, Sprite sprite, bool setNativeSize = false)
+    {
+        image.sprite = sprite;
+        if (setNativeSize)
+        {
+            image.SetNativeSize();
+        }
+    }
+
     public static T GetOrAddComponent<T>(this GameObject go) where T : Component
     {
         T component = go.GetComponent<T>();

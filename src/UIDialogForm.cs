@@ -128,7 +128,7 @@ public class UIDialogForm : UIFormBase {
                     // Reads the input again at reply time, relying on the field keeping its text
                     // until the form closes.
                     GameEntry.Data.User.AccountEntity.NickName = InputContent.text;
-                    GameEntry.Event.CommonEvent.Dispatch (EventCode.TeacherStudentListChanged);
+                    GameEntry.Event.CommonEvent.Dispatch (CommonEventId.UserSettingSuccess);
                     GameEntry.UI.CloseUIForm (this);
                 } else {
                     GameEntry.UI.OpenTipFormBySysCode (proto.MsgCode);

@@ -132,11 +132,11 @@ public class UILogOnForm : UIFormBase, ILoadSprite
                 break;
             case "BtnReg":
                 if (!CheckAgree()) return;
-                GameEntry.UI.OpenUIForm(UIFormType.UIFillInForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UIReg);
                 break;
             case "BtnLogOn":
                 if (!CheckAgree()) return;
-                GameEntry.UI.OpenUIForm(UIFormType.UILoginForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UIPhoneLogOn);
                 break;
             case "BtnAgreement":
                 LoadDeal(DealType.Agreement);
@@ -229,7 +229,7 @@ public class UILogOnForm : UIFormBase, ILoadSprite
                 // 提示信息，跳转世界地图
                 GameEntry.UI.OpenTipForm(GameEntry.Localization.GetString("LogOn.LogOnSuccess"), 1f, new BaseAction(() =>
                 {
-                    GameEntry.UI.OpenUIForm(UIFormType.UIWorldMapForm);
+                    GameEntry.UI.OpenUIForm(UIFormId.UIMain);
                     GameEntry.Procedure.ChangeState(ProcedureState.WorldMap);
                 }));
             });

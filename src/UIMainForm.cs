@@ -282,55 +282,55 @@ public class UIMainForm : UIFormBase, ILoadSprite
         switch (go.name)
         {
             case "BtnUser":
-                GameEntry.UI.OpenUIForm(UIFormId.UserForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UIUserInfo);
                 break;
             case "BtnBluetooth":
-                GameEntry.UI.OpenUIForm(UIFormId.BluetoothForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UIBluetooth);
                 break;
             case "BtnHomeSetting":
-                GameEntry.UI.OpenUIForm(UIFormId.SettingForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UIHomeSetting);
                 break;
             case "BtnRecord":
-                GameEntry.UI.OpenUIForm(UIFormId.UIHistoryForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UIRecord);
                 break;
             case "BtnVideo":
-                GameEntry.UI.OpenUIForm(UIFormId.UISongListForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UIVideo);
                 break;
             case "BtnMetronome":
-                GameEntry.UI.OpenUIForm(UIFormId.MetronomeForm, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1));
+                GameEntry.UI.OpenUIForm(UIFormId.UIMetronomeSetting, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1));
                 break;
             case "BtnCourse":
-                GameEntry.UI.OpenUIForm(UIFormId.CourseForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UICourseSelect);
                 break;
             case "BtnWork":
-                GameEntry.UI.OpenUIForm(UIFormId.WorkForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UIWork);
                 break;
             case "BtnStore":
-                GameEntry.UI.OpenUIForm(UIFormId.MallForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UIStore);
                 break;
             case "BtnRanking":
-                GameEntry.UI.OpenUIForm(UIFormId.CourseRankForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UIRanking);
                 break;
             case "BtnDelaySetting":
-                GameEntry.UI.OpenUIForm(UIFormId.RhythmDelayForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UISignalConditioning);
                 break;
             case "BtnPKCourse":
             // Both layouts open the same PK form. Only one of these two buttons is active,
             // depending on ChallengeType.
             case "BtnMatch":
-                GameEntry.UI.OpenUIForm(UIFormId.PKForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UI_PkCourseSelect);
                 break;
             case "BtnPersonCourse":
-                GameEntry.UI.OpenUIForm(UIFormId.PersonForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UI_PersonCourseSelect);
                 break;
             case "BtnChallenge":
-                GameEntry.UI.OpenUIForm(UIFormId.UIChallengeForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UI_Challenge);
                 break;
             case "BtnHelp":
-                GameEntry.UI.OpenUIForm(UIFormId.UIHelpForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UI_HelpCenter);
                 break;
             case "BtnHitNail":
-                GameEntry.UI.OpenUIForm(UIFormId.UIMiniGameForm);
+                GameEntry.UI.OpenUIForm(UIFormId.UI_HitNailCourseSelect);
                 break;
             case "BtnQuit":
                 GameEntry.UI.OpenDialogForm(DialogFormType.Confirm,
@@ -385,7 +385,7 @@ public class UIMainForm : UIFormBase, ILoadSprite
             }
         }
 
-        if (GameBluetooth.Instance.isConnected)
+        if (GameEntry.Bluetooth.IsConnected)
         {
             // At most one Bluetooth device is counted.
             TxtBleNumber.Text = "1";

@@ -40,7 +40,7 @@ public class UIPhoneLogOnForm : UIFormBase
         switch (go.name)
         {
             case "BtnForget":
-                GameEntry.UI.OpenUIForm(UIFormId.UIForgetOne);
+                GameEntry.UI.OpenUIForm(UIFormId.UIForget);
                 return;
             case "BtnConfirm":
                 AccountLogOn();
@@ -93,7 +93,7 @@ public class UIPhoneLogOnForm : UIFormBase
                 GameEntry.UI.OpenTipForm(GameEntry.Localization.GetString("LogOn.LogOnSuccess"), 1.0f,
                     () =>
                     {
-                        GameEntry.UI.OpenUIForm(UIFormId.UIHome);
+                        GameEntry.UI.OpenUIForm(UIFormId.UIMain);
                         GameEntry.Procedure.ChangeState(ProcedureState.WorldMap);
                     });
             });

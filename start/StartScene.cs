@@ -55,6 +55,8 @@ namespace Start
             dataTable.LocalFilePath = "data/DataTable";
             entry.AddComponent<TimeComponent>();
             entry.AddComponent<FsmComponent>();
+            entry.AddComponent<UsbComponent>();
+            entry.AddComponent<BluetoothComponent>();
             entry.SetActive(true);
 
             GameObject launchForm = Object.Instantiate(Resources.Load<GameObject>("UIForms/UILaunchForm"));

@@ -14,5 +14,9 @@ namespace PridaVia
         /// <summary>userData is the table name</summary>
         public const ushort LoadOneDataTableComplete = 1005;
         public const ushort LoadDataTableComplete = 1006;
+        /// <summary>The account changed: nickname, images, VIP</summary>
+        public const ushort UserSettingSuccess = 1007;
+        /// <summary>MIDI device attached or detached, IntParam1 = 1 or 0</summary>
+        public const ushort MidiCountChange = 3201;
     }
 }

@@ -55,4 +55,54 @@ namespace PridaVia
         LogOut,
         ChangeNick
     }
+
+    public enum StretchType
+    {
+        None,
+        Width,
+        Heigth,
+        Native
+    }
+
+    /// <summary>
+    /// 节拍器拍号
+    /// </summary>
+    public enum Meter : byte
+    {
+        OneFour,
+        TwoFour,
+        ThreeFour,
+        FourQuarter
+    }
+
+    /// <summary>
+    /// 节拍器音符; the value is also the tab index
+    /// </summary>
+    public enum Note : byte
+    {
+        Crotchet,
+        Quaver,
+        EightSixteen,
+        SixteenEight,
+        Tercet,
+        Semiquaver,
+        FrontDotted,
+        BehindDotted
+    }
+
+    /// <summary>
+    /// 节拍器控制
+    /// </summary>
+    public enum ConrolByte : byte
+    {
+        Stop,
+        Start
+    }
+
+    /// <summary>
+    /// Marks a MonoBehaviour that loads images with ILoadSpriteExt.LoadSprite.
+    /// </summary>
+    public interface ILoadSprite
+    {
+    }
 }

@@ -7,15 +7,19 @@ namespace PridaVia
     {
         public CommonEvent CommonEvent { get; private set; }
 
+        public BluetoothEvent BluetoothEvent { get; private set; }
+
         protected override void OnAwake()
         {
             base.OnAwake();
             CommonEvent = new CommonEvent();
+            BluetoothEvent = new BluetoothEvent();
         }
 
         public override void ShutDown()
         {
             CommonEvent.Dispose();
+            BluetoothEvent.Dispose();
         }
     }
 }

@@ -20,6 +20,8 @@ namespace PridaVia
         public static ProcedureComponent Procedure { get; private set; }
         public static DataTableComponent DataTable { get; private set; }
         public static TimeComponent Time { get; private set; }
+        public static UsbComponent UsbComponent { get; private set; }
+        public static BluetoothComponent Bluetooth { get; private set; }
 
         /// <summary>
         /// Initialised statically, because components can register before GameEntry's own Awake.
@@ -43,6 +45,8 @@ namespace PridaVia
                 case ProcedureComponent c: Procedure = c; break;
                 case DataTableComponent c: DataTable = c; break;
                 case TimeComponent c: Time = c; break;
+                case UsbComponent c: UsbComponent = c; break;
+                case BluetoothComponent c: Bluetooth = c; break;
             }
         }
 

@@ -41,11 +41,11 @@ namespace PridaVia
                 loadTimes++;
                 GameEntry.Log(LogCategory.NORMAL,loadTimes.ToString());
             }
-            if (loadTimes>0 && !GameEntry.UI.UIIsExists(UIFormId.LoadIcon))
+            if (loadTimes>0 && !GameEntry.UI.UIIsExists(UIFormId.UI_ImageLoading))
             {
                 // The form opens asynchronously. If every load finished before it appeared, the
                 // callback closes it again after 0.5 s.
-                GameEntry.UI.OpenUIForm(UIFormId.LoadIcon,null, (uIFormBase) =>
+                GameEntry.UI.OpenUIForm(UIFormId.UI_ImageLoading,null, (uIFormBase) =>
                 {
                     if (loadTimes<=0)
                     {
@@ -59,7 +59,7 @@ namespace PridaVia
         private static IEnumerator closeForm()
         {
             yield return new WaitForSeconds(0.5f);
-            GameEntry.UI.CloseUIForm(UIFormId.LoadIcon);
+            GameEntry.UI.CloseUIForm(UIFormId.UI_ImageLoading);
             yield return null;
         }
 
@@ -97,7 +97,7 @@ namespace PridaVia
                         GameEntry.Log(LogCategory.NORMAL,loadTimes.ToString());
                         if (loadTimes<=0)
                         {
-                            GameEntry.UI.CloseUIForm(UIFormId.LoadIcon);
+                            GameEntry.UI.CloseUIForm(UIFormId.UI_ImageLoading);
                         }
                     }
                     yield return null;
@@ -112,7 +112,7 @@ namespace PridaVia
                         GameEntry.Log(LogCategory.NORMAL,loadTimes.ToString());
                         if (loadTimes<=0)
                         {
-                            GameEntry.UI.CloseUIForm(UIFormId.LoadIcon);
+                            GameEntry.UI.CloseUIForm(UIFormId.UI_ImageLoading);
                         }
                     }
                     yield return null;
@@ -176,7 +176,7 @@ namespace PridaVia
                 GameEntry.Log(LogCategory.NORMAL,loadTimes.ToString());
                 if (loadTimes<=0)
                 {
-                    GameEntry.UI.CloseUIForm(UIFormId.LoadIcon);
+                    GameEntry.UI.CloseUIForm(UIFormId.UI_ImageLoading);
                 }
             }
         }

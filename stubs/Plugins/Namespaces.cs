@@ -6,3 +6,7 @@ namespace TMPro
 namespace Spine.Unity
 {
 }
+
+namespace XGame
+{
+}

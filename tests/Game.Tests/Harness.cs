@@ -123,7 +123,41 @@ namespace Game.Tests
         public GameProcess(string serverUrl, string saveDir = null, string extraArgs = "")
         {
             SaveDir = saveDir ?? Directory.CreateTempSubdirectory("game-save").FullName;
+            Environment.SetEnvironmentVariable("LANG", "C");
             Start(Path.Combine(RepoRoot, "start", "bin", "Debug", "net10.0", "Start.dll"), "--server " + serverUrl + " --save \"" + SaveDir + "\" " + extraArgs);
+        }
+
+        /// <summary>
+        /// A new save folder whose PlayerPrefs hold the given keys, as an earlier run left them.
+        /// </summary>
+        public static string SaveWith(params string[] keysAndValues)
+        {
+            string dir = Directory.CreateTempSubdirectory("game-save").FullName;
+            List<string> pairs = new List<string>();
+            for (int i = 0; i < keysAndValues.Length; i += 2)
+            {
+                pairs.Add("\"" + keysAndValues[i] + "\": \"" + keysAndValues[i + 1] + "\"");
+            }
+            File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{" + string.Join(",", pairs) + "}");
+            return dir;
+        }
+
+        /// <summary>
+        /// A save folder of the account that logs on by itself, in English.
+        /// </summary>
+        public static string LoggedOn(string mobile = "13800000001", string pwd = "123456")
+        {
+            return SaveWith("ShowDealForm", "true", "Language", "English", "Mobile", mobile, "Pwd", pwd);
+        }
+
+        public string Prefs
+        {
+            get { return File.ReadAllText(Path.Combine(SaveDir, "PlayerPrefs.json")); }
+        }
+
+        public bool Exited(double seconds = 10)
+        {
+            return Process.WaitForExit((int)(seconds * 1000));
         }
 
         public void Send(string command)

@@ -1,0 +1,114 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// A2, A4, A5, A11 and B1: the agreement, log-on, the main form and quitting.
+    /// </summary>
+    public class LogOnTests
+    {
+        [Fact]
+        public void AgreementPanelOpensPagesAndIsKeptClosedOnceAccepted()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                string save = GameProcess.SaveWith("Language", "English");
+                using (GameProcess game = new GameProcess(server.Url, save))
+                {
+                    Assert.Contains("BtnSure: \"Agree\" [button]", game.WaitForScreen("GoDeal"));
+                    game.Send("click BtnAgreement");
+                    game.WaitForLine("OpenURL: " + server.Url + "/yg/game/app/agreement");
+                    game.Send("click BtnPrivacy");
+                    game.WaitForLine("OpenURL: " + server.Url + "/yg/game/app/privacy");
+                    game.Send("click BtnSure");
+                    Assert.DoesNotContain("GoDeal", game.Show());
+                    game.Quit();
+                }
+                using (GameProcess game = new GameProcess(server.Url, save))
+                {
+                    Assert.DoesNotContain("GoDeal", game.WaitForScreen("[UILogOnForm]"));
+                }
+                using (GameProcess game = new GameProcess(server.Url, GameProcess.SaveWith("Language", "English")))
+                {
+                    game.WaitForScreen("GoDeal");
+                    game.Send("click BtnCancel");
+                    Assert.True(game.Exited());
+                }
+            }
+        }
+
+        [Fact]
+        public void LogOnValidatesThenOpensTheMainForm()
+        {
+            using (ServerProcess server = new ServerProcess())
+            using (GameProcess game = new GameProcess(server.Url, GameProcess.SaveWith("ShowDealForm", "true", "Language", "English")))
+            {
+                game.WaitForScreen("[UILogOnForm]");
+                game.Send("click BtnLogOn");
+                game.WaitForScreen("Please read and agree");
+                game.Send("toggle TgAgree");
+                game.Send("wait 1.2");
+                game.Send("click BtnLogOn");
+                game.WaitForScreen("[UIPhoneLogOnForm]");
+                string[] tips = { "1380000", "Invalid phone number", "a@b.", "Invalid email address", "13800000001", "Please enter the password" };
+                for (int i = 0; i < tips.Length; i += 2)
+                {
+                    game.Send("type InputPhone " + tips[i]);
+                    game.Send("click BtnConfirm");
+                    game.WaitForScreen(tips[i + 1]);
+                    game.Send("wait 1.2");
+                }
+                game.Send("type InputPwd wrong");
+                game.Send("click BtnConfirm");
+                game.WaitForScreen("Wrong password");
+                game.Send("wait 1.2");
+                game.Send("type InputPwd 123456");
+                game.Send("click BtnConfirm");
+                game.WaitForScreen("Logged in successfully");
+                Assert.Contains("TxtNick: \"Drummer\"", game.WaitForScreen("[UIMainForm]"));
+                Assert.Contains("\"Pwd\": \"123456\"", game.Prefs);
+            }
+        }
+
+        [Fact]
+        public void SavedCredentialsLogOnByThemselves()
+        {
+            using (ServerProcess server = new ServerProcess())
+            using (GameProcess game = new GameProcess(server.Url, GameProcess.LoggedOn()))
+            {
+                Assert.Contains("TxtNick: \"Drummer\"", game.WaitForScreen("[UIMainForm]"));
+            }
+        }
+
+        [Fact]
+        public void MainFormShowsTheProfile()
+        {
+            using (ServerProcess server = new ServerProcess())
+            using (GameProcess game = new GameProcess(server.Url, GameProcess.LoggedOn("player@example.com", "abcdef")))
+            {
+                game.WaitForScreen("ImgBg [image bg3.png]");
+                string screen = game.WaitForScreen("ImgHead [image head3.png]");
+                Assert.Contains("TxtNick: \"Mailer\"", screen);
+                Assert.Contains("TxtId: \"ID:U0003\"", screen);
+                Assert.Contains("VipBorder", screen);
+                Assert.DoesNotContain("      Border", screen);
+                Assert.Contains("GameObjPets2", game.WaitForScreen("GameObjPets2"));
+                server.WaitForLine("GET /yg/game/midi/config?userId=3");
+            }
+        }
+
+        [Fact]
+        public void QuitFromTheMainFormDialog()
+        {
+            using (ServerProcess server = new ServerProcess())
+            using (GameProcess game = new GameProcess(server.Url, GameProcess.LoggedOn()))
+            {
+                game.WaitForScreen("[UIMainForm]");
+                game.Send("click BtnQuit");
+                game.WaitForScreen("[UIDialogForm]");
+                game.Send("click BtnConfitm");
+                Assert.True(game.Exited());
+            }
+        }
+    }
+}
