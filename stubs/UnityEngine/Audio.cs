@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine (part: audio): clips and sources keep a virtual playhead; no sound is played.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,6 +20,32 @@ namespace UnityEngine
         public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
+
+        /// <summary>A clip from a RIFF/WAVE file of PCM samples (samples per channel); null when it is not one.</summary>
+        internal static AudioClip FromWav(string name, byte[] data)
+        {
+            if (data == null || data.Length < 12 || BitConverter.ToUInt32(data, 0) != 0x46464952 || BitConverter.ToUInt32(data, 8) != 0x45564157) return null;
+            int channels = 0, frequency = 0, blockAlign = 0;
+            for (int pos = 12; pos + 8 <= data.Length;)
+            {
+                uint id = BitConverter.ToUInt32(data, pos);
+                int size = Math.Min(BitConverter.ToInt32(data, pos + 4), data.Length - pos - 8);
+                if (size < 0) return null;
+                if (id == 0x20746D66 && size >= 16) // "fmt ": format, channels, rate, byte rate, block align
+                {
+                    if (BitConverter.ToUInt16(data, pos + 8) != 1) return null;
+                    channels = BitConverter.ToUInt16(data, pos + 10);
+                    frequency = BitConverter.ToInt32(data, pos + 12);
+                    blockAlign = BitConverter.ToUInt16(data, pos + 20);
+                }
+                else if (id == 0x61746164) // "data"
+                {
+                    return blockAlign > 0 ? new AudioClip(name, size / blockAlign, channels, frequency) : null;
+                }
+                pos += 8 + size + (size & 1);
+            }
+            return null;
+        }
     }
 
     public class AudioBehaviour : Behaviour { }

@@ -36,6 +36,7 @@ namespace UnityEngine
                     case "drag": Drag(args); break;
                     case "key": Key(args); break;
                     case "mouse": Mouse(args); break;
+                    case "camera": CameraView(args); break;
                     case "wait": Wait(args); break;
                     case "quit": Application.Quit(); break;
                     default:
@@ -313,6 +314,19 @@ namespace UnityEngine
         {
             if (args.Length >= 2) Input.s_mousePosition = new Vector3(Number(args[0]), Number(args[1]), 0);
             Input.Press(KeyCode.Mouse0);
+        }
+
+        /// <summary>What the camera sees from now on: the picture in that PNG file (no file: blank again).</summary>
+        private static void CameraView(string[] args)
+        {
+            if (args.Length == 0)
+            {
+                WebCamTexture.s_view = null;
+                return;
+            }
+            var tex = new Texture2D(2, 2) { name = System.IO.Path.GetFileName(args[0]) };
+            if (System.IO.File.Exists(args[0]) && tex.Decode(System.IO.File.ReadAllBytes(args[0]))) WebCamTexture.s_view = tex;
+            else Say("cannot read picture " + args[0]);
         }
 
         private static void Wait(string[] args)

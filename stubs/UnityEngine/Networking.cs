@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (part: UnityEngine.Networking and WWWForm): UnityWebRequest over HttpClient.
-// http(s) runs on a background task and sets isDone when it ends; file:// completes inside SendWebRequest.
+// http(s) runs on a background task and sets isDone when it ends (downloadProgress follows the body as it comes in);
+// file:// completes inside SendWebRequest.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,6 +89,31 @@ namespace UnityEngine.Networking
         }
     }
 
+    public sealed class DownloadHandlerAudioClip : DownloadHandler
+    {
+        private AudioClip m_clip;
+        internal string m_name = "";
+
+        /// <summary>WAV (PCM) data becomes a clip of length samples / frequency; other data is not decoded (null).</summary>
+        public static AudioClip GetContent(UnityWebRequest www)
+        {
+            if (!(www.downloadHandler is DownloadHandlerAudioClip h))
+                throw new InvalidOperationException("Attempting to retrieve content from a request with the wrong download handler type");
+            if (h.m_clip == null) h.m_clip = AudioClip.FromWav(h.m_name, h.data);
+            return h.m_clip;
+        }
+    }
+
+    public static class UnityWebRequestMultimedia
+    {
+        public static UnityWebRequest GetAudioClip(string uri, AudioType audioType)
+        {
+            var req = new UnityWebRequest(uri, "GET");
+            req.downloadHandler = new DownloadHandlerAudioClip { m_name = req.FileName };
+            return req;
+        }
+    }
+
     public static class UnityWebRequestTexture
     {
         public static UnityWebRequest GetTexture(string uri)
@@ -115,6 +141,8 @@ namespace UnityEngine.Networking
         private volatile string m_error;
         private volatile int m_result;
         private long m_responseCode;
+        private long m_received;
+        private long m_expected = -1;
         private UnityWebRequestAsyncOperation m_operation;
 
         internal UnityWebRequest(string url, string method)
@@ -134,7 +162,16 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get { return result == Result.ConnectionError; } }
         public bool isHttpError { get { return result == Result.ProtocolError; } }
         public long responseCode { get { return Interlocked.Read(ref m_responseCode); } }
-        public float downloadProgress { get { return m_done ? 1f : 0f; } }
+
+        /// <summary>Body bytes received / Content-Length while the download runs (0 when the length is unknown).</summary>
+        public float downloadProgress
+        {
+            get
+            {
+                long expected = Interlocked.Read(ref m_expected);
+                return m_done ? 1f : expected > 0 ? Math.Min(1f, (float)Interlocked.Read(ref m_received) / expected) : 0f;
+            }
+        }
 
         internal string FileName
         {
@@ -210,9 +247,10 @@ namespace UnityEngine.Networking
                             msg.Headers.TryAddWithoutValidation(h.Key, h.Value);
                         }
                     }
-                    using (HttpResponseMessage resp = await s_client.SendAsync(msg, cts.Token))
+                    using (HttpResponseMessage resp = await s_client.SendAsync(msg, HttpCompletionOption.ResponseHeadersRead, cts.Token))
                     {
-                        downloadHandler?.SetData(await resp.Content.ReadAsByteArrayAsync(cts.Token));
+                        Interlocked.Exchange(ref m_expected, resp.Content.Headers.ContentLength ?? -1);
+                        downloadHandler?.SetData(await ReadBody(resp, cts.Token));
                         int code = (int)resp.StatusCode;
                         if (resp.IsSuccessStatusCode) Finish(Result.Success, null, code);
                         else Finish(Result.ProtocolError, "HTTP/1.1 " + code + " " + resp.ReasonPhrase, code);
@@ -226,6 +264,22 @@ namespace UnityEngine.Networking
             catch (Exception e)
             {
                 Finish(Result.ConnectionError, e is HttpRequestException ? "Cannot connect to destination host" : e.Message, 0);
+            }
+        }
+
+        private async Task<byte[]> ReadBody(HttpResponseMessage resp, CancellationToken token)
+        {
+            using (Stream body = await resp.Content.ReadAsStreamAsync(token))
+            using (var ms = new MemoryStream())
+            {
+                var buffer = new byte[16384];
+                int n;
+                while ((n = await body.ReadAsync(buffer, 0, buffer.Length, token)) > 0)
+                {
+                    ms.Write(buffer, 0, n);
+                    Interlocked.Add(ref m_received, n);
+                }
+                return ms.ToArray();
             }
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (part: textures and sprites): Texture2D holds real pixels (PNG/JPEG decoded by
-// StbImageSharp, PNG written by StbImageWriteSharp), Sprite, TextAsset.
+// StbImageSharp, PNG written by StbImageWriteSharp), WebCamTexture (the console's `camera` picture), Sprite, TextAsset.
 using System;
 using System.IO;
 
@@ -126,6 +126,48 @@ namespace UnityEngine
             var copy = (Texture2D)base.CloneAsset();
             copy.m_pixels = (Color32[])m_pixels.Clone();
             return copy;
+        }
+    }
+
+    public struct WebCamDevice
+    {
+        internal string m_Name;
+        public string name { get { return m_Name; } }
+    }
+
+    /// <summary>One camera, which sees the picture of the console's last `camera` command (blank before): while
+    /// playing, width, height and pixels are that picture's; stopped, the last one seen; never played, 16×16 black.</summary>
+    public sealed class WebCamTexture : Texture
+    {
+        /// <summary>What the camera sees; null while the console has given no picture.</summary>
+        internal static Texture2D s_view;
+        private static readonly Texture2D s_blank = Blank();
+        [NonSerialized] private bool m_playing;
+        [NonSerialized] private Texture2D m_frame;
+
+        public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight) { m_name = deviceName ?? ""; }
+
+        public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { m_Name = "Camera" } }; } }
+
+        private Texture2D Current { get { return (m_playing ? s_view : m_frame) ?? s_blank; } }
+        public override int width { get { return Current.m_width; } }
+        public override int height { get { return Current.m_height; } }
+
+        public void Play() { m_playing = true; }
+
+        public void Stop()
+        {
+            m_frame = Current;
+            m_playing = false;
+        }
+
+        public Color32[] GetPixels32() { return Current.GetPixels32(); }
+
+        private static Texture2D Blank()
+        {
+            var tex = new Texture2D(16, 16);
+            for (int i = 0; i < tex.m_pixels.Length; i++) tex.m_pixels[i] = new Color32(0, 0, 0, 255);
+            return tex;
         }
     }
 
