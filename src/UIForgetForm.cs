@@ -131,7 +131,7 @@ public class UIForgetForm : UIFormBase
 
     private void OnSMSSend(HttpCallBackArgs args)
     {
-        RetValue.Pass<string>(args, (value) =>
+        RetValue.Pass(args, (value) =>
         {
             RetSmsEditPwProto.GetEntity(value, (proto) => 
             {
@@ -188,7 +188,7 @@ public class UIForgetForm : UIFormBase
 
     public void OnAccountReset(HttpCallBackArgs args)
     {
-        RetValue.Pass<string>(args, (value) =>
+        RetValue.Pass(args, (value) =>
         {
             RetAccountResetProto.GetEntity(value, (proto) =>
             {

@@ -220,7 +220,7 @@ public class UIHomeSettingForm : UIFormBase, ILoadSprite
 
 
                     // Tells the main page the new background and pet ids.
-                    GameEntry.Event.CommonEvent.Dispatch((ushort)InternalEventId.UpdateMainPage, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(itemBg.goodsId, itemPet.goodsId));
+                    GameEntry.Event.CommonEvent.Dispatch(CommonEventId.UserSettingSuccess, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(itemBg.goodsId, itemPet.goodsId));
                     GameEntry.UI.OpenTipForm(GameEntry.Localization.GetString("HomeSetting.ReplaceSuccess"), 1f);
                 }
                 else

@@ -225,7 +225,7 @@ public class UIRegForm : UIFormBase
                     //注册成功，直接进入游戏
                     PridaVia.GameEntry.UI.OpenTipForm(PridaVia.GameEntry.Localization.GetString("Reg.RegSuccess"), 1.0f, () =>
                     {
-                        PridaVia.GameEntry.UI.OpenUIForm(UIFormId.GameUIForm);
+                        PridaVia.GameEntry.UI.OpenUIForm(UIFormId.UIMain);
                         PridaVia.GameEntry.Procedure.ChangeState(PridaVia.ProcedureState.WorldMap);
                     });
                 }

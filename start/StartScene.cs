@@ -59,6 +59,8 @@ namespace Start
             entry.AddComponent<BluetoothComponent>();
             entry.SetActive(true);
 
+            new GameObject("UsbMidiAndroid").AddComponent<UsbMidiAndroid>();
+
             GameObject launchForm = Object.Instantiate(Resources.Load<GameObject>("UIForms/UILaunchForm"));
             launchForm.transform.SetParent(groups[0].Group, false);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -55,10 +56,27 @@ namespace PridaVia
             }
             if (isShowLoading && mLoadingCount++ == 0)
             {
-                GameEntry.UI.OpenUIForm(UIFormId.UINetLoading);
+                // The form opens asynchronously; if every request finished before it appeared, it
+                // closes again once it has started.
+                GameEntry.UI.OpenUIForm(UIFormId.UINetLoading, null, (form) =>
+                {
+                    if (mLoadingCount == 0)
+                    {
+                        GameEntry.Http.StartCoroutine(CloseNetLoading());
+                    }
+                });
             }
             request.SendWebRequest();
             mRoutines.AddLast(new HttpRoutine() { Request = request, CallBack = callBack, IsShowLoading = isShowLoading });
+        }
+
+        private IEnumerator CloseNetLoading()
+        {
+            yield return null;
+            if (mLoadingCount == 0)
+            {
+                GameEntry.UI.CloseUIForm(UIFormId.UINetLoading);
+            }
         }
 
         public void OnUpdate()

@@ -96,10 +96,10 @@ namespace Game.Tests
     {
         public string Url { get; private set; }
 
-        public ServerProcess(int port = 0)
+        public ServerProcess(int port = 0, string extraArgs = "")
         {
             Url = "http://127.0.0.1:" + (port == 0 ? FreePort() : port);
-            Start(Path.Combine(RepoRoot, "stubs", "GameServer", "bin", "Debug", "net10.0", "GameServer.dll"), "--urls " + Url);
+            Start(Path.Combine(RepoRoot, "stubs", "GameServer", "bin", "Debug", "net10.0", "GameServer.dll"), "--urls " + Url + " " + extraArgs);
             WaitForLine("Now listening");
         }
 
@@ -195,6 +195,15 @@ namespace Game.Tests
                 Thread.Sleep(200);
             }
             throw new TimeoutException("no \"" + text + "\" on the screen:\n" + screen);
+        }
+
+        /// <summary>
+        /// Waits for the tip form to show the text, then for it to close.
+        /// </summary>
+        public void Tip(string text)
+        {
+            WaitForScreen("TxtContent: \"" + text + "\"");
+            Send("wait 1.2");
         }
 
         public void Quit()

@@ -45,9 +45,8 @@ namespace Game.Tests
             {
                 game.WaitForScreen("[UILogOnForm]");
                 game.Send("click BtnLogOn");
-                game.WaitForScreen("Please read and agree");
+                game.Tip("Please read and agree to the User Agreement and Privacy Policy first");
                 game.Send("toggle TgAgree");
-                game.Send("wait 1.2");
                 game.Send("click BtnLogOn");
                 game.WaitForScreen("[UIPhoneLogOnForm]");
                 string[] tips = { "1380000", "Invalid phone number", "a@b.", "Invalid email address", "13800000001", "Please enter the password" };
@@ -55,13 +54,11 @@ namespace Game.Tests
                 {
                     game.Send("type InputPhone " + tips[i]);
                     game.Send("click BtnConfirm");
-                    game.WaitForScreen(tips[i + 1]);
-                    game.Send("wait 1.2");
+                    game.Tip(tips[i + 1]);
                 }
                 game.Send("type InputPwd wrong");
                 game.Send("click BtnConfirm");
-                game.WaitForScreen("Wrong password");
-                game.Send("wait 1.2");
+                game.Tip("Wrong password");
                 game.Send("type InputPwd 123456");
                 game.Send("click BtnConfirm");
                 game.WaitForScreen("Logged in successfully");
