@@ -86,6 +86,11 @@ Api("/yg/game/v2/user/upgradeVip", getPost, Handlers.UpgradeVip);
 Api("/yg/game/getVersion", getPost, Handlers.GetVersion);
 Api("/yg/game/midi/config", new[] { "GET" }, Handlers.GetMidi);
 Api("/yg/game/midi/config", new[] { "POST" }, Handlers.SetMidi);
+Api("/yg/game/course/level/list", getPost, Handlers.CourseLevels);
+Api("/yg/game/course/list", getPost, Handlers.Courses);
+Api("/yg/game/course/music/list", getPost, Handlers.CourseMusic);
+Api("/yg/game/v2/addRecord", getPost, Handlers.AddRecord);
+Api("/yg/game/course/music/rank", getPost, Handlers.MusicRank);
 Page("/yg/game/app/agreement", "agreement.html");
 Page("/yg/game/app/privacy", "privacy.html");
 
@@ -245,7 +250,7 @@ class Call
 }
 
 /// <summary>The endpoint handlers, each computing its payload from the request and the state.</summary>
-static class Handlers
+static partial class Handlers
 {
     private static readonly Regex EmailPattern = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
     private static readonly Regex PhonePattern = new Regex(@"^\+?\d{11,}$");

@@ -44,7 +44,7 @@ namespace GameServer
         public int PetId { get; set; }
     }
 
-    public class Catalog
+    public partial class Catalog
     {
         public int InnerVersion { get; set; } = 1;
         public NewAccountDefaults NewAccount { get; set; } = new NewAccountDefaults();
@@ -53,7 +53,7 @@ namespace GameServer
         public List<Dictionary<string, string>> Versions { get; set; } = new List<Dictionary<string, string>>();
     }
 
-    public class Store
+    public partial class Store
     {
         public const int PetType = 1;
         public const int BackgroundType = 2;
@@ -121,6 +121,7 @@ namespace GameServer
                 tokens.Remove(token);
             }
             midiDelays.Remove(account.UserId);
+            records.RemoveAll(r => r.UserId == account.UserId);
             if (LastUserId == account.UserId)
             {
                 LastUserId = 0;
