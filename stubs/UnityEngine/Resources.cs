@@ -220,7 +220,16 @@ namespace UnityEngine
                     continue;
                 }
                 Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
-                if (et == null || !typeof(Object).IsAssignableFrom(et)) continue;
+                if (et == null) continue;
+                if (!typeof(Object).IsAssignableFrom(et))
+                {
+                    // As the serializer does, a serialized list or array of plain data is never null.
+                    if (f.GetValue(script) == null && (et.IsPrimitive || et == typeof(string) || et.IsDefined(typeof(SerializableAttribute), false)))
+                    {
+                        f.SetValue(script, ft.IsArray ? Array.CreateInstance(et, 0) : Activator.CreateInstance(ft));
+                    }
+                    continue;
+                }
                 JsonElement a = Prop(arrays, f.Name);
                 var names = new List<string>();
                 if (a.ValueKind == JsonValueKind.Number) for (int i = 0; i < a.GetInt32(); i++) names.Add(f.Name + i);
@@ -349,8 +358,11 @@ namespace UnityEngine
                 {
                     if (f.Name == key && !Cloner.IsEngine(f.DeclaringType)) field = f;
                 }
-                if (field == null && Cloner.IsEngine(t)) field = t.GetField(key, BindingFlags.Public | BindingFlags.Instance);
-                PropertyInfo prop = field == null && Cloner.IsEngine(t) ? t.GetProperty(key, BindingFlags.Public | BindingFlags.Instance) : null;
+                // Public members that the engine declares, also on a script derived from an engine component.
+                FieldInfo publicField = t.GetField(key, BindingFlags.Public | BindingFlags.Instance);
+                if (field == null && publicField != null && Cloner.IsEngine(publicField.DeclaringType)) field = publicField;
+                PropertyInfo prop = field == null ? t.GetProperty(key, BindingFlags.Public | BindingFlags.Instance) : null;
+                if (prop != null && !Cloner.IsEngine(prop.DeclaringType)) prop = null;
                 Type mt = field?.FieldType ?? (prop != null && prop.CanWrite ? prop.PropertyType : null);
                 if (mt == null) continue;
                 try
