@@ -44,6 +44,7 @@ public class Json2NotationV3
         DurationCoculationV3 coculationB2 = new DurationCoculationV3(numerator, denominator);
 
         float start = 0;
+        int startTick = 0;
         for (int i = 0; i < noteAry.Count; i++)
         {
             JSONNode item = noteAry[i];
@@ -138,6 +139,8 @@ public class Json2NotationV3
             }
             else
             {
+                tmpItem.StartTick = startTick;
+                startTick += Duration;
                 coculation.Push(tmpItem, Duration, i);
             }
         }

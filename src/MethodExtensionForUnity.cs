@@ -20,6 +20,16 @@ public static class MethodExtensionForUnity
         text.text = value;
     }
 
+    public static void SetText(this Text text, int value)
+    {
+        text.text = value.ToString();
+    }
+
+    public static void SetText(this Text text, float value)
+    {
+        text.text = value.ToString();
+    }
+
     /// <summary>
     /// setNativeSize also sizes the image to the sprite.
     /// </summary>
@@ -30,6 +40,14 @@ public static class MethodExtensionForUnity
         {
             image.SetNativeSize();
         }
+    }
+
+    /// <summary>
+    /// Sets the value as a drag would, so onValueChanged runs when it changes.
+    /// </summary>
+    public static void SetSliderValue(this Slider slider, float value)
+    {
+        slider.value = value;
     }
 
     public static T GetOrAddComponent<T>(this GameObject go) where T : Component

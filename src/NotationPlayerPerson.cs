@@ -140,7 +140,7 @@ public class NotationPlayerPerson : MonoBehaviour
                 if(totalTime-startOffset > blockHit.baseData.time + normalTime)
                 {
                     BeHit(false);
-                    PridaVia.GameEntry.Data.Cache.CurrentPersonData.MissCount++;
+                    ScoreData.MissCount++;
                 }
             }
             else
@@ -151,7 +151,7 @@ public class NotationPlayerPerson : MonoBehaviour
                 if (totalTime-startOffset > blockHit.baseData.time + holdInterval)
                 {
                     BeHit(false);
-                    PridaVia.GameEntry.Data.Cache.CurrentPersonData.MissCount++;
+                    ScoreData.MissCount++;
                 }               
             }
 
@@ -218,7 +218,7 @@ public class NotationPlayerPerson : MonoBehaviour
                 // pending. It can still be hit, or is missed once its window passes.
                 if(off<-normalTime || off>normalTime)
                 {
-                    PridaVia.GameEntry.Data.Cache.CurrentPersonData.ErrorCount++;
+                    ScoreData.ErrorCount++;
                     ShowClickFailed();
                     return;
                 }
@@ -227,15 +227,15 @@ public class NotationPlayerPerson : MonoBehaviour
                 // normal. Exactly 0.03 s falls into good.
                 if(off>-perfectTime && off<perfectTime)
                 {
-                    PridaVia.GameEntry.Data.Cache.CurrentPersonData.PerfectCount++;
+                    ScoreData.PerfectCount++;
                 }
                 else if(off>-goodTime && off<goodTime)
                 {
-                    PridaVia.GameEntry.Data.Cache.CurrentPersonData.GoodCount++;
+                    ScoreData.GoodCount++;
                 }
                 else
                 {
-                    PridaVia.GameEntry.Data.Cache.CurrentPersonData.NormalCount++;
+                    ScoreData.NormalCount++;
                 }
                 BeHit(true);
             }
@@ -259,7 +259,7 @@ public class NotationPlayerPerson : MonoBehaviour
                 {
                     if(rollClickCount >= 8)
                     {
-                        PridaVia.GameEntry.Data.Cache.CurrentPersonData.PerfectCount++;
+                        ScoreData.PerfectCount++;
                         BeHit(true);
                         return;
                     }
@@ -268,7 +268,7 @@ public class NotationPlayerPerson : MonoBehaviour
                 {
                     if(rollClickCount >= 4)
                     {
-                        PridaVia.GameEntry.Data.Cache.CurrentPersonData.PerfectCount++;
+                        ScoreData.PerfectCount++;
                         BeHit(true);
                         return;
                     }
@@ -283,7 +283,7 @@ public class NotationPlayerPerson : MonoBehaviour
         }
         else 
         {
-            PridaVia.GameEntry.Data.Cache.CurrentPersonData.ErrorCount++;
+            ScoreData.ErrorCount++;
         }
 
     }
@@ -326,6 +326,14 @@ public class NotationPlayerPerson : MonoBehaviour
     }
 
     public int TotalHits { get { return this.totalHits; } }
+
+    /// <summary>
+    /// The score holder the grades count into.
+    /// </summary>
+    protected virtual PridaVia.ScoreData ScoreData
+    {
+        get { return PridaVia.GameEntry.Data.Cache.CurrentPersonData; }
+    }
 
 
     //初始化音轨数据

@@ -298,15 +298,15 @@ public class UIAlienMainForm : UIFormBase
         // duplicate handlers.
         SignalConditionSlider.onValueChanged.AddListener(OnSignalConditionSlider);
         SignalConditionSlider.onValueChangedEnd = () => Save();
-        GameEntry.Event.CommonEvent.AddEventListener((int) EventTypeDef.UpdateTotalScore, OnUpdateTotalScore);
-        GameEntry.Event.CommonEvent.AddEventListener((int) EventTypeDef.UpdatePerfectCount, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.AddEventListener((int) EventTypeDef.UpdateMissErrorCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener((int) EventTypeDef.UpdateGoodCount, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.AddEventListener((int) EventTypeDef.UpdateMissCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener((int) EventTypeDef.UpdateNormalCount, OnUpdateNormalCount);
-        GameEntry.Event.CommonEvent.AddEventListener((int) EventTypeDef.UpdateSongTime, OnUpdateSongTime);
-        GameEntry.Event.CommonEvent.AddEventListener((int) EventTypeDef.UpdateAlienMain, OnUpdateAlienMain);
-        GameEntry.Event.CommonEvent.AddEventListener((int) EventTypeDef.MidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnUpdateScore, OnUpdateTotalScore);
+        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_UpdataeMainData, OnUpdateAlienMain);
+        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
 
         // Drops note-ons left over from a previous session.
         messageQueue.Clear();
@@ -526,15 +526,15 @@ public class UIAlienMainForm : UIFormBase
         isInit = false;
         // Removals mirror the listeners added in OnOpen.
         skeleton.AnimationState.Complete -= CompleteEvent;
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) EventTypeDef.UpdateTotalScore, OnUpdateTotalScore);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) EventTypeDef.UpdatePerfectCount, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) EventTypeDef.UpdateGoodCount, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) EventTypeDef.UpdateMissCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) EventTypeDef.UpdateMissErrorCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) EventTypeDef.UpdateNormalCount, OnUpdateNormalCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) EventTypeDef.UpdateSongTime, OnUpdateSongTime);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) EventTypeDef.UpdateAlienMain, OnUpdateAlienMain);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) EventTypeDef.MidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnUpdateScore, OnUpdateTotalScore);
+        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_UpdataeMainData, OnUpdateAlienMain);
+        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
         SignalConditionSlider.onValueChanged.RemoveListener(OnSignalConditionSlider);
     }
 
@@ -544,7 +544,7 @@ public class UIAlienMainForm : UIFormBase
         // isInit is cleared so the next open rebuilds the song.
         GameEntry.Audio.SetNull();
         isInit = false;
-        GameEntry.UI.OpenUIForm(UIFormType.AlienStageList);
+        GameEntry.UI.OpenUIForm(UIFormId.UIGameResult);
     }
 
     protected override void OnBtnClick(GameObject go)
@@ -597,7 +597,7 @@ public class UIAlienMainForm : UIFormBase
             case "BtnSoundSetting":
             {
                 OnBtnPause();
-                GameEntry.UI.OpenUIForm(UIFormType.AlienSoundSetting, GameEntry.Pool
+                GameEntry.UI.OpenUIForm(UIFormId.UI_SoundSetting, GameEntry.Pool
                     .DequeueClassObject<BaseParams>()
                     .Reset().SetAction(
                         action: () =>

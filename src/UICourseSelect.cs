@@ -121,25 +121,25 @@ public class UICourseSelect : UIFormBase, ILoadSprite {
                 // The cache id and the int passed to the unit form are the same level number and
                 // must stay in step.
                 GameEntry.Data.Cache.CourseLevelId = 1;
-                GameEntry.UI.OpenUIForm (UIFormId.UICourseUnitForm, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (1));
+                GameEntry.UI.OpenUIForm (UIFormId.UIGameList, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (1));
                 break;
             case "BtnPrimary":
                 GameEntry.Data.Cache.CourseLevelId = 2;
-                GameEntry.UI.OpenUIForm (UIFormId.UICourseUnitForm, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (2));
+                GameEntry.UI.OpenUIForm (UIFormId.UIGameList, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (2));
                 break;
             case "BtnMiddle":
                 GameEntry.Data.Cache.CourseLevelId = 3;
-                GameEntry.UI.OpenUIForm (UIFormId.UICourseUnitForm, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (3));
+                GameEntry.UI.OpenUIForm (UIFormId.UIGameList, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (3));
                 break;
             case "BtnHigh":
                 GameEntry.Data.Cache.CourseLevelId = 4;
-                GameEntry.UI.OpenUIForm (UIFormId.UICourseUnitForm, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (4));
+                GameEntry.UI.OpenUIForm (UIFormId.UIGameList, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (4));
                 break;
             // The "top" object and the close button both go back to the main teaching form.
             case "top":
             case "BtnClose":
                 //返回主界面
-                GameEntry.UI.OpenUIForm (UIFormId.TeachMainForm);
+                GameEntry.UI.OpenUIForm (UIFormId.UIMain);
                 break;
         }
     }

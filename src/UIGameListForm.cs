@@ -76,7 +76,7 @@ public class UIGameListForm : UIFormBase
     protected override void OnBeforeDestroy()
     {
         base.OnBeforeDestroy();
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)GameEventId.UpdateCourse, OnUpdateCourse);
+        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
     }
 
     /// <summary>
@@ -132,7 +132,7 @@ public class UIGameListForm : UIFormBase
 
         // Another screen can raise UpdateCourse to make this one refetch the lesson list. The
         // listener is removed in OnBeforeDestroy.
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)GameEventId.UpdateCourse, OnUpdateCourse);
+        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
         
         UpdateCourseList();
 
@@ -323,15 +323,15 @@ public class UIGameListForm : UIFormBase
         // Spectrum mode leaves them as they are.
         if (GameEntry.Data.Cache.Mode == MusicMode.GameMode || GameEntry.Data.Cache.Mode == MusicMode.KingMode)
         {
-            GameEntry.UI.HideUIForm(UIFormID.UIChoseRoleForm);
-            GameEntry.UI.HideUIForm(UIFormID.UIChoseClassForm);
-            GameEntry.UI.HideUIForm(UIFormID.UIDeductForm);
+            GameEntry.UI.HideUIForm(UIFormId.UIChoseRoleForm);
+            GameEntry.UI.HideUIForm(UIFormId.UICourseSelect);
+            GameEntry.UI.HideUIForm(UIFormId.UIDeductForm);
         }
 
         GameEntry.Data.Cache.PlayingGame = true;
         // The pooled params carry the MIDI file URL first and the audio file URL second.
         BaseParams gameParams = GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(item.midiFileUrl, item.musicFileUrl, null, null, null);
-        GameEntry.UI.OpenUIForm(UIFormID.UIMusicForm, gameParams);
+        GameEntry.UI.OpenUIForm(UIFormId.UIGameLoading, gameParams);
     }
 
     /// <summary>
@@ -346,7 +346,7 @@ public class UIGameListForm : UIFormBase
         UpdateMusicList(item.courseId);
 
         BaseParams gameParams = GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId, 0, 0, 0, 0);
-        GameEntry.Event.CommonEvent.Dispatch((ushort)GameEventId.CourseSelect, gameParams);
+        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.CourseSelect, gameParams);
     }
     
     /// <summary>
@@ -373,7 +373,7 @@ public class UIGameListForm : UIFormBase
         UpdateMusicList(item.courseId);
 
         BaseParams gameParams = GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId, 0, 0, 0, 0);
-        GameEntry.Event.CommonEvent.Dispatch((ushort)GameEventId.CourseSelect, gameParams);
+        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.CourseSelect, gameParams);
     }
     
     /// <summary>
@@ -522,7 +522,7 @@ public class UIGameListForm : UIFormBase
             case "BtnClose":
             case "top":
                 {
-                    GameEntry.UI.OpenUIForm(UIFormID.UIChoseClassForm);
+                    GameEntry.UI.OpenUIForm(UIFormId.UICourseSelect);
                 }
                 break;
             case "BtnBasic":

@@ -174,7 +174,7 @@ public class UIGameLoading : UIFormBase
             }
             else
             {
-                GameEntry.Data.Cache.CurrNoteData = Json2Notation.JsonToData(dataAsJson);
+                GameEntry.Data.Cache.CurrNoteData = Json2NotationV3.JsonToData(dataAsJson);
             }
         }
 
@@ -224,16 +224,16 @@ public class UIGameLoading : UIFormBase
             if (GameEntry.Data.Cache.Mode == MusicMode.ListenMode)
             {
                 GameEntry.Procedure.ChangeState(ProcedureState.GameLevel);
-                GameEntry.UI.OpenUIForm(UIFormId.UIGameView);
+                GameEntry.UI.OpenUIForm(UIFormId.UIAlienMain);
             }
             else if (GameEntry.Data.Cache.Mode == MusicMode.SpectrumMode)
             {
-                GameEntry.UI.OpenUIForm(UIFormId.UIGameViewEvenly);
+                GameEntry.UI.OpenUIForm(UIFormId.UI_SpectrumMode);
             }
             else
             {
                 GameEntry.Procedure.ChangeState(ProcedureState.GameLevel);
-                GameEntry.UI.OpenUIForm(UIFormId.UIGameViewAlien);
+                GameEntry.UI.OpenUIForm(UIFormId.UI_KingMode);
             }
         }
         else if(GameEntry.Data.Cache.CurrCourseType == Course.CourseTypePk)
@@ -243,20 +243,20 @@ public class UIGameLoading : UIFormBase
             GameEntry.UI.CloseUIForm(UIFormId.UIGameLoading);
             if (GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.Speed)
             {
-                GameEntry.UI.OpenUIForm(UIFormId.UIGameViewSpeed);
+                GameEntry.UI.OpenUIForm(UIFormId.UI_PkSpeed);
             }
             else if (GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.Rhythm ||
                 GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.PkRhythm)
             {
-                GameEntry.UI.OpenUIForm(UIFormId.UIGameViewRhythmAdventure);
+                GameEntry.UI.OpenUIForm(UIFormId.UI_PkRhythm);
             }
             else if (GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.Endurance)
             {
-                GameEntry.UI.OpenUIForm(UIFormId.UIGameViewEndurance);
+                GameEntry.UI.OpenUIForm(UIFormId.UI_PkEndurance);
             }
             else if (GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.PkSpeed)
             {
-                GameEntry.UI.OpenUIForm(UIFormId.UIGameViewSpeed);
+                GameEntry.UI.OpenUIForm(UIFormId.UI_PkSpeed);
             }
         }
         else if(GameEntry.Data.Cache.CurrCourseType == Course.CourseTypePerson)
@@ -264,13 +264,13 @@ public class UIGameLoading : UIFormBase
             //个性化谱
             GameEntry.Log(LogCategory.NORMAL, GameEntry.Localization.GetString("Main.PersonCourse"));
             GameEntry.UI.CloseUIForm(UIFormId.UIGameLoading);
-            GameEntry.UI.OpenUIForm(UIFormId.UIGameViewPerson);
+            GameEntry.UI.OpenUIForm(UIFormId.UI_PersonGame);
         }
         else if(GameEntry.Data.Cache.CurrCourseType == Course.CourseTypeHitNail)
         { 
             //节奏挑战者
             GameEntry.UI.CloseUIForm(UIFormId.UIGameLoading);
-            GameEntry.UI.OpenUIForm(UIFormId.UIGameViewCrazy);
+            GameEntry.UI.OpenUIForm(UIFormId.UI_HitNailGame);
         }
         
     }

@@ -69,12 +69,12 @@ public class UIGameResultForm : UIFormBase, ILoadSprite
         if (GameEntry.Data.Cache.Mode == MusicMode.ListenMode)
         {
             SceneManager.UnloadSceneAsync("Scene_Alien1");
-            GameEntry.UI.CloseUIForm(UIFormId.UIGameView);
+            GameEntry.UI.CloseUIForm(UIFormId.UIAlienMain);
         }
         else if (GameEntry.Data.Cache.Mode == MusicMode.KingMode)
         {
             SceneManager.UnloadSceneAsync("Scene_Alien1");
-            GameEntry.UI.CloseUIForm(UIFormId.UIGameViewAlien);
+            GameEntry.UI.CloseUIForm(UIFormId.UI_KingMode);
         }
         GameEntry.Audio.SetNull();
         if (GameEntry.Localization.CurrLanguage == Language.English)

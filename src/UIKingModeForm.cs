@@ -256,15 +256,15 @@ public class UIKingModeForm : UIFormBase
             Save();
         };
 
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnUpdateTotalScore, OnUpdateTotalScore);
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnUpdatePerfectCount, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnBadHit, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnUpdateGoodCount, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnUpdateMissCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnUpdateNormalCount, OnUpdateNormalCount);
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnUpdateSongTime, OnUpdateSongTime);
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnUpdateAlienMain, OnUpdateAlienMain);
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateScore, OnUpdateTotalScore);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_UpdataeMainData, OnUpdateAlienMain);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
 
         messageQueue.Clear();
         isPause = true;
@@ -481,15 +481,15 @@ public class UIKingModeForm : UIFormBase
         isInit = false;
         skeleton.AnimationState.Complete -= CompleteEvent;
         //当前页面关闭时，移除事件监听
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnUpdateTotalScore, OnUpdateTotalScore);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnUpdatePerfectCount, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnUpdateGoodCount, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnUpdateMissCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnBadHit, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnUpdateNormalCount, OnUpdateNormalCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnUpdateSongTime, OnUpdateSongTime);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnUpdateAlienMain, OnUpdateAlienMain);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateScore, OnUpdateTotalScore);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_UpdataeMainData, OnUpdateAlienMain);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
         SignalConditionSlider.onValueChanged.RemoveListener(OnSignalConditionSlider);
 
     }
@@ -499,7 +499,7 @@ public class UIKingModeForm : UIFormBase
         isStart = false;
         GameEntry.Audio.SetNull();
         isInit = false;
-        GameEntry.UI.OpenUIForm(UIFormId.MusicKingModePanel, null);
+        GameEntry.UI.OpenUIForm(UIFormId.UIGameResult, null);
     }
 
     protected override void OnBtnClick(GameObject go)
@@ -540,7 +540,7 @@ public class UIKingModeForm : UIFormBase
                     {
                         OnBtnPlay();
                     }));
-                    GameEntry.UI.OpenUIForm(UIFormId.CfgSelPanel, baseParams);
+                    GameEntry.UI.OpenUIForm(UIFormId.UI_SoundSetting, baseParams);
                 }
                 break;
         }

@@ -60,6 +60,7 @@ namespace Start
             entry.SetActive(true);
 
             new GameObject("UsbMidiAndroid").AddComponent<UsbMidiAndroid>();
+            new GameObject("AlienGameManager").AddComponent<AlienGameManager>();
 
             GameObject launchForm = Object.Instantiate(Resources.Load<GameObject>("UIForms/UILaunchForm"));
             launchForm.transform.SetParent(groups[0].Group, false);

@@ -14,6 +14,7 @@ namespace PridaVia
         private readonly AudioSource mBgSource;
         private readonly List<AudioSource> mEfSources = new List<AudioSource>();
         private bool mEfMute;
+        private bool mBgPaused;
 
         public AudioManager(Transform root)
         {
@@ -79,32 +80,52 @@ namespace PridaVia
             GameEntry.Resource.LoadAsset<AudioClip>(ResourceCategory.AudioBg, name, (clip) =>
             {
                 PlayBGM(clip, volume, true);
+                Play();
             });
         }
 
         public void PlayLocalBGM(string name, float volume)
         {
             PlayBGM(Resources.Load<AudioClip>(GameEntry.Audio.LocalEfAudioPath + name), volume, true);
+            Play();
         }
 
+        /// <summary>
+        /// Loads the clip at its start; Play starts it, so a round starts it after its count-in.
+        /// </summary>
         public void PlayBGM(AudioClip clip, float volume, bool loop)
         {
             mBgSource.Stop();
+            mBgPaused = false;
             mBgSource.clip = clip;
             mBgSource.volume = volume;
             mBgSource.loop = loop;
             mBgSource.time = 0;
-            mBgSource.Play();
         }
 
         public void Pause()
         {
-            mBgSource.Pause();
+            if (mBgSource.isPlaying)
+            {
+                mBgSource.Pause();
+                mBgPaused = true;
+            }
         }
 
+        /// <summary>
+        /// Resumes the paused clip, or starts the loaded one.
+        /// </summary>
         public void Play()
         {
-            mBgSource.UnPause();
+            if (mBgPaused)
+            {
+                mBgSource.UnPause();
+            }
+            else if (!mBgSource.isPlaying)
+            {
+                mBgSource.Play();
+            }
+            mBgPaused = false;
         }
 
         /// <summary>
@@ -118,6 +139,7 @@ namespace PridaVia
         public void StopBGM()
         {
             mBgSource.Stop();
+            mBgPaused = false;
         }
 
         /// <summary>
@@ -125,7 +147,7 @@ namespace PridaVia
         /// </summary>
         public void SetNull()
         {
-            mBgSource.Stop();
+            StopBGM();
             mBgSource.clip = null;
         }
 
@@ -160,7 +182,7 @@ namespace PridaVia
 
         public void StopAllAudio()
         {
-            mBgSource.Stop();
+            StopBGM();
             foreach (AudioSource source in mEfSources)
             {
                 source.Stop();

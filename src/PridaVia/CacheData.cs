@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 namespace PridaVia
 {
@@ -17,6 +18,29 @@ namespace PridaVia
         public Meter Meter;
         public Note Note;
         public int Bpm;
+        /// <summary>Whether the voice cues play</summary>
+        public bool VoiceOn = PlayerPrefs.GetString(CommonConst.VoiceOn, "True") == "True";
+
+        /// <summary>The song being played and where it comes from</summary>
+        public Course CurrCourseType;
+        public MusicMode Mode;
+        public MusicType CurrGameType;
+        public int CourseLevelId;
+        public int CourseId;
+        public int MusicId;
+        public string MusicName;
+        public string MidiFileUrl;
+        public string MusicFileUrl;
+        public NoteData CurrNoteData;
+        public AudioClip CurrClip;
+        /// <summary>A song is being started or played; song lists ignore clicks meanwhile</summary>
+        public bool PlayingGame;
+        public bool IsReturn;
+
+        /// <summary>The score of the current round, by kind of round</summary>
+        public ScoreData CurrentNormalModeData { get; private set; } = new ScoreData();
+        public ScoreData CurrentPersonData { get; private set; } = new ScoreData();
+        public PkScoreData CurrentPkData { get; private set; } = new PkScoreData();
 
         /// <summary>
         /// The game's own version, compared with the server's.
@@ -38,6 +62,18 @@ namespace PridaVia
             Meter = default(Meter);
             Note = default(Note);
             Bpm = 0;
+            VoiceOn = PlayerPrefs.GetString(CommonConst.VoiceOn, "True") == "True";
+            CurrCourseType = default(Course);
+            Mode = default(MusicMode);
+            CurrGameType = default(MusicType);
+            CourseLevelId = CourseId = MusicId = 0;
+            MusicName = MidiFileUrl = MusicFileUrl = null;
+            CurrNoteData = null;
+            CurrClip = null;
+            PlayingGame = IsReturn = false;
+            CurrentNormalModeData.Reset();
+            CurrentPersonData.Reset();
+            CurrentPkData.Reset();
         }
 
         public void Dispose()

@@ -18,5 +18,20 @@ namespace PridaVia
         public const ushort UserSettingSuccess = 1007;
         /// <summary>MIDI device attached or detached, IntParam1 = 1 or 0</summary>
         public const ushort MidiCountChange = 3201;
+        /// <summary>MIDI note on, IntParam1..3 = channel, note, velocity; taps are raised as it too</summary>
+        public const ushort Eve_OnMidiEventNoteOn = 3202;
+        /// <summary>Round counters changed</summary>
+        public const ushort Eve_OnUpdatePerfectCount = 2008;
+        public const ushort Eve_OnUpdateGoodCount = 2009;
+        public const ushort Eve_OnUpdateMissCount = 2010;
+        public const ushort Eve_OnUpdateSongTime = 2013;
+        public const ushort Eve_UpdataeMainData = 2015;
+        public const ushort Eve_OnUpdateNormalCount = 2016;
+        public const ushort Eve_OnUpdateScore = 2019;
+        public const ushort Eve_ErrorCount = 2023;
+        /// <summary>A round ended: the song lists refresh</summary>
+        public const ushort OnRefreshMyNoteSong = 1101;
+        /// <summary>A lesson was selected, IntParam1 = courseId</summary>
+        public const ushort CourseSelect = 1102;
     }
 }

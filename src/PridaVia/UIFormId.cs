@@ -253,5 +253,11 @@ namespace PridaVia
         /// 音色设置界面
         /// </summary>
         public const int UI_SoundSetting = 61;
+        /// <summary>
+        /// 选择角色、扣除: forms of the alien stage that this game does not hold, so hiding them
+        /// finds nothing
+        /// </summary>
+        public const int UIChoseRoleForm = -1;
+        public const int UIDeductForm = -2;
     }
 }

@@ -381,8 +381,8 @@ namespace PridaVia
             // Audio is cleared before the results form opens, so the song does not keep playing
             // behind it.
             GameEntry.Audio.SetNull();
-            GameEntry.UI.CloseUIForm((int)FormType.ResetTone);
-            GameEntry.UI.OpenUIForm((int)FormType.SpectrumResult, null);
+            GameEntry.UI.CloseUIForm(UIFormId.UI_SpectrumMode);
+            GameEntry.UI.OpenUIForm(UIFormId.UIGameResult, null);
         }
         private void Update()
         {

@@ -3,10 +3,18 @@ namespace TMPro
 {
 }
 
-namespace Spine.Unity
+namespace XGame
 {
 }
 
-namespace XGame
+namespace Minis
+{
+}
+
+namespace Parabox.XML.MusicXml
+{
+}
+
+namespace B1
 {
 }

@@ -147,7 +147,30 @@ namespace Game.Tests
         /// </summary>
         public static string LoggedOn(string mobile = "13800000001", string pwd = "123456")
         {
-            return SaveWith("ShowDealForm", "true", "Language", "English", "Mobile", mobile, "Pwd", pwd);
+            return SaveWith("ShowDealForm", "true", "Language", "English", "Mobile", mobile, "Pwd", pwd, "VoiceOn", "False");
+        }
+
+        /// <summary>
+        /// Strikes the drum on each chart time of the song that is about to play.
+        /// </summary>
+        public void HitAt(params double[] seconds)
+        {
+            foreach (double second in seconds)
+            {
+                Send("note 38 at " + second.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            }
+        }
+
+        /// <summary>
+        /// From the main form to the songs of the first lesson of a course level.
+        /// </summary>
+        public string OpenCourseLevel(string level = "BtnInitiation")
+        {
+            WaitForScreen("[UIMainForm]");
+            Send("click BtnCourse");
+            WaitForScreen("[UICourseSelect]");
+            Send("click " + level);
+            return WaitForScreen("      0 [button]");
         }
 
         public string Prefs

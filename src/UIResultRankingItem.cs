@@ -1,0 +1,22 @@
+using PridaVia;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// One row of a result form's ranking: place, name and score, marked when it is the player's own.
+/// </summary>
+public class UIResultRankingItem : UIItemBase
+{
+    [SerializeField] private Text TxtRank;
+    [SerializeField] private Text TxtName;
+    [SerializeField] private Text TxtScore;
+    [SerializeField] private GameObject ImgSelf;
+
+    public void Init(RetMusicRankProto.RankItem item, bool isSelf)
+    {
+        TxtRank.SetText(item.rankPosition);
+        TxtName.SetText(item.name);
+        TxtScore.SetText(item.fraction);
+        ImgSelf.SetActive(isSelf);
+    }
+}
