@@ -18,10 +18,10 @@ namespace Spine
 
     public class TrackEntry
     {
-        internal const float Duration = 1f;
-
+        internal float Duration = 1f;
         internal float Time;
         internal bool Loop;
+        internal bool Notified;
 
         public Animation Animation { get; internal set; }
 
@@ -64,11 +64,15 @@ namespace Spine
             return entry;
         }
 
+        /// <summary>
+        /// An empty animation that ends at once, so what is added after it plays next.
+        /// </summary>
         public TrackEntry SetEmptyAnimation(int trackIndex, float mixDuration)
         {
             Queue(trackIndex).Clear();
-            mCurrent[trackIndex] = null;
-            return null;
+            TrackEntry entry = new TrackEntry() { Animation = new Animation("<empty>"), Duration = 0 };
+            mCurrent[trackIndex] = entry;
+            return entry;
         }
 
         public TrackEntry GetCurrent(int trackIndex)
@@ -102,16 +106,19 @@ namespace Spine
                 {
                     continue;
                 }
-                bool wasComplete = entry.IsComplete;
                 entry.Time += deltaTime * TimeScale;
-                if (wasComplete || !entry.IsComplete)
+                if (!entry.IsComplete)
                 {
                     continue;
                 }
-                Complete?.Invoke(entry);
-                if (mCurrent.TryGetValue(track, out TrackEntry now) && now != entry)
+                if (!entry.Notified)
                 {
-                    continue;
+                    entry.Notified = true;
+                    Complete?.Invoke(entry);
+                    if (mCurrent.TryGetValue(track, out TrackEntry now) && now != entry)
+                    {
+                        continue;
+                    }
                 }
                 if (Queue(track).Count > 0)
                 {
@@ -122,6 +129,7 @@ namespace Spine
                 else if (entry.Loop)
                 {
                     entry.Time = 0;
+                    entry.Notified = false;
                 }
             }
         }
