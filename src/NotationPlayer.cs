@@ -8,6 +8,8 @@ using PridaVia;
 internal class HitBlock
 {
 	public NoteItem baseData;
+	/// <summary>The loop of the chart the block belongs to, where the chart loops</summary>
+	public int loop;
 	public List<BaseNote> uiElements = new List<BaseNote>();
 	public Transform parent;
 

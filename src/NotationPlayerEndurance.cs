@@ -37,6 +37,10 @@ public class NotationPlayerEndurance : MonoBehaviour
 	List<HitBlock> beenHits = new List<HitBlock>();
 
 	int loopTimes;
+	/// <summary>
+	/// The loop that the sections being built belong to; it runs ahead of loopTimes near the wrap.
+	/// </summary>
+	int createLoopTimes;
 
 	public void MidiEventOn()
 	{
@@ -47,9 +51,9 @@ public class NotationPlayerEndurance : MonoBehaviour
 
 	public void NextLoop()
 	{
-		// Every hit still pending when the track wraps is closed as unsuccessful, so willHits is
-		// empty before loopTimes grows.
-		while (willHits != null && willHits.Count > 0)
+		// Every hit of the finished loop still pending when the track wraps is closed as
+		// unsuccessful before loopTimes grows; the next loop's first hits are already listed.
+		while (willHits != null && willHits.Count > 0 && willHits[0].loop <= loopTimes)
 		{
 			BeHit(false);
 		}
@@ -106,13 +110,13 @@ public class NotationPlayerEndurance : MonoBehaviour
                 float rollTime = (int)hitblock.baseData.length * tick2second;
 				// A roll counts as missed only after its full written length, in ticks converted
 				// to seconds, has passed, not after the normalTime window.
-				if (totalTime - startOffset > hitblock.baseData.time + rollTime + loopTimes * PridaVia.GameEntry.Audio.Length)
+				if (totalTime - startOffset > hitblock.baseData.time + rollTime + hitblock.loop * PridaVia.GameEntry.Audio.Length)
 				{
                     BeHit(false);
                     PridaVia.GameEntry.Data.Cache.CurrentPkData.MissCount++;
                 }
             }
-            else if (totalTime - startOffset > hitblock.baseData.time + normalTime+ loopTimes * PridaVia.GameEntry.Audio.Length)
+            else if (totalTime - startOffset > hitblock.baseData.time + normalTime+ hitblock.loop * PridaVia.GameEntry.Audio.Length)
             {
                 BeHit(false);
                 PridaVia.GameEntry.Data.Cache.CurrentPkData.MissCount++;
@@ -202,7 +206,7 @@ public class NotationPlayerEndurance : MonoBehaviour
 				float rollTime = (int)hitblock.baseData.length * tick2second;
 				// The current time is reduced to within-loop time so it can be compared with the
 				// note's per-loop time.
-				float currenTime = totalTime - startOffset - loopTimes * PridaVia.GameEntry.Audio.Length;
+				float currenTime = totalTime - startOffset - hitblock.loop * PridaVia.GameEntry.Audio.Length;
                 // A roll click counts from normalTime before the roll starts until the roll's end.
                 float starTime = hitblock.baseData.time - normalTime;
                 float endTime = hitblock.baseData.time + rollTime;
@@ -227,7 +231,7 @@ public class NotationPlayerEndurance : MonoBehaviour
             } 
             else
             {
-                float dif = totalTime - startOffset - loopTimes * PridaVia.GameEntry.Audio.Length - hitblock.baseData.time;
+                float dif = totalTime - startOffset - hitblock.loop * PridaVia.GameEntry.Audio.Length - hitblock.baseData.time;
                 // A click outside ±normalTime (0.15 s) counts as an error and leaves the note
                 // pending. Inside the window it is perfect under 0.03 s, good under 0.06 s, and
                 // normal otherwise.
@@ -281,6 +285,7 @@ public class NotationPlayerEndurance : MonoBehaviour
         }
         CurData = data;
         loopTimes = 0;
+        createLoopTimes = 0;
 		lastFrameBgTime = 0;
 		allHits.Clear();
 		willHits.Clear();
@@ -366,6 +371,7 @@ public class NotationPlayerEndurance : MonoBehaviour
 			if (loop)
 			{
 				currentCreateIndex = 0;
+				createLoopTimes++;
 			} else
 			{
 				RectTransform finalRect;
@@ -484,6 +490,7 @@ public class NotationPlayerEndurance : MonoBehaviour
 					allHits.Add(hitBlock);
 					willHits.Add(hitBlock);
                     hitBlock.baseData = itemData;
+                    hitBlock.loop = createLoopTimes;
                 }
                 hitBlock.uiElements.Add(note);
             }

@@ -123,13 +123,13 @@ public class UIPkCourseListForm : UIFormBase
             GameEntry.Data.Cache.MidiFileUrl = item.midiFileUrl;
             GameEntry.Data.Cache.MusicFileUrl = item.musicFileUrl;
             GameEntry.Data.Cache.ChallengeId = 0;
-            GameEntry.UI.OpenUIForm(UIFormId.UICloudComparisonProgress);
+            GameEntry.UI.OpenUIForm(UIFormId.UI_ChallengeQRCode);
         }
         else
         {
             GameEntry.Data.Cache.PlayingGame = true;
             GameEntry.Data.Cache.CurrentPkData.PkCourseType = pkCourseType;
-            GameEntry.UI.OpenUIForm(UIFormId.UIPlayFormScoreLevel,GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(item.midiFileUrl,item.musicFileUrl));
+            GameEntry.UI.OpenUIForm(UIFormId.UIGameLoading,GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(item.midiFileUrl,item.musicFileUrl));
         }
     }
 

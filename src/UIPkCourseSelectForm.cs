@@ -49,21 +49,21 @@ public class UIPkCourseSelectForm : UIFormBase
         {
             case "BtnSpeed":
                 GameEntry.Data.Cache.CourseLevelId = (int)PkCourse.Speed;
-                GameEntry.UI.OpenUIForm(UIFormId.UIPkCourseSelectLevel2,
+                GameEntry.UI.OpenUIForm(UIFormId.UI_PkCourseSelect_Level2,
                     GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt((int)PkCourse.Speed));
                 break;
             case "BtnRhythm":
                 GameEntry.Data.Cache.CourseLevelId = (int)PkCourse.Rhythm;
-                GameEntry.UI.OpenUIForm(UIFormId.UIPkCourseSelectLevel2, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt((int)PkCourse.Rhythm));
+                GameEntry.UI.OpenUIForm(UIFormId.UI_PkCourseSelect_Level2, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt((int)PkCourse.Rhythm));
                 break;
             case "BtnEndurance":
                 GameEntry.Data.Cache.CourseLevelId = (int)PkCourse.Endurance;
-                GameEntry.UI.OpenUIForm(UIFormId.UIPkCourseList,
+                GameEntry.UI.OpenUIForm(UIFormId.UI_PkCourseList,
                     GameEntry.Pool.DequeueClassObject<BaseParams>().Reset()
                         .SetInt((int) PkCourse.Endurance).SetString(""));
                 break;
             case "BtnClose":
-                GameEntry.UI.OpenUIForm(UIFormId.UIHome);
+                GameEntry.UI.OpenUIForm(UIFormId.UIMain);
                 return;
 
         }

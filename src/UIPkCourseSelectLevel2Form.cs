@@ -116,7 +116,7 @@ public class UIPkCourseSelectLevel2Form : UIFormBase
 
     private void OnCourseClick(RetGetPkDetailByTypeProto.PkDetailByTypeItem item)
     {
-        GameEntry.UI.OpenUIForm(UIFormId.UIPkCourseList,
+        GameEntry.UI.OpenUIForm(UIFormId.UI_PkCourseList,
             GameEntry.Pool.DequeueClassObject<BaseParams>().Reset()
                 .SetInt((int) GameType, item.gameLevel)
                 .SetString("-" + item.levelName));

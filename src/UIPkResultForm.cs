@@ -339,12 +339,12 @@ public class UIPkResultForm : UIFormBase, ILoadSprite
                 // sound before closing, so no result or game audio carries over.
                 GameEntry.Data.Cache.PlayingGame = false;
                 GameEntry.Audio.StopAllAudio();
-                GameEntry.UI.CloseUIForm(UIForms.UIPkResultForm);
+                GameEntry.UI.CloseUIForm(UIFormId.UI_PkResult);
                 break;
             case "BtnClose":
                 GameEntry.Data.Cache.PlayingGame = false;
                 GameEntry.Audio.StopAllAudio();
-                GameEntry.UI.CloseUIForm(UIForms.UIPkResultForm);
+                GameEntry.UI.CloseUIForm(UIFormId.UI_PkResult);
                 break;
         }
     }

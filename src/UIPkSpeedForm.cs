@@ -105,11 +105,11 @@ public class UIPkSpeedForm : UIFormBase
         SkeletonArcher.AnimationState.Complete -= CompleteArcherEvent;
         SkeletonPlayDrum.AnimationState.Complete -= PlayDrumCompleteEvent;
         SkeletonTarget.AnimationState.Complete -= TargetCompleteEvent;
-        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)EventDefine.SpeedPkUpdateTime, OnUpdateSongTime);
-        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)EventDefine.SpeedPkStart, OnSongStart);
-        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)EventDefine.SpeedPkUpdateData, OnUpdateMainData);
-        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)EventDefine.UIPKButtonKeep25, OnMidiEventNoteOn);
-        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)EventDefine.UpdateScore, OnUpdateScore);
+        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.SongStart, OnSongStart);
+        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
 
         for (int i = 0; i < listArrows.Count; i++)
         {
@@ -134,11 +134,11 @@ public class UIPkSpeedForm : UIFormBase
         SkeletonArcher.AnimationState.Complete += CompleteArcherEvent;
         SkeletonPlayDrum.AnimationState.Complete += PlayDrumCompleteEvent;
         SkeletonTarget.AnimationState.Complete += TargetCompleteEvent;
-        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)EventDefine.SpeedPkUpdateTime, OnUpdateSongTime);
-        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)EventDefine.SpeedPkStart, OnSongStart);
-        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)EventDefine.SpeedPkUpdateData, OnUpdateMainData);
-        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)EventDefine.UIPKButtonKeep25, OnMidiEventNoteOn);
-        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)EventDefine.UpdateScore, OnUpdateScore);
+        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.SongStart, OnSongStart);
+        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
         messageQueue.Clear();
         listProgress.Clear();
 
@@ -414,8 +414,8 @@ public class UIPkSpeedForm : UIFormBase
         // new input while the form closes.
         isStart = false;
         GameEntry.Audio.SetNull();
-        GameEntry.UI.CloseUIForm(UIFormDefine.UIPkSpeedForm);
-        GameEntry.UI.OpenUIForm(UIFormDefine.UISpeedResultForm);
+        GameEntry.UI.CloseUIForm(UIFormId.UI_PkSpeed);
+        GameEntry.UI.OpenUIForm(UIFormId.UI_PkResult);
     }
 
     IEnumerator DoShoot()
@@ -479,7 +479,7 @@ public class UIPkSpeedForm : UIFormBase
             // go through the pause check and the queue.
             if (Input.GetKeyDown(KeyCode.Space) || Input.GetMouseButtonDown(0))
             {
-                GameEntry.Event.CommonEvent.Dispatch((ushort)EventDefine.UIPKButtonKeep25, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1, 1, 1));
+                GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.Eve_OnMidiEventNoteOn, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1, 1, 1));
             }
          }
         if (messageQueue != null)
@@ -513,6 +513,7 @@ public class UIPkSpeedForm : UIFormBase
             if (pass98)
                 if ((int)PridaVia.GameEntry.Audio.BgProgress == 0)
                 {
+                    pass98 = false;
                     MusicEnd();
                 }
         }

@@ -28,6 +28,8 @@ namespace PridaVia
         public int CourseLevelId;
         public int CourseId;
         public int MusicId;
+        /// <summary>The challenge being played</summary>
+        public int ChallengeId;
         public string MusicName;
         public string MidiFileUrl;
         public string MusicFileUrl;
@@ -66,7 +68,7 @@ namespace PridaVia
             CurrCourseType = default(Course);
             Mode = default(MusicMode);
             CurrGameType = default(MusicType);
-            CourseLevelId = CourseId = MusicId = 0;
+            CourseLevelId = CourseId = MusicId = ChallengeId = 0;
             MusicName = MidiFileUrl = MusicFileUrl = null;
             CurrNoteData = null;
             CurrClip = null;

@@ -33,5 +33,7 @@ namespace PridaVia
         public const ushort OnRefreshMyNoteSong = 1101;
         /// <summary>A lesson was selected, IntParam1 = courseId</summary>
         public const ushort CourseSelect = 1102;
+        /// <summary>A song started (no view raises it)</summary>
+        public const ushort SongStart = 1103;
     }
 }
