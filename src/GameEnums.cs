@@ -12,6 +12,14 @@ public class ShopType
     public const int HomeBG = 2;
 }
 
+/// <summary>
+/// 场景的构建序号
+/// </summary>
+public class EScene
+{
+    public const int MusicGame = 1;
+}
+
 public enum DealType
 {
     Agreement,

@@ -12,11 +12,11 @@ public class UIAlienStartForm : UIFormBase
             case "BtnStart":
             {
                 // The start form is closed behind the black mask before the stage screen opens.
-                GameEntry.UI.OpenUIForm(UIFormType.AlienMask, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset()
+                GameEntry.UI.OpenUIForm(UIFormId.UIAlienMask, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset()
                     .SetAction(action: () =>
                     {
                         GameEntry.UI.CloseUIForm(this);
-                        GameEntry.UI.OpenUIForm(UIFormType.AlienStageBegin, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(0,0,0,0,0));
+                        GameEntry.UI.OpenUIForm(UIFormId.UIAlienMain, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(0,0,0,0,0));
                     }));
                 break;
             }

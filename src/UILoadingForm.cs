@@ -19,14 +19,14 @@ public class UILoadingForm : UIFormBase
     protected override void OnInit(object userData)
     {
         base.OnInit(userData);
-        GameEntry.Event.CommonEvent.AddEventListener(GameEvent.OnLoadingProgressChange, OnLoadingProgressChange);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.OnLoadingProgressChange, OnLoadingProgressChange);
     }
 
     protected override void OnBeforeDestroy()
     {
         base.OnBeforeDestroy();
         TxtProgress = null;
-        GameEntry.Event.CommonEvent.RemoveEventListenr(GameEvent.OnLoadingProgressChange, OnLoadingProgressChange);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.OnLoadingProgressChange, OnLoadingProgressChange);
     }
 
     protected override void OnOpen(object userData)

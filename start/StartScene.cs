@@ -57,6 +57,7 @@ namespace Start
             entry.AddComponent<FsmComponent>();
             entry.AddComponent<UsbComponent>();
             entry.AddComponent<BluetoothComponent>();
+            entry.AddComponent<CacheComponent>();
             entry.SetActive(true);
 
             new GameObject("UsbMidiAndroid").AddComponent<UsbMidiAndroid>();

@@ -38,6 +38,8 @@ namespace PridaVia
         /// <summary>A song is being started or played; song lists ignore clicks meanwhile</summary>
         public bool PlayingGame;
         public bool IsReturn;
+        /// <summary>Seconds played, for the tips of UIGameTip</summary>
+        public float CurrPlayTime;
 
         /// <summary>The score of the current round, by kind of round</summary>
         public ScoreData CurrentNormalModeData { get; private set; } = new ScoreData();
@@ -73,6 +75,7 @@ namespace PridaVia
             CurrNoteData = null;
             CurrClip = null;
             PlayingGame = IsReturn = false;
+            CurrPlayTime = 0;
             CurrentNormalModeData.Reset();
             CurrentPersonData.Reset();
             CurrentPkData.Reset();

@@ -35,5 +35,7 @@ namespace PridaVia
         public const ushort CourseSelect = 1102;
         /// <summary>A song started (no view raises it)</summary>
         public const ushort SongStart = 1103;
+        /// <summary>Scene loading progress, a VarFloat</summary>
+        public const ushort OnLoadingProgressChange = 1104;
     }
 }

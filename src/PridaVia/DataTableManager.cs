@@ -19,6 +19,8 @@ namespace PridaVia
 
         public Sys_Code Sys_Code { get; private set; } = new Sys_Code();
 
+        public FlappyBird FlappyBird { get; private set; } = new FlappyBird();
+
         public int CurrLoadTableCount { get; set; }
 
         public int TotalTableCount
@@ -28,7 +30,7 @@ namespace PridaVia
 
         private DataTableBase[] AllTables()
         {
-            return new DataTableBase[] { Sys_UIForm, Sys_Sound, Sys_Code };
+            return new DataTableBase[] { Sys_UIForm, Sys_Sound, Sys_Code, FlappyBird };
         }
 
         public void LoadDataTableAsync()
@@ -98,6 +100,14 @@ namespace PridaVia
         internal override void Clear()
         {
             mEntities.Clear();
+        }
+
+        /// <summary>
+        /// The rows in the order of the file.
+        /// </summary>
+        protected IEnumerable<T> Entities
+        {
+            get { return mEntities.Values; }
         }
 
         protected abstract T ParseRow(JsonData row);

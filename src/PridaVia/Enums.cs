@@ -105,4 +105,11 @@ namespace PridaVia
     public interface ILoadSprite
     {
     }
+
+    /// <summary>
+    /// Marks a MonoBehaviour that uploads images with IUploadSpriteExt.
+    /// </summary>
+    public interface IUploadSprite
+    {
+    }
 }

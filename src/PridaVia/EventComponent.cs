@@ -9,17 +9,21 @@ namespace PridaVia
 
         public BluetoothEvent BluetoothEvent { get; private set; }
 
+        public SocketEvent SocketEvent { get; private set; }
+
         protected override void OnAwake()
         {
             base.OnAwake();
             CommonEvent = new CommonEvent();
             BluetoothEvent = new BluetoothEvent();
+            SocketEvent = new SocketEvent();
         }
 
         public override void ShutDown()
         {
             CommonEvent.Dispose();
             BluetoothEvent.Dispose();
+            SocketEvent.Dispose();
         }
     }
 }
