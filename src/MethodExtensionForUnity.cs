@@ -32,6 +32,14 @@ public static class MethodExtensionForUnity
         }
     }
 
+    /// <summary>
+    /// Sets the value as a drag would, so onValueChanged runs when it changes.
+    /// </summary>
+    public static void SetSliderValue(this Slider slider, float value)
+    {
+        slider.value = value;
+    }
+
     public static T GetOrAddComponent<T>(this GameObject go) where T : Component
     {
         T component = go.GetComponent<T>();

@@ -33,25 +33,25 @@ public class UIBlueToothForm : UIFormBase
         base.OnOpen(userData);
         baseParams = userData as BaseParams;
         RefreshBlueTooth();
-        GameEntry.Event.CommonEvent.AddEventListener((int) EventTypeDef.MidiCountChange, OnMidiCountChange);
+        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.MidiCountChange, OnMidiCountChange);
     }
 
     //发现蓝牙
     void RefreshBlueTooth()
     {
         // Stops any running scan before a new scan or state display, so results do not pile up.
-        GameBluetooth.Instance.StopScan(); //发现的时候先重置
-        if (!GameBluetooth.Instance.isConnected)
+        GameEntry.Bluetooth.StopScan(); //发现的时候先重置
+        if (!GameEntry.Bluetooth.IsConnected)
         {
             DeviceList.SetActive(true);
             Connected.SetActive(false);
 
             // Clears old entries before the rescan fills the list again.
             RemoveAllChild(Container);
-            GameBluetooth.Instance.ScanBluetooth((address, name) =>
+            GameEntry.Bluetooth.Scan((address, name) =>
             {
                 // Only devices passing the name filter are listed.
-                if (GameBluetooth.FilterName(name))
+                if (name.Contains(GameEntry.Bluetooth.FliterName))
                 {
                     GameObject item = Instantiate(_Template);
                     item.SetActive(true);
@@ -82,11 +82,13 @@ public class UIBlueToothForm : UIFormBase
 
     private void OnConnectClick(string address, string name)
     {
-        GameBluetooth.Instance.ConnectBluetooth(name, address,
-            (device, serviceUUID, characteristicUUID) =>
+        GameEntry.Bluetooth.BluetoothName = name;
+        GameEntry.Bluetooth.BluetoothAddress = address;
+        GameEntry.Bluetooth.Connect(
+            (device, deviceAddress) =>
             {
                 // Scanning stops once a connection succeeds.
-                GameBluetooth.Instance.StopScan();
+                GameEntry.Bluetooth.StopScan();
                 TxtName.SetText(name + "\r\n" +address);
                 DeviceList.SetActive(false);
                 Connected.SetActive(true);
@@ -101,12 +103,12 @@ public class UIBlueToothForm : UIFormBase
     void OnCloseClick()
     {
         OnCloseForm();
-        GameBluetooth.Instance.StopScan();
+        GameEntry.Bluetooth.StopScan();
     }
 
     void OnDisConnectClick()
     {
-        GameBluetooth.Instance.DisconnectPeripheral(s =>
+        GameEntry.Bluetooth.DisConnect(s =>
         {
             RefreshBlueTooth();
         });
@@ -146,7 +148,7 @@ public class UIBlueToothForm : UIFormBase
 
     protected override void OnClose()
     {
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) EventTypeDef.MidiCountChange, OnMidiCountChange);
+        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.MidiCountChange, OnMidiCountChange);
         base.OnClose();
     }
 

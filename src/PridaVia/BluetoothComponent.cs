@@ -31,6 +31,14 @@ namespace PridaVia
             // The manager is created in OnStart, not OnAwake, so calls made before the first Start
             // find no manager.
             mBluetoothManager = new BluetoothManager();
+            // The main form hides the Bluetooth list, where the device was picked, so the first
+            // device the filtered scan finds is connected here.
+            Scan((address, name) =>
+            {
+                BluetoothName = name;
+                BluetoothAddress = address;
+                Connect(null);
+            });
         }
 
         /// <summary>

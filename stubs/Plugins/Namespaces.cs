@@ -10,3 +10,7 @@ namespace Spine.Unity
 namespace XGame
 {
 }
+
+namespace Minis
+{
+}
