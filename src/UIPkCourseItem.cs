@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// </summary>
 public class UIPkCourseItem : UIItemBase
 {
-    [SerializeField] private Text TxtName;
+    [SerializeField] protected Text TxtName;
 
     private RetGetPkDetailByTypeProto.PkDetailByTypeItem mItem;
     private Action<RetGetPkDetailByTypeProto.PkDetailByTypeItem> mOnClick;
