@@ -73,3 +73,15 @@ public enum PkCourse
     PkSpeed = 5,
     PkRhythm = 6
 }
+
+/// <summary>
+/// 个性化课程类别; the value is the server's game type
+/// </summary>
+public enum PersonCourse
+{
+    Champion = 5,
+    Master = 6,
+    Oganization = 7,
+    Grade = 8,
+    Hanqi = 9
+}

@@ -27,6 +27,9 @@ public struct RetGetExclusiveMusicProto
         public string desc;
         public int order;
         public int type;
+        public int musicId;
+        public string cover;
+        public string lyricsFileUrl;
     }
 
     public static void GetEntity(string value, BaseAction<RetGetExclusiveMusicProto> onComplete)

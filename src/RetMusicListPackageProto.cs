@@ -63,5 +63,15 @@ public struct RetMusicListPackageProto
         public bool unlock;
 
         public bool pass;
+
+        public int courseId;
+
+        public int courseLevelId;
+
+        public int serialNumber;
+
+        public string cover;
+
+        public string lyricsFileUrl;
     }
 }

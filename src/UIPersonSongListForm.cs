@@ -76,7 +76,7 @@ public class UIPersonSongListForm : UIFormBase
         base.OnBeforeDestroy();
         // Must match the AddEventListener in OnOpen so a destroyed form is not called by
         // UpdateCourse events.
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEvents.UpdateCourse,OnUpdateCourse);
+        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.OnRefreshMyNoteSong,OnUpdateCourse);
     }
 
     protected override void OnOpen(object userData)
@@ -102,7 +102,7 @@ public class UIPersonSongListForm : UIFormBase
         else if (courseLevel == CourseLevel.High)
             TxtTitle.SetText(GameEntry.Localization.GetString("CourseSelect.High") + "- " + baseParams.StringParam1);
 
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEvents.UpdateCourse, OnUpdateCourse);
+        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
         this.RemoveAllChild(ContainerSong);
         this.CourseList.Clear();
         this.MusicList.Clear();
@@ -270,7 +270,7 @@ public class UIPersonSongListForm : UIFormBase
         GameEntry.Data.Cache.CourseId = courseId;
         UpdateMusicList(item.courseId);
         // Tells other views which course is now selected.
-        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEvents.UpdateCoursePart, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId,0,0,0,0));
+        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.CourseSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId,0,0,0,0));
     }
 
     private void OnCourseClick(RetCourseListPackageProto.CourseItem item)
@@ -283,7 +283,7 @@ public class UIPersonSongListForm : UIFormBase
         courseId = item.courseId;
         GameEntry.Data.Cache.CourseId = courseId;
         UpdateMusicList(item.courseId);
-        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEvents.UpdateCoursePart, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId, 0, 0, 0, 0));
+        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.CourseSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId, 0, 0, 0, 0));
     }
     private void OnMusicListPackage(HttpCallBackArgs args)
     {
@@ -353,7 +353,7 @@ public class UIPersonSongListForm : UIFormBase
                                     // 300, 600.
                                     childPos.Add(childPos.Count * (go2.transform as RectTransform).sizeDelta.x);
                                     go2.transform.localScale = Vector3.one;
-                                    go2.GetComponent<UISongItem>().SetData(item);
+                                    go2.GetComponent<UISongItem>().Init(item, OnSongClick);
                                 }
                             }
                         }

@@ -19,4 +19,12 @@ public class UIResultRankingItem : UIItemBase
         TxtScore.SetText(item.fraction);
         ImgSelf.SetActive(isSelf);
     }
+
+    public void SetData(RetRankProto.RankItem item, bool isSelf)
+    {
+        TxtRank.SetText(item.rankPosition);
+        TxtName.SetText(item.userName);
+        TxtScore.SetText(item.fraction);
+        ImgSelf.SetActive(isSelf);
+    }
 }

@@ -39,7 +39,7 @@ namespace PridaVia
 
         /// <summary>The score of the current round, by kind of round</summary>
         public ScoreData CurrentNormalModeData { get; private set; } = new ScoreData();
-        public ScoreData CurrentPersonData { get; private set; } = new ScoreData();
+        public PersonScoreData CurrentPersonData { get; private set; } = new PersonScoreData();
         public PkScoreData CurrentPkData { get; private set; } = new PkScoreData();
 
         /// <summary>

@@ -47,5 +47,13 @@ namespace PridaVia
         {
             mResourceManager.LoadAsset<T>(category, name, onComplete);
         }
+
+        /// <summary>
+        /// Loads a prefab by category and name.
+        /// </summary>
+        public void LoadAsset(ResourceCategory category, string name, BaseAction<GameObject> onComplete)
+        {
+            LoadAsset<GameObject>(category, name, onComplete);
+        }
     }
 }

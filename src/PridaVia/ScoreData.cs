@@ -130,4 +130,14 @@ namespace PridaVia
         public PkCourse PkCourseType;
         public int GameLevel;
     }
+
+    /// <summary>
+    /// The score of a personal-course round; the category and level stay through Reset, since they
+    /// are chosen before it.
+    /// </summary>
+    public class PersonScoreData : ScoreData
+    {
+        public PersonCourse PersonCourseType;
+        public int GameLevel;
+    }
 }

@@ -37,7 +37,7 @@ namespace Game.Tests
                 game.Send("click 1");
                 game.Tip("This song is not unlocked yet");
                 game.Send("click UICourseItem 3");
-                game.WaitForScreen("TxtName: \"Locked Groove\"\n        ImgLock");
+                game.WaitForScreen("0 [button]\n        TxtName: \"Locked Groove\"\n        ImgLock");
                 game.Send("click 0");
                 game.Tip("Not unlocked yet");
             }
