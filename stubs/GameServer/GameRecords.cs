@@ -30,10 +30,10 @@ namespace GameServer
     {
         public readonly List<GameRecord> GameRecords = new List<GameRecord>();
 
-        /// <summary>Each user's best round of a board (courseType, gameType, level, and the song when given), best first.</summary>
+        /// <summary>Each user's best round of a board (courseType, gameType, and the level and the song when given), best first.</summary>
         public List<GameRecord> GameRanking(int courseType, int gameType, int level, int musicId)
         {
-            return GameRecords.Where(r => r.CourseType == courseType && r.GameType == gameType && r.Level == level
+            return GameRecords.Where(r => r.CourseType == courseType && r.GameType == gameType && (level == 0 || r.Level == level)
                     && (musicId == 0 || r.MusicId == musicId) && FindById(r.UserId) != null)
                 .GroupBy(r => r.UserId)
                 .Select(g => g.OrderByDescending(r => r.Fraction).ThenBy(r => r.Seq).First())
