@@ -94,6 +94,11 @@ Api("/yg/game/course/music/rank", getPost, Handlers.MusicRank);
 Api("/yg/game/v2/getPkDetailByType", getPost, Handlers.PkDetailByType);
 Api("/yg/game/v2/addGameRecord", getPost, Handlers.AddGameRecord);
 Api("/yg/game/v2/course/rank/list", getPost, Handlers.RankList);
+Api("/yg/game/v2/activity/create/activity-code", getPost, Handlers.CreateChallenge);
+Api("/yg/game/v2/challengeRecordList", getPost, Handlers.ChallengeRecordList);
+Api("/yg/game/v2/getChallengeRecordInfo", getPost, Handlers.ChallengeInfo);
+Api("/yg/game/v2/addChallengeRecord", getPost, Handlers.AddChallengeRecord);
+app.MapGet("/qr/challenge{id:int}.png", (HttpContext context, int id) => Handlers.ChallengeQrImage(context, store, id));
 Page("/yg/game/app/agreement", "agreement.html");
 Page("/yg/game/app/privacy", "privacy.html");
 
