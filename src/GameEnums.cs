@@ -12,6 +12,17 @@ public class ShopType
     public const int HomeBG = 2;
 }
 
+/// <summary>
+/// 挑战的游戏类型, the challenge's gameType (compared with the server's int)
+/// </summary>
+public class CourseType
+{
+    /// <summary>手速</summary>
+    public const int Speed = 2;
+    /// <summary>节奏</summary>
+    public const int Rhythm = 3;
+}
+
 public enum DealType
 {
     Agreement,

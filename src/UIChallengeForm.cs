@@ -219,7 +219,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
                                 GameEntry.Data.Cache.MusicFileUrl = proto.MusicFileUrl;
                                 // MusicForm receives the MIDI and music URLs through a pooled
                                 // BaseParams, taken only after both cache fields are set.
-                                GameEntry.UI.OpenUIForm(UIFormId.MusicForm,
+                                GameEntry.UI.OpenUIForm(UIFormId.UIGameLoading,
                                     GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(GameEntry.Data.Cache.MidiFileUrl, GameEntry.Data.Cache.MusicFileUrl));
                             },
                             () =>
@@ -373,8 +373,8 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
                                 // The QR form is closed before MusicForm opens, so the picker does
                                 // not stay open behind the match.
                                 processing = false;
-                                GameEntry.UI.CloseUIForm(UIFormId.ChallengeQRCodeForm);
-                                GameEntry.UI.OpenUIForm(UIFormId.MusicForm,
+                                GameEntry.UI.CloseUIForm(UIFormId.UI_ChallengeQRCode);
+                                GameEntry.UI.OpenUIForm(UIFormId.UIGameLoading,
                                     GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(GameEntry.Data.Cache.MidiFileUrl, GameEntry.Data.Cache.MusicFileUrl));
                             },
                             () =>

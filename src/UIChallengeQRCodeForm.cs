@@ -110,10 +110,10 @@ public class UIChallengeQRCodeForm : UIFormBase, ILoadSprite {
         base.OnBtnClick (go);
         switch (go.name) {
             case "Challenge":
-                GameEntry.UI.CloseUIForm (UIFormId.UIChallengeQRCodeForm);
+                GameEntry.UI.CloseUIForm (UIFormId.UI_ChallengeQRCode);
                 //进入游戏
                 GameEntry.Data.Cache.PlayingGame = true;
-                GameEntry.UI.OpenUIForm (UIFormId.GamePlayForm, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetString (GameEntry.Data.Cache.MidiFileUrl, GameEntry.Data.Cache.MusicFileUrl));
+                GameEntry.UI.OpenUIForm (UIFormId.UIGameLoading, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetString (GameEntry.Data.Cache.MidiFileUrl, GameEntry.Data.Cache.MusicFileUrl));
                 break;
             case "SavePicture":
                 OnSavePictureClick ();

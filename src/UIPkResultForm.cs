@@ -273,8 +273,8 @@ public class UIPkResultForm : UIFormBase, ILoadSprite
         GameEntry.Http.SendProto(new RankProto()
         {
             CourseType = 2,
-            GameType = GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.PkRhythm?2:
-                        GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.PkSpeed?3:
+            GameType = GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.PkRhythm?3:
+                        GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.PkSpeed?2:
                         (int)GameEntry.Data.Cache.CurrentPkData.PkCourseType ,
             LevelId = GameEntry.Data.Cache.CurrentPkData.GameLevel,
             MusicId = GameEntry.Data.Cache.MusicId,
