@@ -93,7 +93,14 @@ Api("/yg/game/v2/addRecord", getPost, Handlers.AddRecord);
 Api("/yg/game/course/music/rank", getPost, Handlers.MusicRank);
 Api("/yg/game/v2/getPkDetailByType", getPost, Handlers.PkDetailByType);
 Api("/yg/game/v2/addGameRecord", getPost, Handlers.AddGameRecord);
-Api("/yg/game/v2/course/rank/list", getPost, Handlers.RankList);
+Api("/yg/game/v2/course/rank/list", getPost, Handlers.CourseRank);
+Api("/yg/game/v2/challengeRecord/list", getPost, Handlers.ChallengeRank);
+Api("/yg/game/v2/curriculum/rank/list", getPost, Handlers.CurriculumRank);
+Api("/yg/game/v2/singleMusic/list", getPost, Handlers.SingleMusicList);
+Api("/yg/game/v2/singleMusic/rank/list", getPost, Handlers.SingleMusicRank);
+Api("/yg/game/myStatistics", getPost, Handlers.Statistics);
+Api("/yg/game/myTotalStatistics", getPost, Handlers.TotalStatistics);
+Api("/yg/game/v2/faq/find", getPost, Handlers.FindFaq);
 Page("/yg/game/app/agreement", "agreement.html");
 Page("/yg/game/app/privacy", "privacy.html");
 

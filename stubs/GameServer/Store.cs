@@ -123,6 +123,8 @@ namespace GameServer
             midiDelays.Remove(account.UserId);
             records.RemoveAll(r => r.UserId == account.UserId);
             GameRecords.RemoveAll(r => r.UserId == account.UserId);
+            ChallengeRecords.RemoveAll(r => r.UserId == account.UserId);
+            HitNailRecords.RemoveAll(r => r.UserId == account.UserId);
             if (LastUserId == account.UserId)
             {
                 LastUserId = 0;
