@@ -64,12 +64,10 @@ public class UIHelpCenterForm : UIFormBase, ILoadSprite
                                     {
                                         helpTitle.SetText(proto.FAQList[0].question);
                                         helpText.SetText(proto.FAQList[0].answer);
-                                        // Event 2020 is sent with the FAQ id of the shown entry;
-                                        // for the first entry the value 1 is sent rather than the
-                                        // id from the list.
+                                        // Event 2020 is sent with the FAQ id of the shown entry.
                                         GameEntry.Event.CommonEvent.Dispatch(
                                             2020,
-                                            GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1));
+                                            GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(proto.FAQList[0].FAQId));
                                     }
                                 });
                         }

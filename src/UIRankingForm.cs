@@ -108,11 +108,6 @@ public class UIRankingForm : UIFormBase, ILoadSprite
             new RankingInfo(GameEntry.Localization.GetString("Ranking.ScoreSum"), 0, false),
             new RankingInfo(GameEntry.Localization.GetString("Ranking.Song"), 1, true)
         });
-        TabList.Add(new List<RankingInfo>()
-        {
-            new RankingInfo(GameEntry.Localization.GetString("Ranking.ScoreSum"), 0, false),
-            new RankingInfo(GameEntry.Localization.GetString("Ranking.Song"), 1, true)
-        });
         //挑战赛
         TabList.Add(new List<RankingInfo>()
         {

@@ -28,6 +28,12 @@ namespace PridaVia
         public const ushort Eve_UpdataeMainData = 2015;
         public const ushort Eve_OnUpdateNormalCount = 2016;
         public const ushort Eve_OnUpdateScore = 2019;
+        /// <summary>A help question was shown, IntParam1 = its FAQId</summary>
+        public const ushort HelpSelect = 2020;
+        /// <summary>A ranking category was chosen, IntParam1 = RankSelectId</summary>
+        public const ushort RankSelect = 2021;
+        /// <summary>A ranking tab was chosen, IntParam1 = its 1-based tab number</summary>
+        public const ushort RankTabSelect = 2022;
         public const ushort Eve_ErrorCount = 2023;
         /// <summary>A round ended: the song lists refresh</summary>
         public const ushort OnRefreshMyNoteSong = 1101;
