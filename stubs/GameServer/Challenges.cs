@@ -171,6 +171,15 @@ static partial class Handlers
             Hit = fraction.Value,
             At = System.DateTime.UtcNow,
         });
+        c.Store.ChallengeRecords.Add(new ChallengeRecord
+        {
+            Seq = c.Store.ChallengeRecords.Count + 1,
+            UserId = account.UserId,
+            GameType = challenge.GameType,
+            ChallengeId = challenge.Id,
+            Fraction = fraction.Value,
+            At = System.DateTime.UtcNow,
+        });
         return Reply.Ok(new JsonObject { ["IsSuccess"] = "1", ["results"] = challenge.Results });
     }
 
