@@ -117,11 +117,11 @@ public class UIChallengePkSpeedForm : UIFormBase
         Skeleton.AnimationState.Complete -= CompleteEvent;
         SkeletonArcher.AnimationState.Complete -= CompleteArcherEvent;
         SkeletonTarget.AnimationState.Complete -= TargetCompleteEvent;
-        GameEntry.Event.CommonEvent.RemoveEventListenr(EventId.UpdateSongTime, OnUpdateSongTime);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(EventId.SongStart, OnSongStart);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort) EventId.UpdateMainDataUI, OnUpdateMainData);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(EventId.ArcherKnock, OnMidiEventNoteOn);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(EventId.ScoreAdd, OnUpdateScore);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.SongStart, OnSongStart);
+        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort) CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
         for (int i = 0; i < listArrows.Count; i++)
         {
             Destroy(listArrows[i]);
@@ -154,11 +154,11 @@ public class UIChallengePkSpeedForm : UIFormBase
         SkeletonArcher.AnimationState.Complete += CompleteArcherEvent;
         SkeletonTarget.AnimationState.Complete += TargetCompleteEvent;
 
-        GameEntry.Event.CommonEvent.AddEventListener(EventId.UpdateSongTime, OnUpdateSongTime);
-        GameEntry.Event.CommonEvent.AddEventListener(EventId.SongStart, OnSongStart);
-        GameEntry.Event.CommonEvent.AddEventListener(EventId.UpdateMainDataUI, OnUpdateMainData);
-        GameEntry.Event.CommonEvent.AddEventListener(EventId.ArcherKnock, OnMidiEventNoteOn);
-        GameEntry.Event.CommonEvent.AddEventListener(EventId.ScoreAdd, OnUpdateScore);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.SongStart, OnSongStart);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
 
         messageQueue.Clear();
 
@@ -405,8 +405,8 @@ public class UIChallengePkSpeedForm : UIFormBase
     {
         isStart = false;
         GameEntry.Audio.SetNull();
-        GameEntry.UI.CloseUIForm(UIFormId.ChallengePkSpeedForm);
-        GameEntry.UI.OpenUIForm(UIFormId.ChallengeForm);
+        GameEntry.UI.CloseUIForm(UIFormId.UI_ChallengePkSpeed);
+        GameEntry.UI.OpenUIForm(UIFormId.UI_Challenge);
     }
 
     /// <summary>
@@ -469,7 +469,7 @@ public class UIChallengePkSpeedForm : UIFormBase
         {
             if (Input.GetKeyDown(KeyCode.Space) || Input.GetMouseButtonDown(0))
             {
-                GameEntry.Event.CommonEvent.Dispatch((ushort) EventId.ArcherKnock, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1));
+                GameEntry.Event.CommonEvent.Dispatch((ushort) CommonEventId.Eve_OnMidiEventNoteOn, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1));
             }
         }
         // At most one queued shot plays per frame, so fast input spreads out over later frames

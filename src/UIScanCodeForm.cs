@@ -85,8 +85,8 @@ public class UIScanCodeForm : UIFormBase
                             PridaVia.GameEntry.Data.Cache.MusicFileUrl = proto.MusicFileUrl;
 
                             processing = false;
-                            PridaVia.GameEntry.UI.CloseUIForm(UIFormId.ScanCodeForm, null);
-                            PridaVia.GameEntry.UI.OpenUIForm(UIFormId.ChallengeSelect, PridaVia.GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(PridaVia.GameEntry.Data.Cache.MidiFileUrl, PridaVia.GameEntry.Data.Cache.MusicFileUrl));
+                            PridaVia.GameEntry.UI.CloseUIForm(UIFormId.UI_ScanCode, null);
+                            PridaVia.GameEntry.UI.OpenUIForm(UIFormId.UIGameLoading, PridaVia.GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(PridaVia.GameEntry.Data.Cache.MidiFileUrl, PridaVia.GameEntry.Data.Cache.MusicFileUrl));
                         }, () =>
                         {
                         });

@@ -62,6 +62,7 @@ namespace Start
 
             new GameObject("UsbMidiAndroid").AddComponent<UsbMidiAndroid>();
             new GameObject("AlienGameManager").AddComponent<AlienGameManager>();
+            new GameObject("GameGallery").AddComponent<GameGallery>();
 
             GameObject launchForm = Object.Instantiate(Resources.Load<GameObject>("UIForms/UILaunchForm"));
             launchForm.transform.SetParent(groups[0].Group, false);
