@@ -53,7 +53,7 @@ namespace Game.Tests
                 game.Send("type InputCode " + code);
                 game.Send("click BtnConfirm");
                 game.WaitForScreen("Registered successfully");
-                Assert.Contains("TxtNick: \"Newbie\"", game.WaitForScreen("[UIMainForm]"));
+                game.WaitForScreen("TxtNick: \"Newbie\"");
             }
         }
 
@@ -95,7 +95,7 @@ namespace Game.Tests
             using (ServerProcess server = new ServerProcess())
             using (GameProcess game = new GameProcess(server.Url, GameProcess.SaveWith("Language", "English"), "--extraData=" + extra))
             {
-                Assert.Contains("TxtNick: \"Quick\"", game.WaitForScreen("[UIMainForm]"));
+                game.WaitForScreen("TxtNick: \"Quick\"");
                 Assert.DoesNotContain("UILogOnForm", string.Join("\n", game.Lines));
             }
         }
@@ -161,7 +161,7 @@ namespace Game.Tests
                 game.WaitForScreen("Changed successfully");
                 Assert.Contains("TxtNick: \"Rocker\"", game.Show());
                 game.Send("click BtnClose");
-                Assert.Contains("TxtNick: \"Rocker\"", game.WaitForScreen("[UIMainForm]"));
+                game.WaitForScreen("TxtNick: \"Rocker\"");
             }
         }
 

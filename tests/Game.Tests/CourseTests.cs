@@ -38,6 +38,7 @@ namespace Game.Tests
                 game.Tip("This song is not unlocked yet");
                 game.Send("click UICourseItem 3");
                 game.WaitForScreen("TxtName: \"Locked Groove\"\n        ImgLock");
+                game.Send("wait 0.3");
                 game.Send("click 0");
                 game.Tip("Not unlocked yet");
             }

@@ -62,7 +62,7 @@ namespace Game.Tests
                 game.Send("type InputPwd 123456");
                 game.Send("click BtnConfirm");
                 game.WaitForScreen("Logged in successfully");
-                Assert.Contains("TxtNick: \"Drummer\"", game.WaitForScreen("[UIMainForm]"));
+                game.WaitForScreen("TxtNick: \"Drummer\"");
                 Assert.Contains("\"Pwd\": \"123456\"", game.Prefs);
             }
         }
@@ -73,7 +73,7 @@ namespace Game.Tests
             using (ServerProcess server = new ServerProcess())
             using (GameProcess game = new GameProcess(server.Url, GameProcess.LoggedOn()))
             {
-                Assert.Contains("TxtNick: \"Drummer\"", game.WaitForScreen("[UIMainForm]"));
+                game.WaitForScreen("TxtNick: \"Drummer\"");
             }
         }
 
