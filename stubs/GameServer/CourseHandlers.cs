@@ -101,20 +101,7 @@ static partial class Handlers
         {
             return Reply.Error(Codes.UnknownGoods);
         }
-        double.TryParse(c.Str("Bpm"), NumberStyles.Float, CultureInfo.InvariantCulture, out double bpm);
-        c.Store.AddRecord(new SongRecord
-        {
-            UserId = account.UserId,
-            MusicId = musicId.Value,
-            CourseId = c.Int("CourseId") ?? 0,
-            CourseLevelId = c.Int("CourseLevelId") ?? 0,
-            Type = c.Int("Type") ?? 0,
-            Fraction = Math.Max(0, fraction.Value),
-            PassRate = Math.Clamp(c.Int("PassRate") ?? 0, 0, 100),
-            Bpm = bpm,
-            Time = Math.Max(0, c.Int("Time") ?? 0),
-            Hits = Math.Max(0, c.Int("Hits") ?? 0),
-        });
+        c.Store.AddRecord(RecordOf(c, account.UserId, musicId.Value, fraction.Value));
         var ranking = c.Store.Ranking(musicId.Value);
         int position = ranking.FindIndex(r => r.UserId == account.UserId);
         return Reply.Ok(new JsonObject
@@ -141,7 +128,7 @@ static partial class Handlers
             return Reply.Error(Codes.UnknownGoods);
         }
         var ranking = c.Store.Ranking(musicId.Value);
-        var rows = Enumerable.Range(0, ranking.Count).Where(i => i < RankRows || ranking[i].UserId == account.UserId).ToList();
+        var rows = RankedRows(ranking, account.UserId);
         var payload = new JsonObject { ["size"] = rows.Count };
         for (int i = 0; i < rows.Count; i++)
         {
@@ -157,5 +144,30 @@ static partial class Handlers
             };
         }
         return Reply.Ok(payload);
+    }
+
+    /// <summary>A submitted result as the record endpoints send it (the pass rate clamped to 0-100).</summary>
+    private static SongRecord RecordOf(Call c, int userId, int musicId, int fraction)
+    {
+        double.TryParse(c.Str("Bpm"), NumberStyles.Float, CultureInfo.InvariantCulture, out double bpm);
+        return new SongRecord
+        {
+            UserId = userId,
+            MusicId = musicId,
+            CourseId = c.Int("CourseId") ?? 0,
+            CourseLevelId = c.Int("CourseLevelId") ?? 0,
+            Type = c.Int("Type") ?? 0,
+            Fraction = Math.Max(0, fraction),
+            PassRate = Math.Clamp(c.Int("PassRate") ?? 0, 0, 100),
+            Bpm = bpm,
+            Time = Math.Max(0, c.Int("Time") ?? 0),
+            Hits = Math.Max(0, c.Int("Hits") ?? 0),
+        };
+    }
+
+    /// <summary>The places of a ranking that are listed: the first rows, then the caller's own when it is further down.</summary>
+    private static List<int> RankedRows(List<SongRecord> ranking, int userId)
+    {
+        return Enumerable.Range(0, ranking.Count).Where(i => i < RankRows || ranking[i].UserId == userId).ToList();
     }
 }

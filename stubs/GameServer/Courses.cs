@@ -77,15 +77,12 @@ namespace GameServer
 
         public SongRecord AddRecord(SongRecord record)
         {
-            record.Seq = records.Count + 1;
-            record.At = DateTime.UtcNow;
-            records.Add(record);
-            return record;
+            return Add(records, record);
         }
 
         public bool Passed(int userId, int musicId)
         {
-            return records.Any(r => r.UserId == userId && r.MusicId == musicId && r.PassRate >= PassLine);
+            return Passed(records, userId, musicId);
         }
 
         public bool SongUnlocked(int userId, Song song)
@@ -96,7 +93,26 @@ namespace GameServer
         /// <summary>Each user's best record of the song (score, then pass rate, then first), best first.</summary>
         public List<SongRecord> Ranking(int musicId)
         {
-            return records.Where(r => r.MusicId == musicId && FindById(r.UserId) != null)
+            return Best(records.Where(r => r.MusicId == musicId));
+        }
+
+        private static SongRecord Add(List<SongRecord> list, SongRecord record)
+        {
+            record.Seq = list.Count + 1;
+            record.At = DateTime.UtcNow;
+            list.Add(record);
+            return record;
+        }
+
+        private static bool Passed(List<SongRecord> list, int userId, int id)
+        {
+            return list.Any(r => r.UserId == userId && r.MusicId == id && r.PassRate >= PassLine);
+        }
+
+        /// <summary>Each user's best of the records (score, then pass rate, then first), best first.</summary>
+        private List<SongRecord> Best(IEnumerable<SongRecord> list)
+        {
+            return list.Where(r => FindById(r.UserId) != null)
                 .GroupBy(r => r.UserId)
                 .Select(g => g.OrderByDescending(r => r.Fraction).ThenByDescending(r => r.PassRate).ThenBy(r => r.Seq).First())
                 .OrderByDescending(r => r.Fraction).ThenByDescending(r => r.PassRate).ThenBy(r => r.Seq)

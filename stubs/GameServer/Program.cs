@@ -91,6 +91,9 @@ Api("/yg/game/course/list", getPost, Handlers.Courses);
 Api("/yg/game/course/music/list", getPost, Handlers.CourseMusic);
 Api("/yg/game/v2/addRecord", getPost, Handlers.AddRecord);
 Api("/yg/game/course/music/rank", getPost, Handlers.MusicRank);
+Api("/yg/game/v2/StyleCurriculumList", getPost, Handlers.StyleList);
+Api("/yg/game/v2/addRecordStyleCurriculum", getPost, Handlers.AddStyleRecord);
+Api("/yg/game/v2/StyleCurriculumRank", getPost, Handlers.StyleRank);
 Page("/yg/game/app/agreement", "agreement.html");
 Page("/yg/game/app/privacy", "privacy.html");
 

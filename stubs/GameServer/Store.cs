@@ -122,6 +122,7 @@ namespace GameServer
             }
             midiDelays.Remove(account.UserId);
             records.RemoveAll(r => r.UserId == account.UserId);
+            styleRecords.RemoveAll(r => r.UserId == account.UserId);
             if (LastUserId == account.UserId)
             {
                 LastUserId = 0;
