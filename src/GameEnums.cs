@@ -62,6 +62,15 @@ public enum MusicMode
 }
 
 /// <summary>
+/// 打钉子模式: ear training or sight reading; the value is sent as Type
+/// </summary>
+public enum HitNailCourse
+{
+    Eartrain = 1,
+    Sightread = 2
+}
+
+/// <summary>
 /// PK 玩法; the value is sent as the game type
 /// </summary>
 public enum PkCourse

@@ -202,7 +202,7 @@ public class NotationPlayerHitNail : MonoBehaviour
                 // Nails are scanned in order. The hand swing starts 0.3 s before dropTime, and the
                 // nail is shown as set 0.01 s before it. Only one state change happens per frame,
                 // and the scan stops at the first nail more than 0.1 s in the future.
-                if (!nail.droped && totalTime - nail.dropTime > -0.3f) //提前0.3s开始播放
+                if (!nail.droped && totalTime - startOffset - nail.dropTime > -0.3f) //提前0.3s开始播放
                 {
                     SkeletonHand.AnimationState.SetAnimation(0, "animation", false);
                     if (SkeletonHand.timeScale != 2.5f)
@@ -212,13 +212,13 @@ public class NotationPlayerHitNail : MonoBehaviour
                     nail.droped = true;
                     break;
                 }
-                else if (!nail.showNailed && totalTime - nail.dropTime > -0.01f)
+                else if (!nail.showNailed && totalTime - startOffset - nail.dropTime > -0.01f)
                 {
                     nail.SetNail();
                     nail.showNailed = true;
                     break;
                 }
-                else if (nail.dropTime - totalTime > 0.1)
+                else if (nail.dropTime - (totalTime - startOffset) > 0.1)
                 {
                     break;
                 }

@@ -142,6 +142,6 @@ public class UIHitNailListForm : UIFormBase
         GameEntry.Data.Cache.MusicName = item.styleName;
         GameEntry.Data.Cache.MidiFileUrl = item.jsonUrl;
         GameEntry.Data.Cache.MusicFileUrl = item.mp3Url;
-        GameEntry.UI.OpenUIForm(UIFormId.UIHitNailSoundForm, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(GameEntry.Data.Cache.MidiFileUrl, GameEntry.Data.Cache.MusicFileUrl));
+        GameEntry.UI.OpenUIForm(UIFormId.UIGameLoading, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(GameEntry.Data.Cache.MidiFileUrl, GameEntry.Data.Cache.MusicFileUrl));
     }
 }

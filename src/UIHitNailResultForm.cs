@@ -198,8 +198,8 @@ public class UIHitNailResultForm : UIFormBase, ILoadSprite
         {
             GameEntry.Data.Cache.PlayingGame = false;
             GameEntry.Audio.StopAllAudio();
-            GameEntry.UI.CloseUIForm(UIFormId.UIHitNailReadyForm, null);
-            GameEntry.UI.OpenUIForm(UIFormId.UIHitNailListForm, null);
+            GameEntry.UI.CloseUIForm(UIFormId.UI_HitNailGame, null);
+            GameEntry.UI.OpenUIForm(UIFormId.UI_HitNailList, null);
         }
     }
 

@@ -14,9 +14,17 @@ public class UIResultRankingItem : UIItemBase
 
     public void Init(RetMusicRankProto.RankItem item, bool isSelf)
     {
-        TxtRank.SetText(item.rankPosition);
-        TxtName.SetText(item.name);
-        TxtScore.SetText(item.fraction);
+        Show(item.rankPosition, item.name, item.fraction, isSelf);
+    }
+
+    /// <summary>
+    /// Fills the row; the hit-nail ranking rows come here too.
+    /// </summary>
+    protected void Show(int rank, string name, int score, bool isSelf)
+    {
+        TxtRank.SetText(rank);
+        TxtName.SetText(name);
+        TxtScore.SetText(score);
         ImgSelf.SetActive(isSelf);
     }
 }

@@ -41,6 +41,7 @@ namespace PridaVia
         public ScoreData CurrentNormalModeData { get; private set; } = new ScoreData();
         public ScoreData CurrentPersonData { get; private set; } = new ScoreData();
         public PkScoreData CurrentPkData { get; private set; } = new PkScoreData();
+        public HitNailScoreData CurrentHitNailData { get; private set; } = new HitNailScoreData();
 
         /// <summary>
         /// The game's own version, compared with the server's.
@@ -74,6 +75,7 @@ namespace PridaVia
             CurrentNormalModeData.Reset();
             CurrentPersonData.Reset();
             CurrentPkData.Reset();
+            CurrentHitNailData.Reset();
         }
 
         public void Dispose()

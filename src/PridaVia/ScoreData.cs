@@ -37,19 +37,19 @@ namespace PridaVia
         public int PerfectCount
         {
             get { return mPerfectCount; }
-            set { mPerfectCount = Hit(mPerfectCount, value, 2, CommonEventId.Eve_OnUpdatePerfectCount); }
+            set { Hit(ref mPerfectCount, value, 2, CommonEventId.Eve_OnUpdatePerfectCount); }
         }
 
         public int GoodCount
         {
             get { return mGoodCount; }
-            set { mGoodCount = Hit(mGoodCount, value, 1, CommonEventId.Eve_OnUpdateGoodCount); }
+            set { Hit(ref mGoodCount, value, 1, CommonEventId.Eve_OnUpdateGoodCount); }
         }
 
         public int NormalCount
         {
             get { return mNormalCount; }
-            set { mNormalCount = Hit(mNormalCount, value, 1, CommonEventId.Eve_OnUpdateNormalCount); }
+            set { Hit(ref mNormalCount, value, 1, CommonEventId.Eve_OnUpdateNormalCount); }
         }
 
         public int MissCount
@@ -90,12 +90,13 @@ namespace PridaVia
         }
 
         /// <summary>
-        /// Counts the new hits into the combo and the hit count before the score and count events,
-        /// since the forms read the combo when the count event arrives.
+        /// Stores the count and counts the new hits into the combo and the hit count before the score
+        /// and count events, since the forms read the count and the combo when the count event arrives.
         /// </summary>
-        private int Hit(int oldCount, int newCount, int points, ushort countEventId)
+        private void Hit(ref int count, int newCount, int points, ushort countEventId)
         {
-            int hits = newCount - oldCount;
+            int hits = newCount - count;
+            count = newCount;
             if (hits > 0)
             {
                 ComboCount += hits;
@@ -107,7 +108,6 @@ namespace PridaVia
                 Score += hits * points;
             }
             GameEntry.Event.CommonEvent.Dispatch(countEventId);
-            return newCount;
         }
 
         /// <summary>
@@ -129,5 +129,13 @@ namespace PridaVia
     {
         public PkCourse PkCourseType;
         public int GameLevel;
+    }
+
+    /// <summary>
+    /// The score of a hit-nail round; the mode stays through Reset, since it is chosen before it.
+    /// </summary>
+    public class HitNailScoreData : ScoreData
+    {
+        public HitNailCourse HitNailCourseType;
     }
 }

@@ -4,7 +4,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Text.Json;
 using System.Threading;
 
 namespace Game.Tests
@@ -101,6 +103,23 @@ namespace Game.Tests
             Url = "http://127.0.0.1:" + (port == 0 ? FreePort() : port);
             Start(Path.Combine(RepoRoot, "stubs", "GameServer", "bin", "Debug", "net10.0", "GameServer.dll"), "--urls " + Url + " " + extraArgs);
             WaitForLine("Now listening");
+        }
+
+        /// <summary>
+        /// Posts the form to an API path as a client would; returns the payload the envelope carries.
+        /// </summary>
+        public string Api(string path, params string[] keysAndValues)
+        {
+            Dictionary<string, string> form = new Dictionary<string, string>();
+            for (int i = 0; i < keysAndValues.Length; i += 2)
+            {
+                form[keysAndValues[i]] = keysAndValues[i + 1];
+            }
+            using (HttpClient client = new HttpClient())
+            {
+                string reply = client.PostAsync(Url + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+                return JsonDocument.Parse(reply).RootElement.GetProperty("Value").GetString();
+            }
         }
 
         public static int FreePort()
