@@ -45,6 +45,7 @@ namespace PridaVia
         public ScoreData CurrentNormalModeData { get; private set; } = new ScoreData();
         public PersonScoreData CurrentPersonData { get; private set; } = new PersonScoreData();
         public PkScoreData CurrentPkData { get; private set; } = new PkScoreData();
+        public HitNailScoreData CurrentHitNailData { get; private set; } = new HitNailScoreData();
 
         /// <summary>
         /// The game's own version, compared with the server's.
@@ -79,6 +80,7 @@ namespace PridaVia
             CurrentNormalModeData.Reset();
             CurrentPersonData.Reset();
             CurrentPkData.Reset();
+            CurrentHitNailData.Reset();
         }
 
         public void Dispose()

@@ -107,6 +107,9 @@ Api("/yg/game/v2/singleMusic/rank/list", getPost, Handlers.SingleMusicRank);
 Api("/yg/game/myStatistics", getPost, Handlers.Statistics);
 Api("/yg/game/myTotalStatistics", getPost, Handlers.TotalStatistics);
 Api("/yg/game/v2/faq/find", getPost, Handlers.FindFaq);
+Api("/yg/game/v2/StyleCurriculumList", getPost, Handlers.StyleList);
+Api("/yg/game/v2/addRecordStyleCurriculum", getPost, Handlers.AddStyleRecord);
+Api("/yg/game/v2/StyleCurriculumRank", getPost, Handlers.StyleRank);
 Page("/yg/game/app/agreement", "agreement.html");
 Page("/yg/game/app/privacy", "privacy.html");
 

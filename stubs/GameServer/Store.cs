@@ -125,6 +125,7 @@ namespace GameServer
             GameRecords.RemoveAll(r => r.UserId == account.UserId);
             ChallengeRecords.RemoveAll(r => r.UserId == account.UserId);
             HitNailRecords.RemoveAll(r => r.UserId == account.UserId);
+            styleRecords.RemoveAll(r => r.UserId == account.UserId);
             if (LastUserId == account.UserId)
             {
                 LastUserId = 0;
