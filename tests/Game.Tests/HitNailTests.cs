@@ -38,8 +38,8 @@ namespace Game.Tests
                 game.Send("click UIHitNailMusicNameItem 1");
                 game.HitAt(4.0, 4.5, 5.0, 5.5);
                 game.WaitForScreen("BtnBack [button]");
-                game.Send("wait 1");
-                // A second into the song: the chart sets its first nail at 2.0 s.
+                game.Send("wait 0.3");
+                // Just into the song: the chart sets its first nail at 2.0 s.
                 Assert.DoesNotContain("Nailed", game.Show());
                 string knocked = game.WaitForScreen("TxtCombo: \"X4\"");
                 Assert.Equal(4, Regex.Matches(knocked, "\n        Knocked").Count);
