@@ -28,22 +28,6 @@ namespace GameServer
         public DateTime At;
     }
 
-    /// <summary>One hit-nail round (addRecordStyleCurriculum), with the style's name for the boards.</summary>
-    public class HitNailRecord
-    {
-        public int Seq;
-        public int UserId;
-        public int StyleId;
-        public string StyleName = "";
-        public int Type;
-        public int Fraction;
-        public int PassRate;
-        public int Time;
-        public double Bpm;
-        public int Hits;
-        public DateTime At;
-    }
-
     /// <summary>A round, or a user's line, on a board: what it counts (Item), the score, when it was reached (Seq),
     /// and the lesson or style beside it (MaxCourse the course level, CourseId, Name).</summary>
     public class BoardRow
@@ -79,7 +63,6 @@ namespace GameServer
     public partial class Store
     {
         public readonly List<ChallengeRecord> ChallengeRecords = new List<ChallengeRecord>();
-        public readonly List<HitNailRecord> HitNailRecords = new List<HitNailRecord>();
 
         public IReadOnlyList<SongRecord> SongRecords => records;
 
@@ -129,9 +112,9 @@ namespace GameServer
             {
                 Key = $"game {r.CourseType} {r.GameType} {r.Level} {r.MusicId}", CourseId = r.CourseId, MusicName = SongName(r.MusicId),
                 Fraction = r.Fraction, PassRate = r.PassRate, Bpm = r.Bpm, Hits = r.Hit, Time = r.Time, At = r.At,
-            })).Concat(HitNailRecords.Where(r => r.UserId == userId).Select(r => new Play
+            })).Concat(StyleRecords.Where(r => r.UserId == userId).Select(r => new Play
             {
-                Key = "style " + r.StyleId, CourseId = r.StyleId, MusicName = r.StyleName, Fraction = r.Fraction,
+                Key = "style " + r.MusicId, CourseId = r.MusicId, MusicName = FindStyle(r.MusicId)?.StyleName ?? "", Fraction = r.Fraction,
                 PassRate = r.PassRate, Bpm = r.Bpm, Hits = r.Hits, Time = r.Time, At = r.At,
             }));
         }
@@ -188,8 +171,8 @@ static partial class Handlers
             return Reply.Error(Codes.NotLoggedOn);
         }
         int type = c.Int("type") ?? 1;
-        var rounds = c.Store.HitNailRecords.Where(r => r.Type == type)
-            .Select(r => new BoardRow { Item = r.StyleId, UserId = r.UserId, Fraction = r.Fraction, Seq = r.Seq, CourseId = r.StyleId, Name = r.StyleName });
+        var rounds = c.Store.StyleRecords.Where(r => r.Type == type)
+            .Select(r => new BoardRow { Item = r.MusicId, UserId = r.UserId, Fraction = r.Fraction, Seq = r.Seq, CourseId = r.MusicId, Name = c.Store.FindStyle(r.MusicId)?.StyleName ?? "" });
         return Board(c, account, c.Store.SumOfBests(rounds), 0);
     }
 

@@ -124,7 +124,6 @@ namespace GameServer
             records.RemoveAll(r => r.UserId == account.UserId);
             GameRecords.RemoveAll(r => r.UserId == account.UserId);
             ChallengeRecords.RemoveAll(r => r.UserId == account.UserId);
-            HitNailRecords.RemoveAll(r => r.UserId == account.UserId);
             styleRecords.RemoveAll(r => r.UserId == account.UserId);
             if (LastUserId == account.UserId)
             {

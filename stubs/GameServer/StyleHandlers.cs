@@ -47,23 +47,7 @@ static partial class Handlers
         {
             return Reply.Error(style == null ? Codes.UnknownGoods : Codes.BadParameter);
         }
-        var record = RecordOf(c, account.UserId, style.Id, fraction.Value);
-        c.Store.AddStyleRecord(record);
-        // The ranking form's hit-nail boards read the same round.
-        c.Store.HitNailRecords.Add(new HitNailRecord
-        {
-            Seq = c.Store.HitNailRecords.Count + 1,
-            UserId = account.UserId,
-            StyleId = style.Id,
-            StyleName = style.StyleName,
-            Type = style.Type,
-            Fraction = fraction.Value,
-            PassRate = record.PassRate,
-            Time = record.Time,
-            Bpm = record.Bpm,
-            Hits = record.Hits,
-            At = System.DateTime.UtcNow,
-        });
+        c.Store.AddStyleRecord(RecordOf(c, account.UserId, style.Id, fraction.Value));
         return Reply.Ok(new JsonObject { ["IsSuccess"] = "1" });
     }
 

@@ -26,6 +26,9 @@ namespace GameServer
         /// <summary>Style results (addRecordStyleCurriculum), kept as song records with MusicId = the style id.</summary>
         private readonly List<SongRecord> styleRecords = new List<SongRecord>();
 
+        /// <summary>The style results, also behind the ranking form's hit-nail boards and the practice statistics.</summary>
+        public IReadOnlyList<SongRecord> StyleRecords => styleRecords;
+
         public Style FindStyle(int id)
         {
             return Catalog.Styles.FirstOrDefault(s => s.Id == id);
