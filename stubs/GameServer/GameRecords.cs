@@ -71,38 +71,4 @@ static partial class Handlers
         c.Store.GameRecords.Add(record);
         return Reply.Ok(new JsonObject { ["IsSuccess"] = "1" });
     }
-
-    /// <summary>The caller's own row first, then the board's rows (all of them when limit is 0); size counts the rows.</summary>
-    public static Reply RankList(Call c)
-    {
-        var account = c.Caller();
-        if (account == null)
-        {
-            return Reply.Error(Codes.NotLoggedOn);
-        }
-        var ranking = c.Store.GameRanking(c.Int("courseType") ?? 2, c.Int("gameType") ?? 0, c.Int("levelId") ?? 0, c.Int("musicId") ?? 0);
-        int limit = c.Int("limit") ?? 0;
-        int own = ranking.FindIndex(r => r.UserId == account.UserId);
-        var rows = new JsonArray { RankRow(c, account.UserId, own >= 0 ? ranking[own] : null, own + 1) };
-        for (int i = 0; i < ranking.Count && (limit == 0 || i < limit); i++)
-        {
-            rows.Add(RankRow(c, ranking[i].UserId, ranking[i], i + 1));
-        }
-        return Reply.Ok(new JsonObject { ["size"] = rows.Count, ["onRank"] = own >= 0, ["rankList"] = rows });
-    }
-
-    private static JsonObject RankRow(Call c, int userId, GameRecord record, int position)
-    {
-        var account = c.Store.FindById(userId);
-        return new JsonObject
-        {
-            ["maxCourse"] = record?.Level ?? 0,
-            ["fraction"] = record?.Fraction ?? 0,
-            ["vip"] = account.Vip,
-            ["userId"] = userId,
-            ["rankPosition"] = record == null ? 0 : position,
-            ["userName"] = account.NickName,
-            ["courseName"] = "",
-        };
-    }
 }

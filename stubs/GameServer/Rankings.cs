@@ -123,8 +123,8 @@ namespace GameServer
 
 static partial class Handlers
 {
-    /// <summary>course/rank/list: the pass-course board (courseType 1; levelId not used) and the score sums (levelId 0)
-    /// are computed here, a level's board (best round of each user) by RankList.</summary>
+    /// <summary>course/rank/list: the pass-course board (courseType 1; levelId not used), the score sums (levelId 0)
+    /// and a level's board (best round of each user, of one song when musicId is given).</summary>
     public static Reply CourseRank(Call c)
     {
         var account = c.Caller();
@@ -134,9 +134,12 @@ static partial class Handlers
         }
         int courseType = c.Int("courseType") ?? 2;
         int gameType = c.Int("gameType") ?? 0;
-        if (courseType != 1 && (c.Int("levelId") ?? 0) != 0)
+        int levelId = c.Int("levelId") ?? 0;
+        if (courseType != 1 && levelId != 0)
         {
-            return RankList(c);
+            var best = c.Store.GameRanking(courseType, gameType, levelId, c.Int("musicId") ?? 0)
+                .Select(r => new BoardRow { UserId = r.UserId, Fraction = r.Fraction, Seq = r.Seq, MaxCourse = r.Level });
+            return Board(c, account, best.ToList(), c.Int("limit") ?? 0);
         }
         var rounds = courseType == 1 ? c.Store.SongRecords.Select(c.Store.SongRound)
             : c.Store.GameRecords.Where(r => r.CourseType == courseType && r.GameType == gameType).Select(Store.GameRound);
