@@ -19,7 +19,7 @@ namespace PridaVia
         public Note Note;
         public int Bpm;
         /// <summary>Whether the voice cues play</summary>
-        public bool VoiceOn = PlayerPrefs.GetString(CommonConst.VoiceOn, "True") == "True";
+        public bool VoiceOn = SavedVoiceOn();
 
         /// <summary>The song being played and where it comes from</summary>
         public Course CurrCourseType;
@@ -56,6 +56,14 @@ namespace PridaVia
         }
 
         /// <summary>
+        /// The voice setting as UISoundSettingForm saves it ("True"/"False"); on until it is saved.
+        /// </summary>
+        private static bool SavedVoiceOn()
+        {
+            return PlayerPrefs.GetString(CommonConst.VoiceOn, "True") == "True";
+        }
+
+        /// <summary>
         /// Back to the state of a new session.
         /// </summary>
         public void Clear()
@@ -67,7 +75,7 @@ namespace PridaVia
             Meter = default(Meter);
             Note = default(Note);
             Bpm = 0;
-            VoiceOn = PlayerPrefs.GetString(CommonConst.VoiceOn, "True") == "True";
+            VoiceOn = SavedVoiceOn();
             CurrCourseType = default(Course);
             Mode = default(MusicMode);
             CurrGameType = default(MusicType);
