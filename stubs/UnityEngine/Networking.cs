@@ -134,7 +134,8 @@ namespace UnityEngine.Networking
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
-        private static readonly HttpClient s_client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+        // One connection a server, so requests sent together are answered in the order they were sent.
+        private static readonly HttpClient s_client = new HttpClient(new SocketsHttpHandler { MaxConnectionsPerServer = 1 }) { Timeout = Timeout.InfiniteTimeSpan };
         private readonly Dictionary<string, string> m_headers = new Dictionary<string, string>();
         private byte[] m_body;
         private volatile bool m_done;
