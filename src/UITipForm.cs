@@ -16,6 +16,7 @@ public class UITipForm : UIFormBase
         base.OnOpen(userData);
         BaseParams baseParams = userData as BaseParams;
         TxtContent.SetText(baseParams.StringParam1);
+        GameEntry.Log(LogCategory.NORMAL, "tip: " + baseParams.StringParam1);
         StartCoroutine(CloseAfter(baseParams.FloatParam1, baseParams.ActionParam1));
     }
 

@@ -52,7 +52,7 @@ namespace Game.Tests
                 }
                 game.Send("type InputCode " + code);
                 game.Send("click BtnConfirm");
-                game.WaitForScreen("Registered successfully");
+                game.TipShown("Registered successfully");
                 game.WaitForScreen("TxtNick: \"Newbie\"");
             }
         }
@@ -75,7 +75,7 @@ namespace Game.Tests
                 game.Send("type InputPwd 888888");
                 game.Send("type InputVerify 888888");
                 game.Send("click BtnConfirm");
-                game.WaitForScreen("Changed successfully");
+                game.TipShown("Changed successfully");
                 game.Send("wait 1.2");
                 Assert.DoesNotContain("[UIForgetForm]", game.Show());
                 game.Send("type InputPhone 13800000001");
@@ -158,7 +158,7 @@ namespace Game.Tests
                 game.Tip("Please enter a nickname");
                 game.Send("type InputContent Rocker");
                 game.Send("click BtnConfitm");
-                game.WaitForScreen("Changed successfully");
+                game.TipShown("Changed successfully");
                 Assert.Contains("TxtNick: \"Rocker\"", game.Show());
                 game.Send("click BtnClose");
                 game.WaitForScreen("TxtNick: \"Rocker\"");
@@ -199,7 +199,7 @@ namespace Game.Tests
                 game.WaitForScreen("ImgBg [image bg2.png]");
                 game.Send("click UIPetItem 2");
                 game.Send("click BtnConfirm");
-                game.WaitForScreen("Replaced successfully");
+                game.TipShown("Replaced successfully");
                 game.Send("click BtnClose");
                 string screen = game.WaitForScreen("ImgBg [image bg2.png]");
                 Assert.Contains("GameObjPets1", screen);
@@ -215,7 +215,7 @@ namespace Game.Tests
             {
                 Assert.DoesNotContain("ImgCorner", game.WaitForScreen("[UIMainForm]"));
                 game.Send("plug");
-                game.WaitForScreen("VIP unlocked");
+                game.TipShown("VIP unlocked");
                 string screen = game.WaitForScreen("TxtNumber: \"1\"");
                 Assert.Contains("VipBorder", screen);
                 server.WaitForLine("POST /yg/game/v2/user/upgradeVip");

@@ -107,7 +107,7 @@ namespace Game.Tests
                     game.Send("click BtnDelaySetting");
                     game.WaitForScreen("[UISignalConditioningForm]");
                     game.Send("type TxtValue 2500");
-                    game.WaitForScreen("Value too large (max 2000 ms)");
+                    game.TipShown("Value too large (max 2000 ms)");
                     Assert.Contains("SignalConditionSlider [slider 2000]", game.Show());
                     game.Send("wait 1.2");
                     game.Send("type TxtValue -2500");

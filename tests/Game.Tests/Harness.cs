@@ -239,12 +239,22 @@ namespace Game.Tests
             throw new TimeoutException("no \"" + text + "\" on the screen:\n" + screen);
         }
 
+        private int mNextTipLine;
+
+        /// <summary>
+        /// Waits for the tip form to show the text (it logs each tip, which stays a second only).
+        /// </summary>
+        public void TipShown(string text)
+        {
+            mNextTipLine = WaitForLine("tip: " + text, mNextTipLine) + 1;
+        }
+
         /// <summary>
         /// Waits for the tip form to show the text, then for it to close.
         /// </summary>
         public void Tip(string text)
         {
-            WaitForScreen("TxtContent: \"" + text + "\"");
+            TipShown(text);
             Send("wait 1.2");
         }
 

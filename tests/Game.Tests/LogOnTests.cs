@@ -61,7 +61,7 @@ namespace Game.Tests
                 game.Tip("Wrong password");
                 game.Send("type InputPwd 123456");
                 game.Send("click BtnConfirm");
-                game.WaitForScreen("Logged in successfully");
+                game.TipShown("Logged in successfully");
                 game.WaitForScreen("TxtNick: \"Drummer\"");
                 Assert.Contains("\"Pwd\": \"123456\"", game.Prefs);
             }
