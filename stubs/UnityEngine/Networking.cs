@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (part: UnityEngine.Networking and WWWForm): UnityWebRequest over HttpClient.
-// http(s) runs on a background task and sets isDone when it ends (downloadProgress follows the body as it comes in);
+// http(s) runs on a background task, one at a time a server in the order sent, and sets isDone when it ends (downloadProgress follows the body as it comes in);
 // file:// completes inside SendWebRequest.
 using System;
 using System.Collections.Generic;
@@ -134,8 +134,9 @@ namespace UnityEngine.Networking
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
-        // One connection a server, so requests sent together are answered in the order they were sent.
-        private static readonly HttpClient s_client = new HttpClient(new SocketsHttpHandler { MaxConnectionsPerServer = 1 }) { Timeout = Timeout.InfiniteTimeSpan };
+        private static readonly HttpClient s_client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+        // The last request sent to each server: the next one leaves when it has ended, so requests reach a server in the order the game made them.
+        private static readonly Dictionary<string, Task> s_lastByServer = new Dictionary<string, Task>();
         private readonly Dictionary<string, string> m_headers = new Dictionary<string, string>();
         private byte[] m_body;
         private volatile bool m_done;
@@ -201,7 +202,19 @@ namespace UnityEngine.Networking
             if (m_operation != null) return m_operation;
             m_operation = new UnityWebRequestAsyncOperation { webRequest = this };
             if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) SendFile();
-            else Task.Run(SendHttp);
+            else
+            {
+                string server = Uri.TryCreate(url, UriKind.Absolute, out Uri uri) ? uri.Authority : "";
+                lock (s_lastByServer)
+                {
+                    Task before = s_lastByServer.TryGetValue(server, out Task last) ? last : Task.CompletedTask;
+                    s_lastByServer[server] = Task.Run(async () =>
+                    {
+                        await before;
+                        await SendHttp();
+                    });
+                }
+            }
             return m_operation;
         }
 

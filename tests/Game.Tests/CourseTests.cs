@@ -64,9 +64,8 @@ namespace Game.Tests
                     Assert.Contains("TxtMiss: \"0+0\"", result);
                     Assert.Contains("TxtMaxCombo: \"X8\"", result);
                     Assert.Matches("Score: \"1[2-6]/16\"", score);
-                    if (mode[0] == "BtnSpectrumMode")
+                    if (mode[0] == "BtnGameMode")
                     {
-                        // The ranking request races the record of the same round, so the earlier rounds' records are looked for.
                         Assert.Contains("TxtName: \"Drummer\"", game.WaitForScreen("UIResultRankingItem"));
                     }
                     game.Send("click BtnClose");
