@@ -123,8 +123,8 @@ namespace GameServer
 
 static partial class Handlers
 {
-    /// <summary>course/rank/list: the pass-course board (courseType 1; levelId not used), the score sums (levelId 0)
-    /// and a level's board (best round of each user, of one song when musicId is given).</summary>
+    /// <summary>course/rank/list: the pass-course board (courseType 1; levelId not used), the score sums (levelId 0, no musicId)
+    /// and a level's or a song's board (best round of each user, of one song when musicId is given).</summary>
     public static Reply CourseRank(Call c)
     {
         var account = c.Caller();
@@ -135,9 +135,10 @@ static partial class Handlers
         int courseType = c.Int("courseType") ?? 2;
         int gameType = c.Int("gameType") ?? 0;
         int levelId = c.Int("levelId") ?? 0;
-        if (courseType != 1 && levelId != 0)
+        int musicId = c.Int("musicId") ?? 0;
+        if (courseType != 1 && (levelId != 0 || musicId != 0))
         {
-            var best = c.Store.GameRanking(courseType, gameType, levelId, c.Int("musicId") ?? 0)
+            var best = c.Store.GameRanking(courseType, gameType, levelId, musicId)
                 .Select(r => new BoardRow { UserId = r.UserId, Fraction = r.Fraction, Seq = r.Seq, MaxCourse = r.Level });
             return Board(c, account, best.ToList(), c.Int("limit") ?? 0);
         }

@@ -56,24 +56,24 @@ namespace Game.Tests
                 OpenGradeOne(game);
                 game.Send("click UIPersonCourseLevelItem 1");
                 game.WaitForScreen("TxtName: \"First Beats\"");
-                string result = null;
-                // The ranking request races the record of the same round, so the second round looks for the first one's.
-                for (int round = 0; round < 2; round++)
+                // Each result's ranking is the song's board (First Beats, then Eighth Steps), and holds the round just played.
+                var songs = new[] { (1, 16, new[] { 1.0, 1.5, 2.0, 2.5, 3.0, 3.5, 4.0, 4.5 }), (2, 18, new[] { 1.0, 1.5, 2.0, 2.25, 2.5, 3.0, 3.25, 3.5, 4.0 }) };
+                foreach ((int item, int total, double[] times) in songs)
                 {
-                    game.Send("click UISongItem 1");
-                    game.HitAt(1.0, 1.5, 2.0, 2.5, 3.0, 3.5, 4.0, 4.5);
+                    game.Send("click UISongItem " + item);
+                    game.HitAt(times);
                     game.WaitForScreen("[UIPersonGameForm]");
-                    result = game.WaitForScreen("UIResultRankingItem", 20);
-                    int score = int.Parse(Regex.Match(result, "Score: \"(\\d+)/16\"").Groups[1].Value);
-                    Assert.InRange(score, 12, 16);
-                    Assert.Contains("Passrate: \"" + score * 100 / 16 + "%\"", result);
+                    string result = game.WaitForScreen("UIResultRankingItem", 20);
+                    int score = int.Parse(Regex.Match(result, "Score: \"(\\d+)/" + total + "\"").Groups[1].Value);
+                    Assert.InRange(score, total * 3 / 4, total);
+                    Assert.Contains("Passrate: \"" + score * 100 / total + "%\"", result);
                     Assert.Contains("ListStar1 [image ImgStarLight]", result);
                     Assert.Contains("TxtMiss: \"0+0\"", result);
-                    Assert.Contains("TxtMaxCombo: \"X8\"", result);
+                    Assert.Contains("TxtMaxCombo: \"X" + times.Length + "\"", result);
+                    Assert.Contains("TxtRank: \"1\"\n      TxtName: \"Drummer\"\n      TxtScore: \"" + score + "\"", result);
                     game.Send("click BtnClose");
                     game.WaitForScreen("UISongItem");
                 }
-                Assert.Contains("TxtRank: \"1\"\n      TxtName: \"Drummer\"", result);
                 Assert.Equal(2, server.Lines.Count((line) => line.Contains("POST /yg/game/v2/addGameRecord")));
             }
         }
