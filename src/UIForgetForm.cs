@@ -40,6 +40,7 @@ public class UIForgetForm : UIFormBase
     private Button BtnSend;
     [SerializeField]
     private Button BtnConfirm;
+    private TimeAction action;
 
     protected override void OnInit(object userData)
     {
@@ -65,6 +66,8 @@ public class UIForgetForm : UIFormBase
         InputPwd = null;
         InputVerify = null;
         BtnSend = null;
+        if (action != null)
+            action.Stop();
     }
 
     protected override void OnBtnClick(GameObject go)
@@ -109,7 +112,7 @@ public class UIForgetForm : UIFormBase
         }
         // The first callback runs at start, the second on each tick with the remaining count, and
         // the third at the end, so the send button stays disabled for the whole countdown.
-        GameEntry.Time.CreateTimeAction().Init(0, 1, 60,
+        action = GameEntry.Time.CreateTimeAction().Init(0, 1, 60,
         () =>
         {
             // Disabling the button before the request goes out keeps repeated taps from sending

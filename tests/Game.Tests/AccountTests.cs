@@ -85,6 +85,10 @@ namespace Game.Tests
                 game.Send("type InputPwd 888888");
                 game.Send("click BtnConfirm");
                 game.WaitForScreen("[UIMainForm]");
+                // The send button's countdown goes on after the forget form is gone.
+                game.Send("wait 1.5");
+                game.Show();
+                Assert.DoesNotContain(game.Lines, (line) => line.Contains("Exception"));
             }
         }
 
@@ -174,6 +178,11 @@ namespace Game.Tests
                 game.WaitForScreen("[UIMainForm]");
                 game.Send("click BtnUser");
                 game.WaitForScreen("[UIUserInfoForm]");
+                game.Send("click BtnLogOut");
+                game.WaitForScreen("InputContent [input]");
+                game.Send("click BtnClose");
+                game.Send("wait 0.2");
+                Assert.DoesNotContain("[UIDialogForm]", game.Show());
                 game.Send("click BtnLogOut");
                 game.WaitForScreen("InputContent [input]");
                 game.Send("click BtnConfitm");
