@@ -205,6 +205,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
                                 GameEntry.Data.Cache.CurrCourseType = Course.CourseTypePk;
                                 GameEntry.Data.Cache.MusicId = proto.MusicId;
                                 GameEntry.Data.Cache.ChallengeId = proto.Id;
+                                GameEntry.Data.Cache.CurrentPkData.GameLevel = proto.Level;
                                 // For Speed, the reply's TimeUnit becomes the target score that
                                 // MusicEnd and the milestone percentages compare against.
                                 if (proto.GameType == CourseType.Speed)
@@ -360,6 +361,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
                                 GameEntry.Data.Cache.CurrCourseType = Course.CourseTypePk;
                                 GameEntry.Data.Cache.MusicId = proto.MusicId;
                                 GameEntry.Data.Cache.ChallengeId = proto.Id;
+                                GameEntry.Data.Cache.CurrentPkData.GameLevel = proto.Level;
                                 if (proto.GameType == CourseType.Speed)
                                 {
                                     GameEntry.Data.Cache.CurrentPkData.TotalScore = proto.TimeUnit;

@@ -76,6 +76,7 @@ public class UIScanCodeForm : UIFormBase
                             PridaVia.GameEntry.Data.Cache.CurrCourseType = Course.CourseTypePk;
                             PridaVia.GameEntry.Data.Cache.MusicId = proto.MusicId;
                             PridaVia.GameEntry.Data.Cache.ChallengeId = proto.Id;
+                            PridaVia.GameEntry.Data.Cache.CurrentPkData.GameLevel = proto.Level;
                             if (proto.GameType == 2)
                                 PridaVia.GameEntry.Data.Cache.CurrentPkData.TotalScore = proto.TimeUnit;
                             PridaVia.GameEntry.Data.Cache.MusicName = proto.MusicName;

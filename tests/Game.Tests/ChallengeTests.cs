@@ -68,6 +68,12 @@ namespace Game.Tests
                 game.Send("click BtnClose");
                 game.Send("click Speed");
                 game.WaitForScreen("TxtFraction: \"6:2\"");
+                // The round counts on the PK board of the challenge's level, 30 s.
+                game.Send("click BtnClose");
+                game.Send("click BtnRanking");
+                game.WaitForScreen("UIRankTabItem");
+                game.Send("click UIRankSelectItem 2");
+                Assert.Contains("TxtName: \"30 s\"\n      ImgSelected", game.WaitForScreen("TxtName: \"Challenger\"\n      TxtCourseLevel: \"\"\n      TxtCourseName: \"\"\n      TxtScore: \"2\""));
             }
         }
 
