@@ -241,8 +241,8 @@ public class UIPkResultForm : UIFormBase, ILoadSprite
         }
         else
         {
-            // The challenge record uses its own numbering: 3 for PkRhythm and 2 for PkSpeed, the
-            // only other type that reaches this branch.
+            // The challenge record numbers the game type as the ranking request does: 3 for PkRhythm
+            // and 2 for PkSpeed, the only other type that reaches this branch.
             int gameType = 2;
             if (GameEntry.Data.Cache.CurrentPkData.PkCourseType==PkCourse.PkRhythm)
             {
