@@ -102,9 +102,6 @@ namespace UnityEngine
             m_time = 0f;
         }
 
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
-
         internal override void OnEngineDisable() { Stop(); }
 
         internal void Advance(float dt)

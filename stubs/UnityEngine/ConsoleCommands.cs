@@ -236,7 +236,7 @@ namespace UnityEngine
                 var rr = (RectTransform)root;
                 pos = (Vector2)rr.InverseTransformPoint(rt.TransformPoint(rt.rect.center)) - rr.rect.min;
             }
-            return new PointerEventData(EventSystem.current) { position = pos, pressPosition = pos, clickCount = 1, pointerPress = go };
+            return new PointerEventData(EventSystem.current) { position = pos };
         }
 
         private static void Click(string[] args)

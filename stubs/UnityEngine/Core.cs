@@ -14,12 +14,9 @@ namespace UnityEngine
     {
         internal static float s_deltaTime;
         internal static float s_time;
-        internal static int s_frameCount;
 
         public static float deltaTime { get { return s_deltaTime; } }
-        public static float unscaledDeltaTime { get { return s_deltaTime; } }
         public static float time { get { return s_time; } }
-        public static int frameCount { get { return s_frameCount; } }
     }
 
     public enum KeyCode
@@ -44,9 +41,7 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get { return s_mousePosition; } }
         public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_down.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return s_down.Contains(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButton(int button) { return s_down.Contains(KeyCode.Mouse0 + button); }
 
         /// <summary>The key is down during the next frame only.</summary>
         internal static void Press(KeyCode key) { s_pending.Add(key); }
@@ -103,8 +98,6 @@ namespace UnityEngine
                 return EngineHost.SaveFolder;
             }
         }
-
-        public static string version { get { return "1.0"; } }
 
         public static SystemLanguage systemLanguage
         {

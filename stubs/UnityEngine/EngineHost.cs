@@ -51,7 +51,6 @@ namespace UnityEngine
             s_lastFrame = now;
             Time.s_deltaTime = dt;
             Time.s_time += dt;
-            Time.s_frameCount++;
             Runtime.Frame++;
             Runtime.InFrame = true;
             Runtime.PastEndOfFrame = false;

@@ -23,7 +23,6 @@ namespace UnityEngine.EventSystems
     public abstract class AbstractEventData
     {
         protected bool m_Used;
-        public virtual bool used { get { return m_Used; } }
         public virtual void Use() { m_Used = true; }
     }
 
@@ -36,14 +35,8 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public InputButton button { get; set; }
-        public int clickCount { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public struct RaycastResult
@@ -96,7 +89,6 @@ namespace UnityEngine.EventSystems
             set { s_current = value; }
         }
 
-        public GameObject currentSelectedGameObject { get { return m_selected; } }
 
         protected override void OnEnable()
         {

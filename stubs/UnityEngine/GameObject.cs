@@ -72,10 +72,8 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (r != null && r != type && FindComponent(r) == null) AddComponent(r);
-                }
+                Type r = req.m_Type0;
+                if (r != type && FindComponent(r) == null) AddComponent(r);
             }
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;

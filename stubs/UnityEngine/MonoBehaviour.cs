@@ -23,7 +23,6 @@ namespace UnityEngine
     {
         internal virtual bool Done { get { return true; } }
         public bool isDone { get { return Done; } }
-        public float progress { get { return Done ? 1f : 0f; } }
         public override bool keepWaiting { get { return !Done; } }
     }
 
@@ -67,14 +66,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null && ReferenceEquals(routine.m_owner, this)) routine.m_done = true;
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in Runtime.Coroutines)
-            {
-                if (ReferenceEquals(co.m_owner, this) && co.m_stack.Count > 0 && co.m_stack.ToArray()[co.m_stack.Count - 1] == routine) co.m_done = true;
-            }
         }
 
         public void StopAllCoroutines() { Runtime.StopCoroutines(this); }

@@ -142,7 +142,6 @@ namespace UnityEngine.Networking
         private volatile bool m_done;
         private volatile string m_error;
         private volatile int m_result;
-        private long m_responseCode;
         private long m_received;
         private long m_expected = -1;
         private UnityWebRequestAsyncOperation m_operation;
@@ -163,7 +162,6 @@ namespace UnityEngine.Networking
         public Result result { get { return (Result)m_result; } }
         public bool isNetworkError { get { return result == Result.ConnectionError; } }
         public bool isHttpError { get { return result == Result.ProtocolError; } }
-        public long responseCode { get { return Interlocked.Read(ref m_responseCode); } }
 
         /// <summary>Body bytes received / Content-Length while the download runs (0 when the length is unknown).</summary>
         public float downloadProgress
@@ -232,11 +230,11 @@ namespace UnityEngine.Networking
             try
             {
                 downloadHandler?.SetData(File.ReadAllBytes(path));
-                Finish(Result.Success, null, 200);
+                Finish(Result.Success, null);
             }
             catch (Exception)
             {
-                Finish(Result.ConnectionError, "Cannot connect to destination host", 0);
+                Finish(Result.ConnectionError, "Cannot connect to destination host");
             }
         }
 
@@ -265,19 +263,18 @@ namespace UnityEngine.Networking
                     {
                         Interlocked.Exchange(ref m_expected, resp.Content.Headers.ContentLength ?? -1);
                         downloadHandler?.SetData(await ReadBody(resp, cts.Token));
-                        int code = (int)resp.StatusCode;
-                        if (resp.IsSuccessStatusCode) Finish(Result.Success, null, code);
-                        else Finish(Result.ProtocolError, "HTTP/1.1 " + code + " " + resp.ReasonPhrase, code);
+                        if (resp.IsSuccessStatusCode) Finish(Result.Success, null);
+                        else Finish(Result.ProtocolError, "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase);
                     }
                 }
             }
             catch (OperationCanceledException)
             {
-                Finish(Result.ConnectionError, "Request timeout", 0);
+                Finish(Result.ConnectionError, "Request timeout");
             }
             catch (Exception e)
             {
-                Finish(Result.ConnectionError, e is HttpRequestException ? "Cannot connect to destination host" : e.Message, 0);
+                Finish(Result.ConnectionError, e is HttpRequestException ? "Cannot connect to destination host" : e.Message);
             }
         }
 
@@ -297,9 +294,8 @@ namespace UnityEngine.Networking
             }
         }
 
-        private void Finish(Result r, string err, long code)
+        private void Finish(Result r, string err)
         {
-            Interlocked.Exchange(ref m_responseCode, code);
             m_error = err;
             m_result = (int)r;
             m_done = true;

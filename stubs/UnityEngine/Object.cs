@@ -52,7 +52,6 @@ namespace UnityEngine
             Runtime.PendingDestroys.Add(obj);
         }
 
-        public static void DontDestroyOnLoad(Object target) { }
 
         public static T FindObjectOfType<T>() where T : Object
         {

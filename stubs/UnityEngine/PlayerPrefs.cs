@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (part: PlayerPrefs): kept in PlayerPrefs.json in EngineHost.SaveFolder, written on
-// every change, so nothing depends on Save().
+// every change.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,26 +57,11 @@ namespace UnityEngine
             lock (s_lock) return Values.TryGetValue(key, out e) && e.ValueKind == kind;
         }
 
-        /// <summary>Ints are stored as {"i": n} and floats as {"f": x}, strings as plain JSON strings.</summary>
+        /// <summary>Strings are stored as plain JSON strings.</summary>
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
-        public static void SetInt(string key, int value) { Set(key, new Dictionary<string, int> { { "i", value } }); }
-        public static void SetFloat(string key, float value) { Set(key, new Dictionary<string, float> { { "f", value } }); }
 
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return TryGet(key, JsonValueKind.String, out JsonElement e) ? e.GetString() : defaultValue; }
-        public static int GetInt(string key) { return GetInt(key, 0); }
-
-        public static int GetInt(string key, int defaultValue)
-        {
-            return TryGet(key, JsonValueKind.Object, out JsonElement e) && e.TryGetProperty("i", out JsonElement v) ? v.GetInt32() : defaultValue;
-        }
-
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            return TryGet(key, JsonValueKind.Object, out JsonElement e) && e.TryGetProperty("f", out JsonElement v) ? v.GetSingle() : defaultValue;
-        }
 
         public static bool HasKey(string key) { lock (s_lock) return Values.ContainsKey(key); }
 
@@ -87,16 +72,5 @@ namespace UnityEngine
                 if (Values.Remove(key)) Write();
             }
         }
-
-        public static void DeleteAll()
-        {
-            lock (s_lock)
-            {
-                Values.Clear();
-                Write();
-            }
-        }
-
-        public static void Save() { }
     }
 }

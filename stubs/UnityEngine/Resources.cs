@@ -4,8 +4,8 @@
 // it; Instantiate copies it): a root named after the last path segment, with RectTransform and Canvas, carrying the
 // MonoBehaviour whose class name equals that name, if one is loaded. Each serialized field of that script (public,
 // or [SerializeField], base classes included) whose type is an engine object gets a child of the field's name with
-// that component (GameObject, Transform, Text, Button, a game MonoBehaviour, ...); Sprite, AudioClip, Texture and
-// TextAsset fields get blank assets of the field's name; array and List fields get the length the view file gives
+// that component (GameObject, Transform, Text, Button, a game MonoBehaviour, ...); Sprite, AudioClip and Texture
+// fields get blank assets of the field's name; array and List fields get the length the view file gives
 // (default 0), elements named field name + index (0-based). Game MonoBehaviours on children are filled the same
 // way, three levels deep. Objects built here answer GetComponent<T> / GetComponentInChildren<T> by adding a missing
 // T, as the real prefab would have had it.
@@ -66,7 +66,6 @@ namespace UnityEngine
                 case "Sprite": made = Sprite.Blank(name); break;
                 case "AudioClip": made = new AudioClip(name, 0, 1, 44100); break;
                 case "Texture2D": made = new Texture2D(100, 100) { name = name }; break;
-                case "TextAsset": made = new TextAsset { name = name }; break;
                 default: return null;
             }
             s_cache[key] = made;
@@ -278,7 +277,6 @@ namespace UnityEngine
             if (type == typeof(Sprite)) return Sprite.Blank(name);
             if (type == typeof(AudioClip)) return new AudioClip(name, 0, 1, 44100);
             if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(100, 100) { name = name };
-            if (type == typeof(TextAsset)) return new TextAsset { name = name };
             return null;
         }
 

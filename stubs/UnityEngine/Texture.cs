@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (part: textures and sprites): Texture2D holds real pixels (PNG/JPEG decoded by
-// StbImageSharp, PNG written by StbImageWriteSharp), WebCamTexture (the console's `camera` picture), Sprite, TextAsset.
+// StbImageSharp, PNG written by StbImageWriteSharp), WebCamTexture (the console's `camera` picture), Sprite.
 using System;
 using System.IO;
 
@@ -35,7 +35,6 @@ namespace UnityEngine
         public TextureFormat format { get; private set; }
 
         public Color32[] GetPixels32() { return (Color32[])m_pixels.Clone(); }
-        public Color[] GetPixels() { return GetPixels(0, 0, m_width, m_height); }
 
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -49,19 +48,12 @@ namespace UnityEngine
             return result;
         }
 
-        public Color GetPixel(int x, int y) { return m_pixels[Mathf.Clamp(y, 0, m_height - 1) * m_width + Mathf.Clamp(x, 0, m_width - 1)]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_width && y < m_height) m_pixels[y * m_width + x] = color; }
 
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length != m_pixels.Length) throw new UnityException("SetPixels: wrong number of pixels");
             for (int i = 0; i < colors.Length; i++) m_pixels[i] = colors[i];
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors == null || colors.Length != m_pixels.Length) throw new UnityException("SetPixels32: wrong number of pixels");
-            Array.Copy(colors, m_pixels, colors.Length);
         }
 
         /// <summary>There is no rendered screen: the area read is plain white.</summary>
@@ -184,7 +176,6 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public Texture2D texture { get; private set; }
-        public float pixelsPerUnit { get { return 100f; } }
 
         /// <summary>The sprite takes the texture's name (in Unity it is empty), so the console can show it.</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
@@ -197,13 +188,5 @@ namespace UnityEngine
         {
             return new Sprite { rect = new Rect(0, 0, 100, 100), pivot = new Vector2(50, 50), m_name = name };
         }
-    }
-
-    public class TextAsset : Object
-    {
-        public TextAsset() { }
-        public TextAsset(string text) { this.text = text; }
-        public string text { get; private set; } = "";
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
     }
 }

@@ -15,8 +15,6 @@ namespace UnityEngine
         public int top;
         public int bottom;
 
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
         public int horizontal { get { return left + right; } }
         public int vertical { get { return top + bottom; } }
     }
@@ -30,8 +28,6 @@ namespace UnityEngine.UI
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
         [SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
 
-        public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
-        public TextAnchor childAlignment { get { return m_ChildAlignment; } set { m_ChildAlignment = value; } }
         protected RectTransform rectTransform { get { return (RectTransform)transform; } }
 
         protected List<RectTransform> rectChildren
@@ -71,12 +67,6 @@ namespace UnityEngine.UI
         [SerializeField] protected bool m_ChildForceExpandHeight = true;
         [SerializeField] protected bool m_ChildControlWidth = true;
         [SerializeField] protected bool m_ChildControlHeight = true;
-
-        public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-        public bool childForceExpandWidth { get { return m_ChildForceExpandWidth; } set { m_ChildForceExpandWidth = value; } }
-        public bool childForceExpandHeight { get { return m_ChildForceExpandHeight; } set { m_ChildForceExpandHeight = value; } }
-        public bool childControlWidth { get { return m_ChildControlWidth; } set { m_ChildControlWidth = value; } }
-        public bool childControlHeight { get { return m_ChildControlHeight; } set { m_ChildControlHeight = value; } }
 
         internal void Arrange(int axis)
         {
@@ -124,49 +114,6 @@ namespace UnityEngine.UI
         internal override Vector2 Preferred() { return Preferred(1, rectChildren); }
     }
 
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-
-        [SerializeField] protected Vector2 m_CellSize = new Vector2(100, 100);
-        [SerializeField] protected Vector2 m_Spacing;
-        [SerializeField] protected Constraint m_Constraint;
-        [SerializeField] protected int m_ConstraintCount = 2;
-
-        public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
-        public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-        public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
-        public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Math.Max(1, value); } }
-
-        private int Columns(int count)
-        {
-            if (m_Constraint == Constraint.FixedColumnCount) return m_ConstraintCount;
-            if (m_Constraint == Constraint.FixedRowCount) return Math.Max(1, (count + m_ConstraintCount - 1) / m_ConstraintCount);
-            float width = rectTransform.rect.width - m_Padding.horizontal;
-            return Math.Max(1, (int)Math.Floor((width + m_Spacing.x + 0.001f) / (m_CellSize.x + m_Spacing.x)));
-        }
-
-        internal override void Arrange()
-        {
-            List<RectTransform> children = rectChildren;
-            int cols = Columns(children.Count);
-            for (int i = 0; i < children.Count; i++)
-            {
-                Place(children[i], m_Padding.left + (i % cols) * (m_CellSize.x + m_Spacing.x),
-                    m_Padding.top + (i / cols) * (m_CellSize.y + m_Spacing.y), m_CellSize.x, m_CellSize.y);
-            }
-        }
-
-        internal override Vector2 Preferred()
-        {
-            int n = rectChildren.Count;
-            int cols = Math.Min(Columns(n), Math.Max(1, n));
-            int rows = n == 0 ? 0 : (n + cols - 1) / cols;
-            return new Vector2(m_Padding.horizontal + cols * m_CellSize.x + Math.Max(0, cols - 1) * m_Spacing.x,
-                m_Padding.vertical + rows * m_CellSize.y + Math.Max(0, rows - 1) * m_Spacing.y);
-        }
-    }
-
     [RequireComponent(typeof(RectTransform))]
     public class ContentSizeFitter : UIBehaviour
     {
@@ -205,9 +152,6 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         [SerializeField] private RectTransform m_Content;
-        [SerializeField] private RectTransform m_Viewport;
-        [SerializeField] private bool m_Horizontal = true;
-        [SerializeField] private bool m_Vertical = true;
         [SerializeField] private float m_ScrollSensitivity = 1f;
 
         public RectTransform content
@@ -223,42 +167,7 @@ namespace UnityEngine.UI
             set { m_Content = value; }
         }
 
-        public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-        public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
         public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
-
-        private RectTransform View { get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; } }
-
-        /// <summary>0 = left/bottom, 1 = right/top; moves the content within the view.</summary>
-        public Vector2 normalizedPosition
-        {
-            get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
-            set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
-        }
-
-        public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(0, value); } }
-        public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(1, value); } }
-
-        private float GetNormalized(int axis)
-        {
-            RectTransform c = content;
-            if (c == null) return 0;
-            float free = c.rect.size[axis] - View.rect.size[axis];
-            if (free <= 0) return 0;
-            float shift = -c.anchoredPosition[axis];
-            return Mathf.Clamp01(axis == 0 ? shift / free : 1 + shift / free);
-        }
-
-        private void SetNormalized(int axis, float value)
-        {
-            RectTransform c = content;
-            if (c == null) return;
-            float free = Math.Max(0, c.rect.size[axis] - View.rect.size[axis]);
-            Vector2 p = c.anchoredPosition;
-            p[axis] = axis == 0 ? -value * free : (1 - value) * free;
-            c.anchoredPosition = p;
-        }
 
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }

@@ -54,13 +54,9 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        [Serializable]
-        public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private bool m_IsOn;
-        [SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
 
-        public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         public bool isOn
         {
@@ -69,7 +65,6 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
-                m_OnValueChanged.Invoke(value);
             }
         }
 
@@ -97,15 +92,6 @@ namespace UnityEngine.UI
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, false); } }
         public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, false); } }
         public virtual float value { get { return m_Value; } set { Set(value, true); } }
-
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); }
-            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-        }
-
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
-
         protected virtual void Set(float input, bool sendCallback)
         {
             float v = Mathf.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
@@ -152,14 +138,8 @@ namespace UnityEngine.UI
         public class OptionData
         {
             [SerializeField] private string m_Text;
-            [SerializeField] private Sprite m_Image;
 
-            public OptionData() { }
-            public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
             public string text { get { return m_Text; } set { m_Text = value; } }
-            public Sprite image { get { return m_Image; } set { m_Image = value; } }
         }
 
         [SerializeField] private Text m_CaptionText;
@@ -200,12 +180,9 @@ namespace UnityEngine.UI
         {
             if (m_CaptionText != null) m_CaptionText.text = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "";
         }
-
-        public void AddOptions(List<OptionData> list) { m_Options.AddRange(list); RefreshShownValue(); }
-
         public void AddOptions(List<string> list)
         {
-            foreach (string s in list) m_Options.Add(new OptionData(s));
+            foreach (string s in list) m_Options.Add(new OptionData { text = s });
             RefreshShownValue();
         }
 
@@ -223,7 +200,6 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
 
         [Serializable]
         public class OnChangeEvent : UnityEvent<string> { }
@@ -232,24 +208,12 @@ namespace UnityEngine.UI
         public class SubmitEvent : UnityEvent<string> { }
 
         [SerializeField] private string m_Text = "";
-        [SerializeField] private int m_CharacterLimit;
-        [SerializeField] private ContentType m_ContentType;
         [SerializeField] private Graphic m_Placeholder;
-        [SerializeField] private Text m_TextComponent;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
 
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; } }
-        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
-
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); }
-        }
-
         public Graphic placeholder
         {
             get
@@ -266,15 +230,11 @@ namespace UnityEngine.UI
 
         public string text { get { return m_Text; } set { SetText(value, true); } }
 
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
-
         internal void SetText(string input, bool sendCallback)
         {
             string v = input ?? "";
-            if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
             if (v == m_Text) return;
             m_Text = v;
-            if (m_TextComponent != null) m_TextComponent.text = v;
             UpdatePlaceholder();
             if (sendCallback) m_OnValueChanged.Invoke(v);
         }
