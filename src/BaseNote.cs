@@ -2,17 +2,13 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// One note glyph of a score, on the note prefabs. It keeps the piece it draws, the ties and
-/// bracket it starts, its colour and the approach marker (bullet) shown ahead of a hittable note.
+/// One note glyph of a score, on the note prefabs. It keeps the piece it draws, its colour and
+/// whether the approach marker (bullet) was shown ahead of a hittable note.
 /// </summary>
 public class BaseNote : MonoBehaviour
 {
     private NoteItem mData;
-    private bool mBulletShown;
     private bool mBulletShowed;
-
-    private BaseNote mConnectLineEnd;
-    private BaseNote mConnectLine3End;
 
     public Transform BulletParent
     {
@@ -28,18 +24,15 @@ public class BaseNote : MonoBehaviour
     public void Init(NoteItem data, NoteItem prev, NoteItem next, BaseNote prevNote, int groupTicks)
     {
         mData = data;
-        mBulletShown = false;
         mBulletShowed = false;
     }
 
     public void FromConnectLine(BaseNote end)
     {
-        mConnectLineEnd = end;
     }
 
     public void FromConnectLine3(BaseNote end)
     {
-        mConnectLine3End = end;
     }
 
     public void SetColor(Color color)
@@ -59,12 +52,10 @@ public class BaseNote : MonoBehaviour
 
     public void ShowBullet()
     {
-        mBulletShown = true;
         mBulletShowed = true;
     }
 
     public void HideBullet()
     {
-        mBulletShown = false;
     }
 }

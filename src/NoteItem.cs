@@ -51,8 +51,7 @@ public enum NoteDirection
 
 public enum ConnectLine
 {
-    None,
-    Start,
+    Start = 1,
     End
 }
 

@@ -95,8 +95,6 @@ namespace PridaVia
     /// </summary>
     public enum ConrolByte : byte
     {
-        Stop,
-        Start
     }
 
     /// <summary>
