@@ -1,7 +1,4 @@
 /// <summary>
-/// 协议类型: the user agreement or the privacy policy
-/// </summary>
-/// <summary>
 /// 商品类型, as the goods' goodsType
 /// </summary>
 public class ShopType
@@ -31,6 +28,9 @@ public class CourseType
     public const int Rhythm = 3;
 }
 
+/// <summary>
+/// 协议类型: the user agreement or the privacy policy
+/// </summary>
 public enum DealType
 {
     Agreement,

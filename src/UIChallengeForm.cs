@@ -218,7 +218,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
                                 GameEntry.Data.Cache.CourseId = proto.CourseId;
                                 GameEntry.Data.Cache.MidiFileUrl = proto.MidiFileUrl;
                                 GameEntry.Data.Cache.MusicFileUrl = proto.MusicFileUrl;
-                                // MusicForm receives the MIDI and music URLs through a pooled
+                                // UIGameLoading receives the MIDI and music URLs through a pooled
                                 // BaseParams, taken only after both cache fields are set.
                                 GameEntry.UI.OpenUIForm(UIFormId.UIGameLoading,
                                     GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(GameEntry.Data.Cache.MidiFileUrl, GameEntry.Data.Cache.MusicFileUrl));
@@ -372,7 +372,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
                                 GameEntry.Data.Cache.CourseId = proto.CourseId;
                                 GameEntry.Data.Cache.MidiFileUrl = proto.MidiFileUrl;
                                 GameEntry.Data.Cache.MusicFileUrl = proto.MusicFileUrl;
-                                // The QR form is closed before MusicForm opens, so the picker does
+                                // The QR form is closed before UIGameLoading opens, so the picker does
                                 // not stay open behind the match.
                                 processing = false;
                                 GameEntry.UI.CloseUIForm(UIFormId.UI_ChallengeQRCode);

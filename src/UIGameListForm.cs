@@ -130,7 +130,7 @@ public class UIGameListForm : UIFormBase
             TxtTitle.SetText(GameEntry.Localization.GetString("GameList.TextbookTrackHigh"), false);
         }
 
-        // Another screen can raise UpdateCourse to make this one refetch the lesson list. The
+        // Another screen can raise OnRefreshMyNoteSong to make this one refetch the lesson list. The
         // listener is removed in OnBeforeDestroy.
         GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
         

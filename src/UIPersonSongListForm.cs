@@ -75,7 +75,7 @@ public class UIPersonSongListForm : UIFormBase
     {
         base.OnBeforeDestroy();
         // Must match the AddEventListener in OnOpen so a destroyed form is not called by
-        // UpdateCourse events.
+        // OnRefreshMyNoteSong events.
         GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.OnRefreshMyNoteSong,OnUpdateCourse);
     }
 

@@ -15,7 +15,7 @@ namespace PridaVia
     public static class ILoadSpriteExt
     {
         /// <summary>
-        /// Number of showLoading loads still in progress, shared by every caller. The LoadIcon form
+        /// Number of showLoading loads still in progress, shared by every caller. The UI_ImageLoading form
         /// is shown while it is above zero.
         /// </summary>
         private static int loadTimes = 0;
