@@ -17,7 +17,7 @@ public class AlienGameManager : MonoBehaviour
     /// <summary>The character hurt on a miss; the scene has none here</summary>
     public AlienPlayer AlienPlayer;
 
-    private readonly ScoreData mData = new ScoreData();
+    private ScoreData mData = new ScoreData();
 
     public int Score { get { return mData.Score; } set { mData.Score = value; } }
     public int PerfectCount { get { return mData.PerfectCount; } set { mData.PerfectCount = value; } }

@@ -31,7 +31,7 @@ public class UIPersonGameForm : UIFormBase
     /// <summary>
     /// Clicks on these controls are not taps.
     /// </summary>
-    private static readonly string[] Controls = { "BtnBack", "BtnDelay", "BtnAdd", "BtnMinus" };
+    private static string[] Controls = { "BtnBack", "BtnDelay", "BtnAdd", "BtnMinus" };
 
     /// <summary>
     /// Note-ons wait here and go to the player one a frame.

@@ -10,9 +10,9 @@ namespace PridaVia
     /// </summary>
     public class AudioManager : ManagerBase
     {
-        private readonly Transform mRoot;
-        private readonly AudioSource mBgSource;
-        private readonly List<AudioSource> mEfSources = new List<AudioSource>();
+        private Transform mRoot;
+        private AudioSource mBgSource;
+        private List<AudioSource> mEfSources = new List<AudioSource>();
         private bool mEfMute;
         private bool mBgPaused;
 

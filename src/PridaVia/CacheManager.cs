@@ -14,7 +14,7 @@ namespace PridaVia
     /// </summary>
     public class CacheManager : ManagerBase
     {
-        private readonly Queue<IEnumerator> mWaiting = new Queue<IEnumerator>();
+        private Queue<IEnumerator> mWaiting = new Queue<IEnumerator>();
         private int mRunning;
 
         public void CacheAsset(AssetEntity entity, BaseAction<float> onUpdate, BaseAction<object> onComplete)

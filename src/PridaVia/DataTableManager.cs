@@ -72,7 +72,7 @@ namespace PridaVia
     /// </summary>
     public abstract class DataTableBase<T> : DataTableBase where T : class
     {
-        private readonly Dictionary<int, T> mEntities = new Dictionary<int, T>();
+        private Dictionary<int, T> mEntities = new Dictionary<int, T>();
 
         public override string TableName
         {

@@ -9,7 +9,7 @@ namespace PridaVia
     /// </summary>
     public abstract class EventBase<THandler> : IDisposable where THandler : Delegate
     {
-        private readonly Dictionary<ushort, List<THandler>> mHandlers = new Dictionary<ushort, List<THandler>>();
+        private Dictionary<ushort, List<THandler>> mHandlers = new Dictionary<ushort, List<THandler>>();
 
         protected void Add(ushort key, THandler handler)
         {

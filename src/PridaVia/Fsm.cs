@@ -47,7 +47,7 @@ namespace PridaVia
     /// </summary>
     public class Fsm<T> : FsmBase where T : class
     {
-        private readonly FsmState<T>[] mStates;
+        private FsmState<T>[] mStates;
 
         public T Owner { get; private set; }
 

@@ -8,7 +8,7 @@ namespace PridaVia
     /// </summary>
     public class FsmManager : ManagerBase, IDisposable
     {
-        private readonly Dictionary<int, FsmBase> mFsmDict = new Dictionary<int, FsmBase>();
+        private Dictionary<int, FsmBase> mFsmDict = new Dictionary<int, FsmBase>();
 
         public Fsm<T> Create<T>(int fsmId, T owner, FsmState<T>[] states) where T : class
         {

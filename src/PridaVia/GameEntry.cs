@@ -26,28 +26,25 @@ namespace PridaVia
         /// <summary>
         /// Initialised statically, because components can register before GameEntry's own Awake.
         /// </summary>
-        private static readonly LinkedList<ADBaseComponent> mBaseComponents = new LinkedList<ADBaseComponent>();
-        private static readonly LinkedList<IUpdateComponent> mUpdateComponents = new LinkedList<IUpdateComponent>();
+        private static LinkedList<ADBaseComponent> mBaseComponents = new LinkedList<ADBaseComponent>();
+        private static LinkedList<IUpdateComponent> mUpdateComponents = new LinkedList<IUpdateComponent>();
 
         public static void RegisterBaseComponent(ADBaseComponent component)
         {
             mBaseComponents.AddLast(component);
-            switch (component)
-            {
-                case DataComponent c: Data = c; break;
-                case LocalizationComponent c: Localization = c; break;
-                case UIComponent c: UI = c; break;
-                case EventComponent c: Event = c; break;
-                case HttpComponent c: Http = c; break;
-                case AudioComponent c: Audio = c; break;
-                case PoolComponent c: Pool = c; break;
-                case ResourceComponent c: Resource = c; break;
-                case ProcedureComponent c: Procedure = c; break;
-                case DataTableComponent c: DataTable = c; break;
-                case TimeComponent c: Time = c; break;
-                case UsbComponent c: UsbComponent = c; break;
-                case BluetoothComponent c: Bluetooth = c; break;
-            }
+            if (component is DataComponent) Data = (DataComponent)component;
+            else if (component is LocalizationComponent) Localization = (LocalizationComponent)component;
+            else if (component is UIComponent) UI = (UIComponent)component;
+            else if (component is EventComponent) Event = (EventComponent)component;
+            else if (component is HttpComponent) Http = (HttpComponent)component;
+            else if (component is AudioComponent) Audio = (AudioComponent)component;
+            else if (component is PoolComponent) Pool = (PoolComponent)component;
+            else if (component is ResourceComponent) Resource = (ResourceComponent)component;
+            else if (component is ProcedureComponent) Procedure = (ProcedureComponent)component;
+            else if (component is DataTableComponent) DataTable = (DataTableComponent)component;
+            else if (component is TimeComponent) Time = (TimeComponent)component;
+            else if (component is UsbComponent) UsbComponent = (UsbComponent)component;
+            else if (component is BluetoothComponent) Bluetooth = (BluetoothComponent)component;
         }
 
         public static void RegisterUpdateComponent(IUpdateComponent component)

@@ -21,7 +21,7 @@ namespace PridaVia
             public bool IsShowLoading;
         }
 
-        private readonly LinkedList<HttpRoutine> mRoutines = new LinkedList<HttpRoutine>();
+        private LinkedList<HttpRoutine> mRoutines = new LinkedList<HttpRoutine>();
         private int mLoadingCount;
 
         public void SendData(string url, HttpSendDataCallBack callBack, bool isShowLoading, bool isPost, bool isGetData, Dictionary<string, object> dict)

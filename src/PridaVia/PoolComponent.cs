@@ -9,8 +9,8 @@ namespace PridaVia
     /// </summary>
     public class PoolComponent : ADBaseComponent
     {
-        private readonly Dictionary<Type, Queue<object>> mClassPools = new Dictionary<Type, Queue<object>>();
-        private readonly Dictionary<byte, Queue<Transform>> mGameObjectPools = new Dictionary<byte, Queue<Transform>>();
+        private Dictionary<Type, Queue<object>> mClassPools = new Dictionary<Type, Queue<object>>();
+        private Dictionary<byte, Queue<Transform>> mGameObjectPools = new Dictionary<byte, Queue<Transform>>();
 
         public T DequeueClassObject<T>() where T : class, new()
         {

@@ -7,7 +7,7 @@ namespace PridaVia
     /// </summary>
     public class TimeComponent : ADBaseComponent, IUpdateComponent
     {
-        private readonly LinkedList<TimeAction> mTimeActions = new LinkedList<TimeAction>();
+        private LinkedList<TimeAction> mTimeActions = new LinkedList<TimeAction>();
 
         protected override void OnAwake()
         {
