@@ -124,7 +124,9 @@ namespace UnityEngine
         {
             if (type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type)) return null;
             if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
-            return AddComponent(type);
+            Component c = AddComponent(type);
+            if (c is MonoBehaviour && !Cloner.IsEngine(type)) Placeholders.Fill(this, c);
+            return c;
         }
 
         /// <summary>Lookup without the placeholder rule, for the engine's own use.</summary>

@@ -8,7 +8,7 @@
 // fields get blank assets of the field's name; array and List fields get the length the view file gives
 // (default 0), elements named field name + index (0-based). Game MonoBehaviours on children are filled the same
 // way, three levels deep. Objects built here answer GetComponent<T> / GetComponentInChildren<T> by adding a missing
-// T, as the real prefab would have had it.
+// T, as the real prefab would have had it; a game script added so gets its serialized fields filled the same way.
 //
 // View file: "<EngineHost.ResourcesFolder>/<path>.json" adds what reflection cannot know. Format (comments and
 // trailing commas allowed); a node is an object, or as a shorthand a list of component names, or one name:
@@ -119,6 +119,16 @@ namespace UnityEngine
                 if (b.Specs.TryGetValue(go, out JsonElement spec)) Apply(b, go, spec);
             }
             return b.Root;
+        }
+
+        /// <summary>Fills the serialized fields of a game script added on demand to a placeholder, as those of the
+        /// script a view names.</summary>
+        internal static void Fill(GameObject go, Component script)
+        {
+            var b = new Build { Root = go };
+            b.Populated.Add(script);
+            Populate(b, go, script, 1);
+            foreach (Transform c in go.transform.m_children) c.m_gameObject.UpdateActiveState();
         }
 
         /// <summary>A child made on demand for a placeholder (a Dropdown label, an InputField placeholder).</summary>
