@@ -77,6 +77,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheScoreShowsItsMarksWhileASongPlays()
+        {
+            using (ServerProcess server = new ServerProcess())
+            using (GameProcess game = new GameProcess(server.Url, GameProcess.LoggedOn()))
+            {
+                game.WaitForScreen("[UIMainForm]");
+                game.Send("plug");
+                game.OpenCourseLevel();
+                game.Send("click UICourseItem 2");
+                game.WaitForScreen("TxtName: \"Across the Line\"");
+                game.Send("click BtnGameMode");
+                game.Send("click 0");
+                // The last quarter of the first bar is tied across the bar line; its bullet shows ahead of its hit.
+                string playing = game.WaitForScreen("      prefab_4\n        Head\n        Tie\n        Bullet\n      setionLine\n");
+                Assert.Single(playing.Split('\n'), (line) => line.Trim() == "Tie");
+                Assert.DoesNotContain("Rest", playing);
+            }
+        }
+
+        [Fact]
         public void AChartThatFailsToDecodeIsFetchedAgain()
         {
             using (ServerProcess server = new ServerProcess())
