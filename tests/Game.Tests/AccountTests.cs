@@ -85,7 +85,7 @@ namespace Game.Tests
                 game.Send("type InputPwd 888888");
                 game.Send("click BtnConfirm");
                 game.WaitForScreen("[UIMainForm]");
-                // The send button's countdown goes on after the forget form is gone.
+                // The send button's countdown stops with the forget form: nothing throws after it is gone.
                 game.Send("wait 1.5");
                 game.Show();
                 Assert.DoesNotContain(game.Lines, (line) => line.Contains("Exception"));
