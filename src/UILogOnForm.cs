@@ -70,7 +70,7 @@ public class UILogOnForm : UIFormBase, ILoadSprite
             GameEntry.Http.SendProto(new AccountLogonProto()
             {
                 Mobile = PlayerPrefs.GetString(CommonConst.Mobile),
-                Pwd = PlayerPrefs.GetString(CommonConst.Pwd)
+                PwdMd5 = PlayerPrefs.GetString(CommonConst.Pwd)
             }, OnAccountLogOn);
         }
         else if (!PlayerPrefs.HasKey(CommonConst.ShowDealForm))

@@ -87,7 +87,7 @@ public class UIPhoneLogOnForm : UIFormBase
             RetAccountLogonProto.GetEntity(value, proto =>
             {
                 PlayerPrefs.SetString(CommonConst.Mobile, proto.Mobile);
-                PlayerPrefs.SetString(CommonConst.Pwd, InputPwd.text);
+                PlayerPrefs.SetString(CommonConst.Pwd, EncryptUtil.Md5(InputPwd.text).ToLower());
                 GameEntry.Data.User.AccountId = proto.UserId;
                 GameEntry.Data.User.AccountEntity.Update(proto.UserId, proto.OpenId, proto.Mobile, proto.NickName, proto.ImgHead, proto.Score, proto.IsBind, proto.DeviceId, proto.ImgBg, proto.ImgPet,proto.Vip,proto.ChallengeType);
                 GameEntry.UI.OpenTipForm(GameEntry.Localization.GetString("LogOn.LogOnSuccess"), 1.0f,

@@ -217,7 +217,7 @@ public class UIRegForm : UIFormBase
                 {
 
                     PlayerPrefs.SetString("Mobile", proto.Mobile);
-                    PlayerPrefs.SetString("Pwd", InputPwd.text);
+                    PlayerPrefs.SetString("Pwd", EncryptUtil.Md5(InputPwd.text).ToLower());
                     PridaVia.GameEntry.Data.User.AccountId = proto.UserId;
                     PridaVia.GameEntry.Data.User.AccountEntity.Update(proto.UserId, proto.OpenId,
                         proto.Mobile, proto.NickName, proto.ImgHead, proto.Score,

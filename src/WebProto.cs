@@ -26,13 +26,17 @@ public struct AccountLogonProto : WebProto {
     /// 密码
     /// </summary>
     public string Pwd;
+    /// <summary>
+    /// The saved password's MD5 (lower-case hex), sent as it is in place of Pwd's
+    /// </summary>
+    public string PwdMd5;
     public string AppleId;
     public void Send(PridaVia.HttpSendDataCallBack callback) {
         string uri = string.Format(PridaVia.GameEntry.Http.RealWebAccount + AccountLogonProto.Api);
         var dic = PridaVia.GameEntry.Pool.DequeueClassObject<System.Collections.Generic.Dictionary<string, object>>();
         dic.Clear();
         dic["mobile"] = this.Mobile;
-        dic["pwd"] = EncryptUtil.Md5(this.Pwd).ToLower();
+        dic["pwd"] = this.PwdMd5 ?? EncryptUtil.Md5(this.Pwd).ToLower();
         dic["appleId"] = this.AppleId;
         PridaVia.GameEntry.Http.SendData(uri, callback, true, false, dic);
     }

@@ -166,7 +166,15 @@ namespace Game.Tests
         /// </summary>
         public static string LoggedOn(string mobile = "13800000001", string pwd = "123456")
         {
-            return SaveWith("ShowDealForm", "true", "Language", "English", "Mobile", mobile, "Pwd", pwd, "VoiceOn", "False");
+            return SaveWith("ShowDealForm", "true", "Language", "English", "Mobile", mobile, "Pwd", Md5(pwd), "VoiceOn", "False");
+        }
+
+        /// <summary>
+        /// The password as a log-on saves it: its MD5 in lower-case hex.
+        /// </summary>
+        public static string Md5(string pwd)
+        {
+            return Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(pwd))).ToLower();
         }
 
         /// <summary>

@@ -63,7 +63,8 @@ namespace Game.Tests
                 game.Send("click BtnConfirm");
                 game.TipShown("Logged in successfully");
                 game.WaitForScreen("TxtNick: \"Drummer\"");
-                Assert.Contains("\"Pwd\": \"123456\"", game.Prefs);
+                // The saved password is its MD5, not the typed text.
+                Assert.Contains("\"Pwd\": \"" + GameProcess.Md5("123456") + "\"", game.Prefs);
             }
         }
 
