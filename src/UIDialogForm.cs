@@ -67,6 +67,7 @@ public class UIDialogForm : UIFormBase {
                 // Normal shows only the confirm button; Confirm adds cancel.
                 BtnCancel.gameObject.SetActive (type == DialogFormType.Confirm);
                 TxtContent.gameObject.SetActive (true);
+                TxtTip.gameObject.SetActive (false);
                 InputContent.gameObject.SetActive (false);
                 TxtTitle.SetText (GameEntry.Localization.GetString ("Dialog.Title"));
                 BtnConfitm.onClick.AddListener (() => {
@@ -144,7 +145,7 @@ public class UIDialogForm : UIFormBase {
             GameEntry.Http.SendProto (new AccountDeleteProto (), OnAccountDelete);
         } else {
             if (string.IsNullOrEmpty (InputContent.text)) {
-                GameEntry.UI.OpenTipForm (GameEntry.Localization.GetString ("Common.NickTip"));
+                GameEntry.UI.OpenTipForm (GameEntry.Localization.GetString ("Forget.EnterPassword"));
                 return;
             }
             GameEntry.Http.SendProto (new AccountDeleteProto () { Pwd = InputContent.text }, OnAccountDelete);

@@ -54,6 +54,7 @@ namespace Game.Tests
                 game.Send("click BtnConfirm");
                 game.TipShown("Registered successfully");
                 game.WaitForScreen("TxtNick: \"Newbie\"");
+                Assert.Contains("\"Pwd\": \"" + GameProcess.Md5("123456") + "\"", game.Prefs);
             }
         }
 
@@ -186,7 +187,7 @@ namespace Game.Tests
                 game.Send("click BtnLogOut");
                 game.WaitForScreen("InputContent [input]");
                 game.Send("click BtnConfitm");
-                game.Tip("Please enter a nickname");
+                game.Tip("Please enter the password");
                 game.Send("type InputContent 123456");
                 game.Send("click BtnConfitm");
                 string screen = game.WaitForScreen("[UILogOnForm]");
