@@ -111,8 +111,8 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
                     if (proto.Size > 0)
                     {
                         // The row prefab loads asynchronously. If a second tab click answers
-                        // before this load completes, both callbacks can add rows to the same
-                        // view.
+                        // before this load completes, the view is cleared again here so that the
+                        // rows of only one reply stay.
                         GameEntry.Resource.LoadAsset<GameObject>(ResourceCategory.UIItem, "UIChallengeResultItem", go =>
                         {
                             if (go == null)
@@ -120,6 +120,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
                                 GameEntry.LogError($"item UIChallengeResultItem {GameEntry.Localization.GetString("GameList.NotExist")}");
                                 return;
                             }
+                            RemoveAllChild(ChallengeView);
 
                             // Rows come from proto.ChallengeList, not from the ChallengeList
                             // field, which is only cleared here and never filled.
@@ -276,7 +277,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
     
     IEnumerator loadQrCode(string path)
     {
-        var request =
+        using var request =
             UnityWebRequestTexture.GetTexture($"file://{path}");
         yield return request.SendWebRequest();
 
@@ -293,6 +294,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
             // The decoder takes RGBA32 pixels with the texture's width and height. A null result
             // means no code was found, and it ends silently without a tip.
             var result = barcodeReader.Decode(tex.GetPixels32(), tex.width, tex.height);
+            Destroy(tex);
             if (result != null)
             {
                 url = result.Text;

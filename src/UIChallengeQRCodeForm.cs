@@ -75,10 +75,10 @@ public class UIChallengeQRCodeForm : UIFormBase, ILoadSprite {
         screenshotTexture.ReadPixels (new Rect (0, 0, Screen.width, Screen.height), 0, 0);
         screenshotTexture.Apply ();
         float scaleFactor = GameEntry.UI.MainCanvas ().scaleFactor;
-        // The rect converts the UI rect from canvas units to screen pixels, assuming the parent's
-        // anchors sit at screen centre; the +1 trims the border pixel. Example: scale 2, width 300
-        // gives a 600-pixel-wide crop.
-        Rect rect = new Rect (uiRect.anchoredPosition.x + Screen.width / 2 + uiRect.rect.xMin * scaleFactor + 1, uiRect.parent.GetComponent<RectTransform> ().anchoredPosition.y + uiRect.anchoredPosition.y + Screen.height / 2 + uiRect.rect.yMin * scaleFactor + 1,
+        // The rect converts the UI rect and its anchored positions from canvas units to screen
+        // pixels, assuming the parent's anchors sit at screen centre; the +1 trims the border
+        // pixel. Example: scale 2, width 300 gives a 600-pixel-wide crop.
+        Rect rect = new Rect (uiRect.anchoredPosition.x * scaleFactor + Screen.width / 2 + uiRect.rect.xMin * scaleFactor + 1, (uiRect.parent.GetComponent<RectTransform> ().anchoredPosition.y + uiRect.anchoredPosition.y) * scaleFactor + Screen.height / 2 + uiRect.rect.yMin * scaleFactor + 1,
             uiRect.sizeDelta.x / Screen.width * screenshotTexture.width * scaleFactor, uiRect.sizeDelta.y / Screen.height * screenshotTexture.height * scaleFactor);
         Texture2D croppedTexture = new Texture2D ((int) rect.width, (int) rect.height, TextureFormat.RGB24, false);
         // GetPixels throws if the rect reaches outside the screenshot, so the layout must keep the

@@ -131,7 +131,8 @@ public class UIGameListForm : UIFormBase
         }
 
         // Another screen can raise OnRefreshMyNoteSong to make this one refetch the lesson list. The
-        // listener is removed in OnBeforeDestroy.
+        // listener is removed in OnBeforeDestroy, and before it is added again on the next open.
+        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
         GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
         
         UpdateCourseList();

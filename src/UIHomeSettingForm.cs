@@ -83,8 +83,12 @@ public class UIHomeSettingForm : UIFormBase, ILoadSprite
         if (go.name == "BtnConfirm")
         {
             // Sends an update only when the background or pet differs from the account. itemBg and
-            // itemPet are null until the package loads with a match or the user clicks an item,
-            // and then this throws.
+            // itemPet stay empty (no goodsImg) until the package loads with a match or the user
+            // clicks an item, and until then Confirm does nothing.
+            if (itemBg.goodsImg == null || itemPet.goodsImg == null)
+            {
+                return;
+            }
             if (!GameEntry.Data.User.AccountEntity.ImgBg.Equals(itemBg.goodsImg) || !GameEntry.Data.User.AccountEntity.ImgPet.Equals(itemPet.goodsImg))
             {
                 GameEntry.Http.SendProto(new UserUpdateinfoProto { UserId = GameEntry.Data.User.AccountId, BgId = itemBg.goodsId, PetId = itemPet.goodsId }, OnUserUpdateinfo);

@@ -21,6 +21,7 @@ public class UILaunchForm : UIFormBase
 
     [SerializeField] private Sprite SpriteLogoEn;
     private bool Logined;
+    private bool Preloaded;
     private int retryCount;
 
     #endregion End Fields
@@ -85,7 +86,21 @@ public class UILaunchForm : UIFormBase
                 GameEntry.Data.User.AccountId = proto.UserId;
                 GameEntry.Data.User.AccountEntity.Update(proto.UserId, proto.OpenId, proto.Mobile, proto.NickName
                     , proto.ImgHead, proto.Score, proto.IsBind, proto.DeviceId, proto.ImgBg, proto.ImgPet, proto.Vip, 0);
+                // The preload may have completed before this reply.
+                if (Preloaded)
+                {
+                    OnPreloadComplete(null);
+                }
             });
+        }, () =>
+        {
+            // A failed quick login goes on to the log-on form, as a start without one does.
+            GameEntry.Data.Cache.IsQuickLogin = false;
+            if (Preloaded)
+            {
+                OnPreloadComplete(null);
+                GameEntry.Procedure.ChangeState(ProcedureState.LogOn);
+            }
         });
     }
 
@@ -98,6 +113,7 @@ public class UILaunchForm : UIFormBase
 
     private void OnPreloadComplete(object userData)
     {
+        Preloaded = true;
         if(!GameEntry.Data.Cache.IsQuickLogin)
         {
             Destroy(gameObject);

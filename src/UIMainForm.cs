@@ -236,9 +236,8 @@ public class UIMainForm : UIFormBase, ILoadSprite
 
                 if (!string.IsNullOrEmpty(version) && !string.IsNullOrEmpty(url))
                 {
-                    // This is an ordinal string comparison, not a numeric one. For example, "1.10"
-                    // sorts before "1.9", so that newer version would not be offered.
-                    if (version.CompareTo(GameEntry.Data.Cache.GameVersion) > 0)
+                    // Compared part by part as numbers, so "1.10" is newer than "1.9".
+                    if (new Version(version).CompareTo(new Version(GameEntry.Data.Cache.GameVersion)) > 0)
                     {
                         GameEntry.UI.OpenDialogForm(DialogFormType.Confirm,
                             GameEntry.Localization.GetString("Dialog.Upgrade"),

@@ -140,14 +140,14 @@ public class UIMetronomeSettingForm : UIFormBase
 
     /// <summary>
     /// Device report: byte 1 is the meter, byte 2 the note, byte 3 the BPM. The BPM fits in one
-    /// byte, so it ranges from 0 to 255. Only the cache and the controls are updated, not mMeter,
-    /// mNote or mBpm.
+    /// byte, so it ranges from 0 to 255. The cache, the values the next change sends and the
+    /// controls are updated.
     /// </summary>
     private void MetronomeSetting(byte[] buffer)
     {
-        GameEntry.Data.Cache.Meter = (Meter)buffer[1];
-        GameEntry.Data.Cache.Note = (Note)buffer[2];
-        GameEntry.Data.Cache.Bpm = (int)(buffer[3]);
+        mMeter = GameEntry.Data.Cache.Meter = (Meter)buffer[1];
+        mNote = GameEntry.Data.Cache.Note = (Note)buffer[2];
+        mBpm = GameEntry.Data.Cache.Bpm = (int)(buffer[3]);
 
         SlBpm.SetSliderValue(GameEntry.Data.Cache.Bpm / 10);
         TxtBpm.SetText(GameEntry.Data.Cache.Bpm.ToString());

@@ -349,9 +349,9 @@ public class UIPersonSongListForm : UIFormBase
                                     GameObject go2 = Instantiate(go) as GameObject;
                                     go2.transform.SetParent(ContainerSong);
                                     // Uses the item's width before it is scaled, so every item is
-                                    // assumed to have the same width. Example: width 300 gives 0,
-                                    // 300, 600.
-                                    childPos.Add(childPos.Count * (go2.transform as RectTransform).sizeDelta.x);
+                                    // assumed to have the same width. The content moves left to
+                                    // show later items. Example: width 300 gives 0, -300, -600.
+                                    childPos.Add(-childPos.Count * (go2.transform as RectTransform).sizeDelta.x);
                                     go2.transform.localScale = Vector3.one;
                                     go2.GetComponent<UISongItem>().Init(item, OnSongClick);
                                 }
@@ -361,9 +361,9 @@ public class UIPersonSongListForm : UIFormBase
                 }
                 else
                 {
-                    // Clears the snap targets' source list and the items, while childPos keeps its
-                    // old entries.
+                    // Clears the snap targets' source list, the items and their snap positions.
                     MusicList.Clear();
+                    childPos.Clear();
                     RemoveAllChild(ContainerSong);
                     GameEntry.UI.OpenTipForm(GameEntry.Localization.GetString("PersonCourse.StayTuned"));
                 }

@@ -144,6 +144,8 @@ public class UIRankingForm : UIFormBase, ILoadSprite
         
         UpdateRankList(GameTypeList[0], false);
 
+        // The form is reused, so the listener of an earlier open goes first.
+        btnReturn.GetComponent<Button>().onClick.RemoveAllListeners();
         btnReturn.GetComponent<Button>().onClick.AddListener(() => {
 
             // Every GameTypeList entry whose GameType matches is reloaded as a per-song list, then

@@ -62,6 +62,7 @@ public class UIScanCodeForm : UIFormBase
                         {
                             PridaVia.GameEntry.UI.OpenTipForm(PridaVia.GameEntry.Localization.GetString("Challenge.GameTypeNotSupported"), 1);
                             url = "";
+                            StartCoroutine(ResetStates());
                             return;
                         }
 
@@ -96,6 +97,7 @@ public class UIScanCodeForm : UIFormBase
                     {
                         PridaVia.GameEntry.UI.OpenTipForm(PridaVia.GameEntry.Localization.GetString("Challenge.QRCodeInfoError"), 1.0f);
                         url = "";
+                        StartCoroutine(ResetStates());
                     }
 
                 });
@@ -152,6 +154,7 @@ public class UIScanCodeForm : UIFormBase
                 }
 
                 var result = barcodeReader.Decode(tex.GetPixels32(), tex.width, tex.height);
+                Destroy(tex);
                 if (result != null)
                 {
                     url = result.Text;
@@ -206,6 +209,7 @@ public class UIScanCodeForm : UIFormBase
         if (WebCameraTexture != null)
         {
             WebCameraTexture.Stop();
+            Destroy(WebCameraTexture);
         }
     }
     #endregion
