@@ -361,8 +361,8 @@ public class UIAlienMainForm : UIFormBase
     }
 
     /// <summary>
-    /// Also reached from ExecutePlay with a null entry; score totals are reset here, so resuming
-    /// after a pause resets them too.
+    /// Also reached from ExecutePlay with a null entry; score totals are reset only at the first
+    /// start, so resuming after a pause keeps them.
     /// </summary>
     private void CompleteEvent(Spine.TrackEntry trackEntry)
     {
@@ -374,9 +374,10 @@ public class UIAlienMainForm : UIFormBase
         BtnBack.SetActive(true);
         GameEntry.Audio.PlayBGM();
         skeleton.gameObject.SetActive(false);
+        bool resumed = isStart;
         isStart = true;
         Player.Play();
-        if (AlienGameManager.Instance)
+        if (AlienGameManager.Instance && !resumed)
         {
             AlienGameManager.Instance.ResetGameData();
             AlienGameManager.Instance.TotalNodes = Player.TotalHits;

@@ -318,9 +318,11 @@ public class UIKingModeForm : UIFormBase
 
         BtnVoiceSetting.SetActive(true);
 
+        // Score totals are reset only at the first start, so resuming after a pause keeps them.
+        bool resumed = isStart;
         isStart = true;
         Player.Play();
-        if(AlienGameManager.Instance)
+        if(AlienGameManager.Instance && !resumed)
         {
             AlienGameManager.Instance.ResetGameData();
             AlienGameManager.Instance.TotalNodes = Player.TotalHits;
