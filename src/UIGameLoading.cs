@@ -42,7 +42,7 @@ public class UIGameLoading : UIFormBase
         {
             urlJson = "http://" + urlJson;
         }
-        if (!urlMp3.StartsWith("http",StringComparison.OrdinalIgnoreCase))
+        if (!string.IsNullOrEmpty(urlMp3) && !urlMp3.StartsWith("http",StringComparison.OrdinalIgnoreCase))
         {
             urlMp3 = "http://" + urlMp3;
         }
@@ -135,6 +135,7 @@ public class UIGameLoading : UIFormBase
             do { } while (!uwrJson.isDone);
 
             var dataEncrypt = uwrJson.downloadHandler.text;
+            uwrJson.Dispose();
             // The cached chart is stored encrypted exactly as downloaded; if it fails to decrypt,
             // both cached files are treated as corrupt.
             var dataAsJson = FileUtil.Decrypt(dataEncrypt, out var decodeSuccess);
@@ -198,8 +199,12 @@ public class UIGameLoading : UIFormBase
             // through Unity as WAV. A file name with no '.' makes LastIndexOf return -1 and
             // Substring throw.
             string targetPath = SavePath() + "/" + fileMp3.Substring(0, fileMp3.LastIndexOf("."))+".wav";
-            Mp3FileReader reader = new Mp3FileReader(new MemoryStream(mp3Request.downloadHandler.data));
-            WaveFileWriter.CreateWaveFile(targetPath, reader);
+            using (MemoryStream mp3Stream = new MemoryStream(mp3Request.downloadHandler.data))
+            using (Mp3FileReader reader = new Mp3FileReader(mp3Stream))
+            {
+                WaveFileWriter.CreateWaveFile(targetPath, reader);
+            }
+            mp3Request.Dispose();
 
 
             TxtProgress.SetText(string.Format("{0:F0}% " + GameEntry.Localization.GetString("GameLoading.GameLoading"), (95)));
@@ -209,6 +214,7 @@ public class UIGameLoading : UIFormBase
             do { } while (!uwrMp3Clip.isDone);
 
             var clip = DownloadHandlerAudioClip.GetContent(uwrMp3Clip);
+            uwrMp3Clip.Dispose();
             GameEntry.Data.Cache.CurrClip = clip;
 
             TxtProgress.SetText(string.Format("{0:F0}% " + GameEntry.Localization.GetString("GameLoading.GameLoading"), (100)));
@@ -299,11 +305,6 @@ public class UIGameLoading : UIFormBase
             {
                 uwr.SendWebRequest();
 
-                if (uwr.isNetworkError)
-                {
-                    GameEntry.LogError(uwr.error);
-                }
-
                 do
                 {
                     // Unlike the local load, network requests yield every frame so the UI keeps
@@ -311,9 +312,14 @@ public class UIGameLoading : UIFormBase
                     yield return null;
                 } while (!uwr.isDone);
 
-                // The file is written only when data exists; otherwise the whole download
-                // restarts, including the json if it had already been saved.
-                if (uwr.isDone && uwr.downloadHandler != null && uwr.downloadHandler.data != null)
+                if (uwr.isNetworkError || uwr.isHttpError)
+                {
+                    GameEntry.LogError(uwr.error);
+                }
+
+                // The file is written only when the request succeeded with data; otherwise the
+                // whole download restarts, including the json if it had already been saved.
+                if (uwr.isDone && !uwr.isNetworkError && !uwr.isHttpError && uwr.downloadHandler != null && uwr.downloadHandler.data != null)
                 {
                     var fileInfo = new FileInfo(SavePath() + "/" + fileJson);
                     var fileStream = fileInfo.Create();
@@ -341,11 +347,6 @@ public class UIGameLoading : UIFormBase
             {
                 uwr.SendWebRequest();
 
-                if (uwr.isNetworkError)
-                {
-                    GameEntry.LogError(uwr.error);
-                }
-
                 do
                 {
                     // Download progress is scaled to 0–90%, leaving the last 10% for conversion
@@ -357,7 +358,11 @@ public class UIGameLoading : UIFormBase
                 // Recorded so LoadFromLocal's progress loop continues from 90 instead of counting
                 // up from 0 again.
                 progress = 90;
-                if (uwr.isDone && uwr.downloadHandler != null && uwr.downloadHandler.data != null)
+                if (uwr.isNetworkError || uwr.isHttpError)
+                {
+                    GameEntry.LogError(uwr.error);
+                }
+                if (uwr.isDone && !uwr.isNetworkError && !uwr.isHttpError && uwr.downloadHandler != null && uwr.downloadHandler.data != null)
                 {
                     var fileInfo = new FileInfo(SavePath() + "/" + fileMp3);
                     var fileStream = fileInfo.Create();
