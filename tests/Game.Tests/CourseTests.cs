@@ -115,6 +115,55 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AChartOrSongTheServerLacksIsNotKept()
+        {
+            string data = Directory.CreateTempSubdirectory("server-data").FullName;
+            string given = Path.Combine(ChildProcess.RepoRoot, "stubs", "GameServer", "data");
+            File.Copy(Path.Combine(given, "catalog.json"), Path.Combine(data, "catalog.json"));
+            Directory.CreateDirectory(Path.Combine(data, "files", "charts"));
+            Directory.CreateDirectory(Path.Combine(data, "files", "audio"));
+            using (ServerProcess server = new ServerProcess(0, "--data " + data))
+            using (GameProcess game = new GameProcess(server.Url, GameProcess.LoggedOn()))
+            {
+                game.OpenCourseLevel();
+                game.Send("click BtnKingMode");
+                game.Send("click 0");
+                game.WaitForScreen("正在重试第1次");
+                Assert.False(File.Exists(Path.Combine(game.SaveDir, "music", "course1001.json")));
+                File.Copy(Path.Combine(given, "files", "charts", "course1001.json"), Path.Combine(data, "files", "charts", "course1001.json"));
+                server.WaitForLine("GET /files/audio/course1001.mp3");
+                game.WaitForScreen("正在重试第");
+                Assert.False(File.Exists(Path.Combine(game.SaveDir, "music", "course1001.mp3")));
+                File.Copy(Path.Combine(given, "files", "audio", "course1001.mp3"), Path.Combine(data, "files", "audio", "course1001.mp3"));
+                game.WaitForScreen("[UIKingModeForm]", 20);
+            }
+        }
+
+        [Fact]
+        public void APauseKeepsTheScoreSoFar()
+        {
+            using (ServerProcess server = new ServerProcess())
+            using (GameProcess game = new GameProcess(server.Url, GameProcess.LoggedOn()))
+            {
+                game.WaitForScreen("[UIMainForm]");
+                game.Send("plug");
+                game.OpenCourseLevel();
+                foreach (string mode in new[] { "BtnGameMode", "BtnKingMode" })
+                {
+                    game.Send("click " + mode);
+                    game.Send("click 0");
+                    game.HitAt(FirstBeats);
+                    game.WaitForScreen("TxtCombo: \"X2\"");
+                    game.Send("click BtnPause");
+                    game.Send("click BtnPlay");
+                    Assert.Contains("TxtMaxCombo: \"X8\"", game.WaitForScreen("TxtMaxCombo: \"X", 20));
+                    game.Send("click BtnClose");
+                    game.WaitForScreen("      0 [button]");
+                }
+            }
+        }
+
+        [Fact]
         public void CalibrateTheMidiDelay()
         {
             using (ServerProcess server = new ServerProcess())
