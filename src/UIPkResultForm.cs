@@ -224,7 +224,7 @@ public class UIPkResultForm : UIFormBase, ILoadSprite
                 CourseId = GameEntry.Data.Cache.CourseId,
                 MusicId = GameEntry.Data.Cache.MusicId,
                 Fraction = GameEntry.Data.Cache.CurrentPkData.Score,
-                PassRate = 0,
+                PassRate = GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.Rhythm ? GameEntry.Data.Cache.CurrentPkData.PassRate : 0,
                 Time = (int)GameEntry.Data.Cache.CurrentPkData.Time,
                 Bpm = bpm,
                 Hit = GameEntry.Data.Cache.CurrentPkData.Score,

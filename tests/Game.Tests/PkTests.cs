@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -57,6 +58,7 @@ namespace Game.Tests
                 Assert.Contains("TxtMiss: \"1+0\"", result);
                 Assert.Contains("Title: \"Failed\"", result);
                 server.WaitForLine("POST /yg/game/v2/addGameRecord");
+                Assert.Contains("\"passRate\":" + Regex.Match(result, "Passrate: \"(\\d+)%\"").Groups[1].Value + ",", server.Api("/yg/game/myStatistics"));
             }
         }
 
