@@ -122,6 +122,7 @@ public class UIChallengePkSpeedForm : UIFormBase
         GameEntry.Event.CommonEvent.RemoveEventListenr((ushort) CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
         GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
         GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        SignalConditionSlider.onValueChanged.RemoveListener(OnSignalConditionSlider);
         for (int i = 0; i < listArrows.Count; i++)
         {
             Destroy(listArrows[i]);
@@ -505,6 +506,7 @@ public class UIChallengePkSpeedForm : UIFormBase
             {
                 if ((int)GameEntry.Audio.BgProgress == 0)
                 {
+                    pass98 = false;
                     MusicEnd();
                 }
             }

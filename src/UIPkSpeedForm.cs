@@ -110,6 +110,7 @@ public class UIPkSpeedForm : UIFormBase
         PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
         PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
         PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        SignalConditionSlider.onValueChanged.RemoveListener(OnSignalConditionSlider);
 
         for (int i = 0; i < listArrows.Count; i++)
         {
