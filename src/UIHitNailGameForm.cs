@@ -436,6 +436,10 @@ public class UIHitNailGameForm : UIFormBase
         {
             pass95 = true;
             string[] strings = { "clear1", "clear2", "clear3", "clear4" };
+            if (!SkeletonTips.gameObject.activeSelf)
+            {
+                SkeletonTips.gameObject.SetActive(true);
+            }
             SkeletonTips.AnimationState.SetAnimation(0, strings[UnityEngine.Random.Range(0, strings.Length)], false);
         }
     }

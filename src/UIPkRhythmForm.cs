@@ -318,7 +318,7 @@ public class UIPkRhythmForm : UIFormBase
         TxtTotalScore.SetText(GameEntry.Data.Cache.CurrentPkData.TotalScore);
         TxtPerfect.SetText(GameEntry.Data.Cache.CurrentPkData.PerfectCount);
         TxtGood.SetText(GameEntry.Data.Cache.CurrentPkData.GoodCount);
-        TxtMiss.SetText(GameEntry.Data.Cache.CurrentPkData.MissCount);
+        TxtMiss.SetText(string.Format("{0}+{1}",GameEntry.Data.Cache.CurrentPkData.MissCount,GameEntry.Data.Cache.CurrentPkData.ErrorCount));
 
         OnUpdateSongTime(null);
 
