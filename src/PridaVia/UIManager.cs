@@ -230,11 +230,15 @@ namespace PridaVia
 
         /// <summary>
         /// Moves the form from the open list to the closed list, hides it, then runs Close, which
-        /// lowers the group sorting order.
+        /// lowers the group sorting order. A form that is no longer open, such as one closed by
+        /// CloseAllForm while its close tween still played, is left as it is.
         /// </summary>
         private void CloseForm(UIFormBase formBase)
         {
-            mOpenUIFormLst.Remove(formBase);
+            if (!mOpenUIFormLst.Remove(formBase))
+            {
+                return;
+            }
             mCloseUIFormLst.AddLast(formBase);
             formBase.gameObject.SetActive(false);
             formBase.Close();
@@ -341,12 +345,11 @@ namespace PridaVia
 
         private void ShowCenterToBig(UIFormBase formBase, bool isOpen)
         {
-            // Also runs on close: scale jumps to zero, then the backward play runs from zero, so
-            // nothing shrinks on screen.
-            formBase.transform.localScale = Vector3.zero;
+            // Only an opening form starts from zero; a closing one shrinks from its current scale.
             formBase.gameObject.SetActive(true);
             if (isOpen)
             {
+                formBase.transform.localScale = Vector3.zero;
                 formBase.transform.DOPlayForward();
             }
             else
@@ -378,12 +381,11 @@ namespace PridaVia
                     break;
             }
 
-            // Also runs on close: the form jumps to the offset, so the backward play gives no
-            // visible slide out.
-            formBase.transform.localPosition = vector3;
+            // Only an opening form starts at the offset; a closing one slides out from where it is.
             formBase.gameObject.SetActive(true);
             if (isOpen)
             {
+                formBase.transform.localPosition = vector3;
                 formBase.transform.DOPlayForward();
             }
             else
