@@ -58,10 +58,18 @@ namespace PridaVia
             else
             {
                 mUILayerDict[formBase.GroupId] -= 10;
+                // Open forms above the closing one move down into its place, so closing the first
+                // of two leaves the second at 110 and the next form opens at 120, above it.
+                foreach (UIFormBase form in formBase.transform.parent.GetComponentsInChildren<UIFormBase>())
+                {
+                    if (form.CurrCavas != null && !form.DisableUILayer && form.CurrCavas.sortingOrder > formBase.CurrCavas.sortingOrder)
+                    {
+                        form.CurrCavas.sortingOrder -= 10;
+                    }
+                }
             }
 
-            // On close this writes the lowered value to the closing form's canvas, not to the
-            // forms still open.
+            // On close this writes the lowered value to the closing form's canvas as well.
             formBase.CurrCavas.sortingOrder = mUILayerDict[formBase.GroupId];
         }
     }
