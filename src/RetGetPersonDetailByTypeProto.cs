@@ -39,19 +39,17 @@ public struct RetGetPersonDetailByTypeProto {
             info.list = new List<PersonDetailByTypeItem>();
             for (int j = 0; j < courseDetails.Count; j++) {
                 PersonDetailByTypeItem item = new PersonDetailByTypeItem();
-                var data1 = JsonMapper.ToObject(courseDetails[j].ToJson());
+                var data1 = JsonMapper.ToObject(courseDetails[j]["courseDetail"].ToJson());
                 item.level = int.Parse(courseDetails[j]["level"].ToJson());
-                // ToJson keeps the surrounding quotes, so a name "A" is stored as "\"A\"".
-                item.courseLevelName = courseDetails[j]["courseLevelName"].ToJson();
-                // The inner count is the number of keys or elements in the level object itself,
-                // level and courseLevelName included, not the length of a course array.
+                // ToString gives the name without the quotes that ToJson keeps.
+                item.courseLevelName = courseDetails[j]["courseLevelName"].ToString();
+                // The inner count is the length of the level's courseDetail array.
                 item.Size = data1.Count;
                 item.courseDetail = new List<courseDetailItem>();
                 int q = 0;
                 while (q < data1.Count) {
                     courseDetailItem courseDetail = new courseDetailItem();
-                    // Entries are read by position from the level object, so each one must map
-                    // onto courseLevelId and courseName.
+                    // Each entry of the array maps onto courseLevelId and courseName.
                     courseDetail = JsonMapper.ToObject<courseDetailItem>(data1[q].ToJson());
                     item.courseDetail.Add(courseDetail);
                     q++;
