@@ -295,6 +295,15 @@ public struct FindFAQProto : WebProto {
         var dic = PridaVia.GameEntry.Pool.DequeueClassObject<System.Collections.Generic.Dictionary<string, object>>();
         dic.Clear();
         dic["limit"] = this.Limit;
+        if (this.Type != 0) {
+            dic["type"] = this.Type;
+        }
+        if (!string.IsNullOrEmpty(this.Search)) {
+            dic["search"] = this.Search;
+        }
+        if (this.Page != 0) {
+            dic["page"] = this.Page;
+        }
         PridaVia.GameEntry.Http.SendData(uri, callback, true, false, dic);
     }
 }
