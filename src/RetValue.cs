@@ -31,6 +31,9 @@ public struct RetValue {
             }
         } else {
             PridaVia.GameEntry.UI.OpenTipForm(args.Value, 1f, null);
+            if (onFailed != null) {
+                onFailed();
+            }
         }
     }
 }
