@@ -17,7 +17,7 @@ public struct RetChallengeQRCodeProto
         {
             JsonData data = JsonMapper.ToObject(value);
             // When qrCode is present, id must also be present and numeric.
-            if (data["qrCode"] != null)
+            if (data.ContainsKey("qrCode") && data["qrCode"] != null)
             {
                 entity.QrCode = data["qrCode"].ToString();
                 entity.Id = int.Parse(data["id"].ToString());
