@@ -27,8 +27,7 @@ namespace PridaVia
             get { return group; }
             set
             {
-                group = value;
-                SetToggleGroup(group, true);
+                SetToggleGroup(value, true);
             }
         }
 
