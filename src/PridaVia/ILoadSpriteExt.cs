@@ -100,7 +100,7 @@ namespace PridaVia
                             GameEntry.UI.CloseUIForm(UIFormId.UI_ImageLoading);
                         }
                     }
-                    yield return null;
+                    yield break;
                 }
                 // The sprite covers the whole texture with its pivot at the centre.
                 Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one / 2);
@@ -115,7 +115,7 @@ namespace PridaVia
                             GameEntry.UI.CloseUIForm(UIFormId.UI_ImageLoading);
                         }
                     }
-                    yield return null;
+                    yield break;
                 }
                 float scale;
                 switch (type)
