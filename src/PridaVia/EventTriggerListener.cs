@@ -67,6 +67,11 @@ namespace PridaVia
             if (onUpdateSelected != null) onUpdateSelected(gameObject);
         }
 
+        public override void OnCancel(BaseEventData eventData)
+        {
+            if (onCancel != null) onCancel(gameObject);
+        }
+
         /// <summary>
         /// Submit, such as a keyboard or gamepad confirm on a selected element, calls onClick.
         /// Pointer and submit activation therefore run the same handler.

@@ -18,7 +18,7 @@ namespace PridaVia
         private static IEnumerator Upload(Sprite sprite,string url,string name)
         {
             WWWForm form = new WWWForm();
-            UnityWebRequest.Post(url, form);
+            UnityWebRequest.Post(url, form).Dispose();
             yield return null;
         }
     }

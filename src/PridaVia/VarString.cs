@@ -16,7 +16,6 @@ namespace PridaVia
         
         public static implicit operator string(VarString value)
         {
-			GameEntry.LogError(value.Value);
             return value.Value;
         }
     }
