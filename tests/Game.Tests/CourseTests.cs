@@ -115,6 +115,41 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheLoadingFormOpensAboveTheSongList()
+        {
+            using (ServerProcess server = new ServerProcess())
+            using (GameProcess game = new GameProcess(server.Url, GameProcess.LoggedOn()))
+            {
+                Directory.CreateDirectory(Path.Combine(game.SaveDir, "music"));
+                File.WriteAllText(Path.Combine(game.SaveDir, "music", "course1001.json"), "not base64 {");
+                File.WriteAllText(Path.Combine(game.SaveDir, "music", "course1001.mp3"), "");
+                // A hit-nail round makes the loading form before the song list exists.
+                game.WaitForScreen("[UIMainForm]");
+                game.Send("plug");
+                game.Tip("VIP unlocked");
+                game.Send("click BtnHitNail");
+                game.WaitForScreen("[UIHitNailCourseSelect]");
+                game.Send("click BtnEartrain");
+                game.WaitForScreen("UIHitNailMusicNameItem");
+                game.Send("wait 0.1");
+                game.Send("click UIHitNailMusicNameItem 1");
+                game.WaitForScreen("BtnBack [button]");
+                game.Send("click BtnBack");
+                game.WaitForScreen("[UIHitNailResultForm]");
+                game.Send("click BtnClose");
+                game.WaitForScreen("[UIHitNailListForm]");
+                game.Send("click BtnClose");
+                game.Send("click BtnClose");
+                // The song list hides the course choice beneath it, then opens the loading form on top.
+                game.OpenCourseLevel();
+                game.Send("click BtnKingMode");
+                game.Send("click 0");
+                string loading = game.WaitForScreen("Failed to decode the score, downloading again");
+                Assert.True(loading.IndexOf("[UIGameListForm]") < loading.IndexOf("[UIGameLoading]"), loading);
+            }
+        }
+
+        [Fact]
         public void CalibrateTheMidiDelay()
         {
             using (ServerProcess server = new ServerProcess())
