@@ -95,6 +95,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHeadThatIsNoImageIsLeftOut()
+        {
+            using (ServerProcess server = new ServerProcess())
+            {
+                server.Api("/yg/game/v2/user/updateInfo", "uid", "1", "imgHead", "privacy.html");
+                using (GameProcess game = new GameProcess(server.Url, GameProcess.LoggedOn()))
+                {
+                    game.WaitForScreen("ImgBg [image bg1.png]");
+                    server.WaitForLine("GET /files/privacy.html");
+                    game.Send("wait 0.5");
+                    game.Show();
+                    Assert.DoesNotContain(game.Lines, (line) => line.Contains("Exception"));
+                }
+            }
+        }
+
+        [Fact]
         public void QuitFromTheMainFormDialog()
         {
             using (ServerProcess server = new ServerProcess())
