@@ -220,7 +220,7 @@ public class Json2NotationV3
         noteData.canHitCount = canChickCount;
         // Same bar-length formula as DurationCoculationV3, kept in step so setionLengt matches the
         // ticks each bar is split into.
-        noteData.setionLengt = 480 / (denominator / 4) * numerator;
+        noteData.setionLengt = 1920 / denominator * numerator;
         // BPM is read as an integer, so fractional tempos are dropped.
         noteData.bpm = root["BPM"].AsInt;
         noteData.denominator = denominator;
@@ -258,10 +258,9 @@ public class DurationCoculationV3
 
     public DurationCoculationV3(int numerator, int denominator)
     {
-        // Ticks per bar from a quarter of 480 ticks: 4/4 gives 480/1*4 = 1920, 6/8 gives 480/2*6 =
-        // 1440. Integer division, so a denominator below 4 makes denominator/4 zero and throws;
-        // 2/2 is one such case.
-        setionLength = _4L / (denominator / 4) * numerator;
+        // Ticks per bar from a whole note of 1920 ticks: 4/4 gives 1920/4*4 = 1920, 6/8 gives
+        // 1920/8*6 = 1440, 2/2 gives 1920/2*2 = 1920.
+        setionLength = _1L / denominator * numerator;
         curSetionRest = setionLength;
     }
 

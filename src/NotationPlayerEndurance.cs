@@ -341,9 +341,9 @@ public class NotationPlayerEndurance : MonoBehaviour
         startOffset = data.offset;
         totalTime = 0;
         ReSetPos();
-        // The denominator/4 division is integer division, so for 4/4 at 120 BPM the result is
-        // 0.5*(1*4)=2 s.
-        onceSetionTime = 60f / data.bpm * (data.denominator / 4 * data.numerator);
+        // One section is a bar of numerator beats, a beat being the denominator's unit that BPM
+        // counts, so for 4/4 at 120 BPM it is 0.5*4=2 s and for 6/8 at 120 BPM 0.5*6=3 s.
+        onceSetionTime = 60f / data.bpm * data.numerator;
         // Two sections are built up front, filling both section containers before play begins.
         CreateNextSetionNote();
         currentCreateIndexCount++;

@@ -511,9 +511,9 @@ public class NotationPlayerHitNail : MonoBehaviour
         totalTime = 0;
         ReSetPos();
 
-        // Integer division here: with denominator 8, (8/4)=2, so a 6/8 bar at 120 BPM is 0.5*2*6 =
-        // 6 s. Denominators below 4 give 0, which makes onceSetionTime zero.
-        onceSetionTime = 60f / data.bpm * ((data.denominator / 4) * data.numerator);
+        // A bar is numerator beats of the denominator's unit, which BPM counts, so a 6/8 bar at
+        // 120 BPM is 0.5*6 = 3 s, the time the ball takes to cross one section.
+        onceSetionTime = 60f / data.bpm * data.numerator;
 
         createBlocks();
         // Two sections are built up front so both containers are filled. After that

@@ -581,9 +581,9 @@ public class NotationPlayerPerson : MonoBehaviour
         }
         // Pixels per second: 120 BPM with denominator 4 gives 2 × 256 = 512.
         speed = data.bpm/60*width;
-        // Seconds per line (one bar). denominator/4 is integer division, so it is 0 for
-        // denominators below 4. With 4/4 at 120 BPM: 0.5 × (1 × 4) = 2 s.
-        timeLine = (60/data.bpm)*(data.denominator/4*data.numerator);
+        // Seconds per line (one bar of numerator beats, a beat being the denominator's unit that
+        // BPM counts). With 4/4 at 120 BPM: 0.5 × 4 = 2 s; with 6/8: 0.5 × 6 = 3 s.
+        timeLine = (60/data.bpm)*data.numerator;
 
         startOffset = data.offset;
         totalTime = 0;

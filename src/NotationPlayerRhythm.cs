@@ -333,9 +333,9 @@ public class NotationPlayerRhythm : MonoBehaviour
         startOffset = data.offset;
         totalTime = 0;
         ReSetPos();
-        // Bar length in seconds. denominator/4 is integer division, so it is 0 below 4, which
-        // makes every bar check fire at once.
-        onceSetionTime = (60/data.bpm)*(data.denominator/4*data.numerator);
+        // Bar length in seconds: numerator beats of the denominator's unit, which BPM counts, the
+        // time the ball takes to cross one section.
+        onceSetionTime = (60/data.bpm)*data.numerator;
         // Builds bars 0 and 1 into section1 and section2. s1OrS2 alternates, so section1 always
         // holds even bars.
         CreateNextSetionNote();
