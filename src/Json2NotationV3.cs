@@ -170,18 +170,18 @@ public class Json2NotationV3
                 curSetionNoteList.Add(noteItem);
 
                 // Only the first piece of a tied note counts as a hit. Pieces after a tie Start
-                // and up to its End are skipped. Triplet Start and End also toggle the flag, so
-                // triplet notes after the first are skipped too.
+                // and up to its End are skipped. Triplet marks leave the flag alone, as every
+                // triplet note is a hit of its own.
                 if (!noteItem.isRest && !startLineOn)
                 {
                     canChickCount++;
                 }
 
-                if (noteItem.connectLine == ConnectLine.Start)
+                if (noteItem.connectLine == ConnectLine.Start && noteItem.connectLineType != ConnectLineType._3)
                 {
                     startLineOn = true;
                 }
-                else if (noteItem.connectLine == ConnectLine.End)
+                else if (noteItem.connectLine == ConnectLine.End && noteItem.connectLineType != ConnectLineType._3)
                 {
                     startLineOn = false;
                 }
@@ -341,25 +341,30 @@ public class DurationCoculationV3
                         lsatItem = data[data.Count - 2];
                     }
 
-                    lsatItem.connectLine = ConnectLine.End;
-                    lsatItem.connectLineType = ConnectLineType._3;
+                    // A previous piece that holds a tie mark keeps it; the group then closes unmarked.
+                    if (lsatItem.connectLine == 0 || lsatItem.connectLineType == ConnectLineType._3)
+                    {
+                        lsatItem.connectLine = ConnectLine.End;
+                        lsatItem.connectLineType = ConnectLineType._3;
+                    }
                     _3connectOn = false;
                 }
+            }
 
-                // A tie starts only when this piece leaves a remainder. Rests are never tied.
-                if (rest > 0 && !lineOn && !item.isRest)
-                {
-                    lineOn = true;
-                    item.connectLine = ConnectLine.Start;
-                    item.connectLineType = ConnectLineType.None;
-                }
+            // A tie starts only when this piece leaves a remainder. Rests are never tied. Triplet
+            // pieces are tied too: a piece holds one mark, and its tie mark replaces a triplet mark.
+            if (rest > 0 && !lineOn && !item.isRest)
+            {
+                lineOn = true;
+                item.connectLine = ConnectLine.Start;
+                item.connectLineType = ConnectLineType.None;
+            }
 
-                if (rest == 0 && lineOn)
-                {
-                    lineOn = false;
-                    item.connectLine = ConnectLine.End;
-                    item.connectLineType = ConnectLineType.None;
-                }
+            if (rest == 0 && lineOn)
+            {
+                lineOn = false;
+                item.connectLine = ConnectLine.End;
+                item.connectLineType = ConnectLineType.None;
             }
 
             item.id = data.Count;
