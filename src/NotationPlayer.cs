@@ -309,8 +309,8 @@ public class NotationPlayer : MonoBehaviour
             var data = willHits[0];
 
             // Rolls count taps inside [time − NormalTime, time + roll length]. A quarter needs 8
-            // taps and an eighth needs 4. Until then each tap shows a fail mark but does not count
-            // as an error.
+            // taps and an eighth needs 4. A tap outside that window shows a fail mark but does not
+            // count as an error.
             if (data.baseData.isRoll)
             {
 				float rollTimeLen = (int)data.baseData.length * tick2second;
@@ -345,7 +345,7 @@ public class NotationPlayer : MonoBehaviour
 
 					BeHit(true);
 				}
-				else
+				else if (startTime < min || startTime > max)
 				{
 					ShowClickFailed();
 				}

@@ -215,8 +215,8 @@ public class NotationPlayerEndurance : MonoBehaviour
                     rollClickCount++;
                 }
                 
-                // A quarter-note roll needs 8 clicks and an eighth-note roll needs 4. Any click
-                // that does not finish the roll draws a failed marker.
+                // A quarter-note roll needs 8 clicks and an eighth-note roll needs 4. A click
+                // outside the roll's window draws a failed marker.
                 if ((hitblock.baseData.length == LengthType._4L && rollClickCount >= 8) ||
                      (hitblock.baseData.length == LengthType._8L && rollClickCount >= 4)
                     )
@@ -224,7 +224,7 @@ public class NotationPlayerEndurance : MonoBehaviour
                     PridaVia.GameEntry.Data.Cache.CurrentPkData.PerfectCount++;
                     BeHit(true);
                 }
-                else
+                else if (currenTime < starTime || currenTime > endTime)
                 {
                     ShowClickFailed();
                 }

@@ -369,14 +369,14 @@ public class NotationPlayerHitNail : MonoBehaviour
                 {
                     rollClickCount++;
                 }
-                // A quarter roll needs 8 taps in its window and an eighth roll needs 4. Each tap
-                // short of that shows a failure marker but still adds no error count.
+                // A quarter roll needs 8 taps in its window and an eighth roll needs 4. A tap
+                // outside the window shows a failure marker but still adds no error count.
                 if ((block.baseData.length == LengthType._4L && rollClickCount >= 8) || (block.baseData.length == LengthType._8L && rollClickCount >= 4))
                 {
                     GameEntry.Data.Cache.CurrentHitNailData.PerfectCount++;
                     BeHit(true);
                 }
-                else
+                else if (zhenTime < minTime || zhenTime > maxTime)
                 {
                     ShowClickFailed();
                 }

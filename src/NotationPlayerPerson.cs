@@ -275,8 +275,11 @@ public class NotationPlayerPerson : MonoBehaviour
                 }
                
 
-                // Each roll tap that doesn't complete the roll also places a failure mark.
-                ShowClickFailed();
+                // A roll tap outside the window places a failure mark.
+                if(clickTime < s || clickTime > e)
+                {
+                    ShowClickFailed();
+                }
 
                 
             }

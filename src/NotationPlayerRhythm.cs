@@ -241,7 +241,7 @@ public class NotationPlayerRhythm : MonoBehaviour
                 }
 
                 // Only _4L (8 taps) and _8L (4 taps) rolls can succeed. Other roll lengths end as
-                // misses.
+                // misses. A tap outside the roll's window shows a failure mark.
                 if(blockHit.baseData.length==LengthType._4L)
                 {
                     if(rollClickCount >= 8)
@@ -260,7 +260,10 @@ public class NotationPlayerRhythm : MonoBehaviour
                         return;
                     }
                 }
-                ShowClickFailed();                
+                if(clickTime < s || clickTime > e)
+                {
+                    ShowClickFailed();
+                }
             }
         }
         else 
