@@ -569,7 +569,6 @@ public class NotationPlayerEndurance : MonoBehaviour
 
     public void ClearNotation()
     {
-        // Only section 1 is cleared here; section 2's children remain.
         int n = setion1_content.childCount;
         Transform[] arr = new Transform[n];
         for (int i = 0; i < n; i++)
@@ -580,6 +579,7 @@ public class NotationPlayerEndurance : MonoBehaviour
         {
             Destroy(arr[i].gameObject);
         }
+        ClearToRectTransform(setion2_content);
 
         allHits.Clear();
         willHits.Clear();

@@ -824,6 +824,7 @@ public class NotationPlayerHitNail : MonoBehaviour
         {
             Destroy(childArr[i].gameObject);
         }
+        ClearToRectTransform(setion2_content);
 
         var childCountNail = blocks.childCount;
         Transform[] childArrNail = new Transform[childCountNail];

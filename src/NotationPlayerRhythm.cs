@@ -548,6 +548,7 @@ public class NotationPlayerRhythm : MonoBehaviour
                 Destroy(childArr[i].gameObject);
             }
         }
+        ClearToRectTransform(setion2_content);
 
         allHits.Clear();
         willHits.Clear();
