@@ -293,6 +293,7 @@ public class NotationPlayerEndurance : MonoBehaviour
         messageQueue.Clear();
 		currentCreateIndex = 0;
         currentCreateIndexCount = 0;
+        currentPlayTrackIndex = 0;
         s1OrS2 = true;
         BPM = data.bpm;
         int factor = 0;

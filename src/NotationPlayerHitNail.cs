@@ -448,6 +448,7 @@ public class NotationPlayerHitNail : MonoBehaviour
         messageQueue.Clear();
         currentCreateIndex = 0;
         currentCreateIndexCount = 0;
+        currentPlayTrackIndex = 0;
         checkNailCount = 0;
         s1OrS2 = true;
 

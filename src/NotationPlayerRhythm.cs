@@ -292,7 +292,9 @@ public class NotationPlayerRhythm : MonoBehaviour
         willHits.Clear();
         beenHits.Clear();
         messageQueue.Clear();
-
+        currentPlayTrackIndex = 0;
+        currentCreateIndex = 0;
+        s1OrS2 = true;
 
         BPM = data.bpm;
         int width = 0;
