@@ -284,15 +284,15 @@ public class NotationPlayerHitNail : MonoBehaviour
 
     private void CheckAndUpdateNote()
     {
-        // currentPlayTrackIndex counts finished sections. Its parity picks which container
-        // ShowClickFailed attaches the marker to.
-        if (totalTime >= ((currentPlayTrackIndex + 1) * onceSetionTime))
+        // currentPlayTrackIndex counts finished sections since startOffset, as the ball does. Its
+        // parity picks which container ShowClickFailed attaches the marker to.
+        if (totalTime - startOffset >= ((currentPlayTrackIndex + 1) * onceSetionTime))
         {
             currentPlayTrackIndex++;
         }
         // The next section is created once time passes (count-0.5) sections. That is half a
         // section before the container that will take it becomes visible again.
-        if (totalTime >= ((currentCreateIndexCount - 0.5f) * onceSetionTime))
+        if (totalTime - startOffset >= ((currentCreateIndexCount - 0.5f) * onceSetionTime))
         {
             CreateNextSetionNote();//如果小球移动到最后一个音符，那么会下一段音符的信息
             currentCreateIndexCount++;

@@ -144,8 +144,8 @@ public class NotationPlayerRhythm : MonoBehaviour
     void CheckAndUpdateNote()
     {
         // currentPlayTrackIndex tracks the bar being played and picks which section gets failure
-        // marks. It is compared against totalTime without startOffset.
-        if(totalTime>=(currentPlayTrackIndex+1)*onceSetionTime)
+        // marks. It is compared against the time since startOffset, as the ball is.
+        if((totalTime-startOffset)>=(currentPlayTrackIndex+1)*onceSetionTime)
         {
             currentPlayTrackIndex++;
         }
@@ -153,7 +153,7 @@ public class NotationPlayerRhythm : MonoBehaviour
         // The next bar is built half a bar before it is needed, into the section not being played.
         // After the two initial builds, currentCreateIndex is 2, so the rebuild happens at 1.5
         // bars.
-        if(totalTime>=(currentCreateIndex-0.5f)*onceSetionTime)
+        if((totalTime-startOffset)>=(currentCreateIndex-0.5f)*onceSetionTime)
         {
             CreateNextSetionNote();
         }
