@@ -8,7 +8,7 @@ namespace Game.Tests
     public class PkTests
     {
         /// <summary>Opens a PK mode's song: speed and rhythm through their level form.</summary>
-        private static void OpenPkSong(GameProcess game, string mode, bool hasLevels = true)
+        private static void OpenPkSong(GameProcess game, string mode, bool hasLevels = true, int level = 1, int song = 1)
         {
             game.WaitForScreen("[UIMainForm]");
             game.Send("plug");
@@ -18,10 +18,10 @@ namespace Game.Tests
             if (hasLevels)
             {
                 game.WaitForScreen("UIPkCourseSelectItem");
-                game.Send("click UIPkCourseSelectItem 1");
+                game.Send("click UIPkCourseSelectItem " + level);
             }
             game.WaitForScreen("UIPkCourseItem");
-            game.Send("click UIPkCourseItem");
+            game.Send("click UIPkCourseItem " + song);
         }
 
         [Fact]
@@ -57,6 +57,27 @@ namespace Game.Tests
                 Assert.Contains("TxtMiss: \"1+0\"", result);
                 Assert.Contains("Title: \"Failed\"", result);
                 server.WaitForLine("POST /yg/game/v2/addGameRecord");
+            }
+        }
+
+        [Fact]
+        public void RhythmPlaysACutTimeChart()
+        {
+            using (ServerProcess server = new ServerProcess())
+            using (GameProcess game = new GameProcess(server.Url, GameProcess.LoggedOn()))
+            {
+                // 2/2 at 60 BPM, a bar each 2 s: two triplet eighths, then a note tied from the third to an eighth.
+                OpenPkSong(game, "BtnRhythm", true, 3, 2);
+                game.HitAt(0.5, 0.6666667, 0.8333333, 1.25, 1.5);
+                // A quarter roll in the second bar, then a half note and the whole note of the third bar.
+                game.HitAt(2.45, 2.5, 2.55, 2.6, 2.65, 2.7, 2.75, 2.8, 3.5, 4.5);
+                // From the second hit on, the two sections hold bars 1 and 2, not yet the whole note of bar 3.
+                Assert.DoesNotContain("prefab_1\n        Head", game.WaitForScreen("TxtCombo: \"X"));
+                // Taps that count toward the roll leave no fail mark; each triplet eighth counts toward the total.
+                string rolled = game.WaitForScreen("TxtCombo: \"X6\"");
+                Assert.DoesNotContain("      failedPrefab", rolled);
+                Assert.Contains("TxtTotalScore: \"16\"", rolled);
+                Assert.Contains("TxtMiss: \"0+0\"", game.WaitForScreen("MusicName: \"Rhythm Cut Time\"", 20));
             }
         }
 
