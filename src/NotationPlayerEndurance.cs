@@ -215,8 +215,8 @@ public class NotationPlayerEndurance : MonoBehaviour
                     rollClickCount++;
                 }
                 
-                // A quarter-note roll needs 8 clicks and an eighth-note roll needs 4. Any click
-                // that does not finish the roll draws a failed marker.
+                // A quarter-note roll needs 8 clicks and an eighth-note roll needs 4. A click
+                // outside the roll's window draws a failed marker.
                 if ((hitblock.baseData.length == LengthType._4L && rollClickCount >= 8) ||
                      (hitblock.baseData.length == LengthType._8L && rollClickCount >= 4)
                     )
@@ -224,7 +224,7 @@ public class NotationPlayerEndurance : MonoBehaviour
                     PridaVia.GameEntry.Data.Cache.CurrentPkData.PerfectCount++;
                     BeHit(true);
                 }
-                else
+                else if (currenTime < starTime || currenTime > endTime)
                 {
                     ShowClickFailed();
                 }
@@ -293,6 +293,7 @@ public class NotationPlayerEndurance : MonoBehaviour
         messageQueue.Clear();
 		currentCreateIndex = 0;
         currentCreateIndexCount = 0;
+        currentPlayTrackIndex = 0;
         s1OrS2 = true;
         BPM = data.bpm;
         int factor = 0;
@@ -341,9 +342,9 @@ public class NotationPlayerEndurance : MonoBehaviour
         startOffset = data.offset;
         totalTime = 0;
         ReSetPos();
-        // The denominator/4 division is integer division, so for 4/4 at 120 BPM the result is
-        // 0.5*(1*4)=2 s.
-        onceSetionTime = 60f / data.bpm * (data.denominator / 4 * data.numerator);
+        // One section is a bar of numerator beats, a beat being the denominator's unit that BPM
+        // counts, so for 4/4 at 120 BPM it is 0.5*4=2 s and for 6/8 at 120 BPM 0.5*6=3 s.
+        onceSetionTime = 60f / data.bpm * data.numerator;
         // Two sections are built up front, filling both section containers before play begins.
         CreateNextSetionNote();
         currentCreateIndexCount++;
@@ -569,7 +570,6 @@ public class NotationPlayerEndurance : MonoBehaviour
 
     public void ClearNotation()
     {
-        // Only section 1 is cleared here; section 2's children remain.
         int n = setion1_content.childCount;
         Transform[] arr = new Transform[n];
         for (int i = 0; i < n; i++)
@@ -580,6 +580,7 @@ public class NotationPlayerEndurance : MonoBehaviour
         {
             Destroy(arr[i].gameObject);
         }
+        ClearToRectTransform(setion2_content);
 
         allHits.Clear();
         willHits.Clear();

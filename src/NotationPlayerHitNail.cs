@@ -284,15 +284,15 @@ public class NotationPlayerHitNail : MonoBehaviour
 
     private void CheckAndUpdateNote()
     {
-        // currentPlayTrackIndex counts finished sections. Its parity picks which container
-        // ShowClickFailed attaches the marker to.
-        if (totalTime >= ((currentPlayTrackIndex + 1) * onceSetionTime))
+        // currentPlayTrackIndex counts finished sections since startOffset, as the ball does. Its
+        // parity picks which container ShowClickFailed attaches the marker to.
+        if (totalTime - startOffset >= ((currentPlayTrackIndex + 1) * onceSetionTime))
         {
             currentPlayTrackIndex++;
         }
         // The next section is created once time passes (count-0.5) sections. That is half a
         // section before the container that will take it becomes visible again.
-        if (totalTime >= ((currentCreateIndexCount - 0.5f) * onceSetionTime))
+        if (totalTime - startOffset >= ((currentCreateIndexCount - 0.5f) * onceSetionTime))
         {
             CreateNextSetionNote();//如果小球移动到最后一个音符，那么会下一段音符的信息
             currentCreateIndexCount++;
@@ -369,14 +369,14 @@ public class NotationPlayerHitNail : MonoBehaviour
                 {
                     rollClickCount++;
                 }
-                // A quarter roll needs 8 taps in its window and an eighth roll needs 4. Each tap
-                // short of that shows a failure marker but still adds no error count.
+                // A quarter roll needs 8 taps in its window and an eighth roll needs 4. A tap
+                // outside the window shows a failure marker but still adds no error count.
                 if ((block.baseData.length == LengthType._4L && rollClickCount >= 8) || (block.baseData.length == LengthType._8L && rollClickCount >= 4))
                 {
                     GameEntry.Data.Cache.CurrentHitNailData.PerfectCount++;
                     BeHit(true);
                 }
-                else
+                else if (zhenTime < minTime || zhenTime > maxTime)
                 {
                     ShowClickFailed();
                 }
@@ -448,6 +448,7 @@ public class NotationPlayerHitNail : MonoBehaviour
         messageQueue.Clear();
         currentCreateIndex = 0;
         currentCreateIndexCount = 0;
+        currentPlayTrackIndex = 0;
         checkNailCount = 0;
         s1OrS2 = true;
 
@@ -511,9 +512,9 @@ public class NotationPlayerHitNail : MonoBehaviour
         totalTime = 0;
         ReSetPos();
 
-        // Integer division here: with denominator 8, (8/4)=2, so a 6/8 bar at 120 BPM is 0.5*2*6 =
-        // 6 s. Denominators below 4 give 0, which makes onceSetionTime zero.
-        onceSetionTime = 60f / data.bpm * ((data.denominator / 4) * data.numerator);
+        // A bar is numerator beats of the denominator's unit, which BPM counts, so a 6/8 bar at
+        // 120 BPM is 0.5*6 = 3 s, the time the ball takes to cross one section.
+        onceSetionTime = 60f / data.bpm * data.numerator;
 
         createBlocks();
         // Two sections are built up front so both containers are filled. After that
@@ -824,6 +825,7 @@ public class NotationPlayerHitNail : MonoBehaviour
         {
             Destroy(childArr[i].gameObject);
         }
+        ClearToRectTransform(setion2_content);
 
         var childCountNail = blocks.childCount;
         Transform[] childArrNail = new Transform[childCountNail];

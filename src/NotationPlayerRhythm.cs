@@ -144,8 +144,8 @@ public class NotationPlayerRhythm : MonoBehaviour
     void CheckAndUpdateNote()
     {
         // currentPlayTrackIndex tracks the bar being played and picks which section gets failure
-        // marks. It is compared against totalTime without startOffset.
-        if(totalTime>=(currentPlayTrackIndex+1)*onceSetionTime)
+        // marks. It is compared against the time since startOffset, as the ball is.
+        if((totalTime-startOffset)>=(currentPlayTrackIndex+1)*onceSetionTime)
         {
             currentPlayTrackIndex++;
         }
@@ -153,7 +153,7 @@ public class NotationPlayerRhythm : MonoBehaviour
         // The next bar is built half a bar before it is needed, into the section not being played.
         // After the two initial builds, currentCreateIndex is 2, so the rebuild happens at 1.5
         // bars.
-        if(totalTime>=(currentCreateIndex-0.5f)*onceSetionTime)
+        if((totalTime-startOffset)>=(currentCreateIndex-0.5f)*onceSetionTime)
         {
             CreateNextSetionNote();
         }
@@ -241,7 +241,7 @@ public class NotationPlayerRhythm : MonoBehaviour
                 }
 
                 // Only _4L (8 taps) and _8L (4 taps) rolls can succeed. Other roll lengths end as
-                // misses.
+                // misses. A tap outside the roll's window shows a failure mark.
                 if(blockHit.baseData.length==LengthType._4L)
                 {
                     if(rollClickCount >= 8)
@@ -260,7 +260,10 @@ public class NotationPlayerRhythm : MonoBehaviour
                         return;
                     }
                 }
-                ShowClickFailed();                
+                if(clickTime < s || clickTime > e)
+                {
+                    ShowClickFailed();
+                }
             }
         }
         else 
@@ -289,7 +292,9 @@ public class NotationPlayerRhythm : MonoBehaviour
         willHits.Clear();
         beenHits.Clear();
         messageQueue.Clear();
-
+        currentPlayTrackIndex = 0;
+        currentCreateIndex = 0;
+        s1OrS2 = true;
 
         BPM = data.bpm;
         int width = 0;
@@ -333,9 +338,9 @@ public class NotationPlayerRhythm : MonoBehaviour
         startOffset = data.offset;
         totalTime = 0;
         ReSetPos();
-        // Bar length in seconds. denominator/4 is integer division, so it is 0 below 4, which
-        // makes every bar check fire at once.
-        onceSetionTime = (60/data.bpm)*(data.denominator/4*data.numerator);
+        // Bar length in seconds: numerator beats of the denominator's unit, which BPM counts, the
+        // time the ball takes to cross one section.
+        onceSetionTime = (60/data.bpm)*data.numerator;
         // Builds bars 0 and 1 into section1 and section2. s1OrS2 alternates, so section1 always
         // holds even bars.
         CreateNextSetionNote();
@@ -545,6 +550,7 @@ public class NotationPlayerRhythm : MonoBehaviour
                 Destroy(childArr[i].gameObject);
             }
         }
+        ClearToRectTransform(setion2_content);
 
         allHits.Clear();
         willHits.Clear();
