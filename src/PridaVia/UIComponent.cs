@@ -86,17 +86,17 @@ namespace PridaVia
 
             // Takes the widest reported resolution and, among equal widths, the shortest height,
             // then switches to full screen. For example, 1080x2400 and 1080x1920 give 1080x1920.
-            Resolution[] ReS = Screen.resolutions;
-            if (ReS.Length > 0)
+            Resolution[] resolutions = Screen.resolutions;
+            if (resolutions.Length > 0)
             {
-                int width = ReS[0].width; int Height = ReS[0].height;
-                for (int i = 0; i < ReS.Length; i++)
+                int width = resolutions[0].width; int height = resolutions[0].height;
+                for (int i = 0; i < resolutions.Length; i++)
                 {
-                    if (ReS[i].width > width) { width = ReS[i].width; Height = ReS[i].height; }
-                    if (ReS[i].width == width)
-                        if (Height > ReS[i].height) { width = ReS[i].width; Height = ReS[i].height; }
+                    if (resolutions[i].width > width) { width = resolutions[i].width; height = resolutions[i].height; }
+                    if (resolutions[i].width == width)
+                        if (height > resolutions[i].height) { width = resolutions[i].width; height = resolutions[i].height; }
                 }
-                Screen.SetResolution(width, Height, true);
+                Screen.SetResolution(width, height, true);
             }
             else
             {
