@@ -201,7 +201,7 @@ namespace PridaVia
         #region 小程提示框
         /// <summary>
         /// The pooled BaseParams is reset before it is filled, so nothing from an earlier use
-        /// remains. The text, the alive time (1 by default) and the callback go to form id 3.
+        /// remains. The text, the alive time (1 by default) and the callback go to the UITip form.
         /// </summary>
         public void OpenTipForm(string content, float alive = 1, BaseAction onComplete = null)
         {
@@ -210,7 +210,7 @@ namespace PridaVia
                 .SetString(content)
                 .SetFloat(alive)
                 .SetAction(onComplete);
-            OpenUIForm(3, param);
+            OpenUIForm(UIFormId.UITip, param);
         }
 
         public void OpenTipFormBySysCode(int sysCode, float alive = 1, BaseAction onComplete = null)
@@ -230,13 +230,13 @@ namespace PridaVia
         public void OpenDialogForm(DialogFormType dialogFormType, string content = null, string title = null, BaseAction onConfirm = null, BaseAction onCancel = null  )
         {
             // The dialog type is sent as an int, the text as content then title, and the callbacks
-            // as confirm then cancel. The whole set goes to form id 4.
+            // as confirm then cancel. The whole set goes to the UIDialog form.
             BaseParams param = GameEntry.Pool.DequeueClassObject<BaseParams>()
                 .Reset()
                 .SetInt((int)dialogFormType)
                 .SetString(content,title)
                 .SetAction(onConfirm,onCancel);
-            OpenUIForm(4,param);
+            OpenUIForm(UIFormId.UIDialog,param);
         }
         #endregion
     }
