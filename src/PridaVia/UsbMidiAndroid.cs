@@ -3,8 +3,9 @@ using UnityEngine;
 namespace PridaVia
 {
     /// <summary>
-    /// Connects the Android MIDI plugin to game events: 3201 for plug-in state (first int 1
-    /// plugged, 0 unplugged), 3202 for note-on with channel, note and velocity.
+    /// Connects the Android MIDI plugin to game events: MidiCountChange for plug-in state (first
+    /// int 1 plugged, 0 unplugged), Eve_OnMidiEventNoteOn for note-on with channel, note and
+    /// velocity.
     /// </summary>
     public class UsbMidiAndroid : MonoBehaviour, System.IDisposable
     {
@@ -26,18 +27,18 @@ namespace PridaVia
             midiEventHandler.deviceAttachedAction = () =>
             {
                 GameEntry.UsbComponent.count = 1;
-                GameEntry.Event.CommonEvent.Dispatch(3201, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1, 0, 0, 0, 0));
+                GameEntry.Event.CommonEvent.Dispatch(CommonEventId.MidiCountChange, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1, 0, 0, 0, 0));
             };
             midiEventHandler.deviceDetachedAction = () =>
             {
                 GameEntry.UsbComponent.count = 0;
-                GameEntry.Event.CommonEvent.Dispatch(3201, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(0, 0, 0, 0, 0));
+                GameEntry.Event.CommonEvent.Dispatch(CommonEventId.MidiCountChange, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(0, 0, 0, 0, 0));
             };
             // Static, so the newest instance's callback replaces any earlier one.
             Midi.MidiEventHandler.noteOnActionMethod = (channel, note, velocity) =>
             {
                 Debug.Log("channel = " + channel + ", note = " + note + ", velocity = " + velocity);
-                GameEntry.Event.CommonEvent.Dispatch(3202, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(channel, note, velocity, 0, 0));
+                GameEntry.Event.CommonEvent.Dispatch(CommonEventId.Eve_OnMidiEventNoteOn, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(channel, note, velocity, 0, 0));
             };
         }
 
