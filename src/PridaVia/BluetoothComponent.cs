@@ -88,7 +88,7 @@ namespace PridaVia
 
                                 // The first byte of each notification is used as the event id, so
                                 // data must hold at least one byte.
-                                GameEntry.Event.BluetoothEvent.Dispatch((ushort)data[0], data);
+                                GameEntry.Event.BluetoothEvent.Dispatch(data[0], data);
                             });
                     }
                 });
@@ -131,7 +131,7 @@ namespace PridaVia
                 GameEntry.Data.Cache.Note = note;
                 GameEntry.Data.Cache.Bpm = bpm;
                 action?.Invoke();
-                GameEntry.Event.BluetoothEvent.Dispatch((ushort)6666);
+                GameEntry.Event.BluetoothEvent.Dispatch(6666);
             });
         }
     }
