@@ -56,7 +56,7 @@ namespace PridaVia
         private void OnCallBack(object userData)
         {
             VarInt id = userData as VarInt;
-            if ((int)(userData as VarInt) == this.gameObject.GetHashCode())
+            if (id == this.gameObject.GetHashCode())
             {
                 IsOn = !IsOn;
             }
