@@ -29,11 +29,7 @@ namespace PridaVia
         private void ValidateToggleIsInGroup(ADToggle toggle)
         {
             if (toggle == null || !toggles.Contains(toggle))
-                throw new System.ArgumentException(string.Format("Toggle {0} is not part of ToggleGroup {1}", new object[2]
-                {
-                    toggle,
-                    this
-                }));
+                throw new System.ArgumentException(string.Format("Toggle {0} is not part of ToggleGroup {1}", toggle, this));
         }
 
         public void NotifyToggleOn(ADToggle toggle)
