@@ -65,12 +65,12 @@ namespace PridaVia
 
         public bool AnyTogglesOn()
         {
-            return toggles.Find((Predicate) => Predicate.IsOn) != null;
+            return toggles.Find((toggle) => toggle.IsOn) != null;
         }
 
         public IEnumerable<ADToggle> ActiveToggle()
         {
-            return toggles.Where((Predicate) => { return Predicate.IsOn; });
+            return toggles.Where((toggle) => { return toggle.IsOn; });
         }
 
         /// <summary>
