@@ -21,10 +21,10 @@ namespace PridaVia
         internal void LoadAsset<T>(ResourceCategory category, string name,BaseAction<T> onComplete) where T : Object
         {
             ResourceLoaderRoutine routine = GameEntry.Pool.DequeueClassObject<ResourceLoaderRoutine>();
-            GameEntry.Resource.StartCoroutine(routine.LoadAsset<T>(category, name, (go,r) =>
+            GameEntry.Resource.StartCoroutine(routine.LoadAsset<T>(category, name, (asset,finishedRoutine) =>
             {
-                GameEntry.Pool.EnqueueClassObject(r);
-                onComplete?.Invoke(go);
+                GameEntry.Pool.EnqueueClassObject(finishedRoutine);
+                onComplete?.Invoke(asset);
             }));
         }
     }
