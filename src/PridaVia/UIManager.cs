@@ -360,22 +360,22 @@ namespace PridaVia
 
         private void ShowFromDir(UIFormBase formBase, int dirType, bool isOpen)
         {
-            Vector3 vector3 = Vector3.zero;
+            Vector3 startPosition = Vector3.zero;
             switch (dirType)
             {
                 case 0:
                     // Vertical offsets are 1400 and horizontal ones 1000 in local units, where the
                     // form starts before sliding to zero.
-                    vector3 = new Vector3(0, 1400f, 0);
+                    startPosition = new Vector3(0, 1400f, 0);
                     break;
                 case 1:
-                    vector3 = new Vector3(0, -1400f, 0);
+                    startPosition = new Vector3(0, -1400f, 0);
                     break;
                 case 2:
-                    vector3 = new Vector3(-1000f, 0, 0);
+                    startPosition = new Vector3(-1000f, 0, 0);
                     break;
                 case 3:
-                    vector3 = new Vector3(1000f, 0, 0);
+                    startPosition = new Vector3(1000f, 0, 0);
                     break;
                 default:
                     break;
@@ -385,7 +385,7 @@ namespace PridaVia
             formBase.gameObject.SetActive(true);
             if (isOpen)
             {
-                formBase.transform.localPosition = vector3;
+                formBase.transform.localPosition = startPosition;
                 formBase.transform.DOPlayForward();
             }
             else
