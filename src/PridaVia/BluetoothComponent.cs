@@ -69,20 +69,20 @@ namespace PridaVia
                 GameEntry.LogError($"-------- 1");
                 // Nothing happens when IsConnected is already true, and nothing in this method
                 // sets that flag.
-                this.mBluetoothManager.ConnectCurrentSearchedBluetoothDevice(BluetoothAddress, (address, UUID, CUUID) =>
+                this.mBluetoothManager.ConnectCurrentSearchedBluetoothDevice(BluetoothAddress, (address, serviceUuid, characteristicUuid) =>
                 {
                     //已经连接上设备了
                     StopScan();
                     action?.Invoke(BluetoothName, BluetoothAddress);
-                    GameEntry.LogError(UUID + "||||" + CUUID);
+                    GameEntry.LogError(serviceUuid + "||||" + characteristicUuid);
                     //获取到通讯服务
-                    if (!string.IsNullOrEmpty(UUID) && !string.IsNullOrEmpty(CUUID) && CUUID
+                    if (!string.IsNullOrEmpty(serviceUuid) && !string.IsNullOrEmpty(characteristicUuid) && characteristicUuid
                         .Equals(BluetoothReceiveCharacteristic, StringComparison.OrdinalIgnoreCase))
                     {
                         GameEntry.LogError($"-------- 3");
 
-                        this.mBluetoothManager.SubscribeBluetoothCharacteristicWithDeviceAddress(address, UUID,
-                            CUUID, (data) =>
+                        this.mBluetoothManager.SubscribeBluetoothCharacteristicWithDeviceAddress(address, serviceUuid,
+                            characteristicUuid, (data) =>
                             {
                                 GameEntry.LogError($"收到新消息");
 
