@@ -38,24 +38,24 @@ namespace PridaVia
 
         public string GetCachePath(AssetCategory category, string name)
         {
-            string nameStr = "";
+            string extension = "";
             // The lowercase enum name forms the remote folder; for example, AUDIO with name 12
             // gives RealSourceUrl + "audio/12.mp3". Because the parts are joined with no
             // separator, RealSourceUrl must end with a slash.
-            string assetStr = System.Enum.GetName(typeof(AssetCategory), category).ToLower() + "/";
+            string folder = System.Enum.GetName(typeof(AssetCategory), category).ToLower() + "/";
             switch (category)
             {
                 case AssetCategory.THUMB:
-                    nameStr = ".jpg";
+                    extension = ".jpg";
                     break;
                 case AssetCategory.AUDIO:
-                    nameStr = ".mp3";
+                    extension = ".mp3";
                     break;
                 case AssetCategory.SCORE:
-                    nameStr = ".json";
+                    extension = ".json";
                     break;
             }
-            return string.Format("{0}{1}{2}{3}", GameEntry.Data.Sys.CurrChannelConfig.RealSourceUrl, assetStr, name,nameStr);
+            return string.Format("{0}{1}{2}{3}", GameEntry.Data.Sys.CurrChannelConfig.RealSourceUrl, folder, name,extension);
         }
 
         public string GetLocalPath(AssetCategory category) {
