@@ -106,7 +106,7 @@ namespace PridaVia
             };
             CacheAsset(entity, onUpdate, (obj) =>
             {
-                if (obj == null && obj == null)
+                if (obj == null)
                 {
                     GameEntry.LogError("声音资源不存在 name=" + name + " path=" + GameEntry.Data.Sys.CurrChannelConfig.RealSourceUrl);
                 }
@@ -130,7 +130,7 @@ namespace PridaVia
             };
             CacheAsset(entity, onUpdate, (obj) =>
             {
-                if (obj == null && obj == null)
+                if (obj == null)
                 {
                     GameEntry.LogError("图片资源不存在 name=" + name + " path=" + GameEntry.Data.Sys.CurrChannelConfig.RealSourceUrl);
                 }
@@ -154,7 +154,7 @@ namespace PridaVia
             };
             CacheAsset(entity, onUpdate, (obj) =>
             {
-                if(obj==null && obj == null)
+                if(obj==null)
                 {
                     GameEntry.LogError("曲谱资源不存在 name=" + name + " path=" + GameEntry.Data.Sys.CurrChannelConfig.RealSourceUrl);
                 }
