@@ -86,7 +86,7 @@ namespace PridaVia
             SignalConditionSlider.onValueChanged.AddListener(OnSignalConditionSlider);
             // Typing in the field and moving the slider each update the other, so valueTextChanged
             // and OnSignalConditionSlider can call each other back.
-            TxtValue.onValueChanged.AddListener((a) => { valueTextChanged(); });
+            TxtValue.onValueChanged.AddListener((text) => { valueTextChanged(); });
             MethodExtensionForUnity.SetText(BtnRecover.GetComponentInChildren<Text>(), GameEntry.Localization.GetString("Sinal.Recover"));
             MethodExtensionForUnity.SetText(BtnSave.GetComponentInChildren<Text>(), GameEntry.Localization.GetString("Sinal.Save"));
             MethodExtensionForUnity.SetText(GoDelayValue.GetComponentInChildren<Text>(), GameEntry.Localization.GetString("Sinal.DelayValue"));
