@@ -103,9 +103,8 @@ namespace PridaVia
         /// </summary>
         public void valueTextChanged()
         {
-            string txtValue = TxtValue.text;
-            float value =10;
-            if (float.TryParse(txtValue,out value))
+            float value;
+            if (float.TryParse(TxtValue.text,out value))
             {
                 // Skipping equal values stops the loop between the slider and text callbacks once
                 // both hold the same number.
