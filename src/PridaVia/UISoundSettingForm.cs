@@ -48,9 +48,7 @@ namespace PridaVia
         protected override void OnBtnClick(GameObject go)
         {
             base.OnBtnClick(go);
-            string name = go.name;
-
-            switch (name)
+            switch (go.name)
             {
                 case "BtnSwitch":
                     VoiceOn = !VoiceOn;
