@@ -155,8 +155,7 @@ namespace PridaVia
         /// </summary>
         private void OnDestroy()
         {
-            int i;
-            for (i = 0; i < btnArr.Length; i++)
+            for (int i = 0; i < btnArr.Length; i++)
             {
                 if (btnArr[i])
                 {
