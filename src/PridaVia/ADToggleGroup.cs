@@ -29,11 +29,7 @@ namespace PridaVia
         private void ValidateToggleIsInGroup(ADToggle toggle)
         {
             if (toggle == null || !toggles.Contains(toggle))
-                throw new System.ArgumentException(string.Format("Toggle {0} is not part of ToggleGroup {1}", new object[2]
-                {
-                    toggle,
-                    this
-                }));
+                throw new System.ArgumentException(string.Format("Toggle {0} is not part of ToggleGroup {1}", toggle, this));
         }
 
         public void NotifyToggleOn(ADToggle toggle)
@@ -69,12 +65,12 @@ namespace PridaVia
 
         public bool AnyTogglesOn()
         {
-            return toggles.Find((Predicate) => Predicate.IsOn) != null;
+            return toggles.Find((toggle) => toggle.IsOn) != null;
         }
 
         public IEnumerable<ADToggle> ActiveToggle()
         {
-            return toggles.Where((Predicate) => { return Predicate.IsOn; });
+            return toggles.Where((toggle) => { return toggle.IsOn; });
         }
 
         /// <summary>

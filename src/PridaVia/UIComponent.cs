@@ -86,17 +86,17 @@ namespace PridaVia
 
             // Takes the widest reported resolution and, among equal widths, the shortest height,
             // then switches to full screen. For example, 1080x2400 and 1080x1920 give 1080x1920.
-            Resolution[] ReS = Screen.resolutions;
-            if (ReS.Length > 0)
+            Resolution[] resolutions = Screen.resolutions;
+            if (resolutions.Length > 0)
             {
-                int width = ReS[0].width; int Height = ReS[0].height;
-                for (int i = 0; i < ReS.Length; i++)
+                int width = resolutions[0].width; int height = resolutions[0].height;
+                for (int i = 0; i < resolutions.Length; i++)
                 {
-                    if (ReS[i].width > width) { width = ReS[i].width; Height = ReS[i].height; }
-                    if (ReS[i].width == width)
-                        if (Height > ReS[i].height) { width = ReS[i].width; Height = ReS[i].height; }
+                    if (resolutions[i].width > width) { width = resolutions[i].width; height = resolutions[i].height; }
+                    if (resolutions[i].width == width)
+                        if (height > resolutions[i].height) { width = resolutions[i].width; height = resolutions[i].height; }
                 }
-                Screen.SetResolution(width, Height, true);
+                Screen.SetResolution(width, height, true);
             }
             else
             {
@@ -201,7 +201,7 @@ namespace PridaVia
         #region 小程提示框
         /// <summary>
         /// The pooled BaseParams is reset before it is filled, so nothing from an earlier use
-        /// remains. The text, the alive time (1 by default) and the callback go to form id 3.
+        /// remains. The text, the alive time (1 by default) and the callback go to the UITip form.
         /// </summary>
         public void OpenTipForm(string content, float alive = 1, BaseAction onComplete = null)
         {
@@ -210,7 +210,7 @@ namespace PridaVia
                 .SetString(content)
                 .SetFloat(alive)
                 .SetAction(onComplete);
-            OpenUIForm(3, param);
+            OpenUIForm(UIFormId.UITip, param);
         }
 
         public void OpenTipFormBySysCode(int sysCode, float alive = 1, BaseAction onComplete = null)
@@ -230,13 +230,13 @@ namespace PridaVia
         public void OpenDialogForm(DialogFormType dialogFormType, string content = null, string title = null, BaseAction onConfirm = null, BaseAction onCancel = null  )
         {
             // The dialog type is sent as an int, the text as content then title, and the callbacks
-            // as confirm then cancel. The whole set goes to form id 4.
+            // as confirm then cancel. The whole set goes to the UIDialog form.
             BaseParams param = GameEntry.Pool.DequeueClassObject<BaseParams>()
                 .Reset()
                 .SetInt((int)dialogFormType)
                 .SetString(content,title)
                 .SetAction(onConfirm,onCancel);
-            OpenUIForm(4,param);
+            OpenUIForm(UIFormId.UIDialog,param);
         }
         #endregion
     }
