@@ -14,12 +14,12 @@ public struct QuickLoginProto:WebProto
     public void Send(HttpSendDataCallBack callback)
     {
         var url = $"{GameEntry.Http.RealWebAccount}"+Api;
-        var dir = GameEntry.Pool.DequeueClassObject<Dictionary<string, object>>();
+        var dic = GameEntry.Pool.DequeueClassObject<Dictionary<string, object>>();
         // A pooled dictionary can come back holding keys from an earlier request, so it is cleared
         // before filling.
-        dir.Clear();
-        dir["uuid"] = UuId;
-        dir["nickName"] = NickName;
-        GameEntry.Http.SendDataNoneBlocking(url, callback, true,false, dir);
+        dic.Clear();
+        dic["uuid"] = UuId;
+        dic["nickName"] = NickName;
+        GameEntry.Http.SendDataNoneBlocking(url, callback, true,false, dic);
     }
 }

@@ -20,21 +20,21 @@ public struct RankProto : WebProto
     {
 
         var url = $"{GameEntry.Http.RealWebAccount}" + Api;
-        var dir = GameEntry.Pool.DequeueClassObject<Dictionary<string, object>>();
+        var dic = GameEntry.Pool.DequeueClassObject<Dictionary<string, object>>();
         // The dictionary is cleared so keys from a pooled reuse, such as a stale musicId, are not
         // sent.
-        dir.Clear();
-        dir["courseType"] = CourseType;
-        dir["gameType"] = GameType;
-        dir["levelId"] = LevelId;
+        dic.Clear();
+        dic["courseType"] = CourseType;
+        dic["gameType"] = GameType;
+        dic["levelId"] = LevelId;
         // A zero MusicId leaves the musicId key out entirely, so the request is not filtered to a
         // music id of 0.
         if (MusicId != 0)
         {
-            dir["musicId"] = MusicId;
+            dic["musicId"] = MusicId;
         }
-        dir["limit"] = Limit;
-        GameEntry.Http.SendData(url, callback, false, true, false, dir);
+        dic["limit"] = Limit;
+        GameEntry.Http.SendData(url, callback, false, true, false, dic);
     }
 
 

@@ -18,13 +18,13 @@ public struct RankSingleProto : WebProto
     {
 
         var url = $"{GameEntry.Http.RealWebAccount}" + Api;
-        var dir = GameEntry.Pool.DequeueClassObject<Dictionary<string, object>>();
+        var dic = GameEntry.Pool.DequeueClassObject<Dictionary<string, object>>();
         // The pooled dictionary is cleared first so no keys are left over from a previous request.
-        dir.Clear();
-        dir["courseType"] = CourseType;
-        dir["gameType"] = GameType;
-        dir["refId"] = RefId;
-        GameEntry.Http.SendData(url, callback, false, true, false, dir);
+        dic.Clear();
+        dic["courseType"] = CourseType;
+        dic["gameType"] = GameType;
+        dic["refId"] = RefId;
+        GameEntry.Http.SendData(url, callback, false, true, false, dic);
     }
 
 
