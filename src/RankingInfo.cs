@@ -12,10 +12,10 @@ public class RankingInfo
     /// Filled from the constructor's third argument.
     /// </summary>
     public bool bIsSingle;
-    public RankingInfo(string t, int g, bool b)
+    public RankingInfo(string text, int gameLevel, bool isSingle)
     {
-        Text = t;
-        GameLevel = g;
-        bIsSingle = b;
+        Text = text;
+        GameLevel = gameLevel;
+        bIsSingle = isSingle;
     }
 }
