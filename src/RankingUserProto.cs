@@ -18,7 +18,7 @@ public struct RankingUserProto : WebProto {
         // The page size is fixed at 50 in the URL, and Count is never sent.
         GameEntry.Http.SendData(
             $"{url}?userId={UserId}&pageSize=50",
-            callback, false, false, (Dictionary<string, object>)null
+            callback, false, false, null
         );
     }
 }

@@ -239,7 +239,7 @@ public struct ChallengeRankProto : WebProto {
     public string DateType;
     public void Send(PridaVia.HttpSendDataCallBack callback) {
         string uri = string.Format(PridaVia.GameEntry.Http.RealWebAccount + ChallengeRankProto.Api);
-        PridaVia.GameEntry.Http.SendData(string.Format("{0}?gameType={1}&courseType={2}&dateType={3}", uri, GameType, CourseType, DateType), callback, false, false, (System.Collections.Generic.Dictionary<string, object>)null);
+        PridaVia.GameEntry.Http.SendData(string.Format("{0}?gameType={1}&courseType={2}&dateType={3}", uri, GameType, CourseType, DateType), callback, false, false, null);
     }
 }
 public struct ChallengeResultInfoProto : WebProto {
@@ -320,7 +320,7 @@ public struct GameRecordProto : WebProto {
     public int Count;
     public void Send(PridaVia.HttpSendDataCallBack callback) {
         string uri = string.Format(PridaVia.GameEntry.Http.RealWebAccount + GameRecordProto.Api);
-        PridaVia.GameEntry.Http.SendData(string.Format("{0}?userId={1}", uri, this.UserId), callback, false, false, (System.Collections.Generic.Dictionary<string, object>)null);
+        PridaVia.GameEntry.Http.SendData(string.Format("{0}?userId={1}", uri, this.UserId), callback, false, false, null);
     }
 }
 public struct GameRecordTotalProto : WebProto {
@@ -332,7 +332,7 @@ public struct GameRecordTotalProto : WebProto {
     public int Count;
     public void Send(PridaVia.HttpSendDataCallBack callback) {
         string uri = string.Format(PridaVia.GameEntry.Http.RealWebAccount + GameRecordTotalProto.Api);
-        PridaVia.GameEntry.Http.SendData(string.Format("{0}?userId={1}", uri, this.UserId), callback, false, false, (System.Collections.Generic.Dictionary<string, object>)null);
+        PridaVia.GameEntry.Http.SendData(string.Format("{0}?userId={1}", uri, this.UserId), callback, false, false, null);
     }
 }
 public struct GetExclusiveMusicProto : WebProto {
@@ -374,7 +374,7 @@ public struct GetPersonDetailByTypeProto : WebProto {
     public int GameType;
     public void Send(PridaVia.HttpSendDataCallBack callback) {
         string uri = string.Format(PridaVia.GameEntry.Http.RealWebAccount + GetPersonDetailByTypeProto.Api);
-        PridaVia.GameEntry.Http.SendData(string.Format("{0}?courseType={1}&gameType={2}", uri, this.CourseType, this.GameType), callback, false, false, (System.Collections.Generic.Dictionary<string, object>)null);
+        PridaVia.GameEntry.Http.SendData(string.Format("{0}?courseType={1}&gameType={2}", uri, this.CourseType, this.GameType), callback, false, false, null);
     }
 }
 public struct GetPkDetailByTypeProto : WebProto {
@@ -430,7 +430,7 @@ public struct HitNailResultProto : WebProto {
     public int Type;
     public void Send(PridaVia.HttpSendDataCallBack callback) {
         string uri = string.Format(PridaVia.GameEntry.Http.RealWebAccount + HitNailResultProto.Api);
-        PridaVia.GameEntry.Http.SendData(string.Format("{0}?userId={1}&musicId={2}&type={3}", uri, this.UserId, this.MusicId, this.Type), callback, false, false, (System.Collections.Generic.Dictionary<string, object>)null);
+        PridaVia.GameEntry.Http.SendData(string.Format("{0}?userId={1}&musicId={2}&type={3}", uri, this.UserId, this.MusicId, this.Type), callback, false, false, null);
     }
 }
 public struct InitProto : WebProto {
@@ -453,7 +453,7 @@ public struct MessageContactwayProto : WebProto {
     public const string Api = "/yg/game/v2/message/contactway";
     public void Send(PridaVia.HttpSendDataCallBack callback) {
         string uri = string.Format(PridaVia.GameEntry.Http.RealWebAccount + MessageContactwayProto.Api);
-        PridaVia.GameEntry.Http.SendData(uri, callback, false, false, (System.Collections.Generic.Dictionary<string, object>)null);
+        PridaVia.GameEntry.Http.SendData(uri, callback, false, false, null);
     }
 }
 public struct MidiSettingGetProto : WebProto {
