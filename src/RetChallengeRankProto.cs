@@ -49,15 +49,15 @@ public struct RetChallengeRankProto
             // null.
             if (data.ContainsKey("rankList"))
             {
-                JsonData value_arr = data["rankList"];
+                JsonData rankList = data["rankList"];
                 info.ChallengeRankList = new List<ChallengeRankItem>();
                 // The loop runs by size rather than by the array length. If size is larger than
                 // the array, indexing past the end throws.
                 for (int i = 0; i < info.Size; i++)
                 {
-                    ChallengeRankItem rankingPackageItem = new ChallengeRankItem();
-                    rankingPackageItem = JsonMapper.ToObject<ChallengeRankItem>(value_arr[i].ToJson()); ;
-                    info.ChallengeRankList.Add(rankingPackageItem);
+                    ChallengeRankItem rankItem = new ChallengeRankItem();
+                    rankItem = JsonMapper.ToObject<ChallengeRankItem>(rankList[i].ToJson()); ;
+                    info.ChallengeRankList.Add(rankItem);
                 }
             }
 

@@ -47,13 +47,13 @@ public struct RetHitNailRankProto
             info.OnRank = bool.Parse(data["onRank"].ToString());
             // rankList is required, and foreach walks its actual length, so Size can differ from
             // the list count.
-            JsonData value_arr = data["rankList"];
+            JsonData rankList = data["rankList"];
             info.HitNailRankList = new List<HitNailRankItem>();
-            foreach (JsonData item in value_arr)
+            foreach (JsonData item in rankList)
             {
-                HitNailRankItem rankingPackageItem = new HitNailRankItem();
-                rankingPackageItem = JsonMapper.ToObject<HitNailRankItem>(item.ToJson()); ;
-                info.HitNailRankList.Add(rankingPackageItem);
+                HitNailRankItem rankItem = new HitNailRankItem();
+                rankItem = JsonMapper.ToObject<HitNailRankItem>(item.ToJson()); ;
+                info.HitNailRankList.Add(rankItem);
             }
         }
         if (onComplete != null)
