@@ -56,7 +56,7 @@ public struct RetChallengeRankProto
                 for (int i = 0; i < info.Size; i++)
                 {
                     ChallengeRankItem rankItem = new ChallengeRankItem();
-                    rankItem = JsonMapper.ToObject<ChallengeRankItem>(rankList[i].ToJson()); ;
+                    rankItem = JsonMapper.ToObject<ChallengeRankItem>(rankList[i].ToJson());
                     info.ChallengeRankList.Add(rankItem);
                 }
             }

@@ -52,7 +52,7 @@ public struct RetHitNailRankProto
             foreach (JsonData item in rankList)
             {
                 HitNailRankItem rankItem = new HitNailRankItem();
-                rankItem = JsonMapper.ToObject<HitNailRankItem>(item.ToJson()); ;
+                rankItem = JsonMapper.ToObject<HitNailRankItem>(item.ToJson());
                 info.HitNailRankList.Add(rankItem);
             }
         }
