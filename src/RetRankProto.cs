@@ -40,10 +40,10 @@ public struct RetRankProto
             protoEntity.OnRank = bool.Parse(jd["onRank"].ToString());
 
             // Unlike most replies, this one reads a real JSON array.
-            JsonData jdUs = jd["rankList"];
+            JsonData jdRankList = jd["rankList"];
             protoEntity.RankList = new List<RankItem>();
             // Walks the array elements; an empty array gives an empty list.
-            foreach (JsonData jditem in jdUs)
+            foreach (JsonData jditem in jdRankList)
             {
                 RankItem item = new RankItem();
                 item = JsonMapper.ToObject<RankItem>(jditem.ToJson());

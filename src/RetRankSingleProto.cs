@@ -36,10 +36,10 @@ public struct RetRankSingleProto
             protoEntity.Size = int.Parse(jd["size"].ToString());
             // Needs a value that prints as "True" or "False"; anything else throws.
             protoEntity.OnRank = bool.Parse(jd["onRank"].ToString());
-            JsonData jdUs = jd["rankList"];
+            JsonData jdRankList = jd["rankList"];
             protoEntity.RankList = new List<RankSingleItem>();
             // Iterates the rankList array; an empty array gives an empty list.
-            foreach (JsonData jditem in jdUs)
+            foreach (JsonData jditem in jdRankList)
             {
                 RankSingleItem item = new RankSingleItem();
                 item = JsonMapper.ToObject<RankSingleItem>(jditem.ToJson());
