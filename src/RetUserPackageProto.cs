@@ -23,14 +23,14 @@ public struct RetUserPackageProto
 		if (!string.IsNullOrEmpty (value)) {
 			JsonData jd = JsonMapper.ToObject (value);
             // goodsData is indexed as an array, unlike the string-keyed replies elsewhere.
-            JsonData jdUser = jd["goodsData"];
+            JsonData jdGoods = jd["goodsData"];
 			protoEntity.goodsCount = int.Parse (jd ["goodsCount"].ToString ());
 			int bgIdx = 0;
             protoEntity.goodsList = new List<GoodsItem>();
             // goodsCount must not exceed the goodsData length, or indexing throws.
             for (int i = 0; i < protoEntity.goodsCount ; i++) {
 				GoodsItem item = new GoodsItem ();
-				item = JsonMapper.ToObject<GoodsItem> (jdUser[i].ToJson ());
+				item = JsonMapper.ToObject<GoodsItem> (jdGoods[i].ToJson ());
                 // Type-1 goods (backgrounds) get a running index in list order; other goods keep
                 // 0.
                 if (item.goodsType == 1)
