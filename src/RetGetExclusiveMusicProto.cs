@@ -45,9 +45,9 @@ public struct RetGetExclusiveMusicProto
                 info.list = new List<ExclusiveMusicItem>();
                 for (int i = 0; i < info.Size; i++)
                 {
-                    ExclusiveMusicItem curriculumItem = new ExclusiveMusicItem();
-                    curriculumItem = JsonMapper.ToObject<ExclusiveMusicItem>(data[i.ToString()].ToJson());
-                    info.list.Add(curriculumItem);
+                    ExclusiveMusicItem musicItem = new ExclusiveMusicItem();
+                    musicItem = JsonMapper.ToObject<ExclusiveMusicItem>(data[i.ToString()].ToJson());
+                    info.list.Add(musicItem);
                 }
             }
         }
