@@ -34,23 +34,23 @@ public struct RetGetPersonDetailByTypeProto {
             // for int.Parse to work.
             info.gameType = int.Parse(data["gameType"].ToJson());
             info.courseType = int.Parse(data["courseType"].ToJson());
-            var courseDetails = JsonMapper.ToObject(data["list"].ToJson());
-            info.Size = courseDetails.Count;
+            var levels = JsonMapper.ToObject(data["list"].ToJson());
+            info.Size = levels.Count;
             info.list = new List<PersonDetailByTypeItem>();
-            for (int j = 0; j < courseDetails.Count; j++) {
+            for (int j = 0; j < levels.Count; j++) {
                 PersonDetailByTypeItem item = new PersonDetailByTypeItem();
-                var data1 = JsonMapper.ToObject(courseDetails[j]["courseDetail"].ToJson());
-                item.level = int.Parse(courseDetails[j]["level"].ToJson());
+                var levelCourses = JsonMapper.ToObject(levels[j]["courseDetail"].ToJson());
+                item.level = int.Parse(levels[j]["level"].ToJson());
                 // ToString gives the name without the quotes that ToJson keeps.
-                item.courseLevelName = courseDetails[j]["courseLevelName"].ToString();
+                item.courseLevelName = levels[j]["courseLevelName"].ToString();
                 // The inner count is the length of the level's courseDetail array.
-                item.Size = data1.Count;
+                item.Size = levelCourses.Count;
                 item.courseDetail = new List<courseDetailItem>();
                 int q = 0;
-                while (q < data1.Count) {
+                while (q < levelCourses.Count) {
                     courseDetailItem courseDetail = new courseDetailItem();
                     // Each entry of the array maps onto courseLevelId and courseName.
-                    courseDetail = JsonMapper.ToObject<courseDetailItem>(data1[q].ToJson());
+                    courseDetail = JsonMapper.ToObject<courseDetailItem>(levelCourses[q].ToJson());
                     item.courseDetail.Add(courseDetail);
                     q++;
                 }
