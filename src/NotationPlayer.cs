@@ -82,13 +82,13 @@ public class NotationPlayer : MonoBehaviour
 		{
 			// Scroll progress from 0 to 1: the content's leftward shift from startX divided by its
 			// width.
-			return (((RectTransform)connect.transform).localPosition.x * -1f + startX) / connect.rect.width;
+			return (connect.localPosition.x * -1f + startX) / connect.rect.width;
 		}
 		set
 		{
-			var posx = Mathf.Clamp(value, 0, 1) * (((float)connect.rect.width) * -1f) + startX;
-			var pos = new Vector2(posx, ((RectTransform)connect.transform).localPosition.y);
-			((RectTransform)connect.transform).localPosition = pos;
+			var posx = Mathf.Clamp(value, 0, 1) * (connect.rect.width * -1f) + startX;
+			var pos = new Vector2(posx, connect.localPosition.y);
+			connect.localPosition = pos;
 		}
 	}
 
@@ -100,14 +100,14 @@ public class NotationPlayer : MonoBehaviour
 	{
 		get
 		{
-			return startX - ((RectTransform)connect.transform).localPosition.x;
+			return startX - connect.localPosition.x;
 		}
 		set
 		{
 			var posx = startX - value;
-			var pos = new Vector3(posx, ((RectTransform)connect.transform).localPosition.y);
-			((RectTransform)connect.transform).localPosition = pos;
-			((RectTransform)faildRect.transform).localPosition = pos;
+			var pos = new Vector3(posx, connect.localPosition.y);
+			connect.localPosition = pos;
+			faildRect.localPosition = pos;
 		}
 	}
 	/// <summary>

@@ -499,7 +499,7 @@ public class NotationPlayerHitNail : MonoBehaviour
         // speed is pixels per second. It is beats per second times the pixel width of one beat
         // unit, so at 120 BPM with denominator 4 it is 2*256 = 512 px/s.
         speed = data.bpm / 60f * a;
-        onceSetionRectWidth = (int)(data.numerator * a);
+        onceSetionRectWidth = data.numerator * a;
         setion1_content.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, onceSetionRectWidth);
         setion2_content.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, onceSetionRectWidth);
 
@@ -710,7 +710,7 @@ public class NotationPlayerHitNail : MonoBehaviour
 
             // The x position is the note's fraction of the section length (setionPos/setionLengt)
             // scaled to the section's pixel width.
-            float x = (float)item.setionPos / (float)CurData.setionLengt * onceSetionRectWidth;
+            float x = (float)item.setionPos / CurData.setionLengt * onceSetionRectWidth;
             RectTransform rs = go.GetComponent<RectTransform>();
             Vector2 v = rs.anchoredPosition;
             v.x = x;
