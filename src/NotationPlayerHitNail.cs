@@ -876,7 +876,6 @@ public class NotationPlayerHitNail : MonoBehaviour
 
     private RectTransform CreateFailed()
     {
-        RectTransform go = GameObject.Instantiate<RectTransform>(this.failedPrefab);
-        return go;
+        return GameObject.Instantiate<RectTransform>(this.failedPrefab);
     }
 }

@@ -324,8 +324,7 @@ public class NotationPlayerPerson : MonoBehaviour
 
     RectTransform CreateFailed()
     {
-        RectTransform obj =  Instantiate(failedPrefab);
-        return obj;
+        return Instantiate(failedPrefab);
     }
 
     public int TotalHits { get { return this.totalHits; } }

@@ -591,7 +591,6 @@ public class NotationPlayerRhythm : MonoBehaviour
 
     RectTransform CreateFailed()
     {
-        RectTransform obj =  Instantiate(failedPrefab);
-        return obj;
+        return Instantiate(failedPrefab);
     }
 }
