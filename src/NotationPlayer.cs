@@ -472,8 +472,8 @@ public class NotationPlayer : MonoBehaviour
 
         BaseNote lastC = null;
         HitBlock tmpHitBlock = new HitBlock();
-        BaseNote tmpNoteStart = null;
-        BaseNote tmpNoteStart3 = null;
+        BaseNote tieStartNote = null;
+        BaseNote tripletStartNote = null;
 
         for (int i = 0; i < data2.Length; i++)
         {
@@ -546,9 +546,9 @@ public class NotationPlayer : MonoBehaviour
 
                 if (!src.isRest)
                 {
-                    // While a tie is open (tmpNoteStart set), pieces join the current block
+                    // While a tie is open (tieStartNote set), pieces join the current block
                     // instead of starting a new one.
-                    if (tmpNoteStart == null)
+                    if (tieStartNote == null)
                     {
                         tmpHitBlock = new HitBlock();
                         allHits.Add(tmpHitBlock);
@@ -564,31 +564,31 @@ public class NotationPlayer : MonoBehaviour
                 {
                     if (src.connectLineType == ConnectLineType.None)
                     {
-                        tmpNoteStart = item;
+                        tieStartNote = item;
                     }
                     else
                     {
-                        tmpNoteStart3 = item;
+                        tripletStartNote = item;
                     }
                 }
                 else if (src.connectLine == ConnectLine.End)
                 {
                     if (src.connectLineType == ConnectLineType.None)
                     {
-                        if (tmpNoteStart != null)
+                        if (tieStartNote != null)
                         {
-                            tmpNoteStart.FromConnectLine(item);
+                            tieStartNote.FromConnectLine(item);
 
-                            tmpNoteStart = null;
+                            tieStartNote = null;
                         }
                     }
                     else
                     {
-                        if (tmpNoteStart3 != null)
+                        if (tripletStartNote != null)
                         {
-                            tmpNoteStart3.FromConnectLine3(item);
+                            tripletStartNote.FromConnectLine3(item);
 
-                            tmpNoteStart3 = null;
+                            tripletStartNote = null;
                         }
                     }
                 }

@@ -404,8 +404,8 @@ public class NotationPlayerEndurance : MonoBehaviour
 		BaseNote lastBaseNote = null;
 
 		var hitBlock = new HitBlock();
-		BaseNote last1RollNote = null;
-		BaseNote last2RollNote = null;
+		BaseNote tieStartNote = null;
+		BaseNote tripletStartNote = null;
 
 		var start1 = Instantiate<Transform>(setionLine);
 		start1.SetParent(nextSetionRect, false);
@@ -485,7 +485,7 @@ public class NotationPlayerEndurance : MonoBehaviour
             {
 				// While a type-1 connect line is open, following notes join the same hit block
 				// instead of starting new ones.
-				if (last1RollNote == null)
+				if (tieStartNote == null)
 				{
 					hitBlock = new HitBlock();
 					allHits.Add(hitBlock);
@@ -502,29 +502,29 @@ public class NotationPlayerEndurance : MonoBehaviour
             {
                 if (itemData.connectLineType == ConnectLineType._1)
                 {
-                    last1RollNote = note;
+                    tieStartNote = note;
                 }
                 else
                 {
-                    last2RollNote = note;
+                    tripletStartNote = note;
                 }
             }
             else if (itemData.connectLine == ConnectLine.End)
             {
                 if (itemData.connectLineType == ConnectLineType._1)
                 {
-                    if (last1RollNote != null)
+                    if (tieStartNote != null)
                     {
-                        last1RollNote.FromConnectLine(note);
-                        last1RollNote = null;
+                        tieStartNote.FromConnectLine(note);
+                        tieStartNote = null;
                     }
                 }
                 else
                 {
-                    if (last2RollNote != null)
+                    if (tripletStartNote != null)
                     {
-                        last2RollNote.FromConnectLine3(note);
-                        last2RollNote = null;
+                        tripletStartNote.FromConnectLine3(note);
+                        tripletStartNote = null;
                     }
                 }
             }

@@ -626,8 +626,8 @@ public class NotationPlayerHitNail : MonoBehaviour
 
         HitBlock block = new HitBlock();
 
-        BaseNote connectTone = null;
-        BaseNote connectTone3 = null;
+        BaseNote tieStartNote = null;
+        BaseNote tripletStartNote = null;
 
         //生成小节线
         Transform line = GameObject.Instantiate<Transform>(this.setionLine);
@@ -723,7 +723,7 @@ public class NotationPlayerHitNail : MonoBehaviour
             {
                 // Notes tied from an active connect-line start are added to the same block, so a
                 // tie counts as one hit.
-                if (connectTone == null)
+                if (tieStartNote == null)
                 {
                     block = new HitBlock();
                     allHits.Add(block);
@@ -748,29 +748,29 @@ public class NotationPlayerHitNail : MonoBehaviour
             {
                 if (item.connectLineType == 0)
                 {
-                    connectTone = baseNote;
+                    tieStartNote = baseNote;
                 }
                 else
                 {
-                    connectTone3 = baseNote;
+                    tripletStartNote = baseNote;
                 }
             }
             else if (item.connectLine == ConnectLine.End)
             {
                 if (item.connectLineType == 0)
                 {
-                    if (connectTone != null)
+                    if (tieStartNote != null)
                     {
-                        connectTone.FromConnectLine(baseNote);
-                        connectTone = null;
+                        tieStartNote.FromConnectLine(baseNote);
+                        tieStartNote = null;
                     }
                 }
                 else
                 {
-                    if (connectTone3 != null)
+                    if (tripletStartNote != null)
                     {
-                        connectTone3.FromConnectLine3(baseNote);
-                        connectTone3 = null;
+                        tripletStartNote.FromConnectLine3(baseNote);
+                        tripletStartNote = null;
                     }
                 }
             }

@@ -375,8 +375,8 @@ public class NotationPlayerPerson : MonoBehaviour
         // the first non-rest note that is not inside a connected run.
         HitBlock currentHit = new HitBlock();
         currentHit.parent = connectNote;
-        BaseNote connectLineBase = null;
-        BaseNote connectLineBase3 = null;
+        BaseNote tieStartNote = null;
+        BaseNote tripletStartNote = null;
         // Consumes noteList from the shared currentNoteIndex. A null entry marks a bar line: it is
         // drawn and ends this line, so every line holds the notes up to the next null.
         while (currentNoteIndex < noteList.Length)
@@ -455,7 +455,7 @@ public class NotationPlayerPerson : MonoBehaviour
             {
                 // While a NoteConnect run is open, later notes join the block that started it. A
                 // connected run is scored as one hit, keeping the first note's timing.
-                if(connectLineBase==null)
+                if(tieStartNote==null)
                 {
                     currentHit = new HitBlock();
                     currentHit.parent = connectNote;
@@ -472,29 +472,29 @@ public class NotationPlayerPerson : MonoBehaviour
             {
                 if(item.connectLineType == ConnectLineType.NoteConnect)
                 {
-                    connectLineBase = noteBase;
+                    tieStartNote = noteBase;
                 }
                 else 
                 {
-                    connectLineBase3 = noteBase;
+                    tripletStartNote = noteBase;
                 }
             }
             else if(item.connectLine == ConnectLine.End)
             {
                 if(item.connectLineType == ConnectLineType.NoteConnect)
                 {
-                    if(connectLineBase!=null)
+                    if(tieStartNote!=null)
                     {
-                        connectLineBase.FromConnectLine(noteBase);
-                        connectLineBase = null;
+                        tieStartNote.FromConnectLine(noteBase);
+                        tieStartNote = null;
                     }
                 }
                 else 
                 {
-                    if(connectLineBase3!=null)
+                    if(tripletStartNote!=null)
                     {
-                        connectLineBase3.FromConnectLine3(noteBase);
-                        connectLineBase3 = null;
+                        tripletStartNote.FromConnectLine3(noteBase);
+                        tripletStartNote = null;
                     }
                 }
             }

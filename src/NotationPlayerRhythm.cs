@@ -363,8 +363,8 @@ public class NotationPlayerRhythm : MonoBehaviour
 
         BaseNote preBase = null;
         HitBlock currentHit = new HitBlock();
-        BaseNote connectLineBase = null;
-        BaseNote connectLineBase3 = null;
+        BaseNote tieStartNote = null;
+        BaseNote tripletStartNote = null;
 
         // Bar lines are placed at both section edges, anchored left-middle and right-middle.
         Transform obj = Instantiate(setionLine);
@@ -453,7 +453,7 @@ public class NotationPlayerRhythm : MonoBehaviour
             {
                 // Notes inside an open NoteConnect run join the starting note's block and are
                 // scored once.
-                if(connectLineBase==null)
+                if(tieStartNote==null)
                 {
                     currentHit = new HitBlock();
                     allHits.Add(currentHit);
@@ -469,29 +469,29 @@ public class NotationPlayerRhythm : MonoBehaviour
             {
                 if(item.connectLineType == ConnectLineType.NoteConnect)
                 {
-                    connectLineBase = noteBase;
+                    tieStartNote = noteBase;
                 }
                 else 
                 {
-                    connectLineBase3 = noteBase;
+                    tripletStartNote = noteBase;
                 }
             }
             else if(item.connectLine == ConnectLine.End)
             {
                 if(item.connectLineType == ConnectLineType.NoteConnect)
                 {
-                    if(connectLineBase!=null)
+                    if(tieStartNote!=null)
                     {
-                        connectLineBase.FromConnectLine(noteBase);
-                        connectLineBase = null;
+                        tieStartNote.FromConnectLine(noteBase);
+                        tieStartNote = null;
                     }
                 }
                 else 
                 {
-                    if(connectLineBase3!=null)
+                    if(tripletStartNote!=null)
                     {
-                        connectLineBase3.FromConnectLine3(noteBase);
-                        connectLineBase3 = null;
+                        tripletStartNote.FromConnectLine3(noteBase);
+                        tripletStartNote = null;
                     }
                 }
             }
