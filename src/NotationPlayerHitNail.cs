@@ -746,7 +746,7 @@ public class NotationPlayerHitNail : MonoBehaviour
 
             if (item.connectLine == ConnectLine.Start)
             {
-                if (item.connectLineType == 0)
+                if (item.connectLineType == ConnectLineType.None)
                 {
                     tieStartNote = baseNote;
                 }
@@ -757,7 +757,7 @@ public class NotationPlayerHitNail : MonoBehaviour
             }
             else if (item.connectLine == ConnectLine.End)
             {
-                if (item.connectLineType == 0)
+                if (item.connectLineType == ConnectLineType.None)
                 {
                     if (tieStartNote != null)
                     {
