@@ -535,13 +535,13 @@ public class NotationPlayer : MonoBehaviour
 
                 // Value passed to each note for grouping: 6/8 uses 720, a dotted quarter.
                 // Everything else uses 480.
-                int denominatorInt = 480;
+                int groupTicks = 480;
                 if (data.numerator == 6 && data.denominator == 8)
                 {
-                    denominatorInt = 720;
+                    groupTicks = 720;
                 }
 
-                item.Init(src, last, next, lastC, denominatorInt);
+                item.Init(src, last, next, lastC, groupTicks);
                 lastC = item;
 
                 if (!src.isRest)

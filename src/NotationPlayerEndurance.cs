@@ -466,11 +466,11 @@ public class NotationPlayerEndurance : MonoBehaviour
 				lastNote = sectionData[i - 1];
 			}
 
-            // Most meters pass 480 as the last-position length; 6/8 passes 720.
-            int lastPositionSetionLength = 480;
+            // Most meters pass 480 as the beam group length; 6/8 passes 720.
+            int groupTicks = 480;
 			if (CurData.numerator == 6 && CurData.denominator == 8)
             {
-                lastPositionSetionLength = 720;
+                groupTicks = 720;
             }
 
             // setionPos is scaled from section ticks to pixels within the section width.
@@ -479,7 +479,7 @@ public class NotationPlayerEndurance : MonoBehaviour
             var pos = rect.anchoredPosition;
             pos.x = offset;
             rect.anchoredPosition = pos;
-            note.Init(itemData, lastNote, nextNote, lastBaseNote, lastPositionSetionLength);
+            note.Init(itemData, lastNote, nextNote, lastBaseNote, groupTicks);
             lastBaseNote = note;
 			if (!itemData.isRest)
             {

@@ -701,11 +701,11 @@ public class NotationPlayerHitNail : MonoBehaviour
                 pervData = baseDatas[i - 1];
             }
 
-            // Bar length in ticks: 480 by default and 720 for 6/8. It is passed to BaseNote.Init.
-            int curSetionLength = 480;
+            // Beam group length in ticks: 480 by default and 720 for 6/8. It is passed to BaseNote.Init.
+            int groupTicks = 480;
             if (CurData.numerator == 6 && CurData.denominator == 8)//如果分母是8 且分子是6  每个小节的长度是720
             {
-                curSetionLength = 720;
+                groupTicks = 720;
             }
 
             // The x position is the note's fraction of the section length (setionPos/setionLengt)
@@ -716,7 +716,7 @@ public class NotationPlayerHitNail : MonoBehaviour
             v.x = x;
             rs.anchoredPosition = v;
 
-            baseNote.Init(item, pervData, nextData, lasttone, curSetionLength);
+            baseNote.Init(item, pervData, nextData, lasttone, groupTicks);
             lasttone = baseNote;
 
             if (item.isRest == false)

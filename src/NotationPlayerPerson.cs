@@ -438,16 +438,16 @@ public class NotationPlayerPerson : MonoBehaviour
             }
 
             // Base length passed to BaseNote.Init: 480, or 720 in 6/8.
-            int minLength = 480;
+            int groupTicks = 480;
 
             if(noteData.numerator==6 && noteData.denominator==8)
             {
-                minLength = 720;
+                groupTicks = 720;
             }
 
 
 
-            noteBase.Init(item, preItem, nextItem, preBase, minLength);
+            noteBase.Init(item, preItem, nextItem, preBase, groupTicks);
 
             preBase = noteBase;
 

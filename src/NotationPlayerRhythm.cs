@@ -432,11 +432,11 @@ public class NotationPlayerRhythm : MonoBehaviour
                 preItem = noteList[i-1];
             }
 
-            int minLength = 480;
+            int groupTicks = 480;
 
             if(CurData.numerator==6 && CurData.denominator==8)
             {
-                minLength = 720;
+                groupTicks = 720;
             }
 
             //计算位置
@@ -446,7 +446,7 @@ public class NotationPlayerRhythm : MonoBehaviour
             posHold.x = posX;
             noteRect.anchoredPosition = posHold;
 
-            noteBase.Init(item, preItem, nextItem, preBase, minLength);
+            noteBase.Init(item, preItem, nextItem, preBase, groupTicks);
             preBase = noteBase;
 
             if(!item.isRest)
