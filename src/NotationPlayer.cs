@@ -597,7 +597,7 @@ public class NotationPlayer : MonoBehaviour
 
         BPM = data.bpm;
 
-        int denominator = 0;
+        int beatWidth = 0;
 
         // Scroll width per beat scales with the beat unit: a quarter is 256 units. tick2second
         // uses ticks per beat, so at 120 BPM in x/4 it is 0.5 / 480 s. Denominators not listed
@@ -605,27 +605,27 @@ public class NotationPlayer : MonoBehaviour
         switch (data.denominator)
         {
             case 1:
-                denominator = _4_width * 4;
+                beatWidth = _4_width * 4;
                 tick2second = (60f / BPM) / 1920f;
                 break;
             case 2:
-                denominator = _4_width * 2;
+                beatWidth = _4_width * 2;
                 tick2second = (60f / BPM) / 960f;
                 break;
             case 4:
-                denominator = _4_width;
+                beatWidth = _4_width;
                 tick2second = (60f / BPM) / 480f;
                 break;
             case 8:
-                denominator = _4_width / 2;
+                beatWidth = _4_width / 2;
                 tick2second = (60f / BPM) / 240f;
                 break;
             case 16:
-                denominator = _4_width / 4;
+                beatWidth = _4_width / 4;
                 tick2second = (60f / BPM) / 120f;
                 break;
             case 32:
-                denominator = _4_width / 8;
+                beatWidth = _4_width / 8;
                 tick2second = (60f / BPM) / 60f;
                 break;
         }
@@ -634,7 +634,7 @@ public class NotationPlayer : MonoBehaviour
 
         // Width per second = beats per second × width per beat. At 120 BPM in 4/4 that is 2 × 256
         // = 512.
-        speed = (data.bpm / 60) * denominator;
+        speed = (data.bpm / 60) * beatWidth;
         startOffset = data.offset;
         totalTime = 0;
 

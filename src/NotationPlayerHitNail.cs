@@ -459,11 +459,11 @@ public class NotationPlayerHitNail : MonoBehaviour
         SkeletonHammer.timeScale = 0.5f;
 
         BPM = data.bpm;
-        int a = 0;
+        int beatWidth = 0;
         switch (data.denominator)
         {
             case 1:
-                a = _4_width * 4;
+                beatWidth = _4_width * 4;
                 // tick2second assumes 480 ticks per quarter note. A beat unit of 1/denominator
                 // therefore spans 1920/denominator ticks, so for example 480 ticks equal one beat
                 // at denominator 4.
@@ -471,35 +471,35 @@ public class NotationPlayerHitNail : MonoBehaviour
                 break;
 
             case 2:
-                a = _4_width * 2;
+                beatWidth = _4_width * 2;
                 tick2second = 60f / this.BPM / 960f;
                 break;
 
             case 4:
-                a = _4_width;
+                beatWidth = _4_width;
                 tick2second = 60f / this.BPM / 480f;
                 break;
 
             case 8:
-                a = _4_width / 2;
+                beatWidth = _4_width / 2;
                 tick2second = 60f / this.BPM / 240f;
                 break;
 
             case 16:
-                a = _4_width / 4;
+                beatWidth = _4_width / 4;
                 tick2second = 60f / this.BPM / 120f;
                 break;
 
             case 32:
-                a = _4_width / 8;
+                beatWidth = _4_width / 8;
                 tick2second = 60f / this.BPM / 60f;
                 break;
         }
 
         // speed is pixels per second. It is beats per second times the pixel width of one beat
         // unit, so at 120 BPM with denominator 4 it is 2*256 = 512 px/s.
-        speed = data.bpm / 60f * a;
-        onceSetionRectWidth = data.numerator * a;
+        speed = data.bpm / 60f * beatWidth;
+        onceSetionRectWidth = data.numerator * beatWidth;
         setion1_content.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, onceSetionRectWidth);
         setion2_content.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, onceSetionRectWidth);
 
