@@ -232,7 +232,7 @@ public class NotationPlayer : MonoBehaviour
         }
     }
 
-    private void ReSetPos()
+    private void ResetPos()
     {
         var pos = ballAnimaNode.anchoredPosition;
         pos.y = 0;
@@ -640,7 +640,7 @@ public class NotationPlayer : MonoBehaviour
 
         SetMoveX();
 
-        ReSetPos();
+        ResetPos();
 
         // Counts hit blocks, so tied pieces count once.
         totalHits = willHits.Count;
@@ -672,7 +672,7 @@ public class NotationPlayer : MonoBehaviour
         willHits.Clear();
         beenHits.Clear();
 
-        ReSetPos();
+        ResetPos();
 
         if (PlayerEndurance != null)
         {

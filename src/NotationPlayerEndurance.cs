@@ -162,7 +162,7 @@ public class NotationPlayerEndurance : MonoBehaviour
         }
     }
 
-    private void ReSetPos()
+    private void ResetPos()
     {
         var ballPos = ballAnimaNode.anchoredPosition;
         ballPos.y = 0;
@@ -341,7 +341,7 @@ public class NotationPlayerEndurance : MonoBehaviour
 
         startOffset = data.offset;
         totalTime = 0;
-        ReSetPos();
+        ResetPos();
         // One section is a bar of numerator beats, a beat being the denominator's unit that BPM
         // counts, so for 4/4 at 120 BPM it is 0.5*4=2 s and for 6/8 at 120 BPM 0.5*6=3 s.
         onceSetionTime = 60f / data.bpm * data.numerator;
@@ -585,7 +585,7 @@ public class NotationPlayerEndurance : MonoBehaviour
         allHits.Clear();
         willHits.Clear();
         beenHits.Clear();
-        ReSetPos();
+        ResetPos();
     }
 
 	bool isPlay;

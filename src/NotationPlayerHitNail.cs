@@ -299,7 +299,7 @@ public class NotationPlayerHitNail : MonoBehaviour
         }
     }
 
-    private void ReSetPos()
+    private void ResetPos()
     {
         var pos = ballAnimaNode.anchoredPosition;
         pos.y = 0;
@@ -510,7 +510,7 @@ public class NotationPlayerHitNail : MonoBehaviour
         startOffset = data.offset;
 
         totalTime = 0;
-        ReSetPos();
+        ResetPos();
 
         // A bar is numerator beats of the denominator's unit, which BPM counts, so a 6/8 bar at
         // 120 BPM is 0.5*6 = 3 s, the time the ball takes to cross one section.
@@ -841,7 +841,7 @@ public class NotationPlayerHitNail : MonoBehaviour
         allHits.Clear();
         willHits.Clear();
         beenHits.Clear();
-        this.ReSetPos();
+        this.ResetPos();
     }
 
     public void Play()

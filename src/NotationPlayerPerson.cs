@@ -164,7 +164,7 @@ public class NotationPlayerPerson : MonoBehaviour
         
     }
 
-    void ReSetPos()
+    void ResetPos()
     {
         Vector2 pos = ballAnimaNode.anchoredPosition;
         pos.y = 0;
@@ -590,7 +590,7 @@ public class NotationPlayerPerson : MonoBehaviour
         startOffset = data.offset;
         totalTime = 0;
         SetMoveCursor();
-        ReSetPos();
+        ResetPos();
         totalHits=0;
         // Counts every non-rest note, though connected runs are judged as one block.
         for(int i=0;i<noteData.noteList.Length;i++)
@@ -622,7 +622,7 @@ public class NotationPlayerPerson : MonoBehaviour
         allHits.Clear();
         willHits.Clear();
         beenHits.Clear();
-        ReSetPos();
+        ResetPos();
     }
 
     bool isPlay = false;

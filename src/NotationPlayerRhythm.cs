@@ -160,7 +160,7 @@ public class NotationPlayerRhythm : MonoBehaviour
     }
 
     //重置ball动画位置
-    void ReSetPos()
+    void ResetPos()
     {
         Vector2 pos = ballAnimaNode.anchoredPosition;
         pos.y = 0;
@@ -337,7 +337,7 @@ public class NotationPlayerRhythm : MonoBehaviour
 
         startOffset = data.offset;
         totalTime = 0;
-        ReSetPos();
+        ResetPos();
         // Bar length in seconds: numerator beats of the denominator's unit, which BPM counts, the
         // time the ball takes to cross one section.
         onceSetionTime = (60/data.bpm)*data.numerator;
@@ -555,7 +555,7 @@ public class NotationPlayerRhythm : MonoBehaviour
         allHits.Clear();
         willHits.Clear();
         beenHits.Clear();
-        ReSetPos();
+        ResetPos();
     }
 
     bool isPlay = false;
