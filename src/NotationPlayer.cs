@@ -66,7 +66,7 @@ public class NotationPlayer : MonoBehaviour
 	[SerializeField]
 	private AudioClip failClip;
 
-	private List<RectTransform> faObj = new List<RectTransform>();
+	private List<RectTransform> failMarks = new List<RectTransform>();
 	[SerializeField]
 	private RectTransform faildRect;
 
@@ -166,16 +166,16 @@ public class NotationPlayer : MonoBehaviour
         // which advances the queue.
         if (willHits != null && willHits.Count > 0)
         {
-            var data = willHits[0];
+            var block = willHits[0];
 
             if (AlienGameManager.Instance)//检查节奏流失
             {
-				if (data.baseData.isRoll)
+				if (block.baseData.isRoll)
 				{
 					// Tick length in seconds, so a roll stays open until its written length ends.
-					float rollTimeLen = (int)data.baseData.length * tick2second;
+					float rollTimeLen = (int)block.baseData.length * tick2second;
 
-					if (totalTime - startOffset > data.baseData.time + rollTimeLen)
+					if (totalTime - startOffset > block.baseData.time + rollTimeLen)
 					{
 						BeHit(false);
 						AlienGameManager.Instance.MissCount++;
@@ -188,7 +188,7 @@ public class NotationPlayer : MonoBehaviour
 				}
 				else
 				{
-					if (totalTime - startOffset > data.baseData.time + AlienGameManager.Instance.NormalTime)
+					if (totalTime - startOffset > block.baseData.time + AlienGameManager.Instance.NormalTime)
 					{
 						BeHit(false);
 						AlienGameManager.Instance.MissCount++;
@@ -260,10 +260,10 @@ public class NotationPlayer : MonoBehaviour
     {
         if (willHits != null && willHits.Count > 0)
         {
-            var data = willHits[0];
-            data.Hit(success);
-            willHits.Remove(data);
-            beenHits.Add(data);
+            var block = willHits[0];
+            block.Hit(success);
+            willHits.Remove(block);
+            beenHits.Add(block);
 
 			showBulletIndex--;
 			if (showBulletIndex < 0)
@@ -292,10 +292,10 @@ public class NotationPlayer : MonoBehaviour
 				return;
 			}
 
-			var obj = GameObject.Instantiate(go);
-			obj.transform.SetParent(parent);
-			obj.transform.localRotation = Quaternion.identity;
-			obj.transform.localPosition = pos;
+			var explode = GameObject.Instantiate(go);
+			explode.transform.SetParent(parent);
+			explode.transform.localRotation = Quaternion.identity;
+			explode.transform.localPosition = pos;
 			return;
 		});
 
@@ -306,19 +306,19 @@ public class NotationPlayer : MonoBehaviour
     {
         if (willHits != null && willHits.Count > 0)
         {
-            var data = willHits[0];
+            var block = willHits[0];
 
             // Rolls count taps inside [time − NormalTime, time + roll length]. A quarter needs 8
             // taps and an eighth needs 4. A tap outside that window shows a fail mark but does not
             // count as an error.
-            if (data.baseData.isRoll)
+            if (block.baseData.isRoll)
             {
-				float rollTimeLen = (int)data.baseData.length * tick2second;
+				float rollTimeLen = (int)block.baseData.length * tick2second;
 
 				float startTime = totalTime - startOffset;
 
-				float min = (data.baseData.time - AlienGameManager.Instance.NormalTime);
-				float max = (data.baseData.time + rollTimeLen);
+				float min = (block.baseData.time - AlienGameManager.Instance.NormalTime);
+				float max = (block.baseData.time + rollTimeLen);
 
 				if (startTime >= min && startTime <= max)
 				{
@@ -327,19 +327,19 @@ public class NotationPlayer : MonoBehaviour
 
 				// Rolls of any other length can never finish by taps. They end only as a miss in
 				// Update.
-				if ((data.baseData.length == LengthType._4L && rollClickCount >= 8) || (data.baseData.length == LengthType._8L && rollClickCount >= 4))
+				if ((block.baseData.length == LengthType._4L && rollClickCount >= 8) || (block.baseData.length == LengthType._8L && rollClickCount >= 4))
 				{
 					AlienGameManager.Instance.PerfectCount++;
 
-					for (int i = 0; i < data.uiElements.Count; i++)
+					for (int i = 0; i < block.uiElements.Count; i++)
 					{
-						if (data.uiElements[i].IsShowBullet())
+						if (block.uiElements[i].IsShowBullet())
 						{
 							if (this.gameObject.activeSelf)
 							{
-								StartCoroutine(ShowExplode(data.uiElements[i].BulletParent, data.uiElements[i].BulletLocalPosition));
+								StartCoroutine(ShowExplode(block.uiElements[i].BulletParent, block.uiElements[i].BulletLocalPosition));
 							}
-							data.uiElements[i].HideBullet();
+							block.uiElements[i].HideBullet();
 						}
 					}
 
@@ -355,7 +355,7 @@ public class NotationPlayer : MonoBehaviour
 				// Signed offset from the note time. Outside ±NormalTime is an error and the note
 				// stays queued. The open windows Perfect, then Good, then Normal are checked in
 				// that order, so they should be nested.
-				float offsetTime = totalTime - startOffset - data.baseData.time;
+				float offsetTime = totalTime - startOffset - block.baseData.time;
 				if (offsetTime < -AlienGameManager.Instance.NormalTime || offsetTime > AlienGameManager.Instance.NormalTime)
 				{
 					AlienGameManager.Instance.ErrorCount++;
@@ -377,15 +377,15 @@ public class NotationPlayer : MonoBehaviour
 				}
 
 				//命中提示
-				for (int i = 0; i < data.uiElements.Count; i++)
+				for (int i = 0; i < block.uiElements.Count; i++)
 				{
-					if (data.uiElements[i].IsShowBullet())
+					if (block.uiElements[i].IsShowBullet())
 					{
 						if (this.gameObject.activeSelf)
 						{
-							StartCoroutine(ShowExplode(data.uiElements[i].BulletParent, data.uiElements[i].BulletLocalPosition));
+							StartCoroutine(ShowExplode(block.uiElements[i].BulletParent, block.uiElements[i].BulletLocalPosition));
 						}
-						data.uiElements[i].HideBullet();
+						block.uiElements[i].HideBullet();
 					}
 				}
 
@@ -401,16 +401,16 @@ public class NotationPlayer : MonoBehaviour
 
     private void ShowClickFailed()
     {
-        var obj = CreateFailed();
+        var failMark = CreateFailed();
 
         var rect = faildRect;
 
         // The fail mark goes at the ball's x and is parented to faildRect, so it scrolls with the
         // score.
-        obj.transform.position = new Vector3(ball.transform.position.x, rect.transform.position.y, 0);
-        obj.transform.SetParent(rect.transform);
+        failMark.transform.position = new Vector3(ball.transform.position.x, rect.transform.position.y, 0);
+        failMark.transform.SetParent(rect.transform);
 
-        faObj.Add(obj);
+        failMarks.Add(failMark);
 
 		if (failSource != null && failSource.clip != null)
 		{
@@ -462,75 +462,75 @@ public class NotationPlayer : MonoBehaviour
         beenHits.Clear();
         messageQueue.Clear();
 
-        for (int i = 0; i < faObj.Count; i++)
+        for (int i = 0; i < failMarks.Count; i++)
         {
-            DestroyFailed(faObj[i]);
+            DestroyFailed(failMarks[i]);
         }
-        faObj.Clear();
+        failMarks.Clear();
 
-        var data2 = data.noteList;
+        var noteList = data.noteList;
 
-        BaseNote lastC = null;
+        BaseNote lastNote = null;
         HitBlock tmpHitBlock = new HitBlock();
         BaseNote tieStartNote = null;
         BaseNote tripletStartNote = null;
 
-        for (int i = 0; i < data2.Length; i++)
+        for (int i = 0; i < noteList.Length; i++)
         {
-            if (data2[i] == null)
+            if (noteList[i] == null)
             {
                 var line = GameObject.Instantiate(setionLine);
                 line.SetParent(connect, false);
             }
             else
             {
-                var src = data2[i];
-                Transform obj = null;
+                var src = noteList[i];
+                Transform noteTransform = null;
                 switch (src.length)
                 {
                     case LengthType._1L:
-                        obj = GameObject.Instantiate(prefab_1);
+                        noteTransform = GameObject.Instantiate(prefab_1);
                         break;
                     case LengthType._2_3:
                     case LengthType._2_F:
                     case LengthType._2L:
-                        obj = GameObject.Instantiate(prefab_2);
+                        noteTransform = GameObject.Instantiate(prefab_2);
                         break;
                     case LengthType._4_3:
                     case LengthType._4_F:
                     case LengthType._4L:
-                        obj = GameObject.Instantiate(prefab_4);
+                        noteTransform = GameObject.Instantiate(prefab_4);
                         break;
                     case LengthType._8_3:
                     case LengthType._8_F:
                     case LengthType._8L:
-                        obj = GameObject.Instantiate(prefab_8);
+                        noteTransform = GameObject.Instantiate(prefab_8);
                         break;
                     case LengthType._16_3:
                     case LengthType._16_F:
                     case LengthType._16L:
-                        obj = GameObject.Instantiate(prefab_16);
+                        noteTransform = GameObject.Instantiate(prefab_16);
                         break;
                     case LengthType._32L:
-                        obj = GameObject.Instantiate(prefab_32);
+                        noteTransform = GameObject.Instantiate(prefab_32);
                         break;
                 }
 
-                // A LengthType not listed above leaves obj null, so this throws.
-                obj.SetParent(connect, false);
+                // A LengthType not listed above leaves noteTransform null, so this throws.
+                noteTransform.SetParent(connect, false);
 
-                var item = obj.GetComponent<BaseNote>();
+                var item = noteTransform.GetComponent<BaseNote>();
 
                 NoteItem next = null;
-                if (i + 1 < data2.Length)
+                if (i + 1 < noteList.Length)
                 {
-                    next = data2[i + 1];
+                    next = noteList[i + 1];
                 }
 
                 NoteItem last = null;
                 if (i - 1 >= 0)
                 {
-                    last = data2[i - 1];
+                    last = noteList[i - 1];
                 }
 
                 // Value passed to each note for grouping: 6/8 uses 720, a dotted quarter.
@@ -541,8 +541,8 @@ public class NotationPlayer : MonoBehaviour
                     groupTicks = 720;
                 }
 
-                item.Init(src, last, next, lastC, groupTicks);
-                lastC = item;
+                item.Init(src, last, next, lastNote, groupTicks);
+                lastNote = item;
 
                 if (!src.isRest)
                 {
@@ -657,15 +657,15 @@ public class NotationPlayer : MonoBehaviour
         // Children are collected first, then destroyed, so destroying does not shift the indices
         // being read.
         int count = connect.childCount;
-        Transform[] trans = new Transform[count];
+        Transform[] children = new Transform[count];
         for (int i = 0; i < count; i++)
         {
-            trans[i] = connect.GetChild(i);
+            children[i] = connect.GetChild(i);
         }
 
         for (int i = 0; i < count; i++)
         {
-            GameObject.Destroy(trans[i].gameObject);
+            GameObject.Destroy(children[i].gameObject);
         }
 
         allHits.Clear();
