@@ -206,11 +206,11 @@ public class NotationPlayerEndurance : MonoBehaviour
 				float rollTime = (int)hitblock.baseData.length * tick2second;
 				// The current time is reduced to within-loop time so it can be compared with the
 				// note's per-loop time.
-				float currenTime = totalTime - startOffset - hitblock.loop * PridaVia.GameEntry.Audio.Length;
+				float currentTime = totalTime - startOffset - hitblock.loop * PridaVia.GameEntry.Audio.Length;
                 // A roll click counts from normalTime before the roll starts until the roll's end.
-                float starTime = hitblock.baseData.time - normalTime;
+                float startTime = hitblock.baseData.time - normalTime;
                 float endTime = hitblock.baseData.time + rollTime;
-                if (currenTime >= starTime && currenTime <= endTime)
+                if (currentTime >= startTime && currentTime <= endTime)
                 {
                     rollClickCount++;
                 }
@@ -224,7 +224,7 @@ public class NotationPlayerEndurance : MonoBehaviour
                     PridaVia.GameEntry.Data.Cache.CurrentPkData.PerfectCount++;
                     BeHit(true);
                 }
-                else if (currenTime < starTime || currenTime > endTime)
+                else if (currentTime < startTime || currentTime > endTime)
                 {
                     ShowClickFailed();
                 }
@@ -268,9 +268,9 @@ public class NotationPlayerEndurance : MonoBehaviour
     int totalHits;
     public int TotalHits { get { return totalHits; } }
 
-    public void SetLoop(bool l)
+    public void SetLoop(bool value)
     {
-        loop = l;
+        loop = value;
     }
 
     /// <summary>
@@ -407,18 +407,18 @@ public class NotationPlayerEndurance : MonoBehaviour
 		BaseNote tieStartNote = null;
 		BaseNote tripletStartNote = null;
 
-		var start1 = Instantiate<Transform>(setionLine);
-		start1.SetParent(nextSetionRect, false);
-		var rect1 = start1.GetComponent<RectTransform>();
-		var p1 = new Vector2(0f, 0.5f);
-		rect1.anchorMin = p1; rect1.anchorMax = p1;
-		rect1.anchoredPosition = Vector2.zero;
-		var end1 = Instantiate<Transform>(setionLine);
-		end1.SetParent(nextSetionRect, false);
-		var rect2 = end1.GetComponent<RectTransform>();
-		var p2 = new Vector2(1f, 0.5f);
-		rect2.anchorMin = p2; rect2.anchorMax = p2;
-		rect2.anchoredPosition = Vector2.zero;
+		var startLine = Instantiate<Transform>(setionLine);
+		startLine.SetParent(nextSetionRect, false);
+		var startLineRect = startLine.GetComponent<RectTransform>();
+		var leftMiddle = new Vector2(0f, 0.5f);
+		startLineRect.anchorMin = leftMiddle; startLineRect.anchorMax = leftMiddle;
+		startLineRect.anchoredPosition = Vector2.zero;
+		var endLine = Instantiate<Transform>(setionLine);
+		endLine.SetParent(nextSetionRect, false);
+		var endLineRect = endLine.GetComponent<RectTransform>();
+		var rightMiddle = new Vector2(1f, 0.5f);
+		endLineRect.anchorMin = rightMiddle; endLineRect.anchorMax = rightMiddle;
+		endLineRect.anchoredPosition = Vector2.zero;
 
 		for (int i = 0; i < sectionData.Length; i++)
         {
