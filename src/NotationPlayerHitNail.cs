@@ -130,9 +130,9 @@ public class NotationPlayerHitNail : MonoBehaviour
         }
     }
 
-    public void setShowNotation(bool b)
+    public void setShowNotation(bool show)
     {
-        showNotation = b;
+        showNotation = show;
         if (!showNotation)
         {
             ballAnimaNode.gameObject.SetActive(false);
@@ -174,12 +174,12 @@ public class NotationPlayerHitNail : MonoBehaviour
         }
 
         //落点动画
-        Vector2 ppp = this.ballAnimaNode.anchoredPosition;
+        Vector2 ballPos = this.ballAnimaNode.anchoredPosition;
         // One bounce per beat, because elapsed beats are seconds times BPM/60. GetEase turns each
         // whole beat into 0, so the ball sits at the bottom on the beat and reaches 100 halfway
         // between beats.
-        ppp.y = GetEase((this.totalTime - this.startOffset) * (this.BPM / 60f)) * 100;
-        this.ballAnimaNode.anchoredPosition = ppp;
+        ballPos.y = GetEase((this.totalTime - this.startOffset) * (this.BPM / 60f)) * 100;
+        this.ballAnimaNode.anchoredPosition = ballPos;
 
         CheckAndUpdateNote();
         CheckNail();
@@ -362,10 +362,10 @@ public class NotationPlayerHitNail : MonoBehaviour
                 float length = ((int)block.baseData.length) * tick2second;
                 // Time inside the current loop, so note times in the data, which are per loop, can
                 // be compared directly.
-                float zhenTime = totalTime - startOffset - (loopTimes * GameEntry.Audio.Length);
+                float currentTime = totalTime - startOffset - (loopTimes * GameEntry.Audio.Length);
                 float minTime = block.baseData.time - normalTime;
                 float maxTime = block.baseData.time + length;
-                if (zhenTime >= minTime && zhenTime <= maxTime)
+                if (currentTime >= minTime && currentTime <= maxTime)
                 {
                     rollClickCount++;
                 }
@@ -376,7 +376,7 @@ public class NotationPlayerHitNail : MonoBehaviour
                     GameEntry.Data.Cache.CurrentHitNailData.PerfectCount++;
                     BeHit(true);
                 }
-                else if (zhenTime < minTime || zhenTime > maxTime)
+                else if (currentTime < minTime || currentTime > maxTime)
                 {
                     ShowClickFailed();
                 }
@@ -622,7 +622,7 @@ public class NotationPlayerHitNail : MonoBehaviour
         parent = s1OrS2 ? setion1_content : setion2_content;
         ClearToRectTransform(parent);
         NoteItem[] baseDatas = CurData.noteListBySetion[currentCreateIndex];
-        BaseNote lasttone = null;
+        BaseNote lastBaseNote = null;
 
         HitBlock block = new HitBlock();
 
@@ -633,60 +633,60 @@ public class NotationPlayerHitNail : MonoBehaviour
         Transform line = GameObject.Instantiate<Transform>(this.setionLine);
         line.SetParent(parent, false);
         RectTransform rectLine = line.GetComponent<RectTransform>();
-        Vector2 a = new Vector2(0, 0.5f);
-        rectLine.anchorMin = a;
-        rectLine.anchorMax = a;
+        Vector2 anchor = new Vector2(0, 0.5f);
+        rectLine.anchorMin = anchor;
+        rectLine.anchorMax = anchor;
         rectLine.anchoredPosition = Vector2.zero;
 
         Transform line2 = GameObject.Instantiate<Transform>(this.setionLine);
         line2.SetParent(parent, false);
         RectTransform rectLine2 = line2.GetComponent<RectTransform>();
-        a = new Vector2(1, 0.5f);
-        rectLine2.anchorMin = a;
-        rectLine2.anchorMax = a;
+        anchor = new Vector2(1, 0.5f);
+        rectLine2.anchorMin = anchor;
+        rectLine2.anchorMax = anchor;
         rectLine2.anchoredPosition = Vector2.zero;
 
         for (int i = 0; i < baseDatas.Length; i++)
         {
             NoteItem item = baseDatas[i];
 
-            Transform go = null;
+            Transform noteTransform = null;
             switch (item.length)
             {
                 case LengthType._1L:
-                    go = GameObject.Instantiate<Transform>(this.prefab_1);
+                    noteTransform = GameObject.Instantiate<Transform>(this.prefab_1);
                     break;
 
                 case LengthType._2_3:
                 case LengthType._2L:
                 case LengthType._2_F:
-                    go = GameObject.Instantiate<Transform>(this.prefab_2);
+                    noteTransform = GameObject.Instantiate<Transform>(this.prefab_2);
                     break;
 
                 case LengthType._4_3:
                 case LengthType._4L:
                 case LengthType._4_F:
-                    go = GameObject.Instantiate<Transform>(this.prefab_4);
+                    noteTransform = GameObject.Instantiate<Transform>(this.prefab_4);
                     break;
 
                 case LengthType._8_3:
                 case LengthType._8L:
                 case LengthType._8_F:
-                    go = GameObject.Instantiate<Transform>(this.prefab_8);
+                    noteTransform = GameObject.Instantiate<Transform>(this.prefab_8);
                     break;
 
                 case LengthType._16_3:
                 case LengthType._16L:
                 case LengthType._16_F:
-                    go = GameObject.Instantiate<Transform>(this.prefab_16);
+                    noteTransform = GameObject.Instantiate<Transform>(this.prefab_16);
                     break;
 
                 case LengthType._32L:
-                    go = GameObject.Instantiate<Transform>(this.prefab_32);
+                    noteTransform = GameObject.Instantiate<Transform>(this.prefab_32);
                     break;
             }
-            go.SetParent(parent, false);
-            BaseNote baseNote = go.GetComponent<BaseNote>();
+            noteTransform.SetParent(parent, false);
+            BaseNote baseNote = noteTransform.GetComponent<BaseNote>();
 
             //获取连线信息
             NoteItem nextData = null;
@@ -695,10 +695,10 @@ public class NotationPlayerHitNail : MonoBehaviour
                 nextData = baseDatas[i + 1];
             }
 
-            NoteItem pervData = null;
+            NoteItem prevData = null;
             if (i - 1 >= 0)
             {
-                pervData = baseDatas[i - 1];
+                prevData = baseDatas[i - 1];
             }
 
             // Beam group length in ticks: 480 by default and 720 for 6/8. It is passed to BaseNote.Init.
@@ -711,13 +711,13 @@ public class NotationPlayerHitNail : MonoBehaviour
             // The x position is the note's fraction of the section length (setionPos/setionLengt)
             // scaled to the section's pixel width.
             float x = (float)item.setionPos / CurData.setionLengt * onceSetionRectWidth;
-            RectTransform rs = go.GetComponent<RectTransform>();
-            Vector2 v = rs.anchoredPosition;
-            v.x = x;
-            rs.anchoredPosition = v;
+            RectTransform noteRect = noteTransform.GetComponent<RectTransform>();
+            Vector2 notePos = noteRect.anchoredPosition;
+            notePos.x = x;
+            noteRect.anchoredPosition = notePos;
 
-            baseNote.Init(item, pervData, nextData, lasttone, groupTicks);
-            lasttone = baseNote;
+            baseNote.Init(item, prevData, nextData, lastBaseNote, groupTicks);
+            lastBaseNote = baseNote;
 
             if (item.isRest == false)
             {
@@ -860,18 +860,18 @@ public class NotationPlayerHitNail : MonoBehaviour
     }
     private void ShowClickFailed()
     {
-        RectTransform go = CreateFailed();
-        RectTransform root = null;
+        RectTransform failed = CreateFailed();
+        RectTransform sectionRect = null;
         if (currentPlayTrackIndex % 2 == 0)
         {
-            root = setion1_content;
+            sectionRect = setion1_content;
         }
         else
         {
-            root = setion2_content;
+            sectionRect = setion2_content;
         }
-        go.position = new Vector3(ball.position.x, root.position.y, 0);
-        go.SetParent(root);
+        failed.position = new Vector3(ball.position.x, sectionRect.position.y, 0);
+        failed.SetParent(sectionRect);
     }
 
     private RectTransform CreateFailed()
