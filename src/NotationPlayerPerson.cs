@@ -55,7 +55,7 @@ public class NotationPlayerPerson : MonoBehaviour
     List<HitBlock> allHits = new List<HitBlock>();
     List<HitBlock> willHits = new List<HitBlock>();
     List<HitBlock> beenHits = new List<HitBlock>();
-    private Dictionary<RectTransform, List<RectTransform>> FailedObject;
+    private Dictionary<RectTransform, List<RectTransform>> failMarks;
     
     private AudioSource failSource;
     private int totalHits;
@@ -243,11 +243,11 @@ public class NotationPlayerPerson : MonoBehaviour
             {
                 float holdInterval =  (int)blockHit.baseData.length*tick2second;
                 float clickTime = (totalTime - startOffset);
-                float s = blockHit.baseData.time - normalTime;
-                float e = blockHit.baseData.time + holdInterval;
+                float rollStart = blockHit.baseData.time - normalTime;
+                float rollEnd = blockHit.baseData.time + holdInterval;
                 // A roll accepts taps from normalTime before its start up to the end of its hold.
                 // Taps outside this window don't count but still show a failure mark.
-                if(clickTime >= s && clickTime <=e)
+                if(clickTime >= rollStart && clickTime <=rollEnd)
                 {
                     rollClickCount++;
                 }
@@ -276,7 +276,7 @@ public class NotationPlayerPerson : MonoBehaviour
                
 
                 // A roll tap outside the window places a failure mark.
-                if(clickTime < s || clickTime > e)
+                if(clickTime < rollStart || clickTime > rollEnd)
                 {
                     ShowClickFailed();
                 }
@@ -297,16 +297,16 @@ public class NotationPlayerPerson : MonoBehaviour
 
         RectTransform line = connectList[(currentTrackIndex%4)];
 
-        List<RectTransform> helper = null;
+        List<RectTransform> lineMarks = null;
         // Places the mark at the ball's x on the current line's parent, at the line's y. It is
         // recorded so the mark is destroyed when that line is regenerated. If the line isn't a key
-        // in FailedObject, the mark stays unparented.
-        if(FailedObject.TryGetValue(line,out helper))
+        // in failMarks, the mark stays unparented.
+        if(failMarks.TryGetValue(line,out lineMarks))
         {
              failObj.position = new Vector3(ball.position.x,0,0);
              failObj.SetParent(line.parent);
              failObj.localPosition = new Vector3(failObj.localPosition.x,line.localPosition.y,0);
-             helper.Add(failObj);
+             lineMarks.Add(failObj);
 
         }
 
@@ -357,14 +357,14 @@ public class NotationPlayerPerson : MonoBehaviour
             for (int i = 0; i < childCount; i++)
                 Destroy(childArr[i].gameObject);
 
-            List<RectTransform> helper = null;
-            if(FailedObject.TryGetValue((RectTransform)connectNote, out helper))
+            List<RectTransform> lineMarks = null;
+            if(failMarks.TryGetValue((RectTransform)connectNote, out lineMarks))
             {
-                for(int i=0;i<helper.Count;i++)
+                for(int i=0;i<lineMarks.Count;i++)
                 {
-                    DestroyFailed(helper[i]);
+                    DestroyFailed(lineMarks[i]);
                 }
-                helper.Clear();
+                lineMarks.Clear();
             }
             
         }
@@ -383,48 +383,48 @@ public class NotationPlayerPerson : MonoBehaviour
         {
             if(noteList[currentNoteIndex]==null)
             {
-                Transform obj = Instantiate(setionLine);
-                obj.SetParent(connectNote,false);
+                Transform line = Instantiate(setionLine);
+                line.SetParent(connectNote,false);
                 currentNoteIndex++;
                 return;
             }
             NoteItem item = noteList[currentNoteIndex];
-            Transform prefab =null;
+            Transform noteTransform =null;
             // Triplet (_3) and _F variants share the prefab of their base length. A length not
-            // listed leaves prefab null and fails at SetParent.
+            // listed leaves noteTransform null and fails at SetParent.
             switch (item.length)
             {
                 case LengthType._1L:
-                    prefab = Instantiate(prefab_1);
+                    noteTransform = Instantiate(prefab_1);
                     break;
                 case LengthType._2L:
                 case LengthType._2_3:
                 case LengthType._2_F:
-                    prefab = Instantiate(prefab_2);
+                    noteTransform = Instantiate(prefab_2);
                     break;
                 case LengthType._4L:
                 case LengthType._4_3:
                 case LengthType._4_F:
-                    prefab = Instantiate(prefab_4);
+                    noteTransform = Instantiate(prefab_4);
                     break;
                 case LengthType._8L:
                 case LengthType._8_3:
                 case LengthType._8_F:
-                    prefab = Instantiate(prefab_8);
+                    noteTransform = Instantiate(prefab_8);
                     break;
                 case LengthType._16L:
                 case LengthType._16_3:
                 case LengthType._16_F:
-                    prefab = Instantiate(prefab_16);
+                    noteTransform = Instantiate(prefab_16);
                     break;
                 case LengthType._32L:
-                    prefab = Instantiate(prefab_32);
+                    noteTransform = Instantiate(prefab_32);
                     break;
             }
 
-            prefab.SetParent(connectNote,false);
+            noteTransform.SetParent(connectNote,false);
 
-            BaseNote noteBase = prefab.GetComponent<BaseNote>();
+            BaseNote noteBase = noteTransform.GetComponent<BaseNote>();
 
             NoteItem nextItem = null;
             if(currentNoteIndex+1 < noteList.Length)
@@ -519,25 +519,25 @@ public class NotationPlayerPerson : MonoBehaviour
         currentNoteIndex = 0;
         currentTrackIndex = 0;
 
-        if(FailedObject!=null)
+        if(failMarks!=null)
         {
-            foreach(var kpv in FailedObject)
+            foreach(var pair in failMarks)
             {
-                List<RectTransform> helper = kpv.Value;
-                if(helper!=null)
+                List<RectTransform> lineMarks = pair.Value;
+                if(lineMarks!=null)
                 {
-                     for(int i=0;i<helper.Count;i++)
+                     for(int i=0;i<lineMarks.Count;i++)
                     {
-                        DestroyFailed(helper[i]);
+                        DestroyFailed(lineMarks[i]);
                     }
-                    helper.Clear();
+                    lineMarks.Clear();
                 }
             }
         }
-        FailedObject = new  Dictionary<RectTransform, List<RectTransform>>();
+        failMarks = new  Dictionary<RectTransform, List<RectTransform>>();
         for(int i=0;i<connectList.Length;i++)
         {
-            FailedObject[connectList[i]] = new List<RectTransform>();
+            failMarks[connectList[i]] = new List<RectTransform>();
         }
 
 

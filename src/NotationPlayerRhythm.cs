@@ -129,14 +129,14 @@ public class NotationPlayerRhythm : MonoBehaviour
     void SetBallPosX()
     {
         Vector2 pos = ball.anchoredPosition;
-        float temp = (totalTime-startOffset);
-        if(temp<0)
-        temp = 0;
-        float tempOff = temp* speed;
+        float time = (totalTime-startOffset);
+        if(time<0)
+        time = 0;
+        float offset = time* speed;
         // The ball runs from -width to +width, across section1 and then section2, and wraps every
         // two bars. Time before startOffset is clamped to 0.
-        tempOff = tempOff%(onceSetionRectWidth*2);
-        pos.x = -onceSetionRectWidth + tempOff;
+        offset = offset%(onceSetionRectWidth*2);
+        pos.x = -onceSetionRectWidth + offset;
         ball.anchoredPosition = pos;
     }
 
@@ -232,10 +232,10 @@ public class NotationPlayerRhythm : MonoBehaviour
             {
                 float holdInterval =  (int)blockHit.baseData.length*tick2second;
                 float clickTime = (totalTime - startOffset);
-                float s = blockHit.baseData.time - normalTime;
-                float e = blockHit.baseData.time + holdInterval;
+                float rollStart = blockHit.baseData.time - normalTime;
+                float rollEnd = blockHit.baseData.time + holdInterval;
                 // Roll taps count only from normalTime before the start up to the hold end.
-                if(clickTime >= s && clickTime <=e)
+                if(clickTime >= rollStart && clickTime <=rollEnd)
                 {
                     rollClickCount++;
                 }
@@ -260,7 +260,7 @@ public class NotationPlayerRhythm : MonoBehaviour
                         return;
                     }
                 }
-                if(clickTime < s || clickTime > e)
+                if(clickTime < rollStart || clickTime > rollEnd)
                 {
                     ShowClickFailed();
                 }
@@ -367,59 +367,59 @@ public class NotationPlayerRhythm : MonoBehaviour
         BaseNote tripletStartNote = null;
 
         // Bar lines are placed at both section edges, anchored left-middle and right-middle.
-        Transform obj = Instantiate(setionLine);
-        obj.SetParent(selectSetion, false);
-        RectTransform rect = obj.GetComponent<RectTransform>();
+        Transform startLine = Instantiate(setionLine);
+        startLine.SetParent(selectSetion, false);
+        RectTransform startLineRect = startLine.GetComponent<RectTransform>();
         Vector2 anchorPoint = new Vector2(0, 0.5f); // 左边中间点
-        rect.anchorMin = anchorPoint;
-        rect.anchorMax = anchorPoint;
-        rect.anchoredPosition = Vector2.zero; // 偏移量设置为(0, 0)
+        startLineRect.anchorMin = anchorPoint;
+        startLineRect.anchorMax = anchorPoint;
+        startLineRect.anchoredPosition = Vector2.zero; // 偏移量设置为(0, 0)
 
-        Transform obj2 = Instantiate(setionLine);
-        obj2.SetParent(selectSetion, false);
-        RectTransform rect2 = obj2.GetComponent<RectTransform>();
+        Transform endLine = Instantiate(setionLine);
+        endLine.SetParent(selectSetion, false);
+        RectTransform endLineRect = endLine.GetComponent<RectTransform>();
          anchorPoint = new Vector2(1, 0.5f); // 右边中间点
-        rect2.anchorMin = anchorPoint;
-        rect2.anchorMax = anchorPoint;
-        rect2.anchoredPosition = Vector2.zero; // 偏移量设置为(0, 0)
+        endLineRect.anchorMin = anchorPoint;
+        endLineRect.anchorMax = anchorPoint;
+        endLineRect.anchoredPosition = Vector2.zero; // 偏移量设置为(0, 0)
 
         for (int i=0;i< noteList.Length;i++)
         {
             NoteItem item = noteList[i];
-            Transform prefab = null;
+            Transform noteTransform = null;
             switch (item.length)
             {
                 case LengthType._1L:
-                    prefab = Instantiate(prefab_1);
+                    noteTransform = Instantiate(prefab_1);
                     break;
                 case LengthType._2L:
                 case LengthType._2_3:
                 case LengthType._2_F:
-                    prefab = Instantiate(prefab_2);
+                    noteTransform = Instantiate(prefab_2);
                     break;
                 case LengthType._4L:
                 case LengthType._4_3:
                 case LengthType._4_F:
-                    prefab = Instantiate(prefab_4);
+                    noteTransform = Instantiate(prefab_4);
                     break;
                 case LengthType._8L:
                 case LengthType._8_3:
                 case LengthType._8_F:
-                    prefab = Instantiate(prefab_8);
+                    noteTransform = Instantiate(prefab_8);
                     break;
                 case LengthType._16L:
                 case LengthType._16_3:
                 case LengthType._16_F:
-                    prefab = Instantiate(prefab_16);
+                    noteTransform = Instantiate(prefab_16);
                     break;
                 case LengthType._32L:
-                    prefab = Instantiate(prefab_32);
+                    noteTransform = Instantiate(prefab_32);
                     break;
             }
 
-            prefab.SetParent(selectSetion,false);
+            noteTransform.SetParent(selectSetion,false);
 
-            BaseNote noteBase = prefab.GetComponent<BaseNote>();
+            BaseNote noteBase = noteTransform.GetComponent<BaseNote>();
 
             NoteItem nextItem = null;
             if(i+1 < noteList.Length)
@@ -441,10 +441,10 @@ public class NotationPlayerRhythm : MonoBehaviour
 
             //计算位置
             float posX = (float)item.setionPos/CurData.setionLengt*onceSetionRectWidth;
-            RectTransform noteRect = prefab.GetComponent<RectTransform>();
-            Vector2 posHold = noteRect.anchoredPosition;
-            posHold.x = posX;
-            noteRect.anchoredPosition = posHold;
+            RectTransform noteRect = noteTransform.GetComponent<RectTransform>();
+            Vector2 notePos = noteRect.anchoredPosition;
+            notePos.x = posX;
+            noteRect.anchoredPosition = notePos;
 
             noteBase.Init(item, preItem, nextItem, preBase, groupTicks);
             preBase = noteBase;
