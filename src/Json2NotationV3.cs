@@ -152,7 +152,7 @@ public class Json2NotationV3
 
         List<NoteItem[]> noteListBySetion = new List<NoteItem[]>();
         List<NoteItem> curSetionNoteList = new List<NoteItem>();
-        int canChickCount = 0;
+        int canHitCount = 0;
 
         bool startLineOn = false;
 
@@ -174,7 +174,7 @@ public class Json2NotationV3
                 // triplet note is a hit of its own.
                 if (!noteItem.isRest && !startLineOn)
                 {
-                    canChickCount++;
+                    canHitCount++;
                 }
 
                 if (noteItem.connectLine == ConnectLine.Start && noteItem.connectLineType != ConnectLineType._3)
@@ -217,7 +217,7 @@ public class Json2NotationV3
         }
 
         noteData.noteListBySetion = noteListBySetion.ToArray();
-        noteData.canHitCount = canChickCount;
+        noteData.canHitCount = canHitCount;
         // Same bar-length formula as DurationCoculationV3, kept in step so setionLengt matches the
         // ticks each bar is split into.
         noteData.setionLengt = 1920 / denominator * numerator;
@@ -273,10 +273,10 @@ public class DurationCoculationV3
     }
 
     /// <summary>
-    /// Octave notes are stored without splitting into values or adding bar markers. duration and i
+    /// Octave notes are stored without splitting into values or adding bar markers. duration and noteIndex
     /// are not used here, and length stays as cloned.
     /// </summary>
-    public bool AddItem(NoteItem originItem,int duration, int i)
+    public bool AddItem(NoteItem originItem,int duration, int noteIndex)
     {
         var item = CloneItem(originItem);
         item.id = data.Count;
@@ -289,7 +289,7 @@ public class DurationCoculationV3
     /// Pieces of one sounding note are tied: first piece Start, last piece End. A null entry is
     /// added to data after each full bar.
     /// </summary>
-    public bool Push(NoteItem originItem, int duration, int i)
+    public bool Push(NoteItem originItem, int duration, int noteIndex)
     {
         bool lineOn = false;
         int rest = duration;
@@ -299,7 +299,7 @@ public class DurationCoculationV3
             // read from the original item, not the clone, so every piece uses the same base.
             int startTick = originItem.StartTick + duration - rest;
 
-            LengthType type = GetType(startTick, rest,originItem.isRest, out rest, i);
+            LengthType type = GetType(startTick, rest,originItem.isRest, out rest, noteIndex);
 
             var item = CloneItem(originItem);
             item.length = type;
@@ -335,17 +335,17 @@ public class DurationCoculationV3
                 // the previous entry is a bar marker (null), the entry before it is used.
                 if (_3connectOn)
                 {
-                    var lsatItem = data[data.Count - 1];
-                    if (lsatItem == null)
+                    var lastItem = data[data.Count - 1];
+                    if (lastItem == null)
                     {
-                        lsatItem = data[data.Count - 2];
+                        lastItem = data[data.Count - 2];
                     }
 
                     // A previous piece that holds a tie mark keeps it; the group then closes unmarked.
-                    if (lsatItem.connectLine == 0 || lsatItem.connectLineType == ConnectLineType._3)
+                    if (lastItem.connectLine == 0 || lastItem.connectLineType == ConnectLineType._3)
                     {
-                        lsatItem.connectLine = ConnectLine.End;
-                        lsatItem.connectLineType = ConnectLineType._3;
+                        lastItem.connectLine = ConnectLine.End;
+                        lastItem.connectLineType = ConnectLineType._3;
                     }
                     _3connectOn = false;
                 }
@@ -388,7 +388,7 @@ public class DurationCoculationV3
     /// <param name="startTick">设置时间</param>
     /// <param name="duration">要设置的长度</param>
     /// <returns></returns>
-    private LengthType GetType(int startTick, int duration,bool isRest, out int rest, int i)
+    private LengthType GetType(int startTick, int duration,bool isRest, out int rest, int noteIndex)
     {
         LengthType type = LengthType.None;
         rest = duration;
@@ -502,7 +502,7 @@ public class DurationCoculationV3
         else
         {
             rest = 0;
-            Debug.LogError("[DurationCoculationV3] GetType error duration = " + duration+" i = "+i);
+            Debug.LogError("[DurationCoculationV3] GetType error duration = " + duration+" i = "+noteIndex);
         }
         
         // Charge only the ticks used in this step against the bar. When it reaches 0, Push adds a
