@@ -16,8 +16,8 @@ public class GameGallery : MonoBehaviour
     /// <summary>
     /// 相册选择
     /// </summary>
-    /// <param name="GetAction"></param>
-    public void GetImage(Action<Texture2D> GetAction)
+    /// <param name="onPicked"></param>
+    public void GetImage(Action<Texture2D> onPicked)
     {
         NativeGallery.GetImageFromGallery(delegate (string path)
         {
@@ -31,7 +31,7 @@ public class GameGallery : MonoBehaviour
                     // A failed load skips the callback; callers get no failure signal.
                     return;
                 }
-                GetAction?.Invoke(texture);
+                onPicked?.Invoke(texture);
             }
         }, "Select a PNG image", "image/png");
     }
