@@ -630,21 +630,21 @@ public class NotationPlayerHitNail : MonoBehaviour
         BaseNote tripletStartNote = null;
 
         //生成小节线
-        Transform line = GameObject.Instantiate<Transform>(this.setionLine);
-        line.SetParent(parent, false);
-        RectTransform rectLine = line.GetComponent<RectTransform>();
+        Transform startLine = GameObject.Instantiate<Transform>(this.setionLine);
+        startLine.SetParent(parent, false);
+        RectTransform startLineRect = startLine.GetComponent<RectTransform>();
         Vector2 anchor = new Vector2(0, 0.5f);
-        rectLine.anchorMin = anchor;
-        rectLine.anchorMax = anchor;
-        rectLine.anchoredPosition = Vector2.zero;
+        startLineRect.anchorMin = anchor;
+        startLineRect.anchorMax = anchor;
+        startLineRect.anchoredPosition = Vector2.zero;
 
-        Transform line2 = GameObject.Instantiate<Transform>(this.setionLine);
-        line2.SetParent(parent, false);
-        RectTransform rectLine2 = line2.GetComponent<RectTransform>();
+        Transform endLine = GameObject.Instantiate<Transform>(this.setionLine);
+        endLine.SetParent(parent, false);
+        RectTransform endLineRect = endLine.GetComponent<RectTransform>();
         anchor = new Vector2(1, 0.5f);
-        rectLine2.anchorMin = anchor;
-        rectLine2.anchorMax = anchor;
-        rectLine2.anchoredPosition = Vector2.zero;
+        endLineRect.anchorMin = anchor;
+        endLineRect.anchorMax = anchor;
+        endLineRect.anchoredPosition = Vector2.zero;
 
         for (int i = 0; i < baseDatas.Length; i++)
         {
