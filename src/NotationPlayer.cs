@@ -66,7 +66,7 @@ public class NotationPlayer : MonoBehaviour
 	[SerializeField]
 	private AudioClip failClip;
 
-	private List<RectTransform> faObj = new List<RectTransform>();
+	private List<RectTransform> failMarks = new List<RectTransform>();
 	[SerializeField]
 	private RectTransform faildRect;
 
@@ -82,13 +82,13 @@ public class NotationPlayer : MonoBehaviour
 		{
 			// Scroll progress from 0 to 1: the content's leftward shift from startX divided by its
 			// width.
-			return (((RectTransform)connect.transform).localPosition.x * -1f + startX) / connect.rect.width;
+			return (connect.localPosition.x * -1f + startX) / connect.rect.width;
 		}
 		set
 		{
-			var posx = Mathf.Clamp(value, 0, 1) * (((float)connect.rect.width) * -1f) + startX;
-			var pos = new Vector2(posx, ((RectTransform)connect.transform).localPosition.y);
-			((RectTransform)connect.transform).localPosition = pos;
+			var posx = Mathf.Clamp(value, 0, 1) * (connect.rect.width * -1f) + startX;
+			var pos = new Vector2(posx, connect.localPosition.y);
+			connect.localPosition = pos;
 		}
 	}
 
@@ -100,14 +100,14 @@ public class NotationPlayer : MonoBehaviour
 	{
 		get
 		{
-			return startX - ((RectTransform)connect.transform).localPosition.x;
+			return startX - connect.localPosition.x;
 		}
 		set
 		{
 			var posx = startX - value;
-			var pos = new Vector3(posx, ((RectTransform)connect.transform).localPosition.y);
-			((RectTransform)connect.transform).localPosition = pos;
-			((RectTransform)faildRect.transform).localPosition = pos;
+			var pos = new Vector3(posx, connect.localPosition.y);
+			connect.localPosition = pos;
+			faildRect.localPosition = pos;
 		}
 	}
 	/// <summary>
@@ -166,16 +166,16 @@ public class NotationPlayer : MonoBehaviour
         // which advances the queue.
         if (willHits != null && willHits.Count > 0)
         {
-            var data = willHits[0];
+            var block = willHits[0];
 
             if (AlienGameManager.Instance)//检查节奏流失
             {
-				if (data.baseData.isRoll)
+				if (block.baseData.isRoll)
 				{
 					// Tick length in seconds, so a roll stays open until its written length ends.
-					float rollTimeLen = (int)data.baseData.length * tick2second;
+					float rollTimeLen = (int)block.baseData.length * tick2second;
 
-					if (totalTime - startOffset > data.baseData.time + rollTimeLen)
+					if (totalTime - startOffset > block.baseData.time + rollTimeLen)
 					{
 						BeHit(false);
 						AlienGameManager.Instance.MissCount++;
@@ -188,7 +188,7 @@ public class NotationPlayer : MonoBehaviour
 				}
 				else
 				{
-					if (totalTime - startOffset > data.baseData.time + AlienGameManager.Instance.NormalTime)
+					if (totalTime - startOffset > block.baseData.time + AlienGameManager.Instance.NormalTime)
 					{
 						BeHit(false);
 						AlienGameManager.Instance.MissCount++;
@@ -232,7 +232,7 @@ public class NotationPlayer : MonoBehaviour
         }
     }
 
-    private void ReSetPos()
+    private void ResetPos()
     {
         var pos = ballAnimaNode.anchoredPosition;
         pos.y = 0;
@@ -260,10 +260,10 @@ public class NotationPlayer : MonoBehaviour
     {
         if (willHits != null && willHits.Count > 0)
         {
-            var data = willHits[0];
-            data.Hit(success);
-            willHits.Remove(data);
-            beenHits.Add(data);
+            var block = willHits[0];
+            block.Hit(success);
+            willHits.Remove(block);
+            beenHits.Add(block);
 
 			showBulletIndex--;
 			if (showBulletIndex < 0)
@@ -292,10 +292,10 @@ public class NotationPlayer : MonoBehaviour
 				return;
 			}
 
-			var obj = GameObject.Instantiate(go);
-			obj.transform.SetParent(parent);
-			obj.transform.localRotation = Quaternion.identity;
-			obj.transform.localPosition = pos;
+			var explode = GameObject.Instantiate(go);
+			explode.transform.SetParent(parent);
+			explode.transform.localRotation = Quaternion.identity;
+			explode.transform.localPosition = pos;
 			return;
 		});
 
@@ -306,19 +306,19 @@ public class NotationPlayer : MonoBehaviour
     {
         if (willHits != null && willHits.Count > 0)
         {
-            var data = willHits[0];
+            var block = willHits[0];
 
             // Rolls count taps inside [time − NormalTime, time + roll length]. A quarter needs 8
             // taps and an eighth needs 4. A tap outside that window shows a fail mark but does not
             // count as an error.
-            if (data.baseData.isRoll)
+            if (block.baseData.isRoll)
             {
-				float rollTimeLen = (int)data.baseData.length * tick2second;
+				float rollTimeLen = (int)block.baseData.length * tick2second;
 
 				float startTime = totalTime - startOffset;
 
-				float min = (data.baseData.time - AlienGameManager.Instance.NormalTime);
-				float max = (data.baseData.time + rollTimeLen);
+				float min = (block.baseData.time - AlienGameManager.Instance.NormalTime);
+				float max = (block.baseData.time + rollTimeLen);
 
 				if (startTime >= min && startTime <= max)
 				{
@@ -327,19 +327,19 @@ public class NotationPlayer : MonoBehaviour
 
 				// Rolls of any other length can never finish by taps. They end only as a miss in
 				// Update.
-				if ((data.baseData.length == LengthType._4L && rollClickCount >= 8) || (data.baseData.length == LengthType._8L && rollClickCount >= 4))
+				if ((block.baseData.length == LengthType._4L && rollClickCount >= 8) || (block.baseData.length == LengthType._8L && rollClickCount >= 4))
 				{
 					AlienGameManager.Instance.PerfectCount++;
 
-					for (int i = 0; i < data.uiElements.Count; i++)
+					for (int i = 0; i < block.uiElements.Count; i++)
 					{
-						if (data.uiElements[i].IsShowBullet())
+						if (block.uiElements[i].IsShowBullet())
 						{
 							if (this.gameObject.activeSelf)
 							{
-								StartCoroutine(ShowExplode(data.uiElements[i].BulletParent, data.uiElements[i].BulletLocalPosition));
+								StartCoroutine(ShowExplode(block.uiElements[i].BulletParent, block.uiElements[i].BulletLocalPosition));
 							}
-							data.uiElements[i].HideBullet();
+							block.uiElements[i].HideBullet();
 						}
 					}
 
@@ -355,7 +355,7 @@ public class NotationPlayer : MonoBehaviour
 				// Signed offset from the note time. Outside ±NormalTime is an error and the note
 				// stays queued. The open windows Perfect, then Good, then Normal are checked in
 				// that order, so they should be nested.
-				float offsetTime = totalTime - startOffset - data.baseData.time;
+				float offsetTime = totalTime - startOffset - block.baseData.time;
 				if (offsetTime < -AlienGameManager.Instance.NormalTime || offsetTime > AlienGameManager.Instance.NormalTime)
 				{
 					AlienGameManager.Instance.ErrorCount++;
@@ -377,15 +377,15 @@ public class NotationPlayer : MonoBehaviour
 				}
 
 				//命中提示
-				for (int i = 0; i < data.uiElements.Count; i++)
+				for (int i = 0; i < block.uiElements.Count; i++)
 				{
-					if (data.uiElements[i].IsShowBullet())
+					if (block.uiElements[i].IsShowBullet())
 					{
 						if (this.gameObject.activeSelf)
 						{
-							StartCoroutine(ShowExplode(data.uiElements[i].BulletParent, data.uiElements[i].BulletLocalPosition));
+							StartCoroutine(ShowExplode(block.uiElements[i].BulletParent, block.uiElements[i].BulletLocalPosition));
 						}
-						data.uiElements[i].HideBullet();
+						block.uiElements[i].HideBullet();
 					}
 				}
 
@@ -401,16 +401,16 @@ public class NotationPlayer : MonoBehaviour
 
     private void ShowClickFailed()
     {
-        var obj = CreateFailed();
+        var failMark = CreateFailed();
 
         var rect = faildRect;
 
         // The fail mark goes at the ball's x and is parented to faildRect, so it scrolls with the
         // score.
-        obj.transform.position = new Vector3(ball.transform.position.x, rect.transform.position.y, 0);
-        obj.transform.SetParent(rect.transform);
+        failMark.transform.position = new Vector3(ball.transform.position.x, rect.transform.position.y, 0);
+        failMark.transform.SetParent(rect.transform);
 
-        faObj.Add(obj);
+        failMarks.Add(failMark);
 
 		if (failSource != null && failSource.clip != null)
 		{
@@ -462,93 +462,93 @@ public class NotationPlayer : MonoBehaviour
         beenHits.Clear();
         messageQueue.Clear();
 
-        for (int i = 0; i < faObj.Count; i++)
+        for (int i = 0; i < failMarks.Count; i++)
         {
-            DestroyFailed(faObj[i]);
+            DestroyFailed(failMarks[i]);
         }
-        faObj.Clear();
+        failMarks.Clear();
 
-        var data2 = data.noteList;
+        var noteList = data.noteList;
 
-        BaseNote lastC = null;
+        BaseNote lastNote = null;
         HitBlock tmpHitBlock = new HitBlock();
-        BaseNote tmpNoteStart = null;
-        BaseNote tmpNoteStart3 = null;
+        BaseNote tieStartNote = null;
+        BaseNote tripletStartNote = null;
 
-        for (int i = 0; i < data2.Length; i++)
+        for (int i = 0; i < noteList.Length; i++)
         {
-            if (data2[i] == null)
+            if (noteList[i] == null)
             {
                 var line = GameObject.Instantiate(setionLine);
                 line.SetParent(connect, false);
             }
             else
             {
-                var src = data2[i];
-                Transform obj = null;
+                var src = noteList[i];
+                Transform noteTransform = null;
                 switch (src.length)
                 {
                     case LengthType._1L:
-                        obj = GameObject.Instantiate(prefab_1);
+                        noteTransform = GameObject.Instantiate(prefab_1);
                         break;
                     case LengthType._2_3:
                     case LengthType._2_F:
                     case LengthType._2L:
-                        obj = GameObject.Instantiate(prefab_2);
+                        noteTransform = GameObject.Instantiate(prefab_2);
                         break;
                     case LengthType._4_3:
                     case LengthType._4_F:
                     case LengthType._4L:
-                        obj = GameObject.Instantiate(prefab_4);
+                        noteTransform = GameObject.Instantiate(prefab_4);
                         break;
                     case LengthType._8_3:
                     case LengthType._8_F:
                     case LengthType._8L:
-                        obj = GameObject.Instantiate(prefab_8);
+                        noteTransform = GameObject.Instantiate(prefab_8);
                         break;
                     case LengthType._16_3:
                     case LengthType._16_F:
                     case LengthType._16L:
-                        obj = GameObject.Instantiate(prefab_16);
+                        noteTransform = GameObject.Instantiate(prefab_16);
                         break;
                     case LengthType._32L:
-                        obj = GameObject.Instantiate(prefab_32);
+                        noteTransform = GameObject.Instantiate(prefab_32);
                         break;
                 }
 
-                // A LengthType not listed above leaves obj null, so this throws.
-                obj.SetParent(connect, false);
+                // A LengthType not listed above leaves noteTransform null, so this throws.
+                noteTransform.SetParent(connect, false);
 
-                var item = obj.GetComponent<BaseNote>();
+                var item = noteTransform.GetComponent<BaseNote>();
 
                 NoteItem next = null;
-                if (i + 1 < data2.Length)
+                if (i + 1 < noteList.Length)
                 {
-                    next = data2[i + 1];
+                    next = noteList[i + 1];
                 }
 
                 NoteItem last = null;
                 if (i - 1 >= 0)
                 {
-                    last = data2[i - 1];
+                    last = noteList[i - 1];
                 }
 
                 // Value passed to each note for grouping: 6/8 uses 720, a dotted quarter.
                 // Everything else uses 480.
-                int denominatorInt = 480;
+                int groupTicks = 480;
                 if (data.numerator == 6 && data.denominator == 8)
                 {
-                    denominatorInt = 720;
+                    groupTicks = 720;
                 }
 
-                item.Init(src, last, next, lastC, denominatorInt);
-                lastC = item;
+                item.Init(src, last, next, lastNote, groupTicks);
+                lastNote = item;
 
                 if (!src.isRest)
                 {
-                    // While a tie is open (tmpNoteStart set), pieces join the current block
+                    // While a tie is open (tieStartNote set), pieces join the current block
                     // instead of starting a new one.
-                    if (tmpNoteStart == null)
+                    if (tieStartNote == null)
                     {
                         tmpHitBlock = new HitBlock();
                         allHits.Add(tmpHitBlock);
@@ -564,31 +564,31 @@ public class NotationPlayer : MonoBehaviour
                 {
                     if (src.connectLineType == ConnectLineType.None)
                     {
-                        tmpNoteStart = item;
+                        tieStartNote = item;
                     }
                     else
                     {
-                        tmpNoteStart3 = item;
+                        tripletStartNote = item;
                     }
                 }
                 else if (src.connectLine == ConnectLine.End)
                 {
                     if (src.connectLineType == ConnectLineType.None)
                     {
-                        if (tmpNoteStart != null)
+                        if (tieStartNote != null)
                         {
-                            tmpNoteStart.FromConnectLine(item);
+                            tieStartNote.FromConnectLine(item);
 
-                            tmpNoteStart = null;
+                            tieStartNote = null;
                         }
                     }
                     else
                     {
-                        if (tmpNoteStart3 != null)
+                        if (tripletStartNote != null)
                         {
-                            tmpNoteStart3.FromConnectLine3(item);
+                            tripletStartNote.FromConnectLine3(item);
 
-                            tmpNoteStart3 = null;
+                            tripletStartNote = null;
                         }
                     }
                 }
@@ -597,7 +597,7 @@ public class NotationPlayer : MonoBehaviour
 
         BPM = data.bpm;
 
-        int denominator = 0;
+        int beatWidth = 0;
 
         // Scroll width per beat scales with the beat unit: a quarter is 256 units. tick2second
         // uses ticks per beat, so at 120 BPM in x/4 it is 0.5 / 480 s. Denominators not listed
@@ -605,27 +605,27 @@ public class NotationPlayer : MonoBehaviour
         switch (data.denominator)
         {
             case 1:
-                denominator = _4_width * 4;
+                beatWidth = _4_width * 4;
                 tick2second = (60f / BPM) / 1920f;
                 break;
             case 2:
-                denominator = _4_width * 2;
+                beatWidth = _4_width * 2;
                 tick2second = (60f / BPM) / 960f;
                 break;
             case 4:
-                denominator = _4_width;
+                beatWidth = _4_width;
                 tick2second = (60f / BPM) / 480f;
                 break;
             case 8:
-                denominator = _4_width / 2;
+                beatWidth = _4_width / 2;
                 tick2second = (60f / BPM) / 240f;
                 break;
             case 16:
-                denominator = _4_width / 4;
+                beatWidth = _4_width / 4;
                 tick2second = (60f / BPM) / 120f;
                 break;
             case 32:
-                denominator = _4_width / 8;
+                beatWidth = _4_width / 8;
                 tick2second = (60f / BPM) / 60f;
                 break;
         }
@@ -634,13 +634,13 @@ public class NotationPlayer : MonoBehaviour
 
         // Width per second = beats per second × width per beat. At 120 BPM in 4/4 that is 2 × 256
         // = 512.
-        speed = (data.bpm / 60) * denominator;
+        speed = (data.bpm / 60) * beatWidth;
         startOffset = data.offset;
         totalTime = 0;
 
         SetMoveX();
 
-        ReSetPos();
+        ResetPos();
 
         // Counts hit blocks, so tied pieces count once.
         totalHits = willHits.Count;
@@ -657,22 +657,22 @@ public class NotationPlayer : MonoBehaviour
         // Children are collected first, then destroyed, so destroying does not shift the indices
         // being read.
         int count = connect.childCount;
-        Transform[] trans = new Transform[count];
+        Transform[] children = new Transform[count];
         for (int i = 0; i < count; i++)
         {
-            trans[i] = connect.GetChild(i);
+            children[i] = connect.GetChild(i);
         }
 
         for (int i = 0; i < count; i++)
         {
-            GameObject.Destroy(trans[i].gameObject);
+            GameObject.Destroy(children[i].gameObject);
         }
 
         allHits.Clear();
         willHits.Clear();
         beenHits.Clear();
 
-        ReSetPos();
+        ResetPos();
 
         if (PlayerEndurance != null)
         {

@@ -162,7 +162,7 @@ public class NotationPlayerEndurance : MonoBehaviour
         }
     }
 
-    private void ReSetPos()
+    private void ResetPos()
     {
         var ballPos = ballAnimaNode.anchoredPosition;
         ballPos.y = 0;
@@ -206,11 +206,11 @@ public class NotationPlayerEndurance : MonoBehaviour
 				float rollTime = (int)hitblock.baseData.length * tick2second;
 				// The current time is reduced to within-loop time so it can be compared with the
 				// note's per-loop time.
-				float currenTime = totalTime - startOffset - hitblock.loop * PridaVia.GameEntry.Audio.Length;
+				float currentTime = totalTime - startOffset - hitblock.loop * PridaVia.GameEntry.Audio.Length;
                 // A roll click counts from normalTime before the roll starts until the roll's end.
-                float starTime = hitblock.baseData.time - normalTime;
+                float startTime = hitblock.baseData.time - normalTime;
                 float endTime = hitblock.baseData.time + rollTime;
-                if (currenTime >= starTime && currenTime <= endTime)
+                if (currentTime >= startTime && currentTime <= endTime)
                 {
                     rollClickCount++;
                 }
@@ -224,7 +224,7 @@ public class NotationPlayerEndurance : MonoBehaviour
                     PridaVia.GameEntry.Data.Cache.CurrentPkData.PerfectCount++;
                     BeHit(true);
                 }
-                else if (currenTime < starTime || currenTime > endTime)
+                else if (currentTime < startTime || currentTime > endTime)
                 {
                     ShowClickFailed();
                 }
@@ -268,9 +268,9 @@ public class NotationPlayerEndurance : MonoBehaviour
     int totalHits;
     public int TotalHits { get { return totalHits; } }
 
-    public void SetLoop(bool l)
+    public void SetLoop(bool value)
     {
-        loop = l;
+        loop = value;
     }
 
     /// <summary>
@@ -341,7 +341,7 @@ public class NotationPlayerEndurance : MonoBehaviour
 
         startOffset = data.offset;
         totalTime = 0;
-        ReSetPos();
+        ResetPos();
         // One section is a bar of numerator beats, a beat being the denominator's unit that BPM
         // counts, so for 4/4 at 120 BPM it is 0.5*4=2 s and for 6/8 at 120 BPM 0.5*6=3 s.
         onceSetionTime = 60f / data.bpm * data.numerator;
@@ -404,21 +404,21 @@ public class NotationPlayerEndurance : MonoBehaviour
 		BaseNote lastBaseNote = null;
 
 		var hitBlock = new HitBlock();
-		BaseNote last1RollNote = null;
-		BaseNote last2RollNote = null;
+		BaseNote tieStartNote = null;
+		BaseNote tripletStartNote = null;
 
-		var start1 = Instantiate<Transform>(setionLine);
-		start1.SetParent(nextSetionRect, false);
-		var rect1 = start1.GetComponent<RectTransform>();
-		var p1 = new Vector2(0f, 0.5f);
-		rect1.anchorMin = p1; rect1.anchorMax = p1;
-		rect1.anchoredPosition = Vector2.zero;
-		var end1 = Instantiate<Transform>(setionLine);
-		end1.SetParent(nextSetionRect, false);
-		var rect2 = end1.GetComponent<RectTransform>();
-		var p2 = new Vector2(1f, 0.5f);
-		rect2.anchorMin = p2; rect2.anchorMax = p2;
-		rect2.anchoredPosition = Vector2.zero;
+		var startLine = Instantiate<Transform>(setionLine);
+		startLine.SetParent(nextSetionRect, false);
+		var startLineRect = startLine.GetComponent<RectTransform>();
+		var leftMiddle = new Vector2(0f, 0.5f);
+		startLineRect.anchorMin = leftMiddle; startLineRect.anchorMax = leftMiddle;
+		startLineRect.anchoredPosition = Vector2.zero;
+		var endLine = Instantiate<Transform>(setionLine);
+		endLine.SetParent(nextSetionRect, false);
+		var endLineRect = endLine.GetComponent<RectTransform>();
+		var rightMiddle = new Vector2(1f, 0.5f);
+		endLineRect.anchorMin = rightMiddle; endLineRect.anchorMax = rightMiddle;
+		endLineRect.anchoredPosition = Vector2.zero;
 
 		for (int i = 0; i < sectionData.Length; i++)
         {
@@ -466,11 +466,11 @@ public class NotationPlayerEndurance : MonoBehaviour
 				lastNote = sectionData[i - 1];
 			}
 
-            // Most meters pass 480 as the last-position length; 6/8 passes 720.
-            int lastPositionSetionLength = 480;
+            // Most meters pass 480 as the beam group length; 6/8 passes 720.
+            int groupTicks = 480;
 			if (CurData.numerator == 6 && CurData.denominator == 8)
             {
-                lastPositionSetionLength = 720;
+                groupTicks = 720;
             }
 
             // setionPos is scaled from section ticks to pixels within the section width.
@@ -479,13 +479,13 @@ public class NotationPlayerEndurance : MonoBehaviour
             var pos = rect.anchoredPosition;
             pos.x = offset;
             rect.anchoredPosition = pos;
-            note.Init(itemData, lastNote, nextNote, lastBaseNote, lastPositionSetionLength);
+            note.Init(itemData, lastNote, nextNote, lastBaseNote, groupTicks);
             lastBaseNote = note;
 			if (!itemData.isRest)
             {
 				// While a type-1 connect line is open, following notes join the same hit block
 				// instead of starting new ones.
-				if (last1RollNote == null)
+				if (tieStartNote == null)
 				{
 					hitBlock = new HitBlock();
 					allHits.Add(hitBlock);
@@ -502,29 +502,29 @@ public class NotationPlayerEndurance : MonoBehaviour
             {
                 if (itemData.connectLineType == ConnectLineType._1)
                 {
-                    last1RollNote = note;
+                    tieStartNote = note;
                 }
                 else
                 {
-                    last2RollNote = note;
+                    tripletStartNote = note;
                 }
             }
             else if (itemData.connectLine == ConnectLine.End)
             {
                 if (itemData.connectLineType == ConnectLineType._1)
                 {
-                    if (last1RollNote != null)
+                    if (tieStartNote != null)
                     {
-                        last1RollNote.FromConnectLine(note);
-                        last1RollNote = null;
+                        tieStartNote.FromConnectLine(note);
+                        tieStartNote = null;
                     }
                 }
                 else
                 {
-                    if (last2RollNote != null)
+                    if (tripletStartNote != null)
                     {
-                        last2RollNote.FromConnectLine3(note);
-                        last2RollNote = null;
+                        tripletStartNote.FromConnectLine3(note);
+                        tripletStartNote = null;
                     }
                 }
             }
@@ -585,7 +585,7 @@ public class NotationPlayerEndurance : MonoBehaviour
         allHits.Clear();
         willHits.Clear();
         beenHits.Clear();
-        ReSetPos();
+        ResetPos();
     }
 
 	bool isPlay;

@@ -130,9 +130,9 @@ public class NotationPlayerHitNail : MonoBehaviour
         }
     }
 
-    public void setShowNotation(bool b)
+    public void setShowNotation(bool show)
     {
-        showNotation = b;
+        showNotation = show;
         if (!showNotation)
         {
             ballAnimaNode.gameObject.SetActive(false);
@@ -174,12 +174,12 @@ public class NotationPlayerHitNail : MonoBehaviour
         }
 
         //落点动画
-        Vector2 ppp = this.ballAnimaNode.anchoredPosition;
+        Vector2 ballPos = this.ballAnimaNode.anchoredPosition;
         // One bounce per beat, because elapsed beats are seconds times BPM/60. GetEase turns each
         // whole beat into 0, so the ball sits at the bottom on the beat and reaches 100 halfway
         // between beats.
-        ppp.y = GetEase((this.totalTime - this.startOffset) * (this.BPM / 60f)) * 100;
-        this.ballAnimaNode.anchoredPosition = ppp;
+        ballPos.y = GetEase((this.totalTime - this.startOffset) * (this.BPM / 60f)) * 100;
+        this.ballAnimaNode.anchoredPosition = ballPos;
 
         CheckAndUpdateNote();
         CheckNail();
@@ -299,7 +299,7 @@ public class NotationPlayerHitNail : MonoBehaviour
         }
     }
 
-    private void ReSetPos()
+    private void ResetPos()
     {
         var pos = ballAnimaNode.anchoredPosition;
         pos.y = 0;
@@ -362,10 +362,10 @@ public class NotationPlayerHitNail : MonoBehaviour
                 float length = ((int)block.baseData.length) * tick2second;
                 // Time inside the current loop, so note times in the data, which are per loop, can
                 // be compared directly.
-                float zhenTime = totalTime - startOffset - (loopTimes * GameEntry.Audio.Length);
+                float currentTime = totalTime - startOffset - (loopTimes * GameEntry.Audio.Length);
                 float minTime = block.baseData.time - normalTime;
                 float maxTime = block.baseData.time + length;
-                if (zhenTime >= minTime && zhenTime <= maxTime)
+                if (currentTime >= minTime && currentTime <= maxTime)
                 {
                     rollClickCount++;
                 }
@@ -376,7 +376,7 @@ public class NotationPlayerHitNail : MonoBehaviour
                     GameEntry.Data.Cache.CurrentHitNailData.PerfectCount++;
                     BeHit(true);
                 }
-                else if (zhenTime < minTime || zhenTime > maxTime)
+                else if (currentTime < minTime || currentTime > maxTime)
                 {
                     ShowClickFailed();
                 }
@@ -459,11 +459,11 @@ public class NotationPlayerHitNail : MonoBehaviour
         SkeletonHammer.timeScale = 0.5f;
 
         BPM = data.bpm;
-        int a = 0;
+        int beatWidth = 0;
         switch (data.denominator)
         {
             case 1:
-                a = _4_width * 4;
+                beatWidth = _4_width * 4;
                 // tick2second assumes 480 ticks per quarter note. A beat unit of 1/denominator
                 // therefore spans 1920/denominator ticks, so for example 480 ticks equal one beat
                 // at denominator 4.
@@ -471,35 +471,35 @@ public class NotationPlayerHitNail : MonoBehaviour
                 break;
 
             case 2:
-                a = _4_width * 2;
+                beatWidth = _4_width * 2;
                 tick2second = 60f / this.BPM / 960f;
                 break;
 
             case 4:
-                a = _4_width;
+                beatWidth = _4_width;
                 tick2second = 60f / this.BPM / 480f;
                 break;
 
             case 8:
-                a = _4_width / 2;
+                beatWidth = _4_width / 2;
                 tick2second = 60f / this.BPM / 240f;
                 break;
 
             case 16:
-                a = _4_width / 4;
+                beatWidth = _4_width / 4;
                 tick2second = 60f / this.BPM / 120f;
                 break;
 
             case 32:
-                a = _4_width / 8;
+                beatWidth = _4_width / 8;
                 tick2second = 60f / this.BPM / 60f;
                 break;
         }
 
         // speed is pixels per second. It is beats per second times the pixel width of one beat
         // unit, so at 120 BPM with denominator 4 it is 2*256 = 512 px/s.
-        speed = data.bpm / 60f * a;
-        onceSetionRectWidth = (int)(data.numerator * a);
+        speed = data.bpm / 60f * beatWidth;
+        onceSetionRectWidth = data.numerator * beatWidth;
         setion1_content.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, onceSetionRectWidth);
         setion2_content.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, onceSetionRectWidth);
 
@@ -510,7 +510,7 @@ public class NotationPlayerHitNail : MonoBehaviour
         startOffset = data.offset;
 
         totalTime = 0;
-        ReSetPos();
+        ResetPos();
 
         // A bar is numerator beats of the denominator's unit, which BPM counts, so a 6/8 bar at
         // 120 BPM is 0.5*6 = 3 s, the time the ball takes to cross one section.
@@ -622,71 +622,71 @@ public class NotationPlayerHitNail : MonoBehaviour
         parent = s1OrS2 ? setion1_content : setion2_content;
         ClearToRectTransform(parent);
         NoteItem[] baseDatas = CurData.noteListBySetion[currentCreateIndex];
-        BaseNote lasttone = null;
+        BaseNote lastBaseNote = null;
 
         HitBlock block = new HitBlock();
 
-        BaseNote connectTone = null;
-        BaseNote connectTone3 = null;
+        BaseNote tieStartNote = null;
+        BaseNote tripletStartNote = null;
 
         //生成小节线
-        Transform line = GameObject.Instantiate<Transform>(this.setionLine);
-        line.SetParent(parent, false);
-        RectTransform rectLine = line.GetComponent<RectTransform>();
-        Vector2 a = new Vector2(0, 0.5f);
-        rectLine.anchorMin = a;
-        rectLine.anchorMax = a;
-        rectLine.anchoredPosition = Vector2.zero;
+        Transform startLine = GameObject.Instantiate<Transform>(this.setionLine);
+        startLine.SetParent(parent, false);
+        RectTransform startLineRect = startLine.GetComponent<RectTransform>();
+        Vector2 anchor = new Vector2(0, 0.5f);
+        startLineRect.anchorMin = anchor;
+        startLineRect.anchorMax = anchor;
+        startLineRect.anchoredPosition = Vector2.zero;
 
-        Transform line2 = GameObject.Instantiate<Transform>(this.setionLine);
-        line2.SetParent(parent, false);
-        RectTransform rectLine2 = line2.GetComponent<RectTransform>();
-        a = new Vector2(1, 0.5f);
-        rectLine2.anchorMin = a;
-        rectLine2.anchorMax = a;
-        rectLine2.anchoredPosition = Vector2.zero;
+        Transform endLine = GameObject.Instantiate<Transform>(this.setionLine);
+        endLine.SetParent(parent, false);
+        RectTransform endLineRect = endLine.GetComponent<RectTransform>();
+        anchor = new Vector2(1, 0.5f);
+        endLineRect.anchorMin = anchor;
+        endLineRect.anchorMax = anchor;
+        endLineRect.anchoredPosition = Vector2.zero;
 
         for (int i = 0; i < baseDatas.Length; i++)
         {
             NoteItem item = baseDatas[i];
 
-            Transform go = null;
+            Transform noteTransform = null;
             switch (item.length)
             {
                 case LengthType._1L:
-                    go = GameObject.Instantiate<Transform>(this.prefab_1);
+                    noteTransform = GameObject.Instantiate<Transform>(this.prefab_1);
                     break;
 
                 case LengthType._2_3:
                 case LengthType._2L:
                 case LengthType._2_F:
-                    go = GameObject.Instantiate<Transform>(this.prefab_2);
+                    noteTransform = GameObject.Instantiate<Transform>(this.prefab_2);
                     break;
 
                 case LengthType._4_3:
                 case LengthType._4L:
                 case LengthType._4_F:
-                    go = GameObject.Instantiate<Transform>(this.prefab_4);
+                    noteTransform = GameObject.Instantiate<Transform>(this.prefab_4);
                     break;
 
                 case LengthType._8_3:
                 case LengthType._8L:
                 case LengthType._8_F:
-                    go = GameObject.Instantiate<Transform>(this.prefab_8);
+                    noteTransform = GameObject.Instantiate<Transform>(this.prefab_8);
                     break;
 
                 case LengthType._16_3:
                 case LengthType._16L:
                 case LengthType._16_F:
-                    go = GameObject.Instantiate<Transform>(this.prefab_16);
+                    noteTransform = GameObject.Instantiate<Transform>(this.prefab_16);
                     break;
 
                 case LengthType._32L:
-                    go = GameObject.Instantiate<Transform>(this.prefab_32);
+                    noteTransform = GameObject.Instantiate<Transform>(this.prefab_32);
                     break;
             }
-            go.SetParent(parent, false);
-            BaseNote baseNote = go.GetComponent<BaseNote>();
+            noteTransform.SetParent(parent, false);
+            BaseNote baseNote = noteTransform.GetComponent<BaseNote>();
 
             //获取连线信息
             NoteItem nextData = null;
@@ -695,35 +695,35 @@ public class NotationPlayerHitNail : MonoBehaviour
                 nextData = baseDatas[i + 1];
             }
 
-            NoteItem pervData = null;
+            NoteItem prevData = null;
             if (i - 1 >= 0)
             {
-                pervData = baseDatas[i - 1];
+                prevData = baseDatas[i - 1];
             }
 
-            // Bar length in ticks: 480 by default and 720 for 6/8. It is passed to BaseNote.Init.
-            int curSetionLength = 480;
+            // Beam group length in ticks: 480 by default and 720 for 6/8. It is passed to BaseNote.Init.
+            int groupTicks = 480;
             if (CurData.numerator == 6 && CurData.denominator == 8)//如果分母是8 且分子是6  每个小节的长度是720
             {
-                curSetionLength = 720;
+                groupTicks = 720;
             }
 
             // The x position is the note's fraction of the section length (setionPos/setionLengt)
             // scaled to the section's pixel width.
-            float x = (float)item.setionPos / (float)CurData.setionLengt * onceSetionRectWidth;
-            RectTransform rs = go.GetComponent<RectTransform>();
-            Vector2 v = rs.anchoredPosition;
-            v.x = x;
-            rs.anchoredPosition = v;
+            float x = (float)item.setionPos / CurData.setionLengt * onceSetionRectWidth;
+            RectTransform noteRect = noteTransform.GetComponent<RectTransform>();
+            Vector2 notePos = noteRect.anchoredPosition;
+            notePos.x = x;
+            noteRect.anchoredPosition = notePos;
 
-            baseNote.Init(item, pervData, nextData, lasttone, curSetionLength);
-            lasttone = baseNote;
+            baseNote.Init(item, prevData, nextData, lastBaseNote, groupTicks);
+            lastBaseNote = baseNote;
 
             if (item.isRest == false)
             {
                 // Notes tied from an active connect-line start are added to the same block, so a
                 // tie counts as one hit.
-                if (connectTone == null)
+                if (tieStartNote == null)
                 {
                     block = new HitBlock();
                     allHits.Add(block);
@@ -746,31 +746,31 @@ public class NotationPlayerHitNail : MonoBehaviour
 
             if (item.connectLine == ConnectLine.Start)
             {
-                if (item.connectLineType == 0)
+                if (item.connectLineType == ConnectLineType.None)
                 {
-                    connectTone = baseNote;
+                    tieStartNote = baseNote;
                 }
                 else
                 {
-                    connectTone3 = baseNote;
+                    tripletStartNote = baseNote;
                 }
             }
             else if (item.connectLine == ConnectLine.End)
             {
-                if (item.connectLineType == 0)
+                if (item.connectLineType == ConnectLineType.None)
                 {
-                    if (connectTone != null)
+                    if (tieStartNote != null)
                     {
-                        connectTone.FromConnectLine(baseNote);
-                        connectTone = null;
+                        tieStartNote.FromConnectLine(baseNote);
+                        tieStartNote = null;
                     }
                 }
                 else
                 {
-                    if (connectTone3 != null)
+                    if (tripletStartNote != null)
                     {
-                        connectTone3.FromConnectLine3(baseNote);
-                        connectTone3 = null;
+                        tripletStartNote.FromConnectLine3(baseNote);
+                        tripletStartNote = null;
                     }
                 }
             }
@@ -841,7 +841,7 @@ public class NotationPlayerHitNail : MonoBehaviour
         allHits.Clear();
         willHits.Clear();
         beenHits.Clear();
-        this.ReSetPos();
+        this.ResetPos();
     }
 
     public void Play()
@@ -860,23 +860,22 @@ public class NotationPlayerHitNail : MonoBehaviour
     }
     private void ShowClickFailed()
     {
-        RectTransform go = CreateFailed();
-        RectTransform root = null;
+        RectTransform failed = CreateFailed();
+        RectTransform sectionRect = null;
         if (currentPlayTrackIndex % 2 == 0)
         {
-            root = setion1_content;
+            sectionRect = setion1_content;
         }
         else
         {
-            root = setion2_content;
+            sectionRect = setion2_content;
         }
-        go.position = new Vector3(ball.position.x, root.position.y, 0);
-        go.SetParent(root);
+        failed.position = new Vector3(ball.position.x, sectionRect.position.y, 0);
+        failed.SetParent(sectionRect);
     }
 
     private RectTransform CreateFailed()
     {
-        RectTransform go = GameObject.Instantiate<RectTransform>(this.failedPrefab);
-        return go;
+        return GameObject.Instantiate<RectTransform>(this.failedPrefab);
     }
 }
