@@ -33,7 +33,7 @@ public class UIBlueToothForm : UIFormBase
         base.OnOpen(userData);
         baseParams = userData as BaseParams;
         RefreshBlueTooth();
-        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.MidiCountChange, OnMidiCountChange);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.MidiCountChange, OnMidiCountChange);
     }
 
     //发现蓝牙
@@ -148,7 +148,7 @@ public class UIBlueToothForm : UIFormBase
 
     protected override void OnClose()
     {
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.MidiCountChange, OnMidiCountChange);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.MidiCountChange, OnMidiCountChange);
         base.OnClose();
     }
 

@@ -76,7 +76,7 @@ public class UIGameListForm : UIFormBase
     protected override void OnBeforeDestroy()
     {
         base.OnBeforeDestroy();
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
     }
 
     /// <summary>
@@ -132,8 +132,8 @@ public class UIGameListForm : UIFormBase
 
         // Another screen can raise OnRefreshMyNoteSong to make this one refetch the lesson list. The
         // listener is removed in OnBeforeDestroy, and before it is added again on the next open.
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
         
         UpdateCourseList();
 
@@ -347,7 +347,7 @@ public class UIGameListForm : UIFormBase
         UpdateMusicList(item.courseId);
 
         BaseParams gameParams = GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId, 0, 0, 0, 0);
-        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.CourseSelect, gameParams);
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.CourseSelect, gameParams);
     }
     
     /// <summary>
@@ -374,7 +374,7 @@ public class UIGameListForm : UIFormBase
         UpdateMusicList(item.courseId);
 
         BaseParams gameParams = GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId, 0, 0, 0, 0);
-        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.CourseSelect, gameParams);
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.CourseSelect, gameParams);
     }
     
     /// <summary>

@@ -22,7 +22,7 @@ public class UIHelpCenterForm : UIFormBase, ILoadSprite
     {
         base.OnOpen(userData);
         helpTitleTop.SetText(GameEntry.Localization.GetString("HelpCenter.HelpTitleTop"));
-        GameEntry.Http.SendProto((WebProto)new FindFAQProto()
+        GameEntry.Http.SendProto(new FindFAQProto()
         {
             Limit = 50
         }, (args =>

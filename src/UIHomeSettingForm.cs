@@ -106,8 +106,8 @@ public class UIHomeSettingForm : UIFormBase, ILoadSprite
                 if (proto.goodsCount > 0)
                 {
                     // Goods are split by type; any other type is ignored.
-                    lstBg = proto.goodsList.Where(p => p.goodsType == (int)ShopType.HomeBG).ToList();
-                    lstPet = proto.goodsList.Where(p => p.goodsType == (int)ShopType.Spirit).ToList();
+                    lstBg = proto.goodsList.Where(p => p.goodsType == ShopType.HomeBG).ToList();
+                    lstPet = proto.goodsList.Where(p => p.goodsType == ShopType.Spirit).ToList();
                     if (lstBg.Count > 0)
                     {
                         RemoveAllChild(ContainerBg);
@@ -175,13 +175,13 @@ public class UIHomeSettingForm : UIFormBase, ILoadSprite
     {
         switch (item.goodsType)
         {
-            case (int)ShopType.Spirit:
+            case ShopType.Spirit:
                 {
                     itemPet = item;
                     UpdateSpirit();
                     break;
                 }
-            case (int)ShopType.HomeBG:
+            case ShopType.HomeBG:
                 {
                     itemBg = item;
                     this.LoadSprite(ImgBg, item.goodsImg, StretchType.None);

@@ -59,7 +59,7 @@ public class UILoadingForm : UIFormBase
             TxtProgress.SetText(progress++ + "%");
         }
 
-        SceneManager.LoadSceneAsync((int)EScene.MusicGame, LoadSceneMode.Additive);
+        SceneManager.LoadSceneAsync(EScene.MusicGame, LoadSceneMode.Additive);
         GameEntry.Procedure.ChangeState(ProcedureState.GameLevel);
     }
 }

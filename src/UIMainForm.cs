@@ -54,8 +54,8 @@ public class UIMainForm : UIFormBase, ILoadSprite
         base.OnBeforeDestroy();
         // These must match the listeners added in OnInit, or the destroyed form keeps getting
         // events.
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.UserSettingSuccess, OnUserSettingSuccess);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.MidiCountChange, OnMidiCountChange);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.UserSettingSuccess, OnUserSettingSuccess);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.MidiCountChange, OnMidiCountChange);
 
         TxtNick = null;
         TxtId = null;
@@ -66,8 +66,8 @@ public class UIMainForm : UIFormBase, ILoadSprite
     protected override void OnInit(object userData)
     {
         base.OnInit(userData);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.UserSettingSuccess, OnUserSettingSuccess);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.MidiCountChange, OnMidiCountChange);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.UserSettingSuccess, OnUserSettingSuccess);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.MidiCountChange, OnMidiCountChange);
 
         TxtCourse.SetText(GameEntry.Localization.GetString("Main.Course"));
         TxtCourseDescribe.SetText(GameEntry.Localization.GetString("Main.CourseDescribe"));
@@ -376,7 +376,7 @@ public class UIMainForm : UIFormBase, ILoadSprite
                                 GameEntry.Data.User.AccountEntity.Vip = 1;
                                 // Dispatching the event makes OnUserSettingSuccess redraw the VIP
                                 // border.
-                                GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.UserSettingSuccess);
+                                GameEntry.Event.CommonEvent.Dispatch(CommonEventId.UserSettingSuccess);
                             }
                         });
                     });

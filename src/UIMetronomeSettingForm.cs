@@ -55,16 +55,16 @@ public class UIMetronomeSettingForm : UIFormBase
         TCNote.UpdateTab((int)GameEntry.Data.Cache.Note);
 
         // The listeners live only while the form is open and are removed in OnClose.
-        GameEntry.Event.BluetoothEvent.AddEventListener((ushort)BluetoothEventId.MetronomeSetting, MetronomeSetting);
-        GameEntry.Event.BluetoothEvent.AddEventListener((ushort)BluetoothEventId.MetronomeCtrl, MetronomeCtrl);
+        GameEntry.Event.BluetoothEvent.AddEventListener(BluetoothEventId.MetronomeSetting, MetronomeSetting);
+        GameEntry.Event.BluetoothEvent.AddEventListener(BluetoothEventId.MetronomeCtrl, MetronomeCtrl);
     }
 
     protected override void OnClose()
     {
         base.OnClose();
 
-        GameEntry.Event.BluetoothEvent.RemoveEventListener((ushort)BluetoothEventId.MetronomeSetting, MetronomeSetting);
-        GameEntry.Event.BluetoothEvent.RemoveEventListener((ushort)BluetoothEventId.MetronomeCtrl, MetronomeCtrl);
+        GameEntry.Event.BluetoothEvent.RemoveEventListener(BluetoothEventId.MetronomeSetting, MetronomeSetting);
+        GameEntry.Event.BluetoothEvent.RemoveEventListener(BluetoothEventId.MetronomeCtrl, MetronomeCtrl);
     }
 
     /// <summary>
@@ -147,7 +147,7 @@ public class UIMetronomeSettingForm : UIFormBase
     {
         mMeter = GameEntry.Data.Cache.Meter = (Meter)buffer[1];
         mNote = GameEntry.Data.Cache.Note = (Note)buffer[2];
-        mBpm = GameEntry.Data.Cache.Bpm = (int)(buffer[3]);
+        mBpm = GameEntry.Data.Cache.Bpm = buffer[3];
 
         SlBpm.SetSliderValue(GameEntry.Data.Cache.Bpm / 10);
         TxtBpm.SetText(GameEntry.Data.Cache.Bpm.ToString());

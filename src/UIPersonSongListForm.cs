@@ -76,7 +76,7 @@ public class UIPersonSongListForm : UIFormBase
         base.OnBeforeDestroy();
         // Must match the AddEventListener in OnOpen so a destroyed form is not called by
         // OnRefreshMyNoteSong events.
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.OnRefreshMyNoteSong,OnUpdateCourse);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.OnRefreshMyNoteSong,OnUpdateCourse);
     }
 
     protected override void OnOpen(object userData)
@@ -102,7 +102,7 @@ public class UIPersonSongListForm : UIFormBase
         else if (courseLevel == CourseLevel.High)
             TxtTitle.SetText(GameEntry.Localization.GetString("CourseSelect.High") + "- " + baseParams.StringParam1);
 
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
         this.RemoveAllChild(ContainerSong);
         this.CourseList.Clear();
         this.MusicList.Clear();
@@ -217,7 +217,7 @@ public class UIPersonSongListForm : UIFormBase
                                     item.unlock = true;
                                     item.canPlay = true;
 
-                                    GameObject go2 = Instantiate(go) as GameObject;
+                                    GameObject go2 = Instantiate(go);
                                     go2.transform.SetParent(ContainerCourse);
                                     go2.transform.localScale = Vector3.one;
                                     go2.GetComponent<UICourseItem>().Init(item, OnCourseClick);
@@ -270,7 +270,7 @@ public class UIPersonSongListForm : UIFormBase
         GameEntry.Data.Cache.CourseId = courseId;
         UpdateMusicList(item.courseId);
         // Tells other views which course is now selected.
-        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.CourseSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId,0,0,0,0));
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.CourseSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId,0,0,0,0));
     }
 
     private void OnCourseClick(RetCourseListPackageProto.CourseItem item)
@@ -283,7 +283,7 @@ public class UIPersonSongListForm : UIFormBase
         courseId = item.courseId;
         GameEntry.Data.Cache.CourseId = courseId;
         UpdateMusicList(item.courseId);
-        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.CourseSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId, 0, 0, 0, 0));
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.CourseSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId, 0, 0, 0, 0));
     }
     private void OnMusicListPackage(HttpCallBackArgs args)
     {
@@ -346,7 +346,7 @@ public class UIPersonSongListForm : UIFormBase
                                     item.lyricsFileUrl = proto.list[i].lyricsFileUrl;
                                     item.unlock = true;
 
-                                    GameObject go2 = Instantiate(go) as GameObject;
+                                    GameObject go2 = Instantiate(go);
                                     go2.transform.SetParent(ContainerSong);
                                     // Uses the item's width before it is scaled, so every item is
                                     // assumed to have the same width. The content moves left to

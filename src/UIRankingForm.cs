@@ -317,8 +317,8 @@ public class UIRankingForm : UIFormBase, ILoadSprite
             if (selectItem.RankSelectId != 9 && selectItem.RankSelectId != 10 && selectItem.RankSelectId != 11 && selectItem.RankSelectId != 12) 
             {
                 GameEntry.Http.SendProto(new RankProto { CourseType = selectItem.CourseType, GameType = selectItem.GameType, LevelId = GameLevel },(args) => {
-                    (args as HttpCallBackArgs).Pass((value) => {
-                        RetRankProto.GetEntity(value as string, (proto) => {
+                    args.Pass((value) => {
+                        RetRankProto.GetEntity(value, (proto) => {
                             // Old rows are removed before the size check, so an empty response
                             // leaves the view empty rather than showing the previous board.
                             RemoveAllChild(rankingView);
@@ -434,8 +434,8 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                         gameType = 3;
                     }
                     GameEntry.Http.SendProto(new ChallengeRankProto { CourseType = 2, GameType = gameType, DateType = GameLevel.ToString() }, (args) => {
-                        (args as HttpCallBackArgs).Pass((value) => {
-                            RetChallengeRankProto.GetEntity(value as string, (proto) => {
+                        args.Pass((value) => {
+                            RetChallengeRankProto.GetEntity(value, (proto) => {
                                 RemoveAllChild(rankingView);
                                 if (proto.Size > 0)
                                 {
@@ -522,8 +522,8 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                     }
 
                     GameEntry.Http.SendProto(new HitNailRankProto { Type = hitNailType }, (args) => {
-                        (args as HttpCallBackArgs).Pass((value) => {
-                            RetHitNailRankProto.GetEntity(value as string, (proto) => {
+                        args.Pass((value) => {
+                            RetHitNailRankProto.GetEntity(value, (proto) => {
                                 RemoveAllChild(rankingView);
                                 if (proto.Size > 0)
                                 {
@@ -605,8 +605,8 @@ public class UIRankingForm : UIFormBase, ILoadSprite
             // Fetches only page 1, capped at 1000 entries. Per-song rows have no "own record"
             // entry, so every entry from index 0 is shown.
             GameEntry.Http.SendProto(new SingleListProto { GameType = selectItem.GameType, Page = 1, Limit = 1000 }, (args) => {
-                (args as HttpCallBackArgs).Pass((value) => {
-                    RetSingleListProto.GetEntity(value as string, (proto) => {
+                args.Pass((value) => {
+                    RetSingleListProto.GetEntity(value, (proto) => {
                         RemoveAllChild(rankingView);
                         if (proto.Size > 0)
                         {
@@ -651,8 +651,8 @@ public class UIRankingForm : UIFormBase, ILoadSprite
         btnReturn.gameObject.SetActive(true);
         SetTitle(false);
         GameEntry.Http.SendProto(new RankSingleProto { CourseType = item.CourseType, GameType = item.GameType, RefId = item2.refId }, (args) => {
-            (args as HttpCallBackArgs).Pass((value) => {
-                RetRankSingleProto.GetEntity(value as string, (proto) => {
+            args.Pass((value) => {
+                RetRankSingleProto.GetEntity(value, (proto) => {
                     RemoveAllChild(rankingView);
                     if (proto.Size > 0)
                     {
