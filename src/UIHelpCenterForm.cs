@@ -64,9 +64,9 @@ public class UIHelpCenterForm : UIFormBase, ILoadSprite
                                     {
                                         helpTitle.SetText(proto.FAQList[0].question);
                                         helpText.SetText(proto.FAQList[0].answer);
-                                        // Event 2020 is sent with the FAQ id of the shown entry.
+                                        // HelpSelect is sent with the FAQ id of the shown entry.
                                         GameEntry.Event.CommonEvent.Dispatch(
-                                            2020,
+                                            CommonEventId.HelpSelect,
                                             GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(proto.FAQList[0].FAQId));
                                     }
                                 });
@@ -82,7 +82,7 @@ public class UIHelpCenterForm : UIFormBase, ILoadSprite
     {
         helpTitle.SetText(item.question);
         helpText.SetText(item.answer);
-        GameEntry.Event.CommonEvent.Dispatch(2020,
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.HelpSelect,
             GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.FAQId));
     }
 }

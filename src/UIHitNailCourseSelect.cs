@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Mode picker for the tapping game: stores the chosen course type in the shared cache, then opens
-/// form 57.
+/// UI_HitNailList.
 /// </summary>
 public class UIHitNailCourseSelect : UIFormBase,ILoadSprite
 {
@@ -44,14 +44,14 @@ public class UIHitNailCourseSelect : UIFormBase,ILoadSprite
         switch (name)
         {
             case nameof(BtnEartrain):
-                // The course type must be set before form 57 opens, since the game form reads it
+                // The course type must be set before UI_HitNailList opens, since the game form reads it
                 // during OnOpen.
                 GameEntry.Data.Cache.CurrentHitNailData.HitNailCourseType = HitNailCourse.Eartrain;
-                GameEntry.UI.OpenUIForm(57);
+                GameEntry.UI.OpenUIForm(UIFormId.UI_HitNailList);
                 break;
             case nameof(BtnSightread):
                 GameEntry.Data.Cache.CurrentHitNailData.HitNailCourseType = HitNailCourse.Sightread;
-                GameEntry.UI.OpenUIForm(57);
+                GameEntry.UI.OpenUIForm(UIFormId.UI_HitNailList);
                 break;
             default:
                 break;

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 /// <summary>
 /// Shows the four fixed difficulty tiers (1 to 4) for one category and level, and passes the chosen
-/// tier on to form 39.
+/// tier on to UI_PersonSongList.
 /// </summary>
 public class UIPersonCourseLevelForm : UIFormBase
 {
@@ -108,8 +108,8 @@ public class UIPersonCourseLevelForm : UIFormBase
     private void OnCourseClick(RetGetExclusiveMusicProto.ExclusiveMusicItem item)
     {
         // Forwards all four ints in order (course type, category, level, tier) plus the level
-        // name; form 39 reads them by position.
-        GameEntry.UI.OpenUIForm(39,GameEntry.Pool.DequeueClassObject<BaseParams>().Reset()
+        // name; UI_PersonSongList reads them by position.
+        GameEntry.UI.OpenUIForm(UIFormId.UI_PersonSongList,GameEntry.Pool.DequeueClassObject<BaseParams>().Reset()
         .SetInt(CourseType,GameType,level,item.level)
         .SetString(levelName));
     }

@@ -7,7 +7,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// Loads the levels of one category from the server and opens form 48 for the level that is picked.
+/// Loads the levels of one category from the server and opens UI_PersonCourseLevel for the level
+/// that is picked.
 /// </summary>
 public class UIPersonCourseListForm : UIFormBase
 {
@@ -173,7 +174,7 @@ public class UIPersonCourseListForm : UIFormBase
     {
         // Passes the course type, category and level, in that order, with the level name as the
         // string parameter.
-        GameEntry.UI.OpenUIForm(48,GameEntry.Pool.DequeueClassObject<BaseParams>().Reset()
+        GameEntry.UI.OpenUIForm(UIFormId.UI_PersonCourseLevel,GameEntry.Pool.DequeueClassObject<BaseParams>().Reset()
         .SetInt(CourseType,(int)GameType,item.level)
         .SetString(item.courseLevelName));
     }

@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Entry screen listing the five course categories; a click opens form 38 with the course type and
-/// the chosen category.
+/// Entry screen listing the five course categories; a click opens UI_PersonCourseList with the
+/// course type and the chosen category.
 /// </summary>
 public class UIPersonCourseSelectForm : UIFormBase
 {
@@ -104,7 +104,7 @@ public class UIPersonCourseSelectForm : UIFormBase
     private void OnCourseClick(RetGetPersonDetailByTypeProto.PersonDetailByTypeItem item)
     {
         // The category goes in IntParam2, where UIPersonCourseListForm reads it.
-        GameEntry.UI.OpenUIForm(38, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(CourseType, item.level));
+        GameEntry.UI.OpenUIForm(UIFormId.UI_PersonCourseList, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(CourseType, item.level));
     }
     #endregion
 }

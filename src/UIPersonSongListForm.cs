@@ -261,7 +261,7 @@ public class UIPersonSongListForm : UIFormBase
         GameEntry.Data.Cache.CourseLevelId = (int)courseLevel;
         GameEntry.Data.Cache.MusicName = item.musicName;
         GameEntry.Data.Cache.PlayingGame = true;
-        GameEntry.UI.OpenUIForm(34, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(item.midiFileUrl, item.musicFileUrl, null, null, null));
+        GameEntry.UI.OpenUIForm(UIFormId.UIGameLoading, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(item.midiFileUrl, item.musicFileUrl, null, null, null));
     }
 
     private void LoadCourseData(RetGetExclusiveMusicProto.ExclusiveMusicItem item)

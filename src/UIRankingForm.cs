@@ -788,14 +788,14 @@ public class UIRankingForm : UIFormBase, ILoadSprite
         // TabList groups in OnOpen must match the ids 0 to 11 built in UpdateRankSelectList.
         // Inserting or reordering one list without the other shows the wrong tabs or a board for
         // another category.
-        GameEntry.Event.CommonEvent.Dispatch(2021, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(selectItem.RankSelectId));
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.RankSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(selectItem.RankSelectId));
         UpdateTabList(selectItem.RankSelectId);
         // GameLevel is set to the first tab's value before the request, so a new category always
         // opens on its first sub-tab. For example, the endurance group (id 3) starts at 80.
         GameLevel = TabList[selectItem.RankSelectId][0].GameLevel;
         // Tab numbers are 1-based, because UpdateTabList numbers its items from 1, so 1 marks the
         // first tab as selected.
-        GameEntry.Event.CommonEvent.Dispatch(2022, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1));
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.RankTabSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1));
         UpdateRankList(GameTypeList[selectItem.RankSelectId], false);
     }
 
@@ -807,7 +807,7 @@ public class UIRankingForm : UIFormBase, ILoadSprite
         // GameTypeList. GameLevel must be set before UpdateRankList, which reads it when building
         // the request.
         GameLevel = indexList[2];
-        GameEntry.Event.CommonEvent.Dispatch(2022, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(indexList[0]));
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.RankTabSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(indexList[0]));
         UpdateRankList(GameTypeList[indexList[1]], IsSingle);
     }
 
