@@ -87,7 +87,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
         GameEntry.Data.Cache.CourseLevelId = 2;
         BtnSpeed.GetComponentInChildren<Image>().sprite = ImgSelect;
         BtnRhythm.GetComponentInChildren<Image>().sprite = ImgMask;
-        UpdateChallengeResultList(2);
+        UpdateChallengeResultList(CourseType.Speed);
     }
 
     /// <summary>
@@ -240,7 +240,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
         {
             case "Speed":
             {
-                OnChallengeTabClick(2);
+                OnChallengeTabClick(CourseType.Speed);
                 GameEntry.Data.Cache.CourseLevelId = 2;
                 BtnSpeed.GetComponentInChildren<Image>().sprite = ImgSelect;
                 BtnRhythm.GetComponentInChildren<Image>().sprite = ImgMask;
@@ -248,7 +248,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
             }
             case "Rhythm":
             {
-                OnChallengeTabClick(3);
+                OnChallengeTabClick(CourseType.Rhythm);
                 GameEntry.Data.Cache.CourseLevelId = 3;
                 BtnSpeed.GetComponentInChildren<Image>().sprite = ImgMask;
                 BtnRhythm.GetComponentInChildren<Image>().sprite = ImgSelect;

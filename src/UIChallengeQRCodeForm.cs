@@ -28,9 +28,9 @@ public class UIChallengeQRCodeForm : UIFormBase, ILoadSprite {
 
     private void UpdateQRCodeGenerate () {
         // Game type sent to the server is 2 by default and 3 when the current PK course is rhythm.
-        int gameType = 2;
+        int gameType = CourseType.Speed;
         if (GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.PkRhythm) {
-            gameType = 3;
+            gameType = CourseType.Rhythm;
         }
         GameEntry.Http.SendProto (new ChallengeQRCodeProto () {
             CourseType = 2,

@@ -267,7 +267,7 @@ public class UIMainForm : UIFormBase, ILoadSprite
                 if(proto.goodsCount > 0)
                 {
                     // Only items with goodsType 1 count as pets.
-                    lstPet = proto.goodsList.Where(p => p.goodsType == 1).ToList();
+                    lstPet = proto.goodsList.Where(p => p.goodsType == ShopType.Spirit).ToList();
                     UpdateSpirit();
                 }
             });

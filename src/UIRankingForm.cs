@@ -428,10 +428,10 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                 // as the DateType string.
                 if (selectItem.RankSelectId == 9 || selectItem.RankSelectId == 10)
                 {
-                    int gameType = 2;
+                    int gameType = CourseType.Speed;
                     if (selectItem.RankSelectId == 10) 
                     {
-                        gameType = 3;
+                        gameType = CourseType.Rhythm;
                     }
                     GameEntry.Http.SendProto(new ChallengeRankProto { CourseType = 2, GameType = gameType, DateType = GameLevel.ToString() }, (args) => {
                         args.Pass((value) => {

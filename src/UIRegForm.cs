@@ -216,8 +216,8 @@ public class UIRegForm : UIFormBase
                 if (proto.MsgCode == 0)
                 {
 
-                    PlayerPrefs.SetString("Mobile", proto.Mobile);
-                    PlayerPrefs.SetString("Pwd", EncryptUtil.Md5(InputPwd.text).ToLower());
+                    PlayerPrefs.SetString(CommonConst.Mobile, proto.Mobile);
+                    PlayerPrefs.SetString(CommonConst.Pwd, EncryptUtil.Md5(InputPwd.text).ToLower());
                     PridaVia.GameEntry.Data.User.AccountId = proto.UserId;
                     PridaVia.GameEntry.Data.User.AccountEntity.Update(proto.UserId, proto.OpenId,
                         proto.Mobile, proto.NickName, proto.ImgHead, proto.Score,

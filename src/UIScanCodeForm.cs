@@ -58,7 +58,7 @@ public class UIScanCodeForm : UIFormBase
                 {
                     if (proto.CourseId > 0)   //识别到挑战课程
                     {
-                        if (proto.GameType != 2 && proto.GameType != 3)
+                        if (proto.GameType != CourseType.Speed && proto.GameType != CourseType.Rhythm)
                         {
                             PridaVia.GameEntry.UI.OpenTipForm(PridaVia.GameEntry.Localization.GetString("Challenge.GameTypeNotSupported"), 1);
                             url = "";
@@ -69,7 +69,7 @@ public class UIScanCodeForm : UIFormBase
                         PridaVia.GameEntry.UI.OpenDialogForm(PridaVia.DialogFormType.Confirm, PridaVia.GameEntry.Localization.GetString("Challenge.StartChallengeInfo"), PridaVia.GameEntry.Localization.GetString("Dialog.Title"), () =>
                         {
                             PridaVia.GameEntry.Data.Cache.CurrentPkData.Reset();
-                            if (proto.GameType == 2)
+                            if (proto.GameType == CourseType.Speed)
                                 PridaVia.GameEntry.Data.Cache.CurrentPkData.PkCourseType = PkCourse.PkSpeed;
                             else
                                 PridaVia.GameEntry.Data.Cache.CurrentPkData.PkCourseType = PkCourse.PkRhythm;
@@ -78,7 +78,7 @@ public class UIScanCodeForm : UIFormBase
                             PridaVia.GameEntry.Data.Cache.MusicId = proto.MusicId;
                             PridaVia.GameEntry.Data.Cache.ChallengeId = proto.Id;
                             PridaVia.GameEntry.Data.Cache.CurrentPkData.GameLevel = proto.Level;
-                            if (proto.GameType == 2)
+                            if (proto.GameType == CourseType.Speed)
                                 PridaVia.GameEntry.Data.Cache.CurrentPkData.TotalScore = proto.TimeUnit;
                             PridaVia.GameEntry.Data.Cache.MusicName = proto.MusicName;
                             PridaVia.GameEntry.Data.Cache.PlayingGame = true;
