@@ -179,90 +179,90 @@ public class UIRankingForm : UIFormBase, ILoadSprite
 
         // CourseType 1 selects the pass-course layout: course title columns, course level and
         // course name in the player row and in each list row.
-        RetRankProto.RankProtoItem item = default;
-        item.RankSelectId = 0;
-        item.CourseType = 1;
-        item.GameType = 1;
-        item.rankSelectName = GameEntry.Localization.GetString("Ranking.PassCourse");
-        GameTypeList.Add(item);
+        RetRankProto.RankProtoItem itemPassCourse = default;
+        itemPassCourse.RankSelectId = 0;
+        itemPassCourse.CourseType = 1;
+        itemPassCourse.GameType = 1;
+        itemPassCourse.rankSelectName = GameEntry.Localization.GetString("Ranking.PassCourse");
+        GameTypeList.Add(itemPassCourse);
 
-        RetRankProto.RankProtoItem item1 = default;
-        item1.RankSelectId = 1;
-        item1.CourseType = 2;
-        item1.GameType = 2;
-        item1.rankSelectName = GameEntry.Localization.GetString("PKCourse.SpeedTitle");
-        GameTypeList.Add(item1);
+        RetRankProto.RankProtoItem itemSpeed = default;
+        itemSpeed.RankSelectId = 1;
+        itemSpeed.CourseType = 2;
+        itemSpeed.GameType = 2;
+        itemSpeed.rankSelectName = GameEntry.Localization.GetString("PKCourse.SpeedTitle");
+        GameTypeList.Add(itemSpeed);
 
-        RetRankProto.RankProtoItem item2 = default;
-        item2.RankSelectId = 2;
-        item2.CourseType = 2;
-        item2.GameType = 3;
-        item2.rankSelectName = GameEntry.Localization.GetString("PKCourse.RhythmTitle");
-        GameTypeList.Add(item2);
+        RetRankProto.RankProtoItem itemRhythm = default;
+        itemRhythm.RankSelectId = 2;
+        itemRhythm.CourseType = 2;
+        itemRhythm.GameType = 3;
+        itemRhythm.rankSelectName = GameEntry.Localization.GetString("PKCourse.RhythmTitle");
+        GameTypeList.Add(itemRhythm);
 
-        RetRankProto.RankProtoItem item3 = default;
-        item3.RankSelectId = 3;
-        item3.CourseType = 2;
-        item3.GameType = 4;
-        item3.rankSelectName = GameEntry.Localization.GetString("PKCourse.EnduranceTitle");
-        GameTypeList.Add(item3);
+        RetRankProto.RankProtoItem itemEndurance = default;
+        itemEndurance.RankSelectId = 3;
+        itemEndurance.CourseType = 2;
+        itemEndurance.GameType = 4;
+        itemEndurance.rankSelectName = GameEntry.Localization.GetString("PKCourse.EnduranceTitle");
+        GameTypeList.Add(itemEndurance);
 
-        RetRankProto.RankProtoItem item4 = default;
-        item4.RankSelectId = 4;
-        item4.CourseType = 2;
-        item4.GameType = 6;
-        item4.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Master");
-        GameTypeList.Add(item4);
+        RetRankProto.RankProtoItem itemMaster = default;
+        itemMaster.RankSelectId = 4;
+        itemMaster.CourseType = 2;
+        itemMaster.GameType = 6;
+        itemMaster.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Master");
+        GameTypeList.Add(itemMaster);
 
-        RetRankProto.RankProtoItem item5 = default;
-        item5.RankSelectId = 5;
-        item5.CourseType = 2;
-        item5.GameType = 5;
-        item5.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Champion");
-        GameTypeList.Add(item5);
+        RetRankProto.RankProtoItem itemChampion = default;
+        itemChampion.RankSelectId = 5;
+        itemChampion.CourseType = 2;
+        itemChampion.GameType = 5;
+        itemChampion.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Champion");
+        GameTypeList.Add(itemChampion);
 
-        RetRankProto.RankProtoItem item6 = default;
-        item6.RankSelectId = 6;
-        item6.CourseType = 2;
-        item6.GameType = 8;
-        item6.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Grade");
-        GameTypeList.Add(item6);
+        RetRankProto.RankProtoItem itemGrade = default;
+        itemGrade.RankSelectId = 6;
+        itemGrade.CourseType = 2;
+        itemGrade.GameType = 8;
+        itemGrade.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Grade");
+        GameTypeList.Add(itemGrade);
 
-        RetRankProto.RankProtoItem item7 = default;
-        item7.RankSelectId = 7;
-        item7.CourseType = 2;
-        item7.GameType = 9;
-        item7.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Hanqi");
-        GameTypeList.Add(item7);
+        RetRankProto.RankProtoItem itemHanqi = default;
+        itemHanqi.RankSelectId = 7;
+        itemHanqi.CourseType = 2;
+        itemHanqi.GameType = 9;
+        itemHanqi.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Hanqi");
+        GameTypeList.Add(itemHanqi);
 
-        RetRankProto.RankProtoItem item8 = default;
-        item8.RankSelectId = 8;
-        item8.CourseType = 2;
-        item8.GameType = 7;
-        item8.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Oganization");
-        GameTypeList.Add(item8);
+        RetRankProto.RankProtoItem itemOrganization = default;
+        itemOrganization.RankSelectId = 8;
+        itemOrganization.CourseType = 2;
+        itemOrganization.GameType = 7;
+        itemOrganization.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Oganization");
+        GameTypeList.Add(itemOrganization);
 
-        RetRankProto.RankProtoItem item9 = default;
-        item9.RankSelectId = 9;
-        item9.CourseType = 2;
-        item9.GameType = 2;
-        item9.rankSelectName = GameEntry.Localization.GetString("Challenge.SpeedPK");
-        GameTypeList.Add(item9);
+        RetRankProto.RankProtoItem itemSpeedPk = default;
+        itemSpeedPk.RankSelectId = 9;
+        itemSpeedPk.CourseType = 2;
+        itemSpeedPk.GameType = 2;
+        itemSpeedPk.rankSelectName = GameEntry.Localization.GetString("Challenge.SpeedPK");
+        GameTypeList.Add(itemSpeedPk);
 
-        RetRankProto.RankProtoItem item10 = default;
-        item10.RankSelectId = 10;
-        item10.CourseType = 2;
-        item10.GameType = 3;
-        item10.rankSelectName = GameEntry.Localization.GetString("Challenge.RhythmPK");
-        GameTypeList.Add(item10);
+        RetRankProto.RankProtoItem itemRhythmPk = default;
+        itemRhythmPk.RankSelectId = 10;
+        itemRhythmPk.CourseType = 2;
+        itemRhythmPk.GameType = 3;
+        itemRhythmPk.rankSelectName = GameEntry.Localization.GetString("Challenge.RhythmPK");
+        GameTypeList.Add(itemRhythmPk);
 
         // Id 11 sets no GameType, so it stays 0. Its board is chosen by RankSelectId alone in
         // UpdateRankList.
-        RetRankProto.RankProtoItem item11 = default;
-        item11.RankSelectId = 11;
-        item11.CourseType = 4;
-        item11.rankSelectName = "打钉子";
-        GameTypeList.Add(item11);
+        RetRankProto.RankProtoItem itemHitNail = default;
+        itemHitNail.RankSelectId = 11;
+        itemHitNail.CourseType = 4;
+        itemHitNail.rankSelectName = "打钉子";
+        GameTypeList.Add(itemHitNail);
 
         // Loading is asynchronous. The buttons appear only after the prefab callback runs, but
         // GameTypeList is already complete when this method returns.
@@ -646,11 +646,11 @@ public class UIRankingForm : UIFormBase, ILoadSprite
     /// Opens the board of one song chosen from the per-song list. The return button is shown first,
     /// so the player can get back while the request is in flight.
     /// </summary>
-    private void UpdateRankListLevel2(RetSingleListProto.SingleListItem item2,RetRankProto.RankProtoItem item) 
+    private void UpdateRankListLevel2(RetSingleListProto.SingleListItem singleItem,RetRankProto.RankProtoItem selectItem) 
     {
         btnReturn.gameObject.SetActive(true);
         SetTitle(false);
-        GameEntry.Http.SendProto(new RankSingleProto { CourseType = item.CourseType, GameType = item.GameType, RefId = item2.refId }, (args) => {
+        GameEntry.Http.SendProto(new RankSingleProto { CourseType = selectItem.CourseType, GameType = selectItem.GameType, RefId = singleItem.refId }, (args) => {
             args.Pass((value) => {
                 RetRankSingleProto.GetEntity(value, (proto) => {
                     RemoveAllChild(rankingView);
@@ -721,7 +721,7 @@ public class UIRankingForm : UIFormBase, ILoadSprite
 
         // This is stored after the request is sent. The return handler relies on it to know which
         // category's per-song list to reload.
-        GameRetrunType = item.GameType;
+        GameRetrunType = selectItem.GameType;
     }
 
     /// <summary>
