@@ -67,22 +67,22 @@ public class UIPersonCourseLevelForm : UIFormBase
         // The tier list is rebuilt from local strings each time, so a language change shows up on
         // the next open without a server call.
         GameDetail = new List<RetGetExclusiveMusicProto.ExclusiveMusicItem>();
-        var item1 = new RetGetExclusiveMusicProto.ExclusiveMusicItem();
-        item1.courseLevelName = GameEntry.Localization.GetString("CourseSelect.Initiation");
-        item1.level = 1;
-        GameDetail.Add(item1);
-        var item2=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
-        item2.courseLevelName=GameEntry.Localization.GetString("CourseSelect.Primary");
-        item2.level=2;
-        GameDetail.Add(item2);
-        var item3=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
-        item3.courseLevelName=GameEntry.Localization.GetString("CourseSelect.Middle");
-        item3.level=3;
-        GameDetail.Add(item3);
-        var item4=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
-        item4.courseLevelName=GameEntry.Localization.GetString("CourseSelect.High");
-        item4.level=4;
-        GameDetail.Add(item4);
+        var itemInitiation = new RetGetExclusiveMusicProto.ExclusiveMusicItem();
+        itemInitiation.courseLevelName = GameEntry.Localization.GetString("CourseSelect.Initiation");
+        itemInitiation.level = 1;
+        GameDetail.Add(itemInitiation);
+        var itemPrimary=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
+        itemPrimary.courseLevelName=GameEntry.Localization.GetString("CourseSelect.Primary");
+        itemPrimary.level=2;
+        GameDetail.Add(itemPrimary);
+        var itemMiddle=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
+        itemMiddle.courseLevelName=GameEntry.Localization.GetString("CourseSelect.Middle");
+        itemMiddle.level=3;
+        GameDetail.Add(itemMiddle);
+        var itemHigh=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
+        itemHigh.courseLevelName=GameEntry.Localization.GetString("CourseSelect.High");
+        itemHigh.level=4;
+        GameDetail.Add(itemHigh);
         GameEntry.Resource.LoadAsset(ResourceCategory.UIItem, "UIPersonCourseLevelItem", (go) =>
         {
             if (go == null)

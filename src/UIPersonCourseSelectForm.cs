@@ -50,30 +50,30 @@ public class UIPersonCourseSelectForm : UIFormBase
         }
         RemoveAllChild(ContainerCourse);
 
-        var item0 = new RetGetPersonDetailByTypeProto.PersonDetailByTypeItem();
-        item0.courseLevelName = GameEntry.Localization.GetString("PersonCourse.Grade");
-        item0.level = (int)PersonCourse.Grade;
-        CourseList.Add(item0);
-        var item1 = new RetGetPersonDetailByTypeProto.PersonDetailByTypeItem();
-        item1.courseLevelName = GameEntry.Localization.GetString("PersonCourse.Hanqi");
-        item1.level = (int)PersonCourse.Hanqi;
-        CourseList.Add(item1);
+        var itemGrade = new RetGetPersonDetailByTypeProto.PersonDetailByTypeItem();
+        itemGrade.courseLevelName = GameEntry.Localization.GetString("PersonCourse.Grade");
+        itemGrade.level = (int)PersonCourse.Grade;
+        CourseList.Add(itemGrade);
+        var itemHanqi = new RetGetPersonDetailByTypeProto.PersonDetailByTypeItem();
+        itemHanqi.courseLevelName = GameEntry.Localization.GetString("PersonCourse.Hanqi");
+        itemHanqi.level = (int)PersonCourse.Hanqi;
+        CourseList.Add(itemHanqi);
 
 
-        var item2 = new RetGetPersonDetailByTypeProto.PersonDetailByTypeItem();
-        item2.courseLevelName = GameEntry.Localization.GetString("PersonCourse.Master");
-        item2.level =(int)PersonCourse.Master;
-        CourseList.Add(item2);
+        var itemMaster = new RetGetPersonDetailByTypeProto.PersonDetailByTypeItem();
+        itemMaster.courseLevelName = GameEntry.Localization.GetString("PersonCourse.Master");
+        itemMaster.level =(int)PersonCourse.Master;
+        CourseList.Add(itemMaster);
 
-        var item3 = new RetGetPersonDetailByTypeProto.PersonDetailByTypeItem();
-        item3.courseLevelName = GameEntry.Localization.GetString("PersonCourse.Champion");
-        item3.level =(int)PersonCourse.Champion;
-        CourseList.Add(item3);
+        var itemChampion = new RetGetPersonDetailByTypeProto.PersonDetailByTypeItem();
+        itemChampion.courseLevelName = GameEntry.Localization.GetString("PersonCourse.Champion");
+        itemChampion.level =(int)PersonCourse.Champion;
+        CourseList.Add(itemChampion);
 
-        var item4 = new RetGetPersonDetailByTypeProto.PersonDetailByTypeItem();
-        item4.courseLevelName = GameEntry.Localization.GetString("PersonCourse.Oganization");
-        item4.level =(int)PersonCourse.Oganization;
-        CourseList.Add(item4);
+        var itemOrganization = new RetGetPersonDetailByTypeProto.PersonDetailByTypeItem();
+        itemOrganization.courseLevelName = GameEntry.Localization.GetString("PersonCourse.Oganization");
+        itemOrganization.level =(int)PersonCourse.Oganization;
+        CourseList.Add(itemOrganization);
 
         GameEntry.Resource.LoadAsset(ResourceCategory.UIItem, "UIPersonCourseItem", (go) =>
         {

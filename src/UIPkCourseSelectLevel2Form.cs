@@ -44,54 +44,54 @@ public class UIPkCourseSelectLevel2Form : UIFormBase
         var listPkDetail = new List<RetGetPkDetailByTypeProto.PkDetailByTypeItem>();
         if (GameType == PkCourse.Speed)
         {
-            var item = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
-            item.levelName = GameEntry.Localization.GetString("PKCourse.30s");
-            item.gameLevel = 30;
-            listPkDetail.Add(item);
-            var item1 = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
-            item1.levelName = GameEntry.Localization.GetString("PKCourse.1min");
-            item1.gameLevel = 60;
-            listPkDetail.Add(item1);
-            var item2 = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
-            item2.levelName = GameEntry.Localization.GetString("PKCourse.1min30s");
-            item2.gameLevel = 90;
-            listPkDetail.Add(item2);
-            var item3 = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
-            item3.levelName = GameEntry.Localization.GetString("PKCourse.2min");
-            item3.gameLevel = 120;
-            listPkDetail.Add(item3);
-            var item4 = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
-            item4.levelName = GameEntry.Localization.GetString("PKCourse.2min30s");
-            item4.gameLevel = 150;
-            listPkDetail.Add(item4);
-            var item5 = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
-            item5.levelName = GameEntry.Localization.GetString("PKCourse.3min");
-            item5.gameLevel = 180;
-            listPkDetail.Add(item5);
-            var item6 = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
-            item6.levelName = GameEntry.Localization.GetString("PKCourse.4min");
-            item6.gameLevel = 240;
-            listPkDetail.Add(item6);
-            var item7 = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
-            item7.levelName = GameEntry.Localization.GetString("PKCourse.5min");
-            item7.gameLevel = 300;
-            listPkDetail.Add(item7);
+            var item30s = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
+            item30s.levelName = GameEntry.Localization.GetString("PKCourse.30s");
+            item30s.gameLevel = 30;
+            listPkDetail.Add(item30s);
+            var item1min = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
+            item1min.levelName = GameEntry.Localization.GetString("PKCourse.1min");
+            item1min.gameLevel = 60;
+            listPkDetail.Add(item1min);
+            var item1min30s = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
+            item1min30s.levelName = GameEntry.Localization.GetString("PKCourse.1min30s");
+            item1min30s.gameLevel = 90;
+            listPkDetail.Add(item1min30s);
+            var item2min = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
+            item2min.levelName = GameEntry.Localization.GetString("PKCourse.2min");
+            item2min.gameLevel = 120;
+            listPkDetail.Add(item2min);
+            var item2min30s = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
+            item2min30s.levelName = GameEntry.Localization.GetString("PKCourse.2min30s");
+            item2min30s.gameLevel = 150;
+            listPkDetail.Add(item2min30s);
+            var item3min = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
+            item3min.levelName = GameEntry.Localization.GetString("PKCourse.3min");
+            item3min.gameLevel = 180;
+            listPkDetail.Add(item3min);
+            var item4min = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
+            item4min.levelName = GameEntry.Localization.GetString("PKCourse.4min");
+            item4min.gameLevel = 240;
+            listPkDetail.Add(item4min);
+            var item5min = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
+            item5min.levelName = GameEntry.Localization.GetString("PKCourse.5min");
+            item5min.gameLevel = 300;
+            listPkDetail.Add(item5min);
         }
         else if (GameType == PkCourse.Rhythm)
         {
 
-            var item = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
-            item.levelName = GameEntry.Localization.GetString("PKCourse.Primary");
-            item.gameLevel = 1;
-            listPkDetail.Add(item);
-            var item1 = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
-            item1.levelName = GameEntry.Localization.GetString("PKCourse.Middle");
-            item1.gameLevel = 2;
-            listPkDetail.Add(item1);
-            var item2 = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
-            item2.levelName = GameEntry.Localization.GetString("PKCourse.High");
-            item2.gameLevel = 3;
-            listPkDetail.Add(item2);
+            var itemPrimary = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
+            itemPrimary.levelName = GameEntry.Localization.GetString("PKCourse.Primary");
+            itemPrimary.gameLevel = 1;
+            listPkDetail.Add(itemPrimary);
+            var itemMiddle = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
+            itemMiddle.levelName = GameEntry.Localization.GetString("PKCourse.Middle");
+            itemMiddle.gameLevel = 2;
+            listPkDetail.Add(itemMiddle);
+            var itemHigh = new RetGetPkDetailByTypeProto.PkDetailByTypeItem();
+            itemHigh.levelName = GameEntry.Localization.GetString("PKCourse.High");
+            itemHigh.gameLevel = 3;
+            listPkDetail.Add(itemHigh);
         }
        
         GameEntry.Resource.LoadAsset<GameObject>(ResourceCategory.UIItem, "UIPkCourseSelectItem",
