@@ -34,17 +34,17 @@ public class UIPersonCourseLevelForm : UIFormBase
 
     /// <summary>
     /// Expects a BaseParams: IntParam1 course type, IntParam2 category, IntParam3 level,
-    /// StringParam1 level name; any other userData makes par1 null and throws.
+    /// StringParam1 level name; any other userData makes param null and throws.
     /// </summary>
     protected override void OnOpen(object userData)
     {
         base.OnOpen(userData);
-        var par1 = userData as BaseParams;
-        CourseType = par1.IntParam1;
-        GameType =  par1.IntParam2;
-        level = par1.IntParam3;
-        levelName = par1.StringParam1;
-        TxtTitle.SetText(GameEntry.Localization.GetString("PersonCourse.LevelSelect")+par1.StringParam1);
+        var param = userData as BaseParams;
+        CourseType = param.IntParam1;
+        GameType =  param.IntParam2;
+        level = param.IntParam3;
+        levelName = param.StringParam1;
+        TxtTitle.SetText(GameEntry.Localization.GetString("PersonCourse.LevelSelect")+param.StringParam1);
         // The level and category are written to the session cache on every open, so later screens
         // read this choice even before a tier is picked.
         GameEntry.Data.Cache.CurrentPersonData.GameLevel = level;

@@ -42,9 +42,9 @@ public class UIPersonCourseListForm : UIFormBase
     {
         base.OnOpen(userData);
        
-        var par1 = userData as BaseParams;
+        var param = userData as BaseParams;
         // Only IntParam2, the category, is read here; the course type stays at its default of 3.
-        GameType = (PersonCourse)par1.IntParam2;
+        GameType = (PersonCourse)param.IntParam2;
 
         // A zero category leaves the title and the list as they were and sends no request.
         if(GameType==0)

@@ -23,10 +23,10 @@ public class UIPkCourseListForm : UIFormBase
     protected override void OnOpen(object userData)
     {
         base.OnOpen(userData);
-        var datas = userData as BaseParams;;
-        pkCourseType= (PkCourse)datas.IntParam1;
-        var gameName = datas.StringParam1;
-        GameEntry.Data.Cache.CurrentPkData.GameLevel= datas.IntParam2;
+        var param = userData as BaseParams;
+        pkCourseType= (PkCourse)param.IntParam1;
+        var gameName = param.StringParam1;
+        GameEntry.Data.Cache.CurrentPkData.GameLevel= param.IntParam2;
         if (pkCourseType == PkCourse.Header)
             return;
 

@@ -18,8 +18,8 @@ public class UIPkCourseSelectLevel2Form : UIFormBase
     protected override void OnOpen(object userData)
     {
         base.OnOpen(userData);
-        var datas = userData as BaseParams;
-        GameType = (PkCourse) datas.IntParam1;
+        var param = userData as BaseParams;
+        GameType = (PkCourse) param.IntParam1;
         if (GameType == PkCourse.Header)
             return;
 
