@@ -63,7 +63,7 @@ public class UICourseSelect : UIFormBase, ILoadSprite {
         base.OnOpen (userData);
         // The request is sent before the labels are set, but the lock icons change only in the
         // callback, so they keep their scene state until the reply arrives.
-        GameEntry.Http.SendProto (new CourseLevelProto () { UserId = GameEntry.Data.User.AccountId }, OnMusicListPackage);
+        GameEntry.Http.SendProto (new CourseLevelProto () { UserId = GameEntry.Data.User.AccountId }, OnCourseLevel);
         TxtCourseSelectTitle.SetText (GameEntry.Localization.GetString ("CourseSelect.CourseSelectTitle"));
         TxtInitiation.SetText (GameEntry.Localization.GetString ("CourseSelect.Initiation"));
         TxtPrimary.SetText (GameEntry.Localization.GetString ("CourseSelect.Primary"));
@@ -79,7 +79,7 @@ public class UICourseSelect : UIFormBase, ILoadSprite {
         TxtHighLock.SetText (GameEntry.Localization.GetString ("CourseSelect.HighLock"));
     }
 
-    private void OnMusicListPackage (HttpCallBackArgs args) {
+    private void OnCourseLevel (HttpCallBackArgs args) {
         RetValue.Pass (args, (value) => {
             RetCourseLevelProto.GetEntity (value, proto => {
                 // levelId 1 to 4 map to Initiation, Primary, Middle and High; other ids are

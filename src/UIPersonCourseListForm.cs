@@ -87,10 +87,10 @@ public class UIPersonCourseListForm : UIFormBase
             GameType=(int)GameType,
             Type=-1
 
-        }, OnGetPersonDetailByType);
+        }, OnGetExclusiveMusic);
     }
 
-    private void OnGetPersonDetailByType(HttpCallBackArgs args)
+    private void OnGetExclusiveMusic(HttpCallBackArgs args)
     {
         RetValue.Pass(args, value =>
         {
