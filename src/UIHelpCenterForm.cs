@@ -52,12 +52,12 @@ public class UIHelpCenterForm : UIFormBase, ILoadSprite
                                     // four items are created.
                                     for (int i = 1; i < proto.Size; i++)
                                     {
-                                        GameObject spell = Instantiate(go);
-                                        spell.transform.SetParent(helpView);
-                                        spell.transform.localScale = Vector3.one;
+                                        GameObject itemGo = Instantiate(go);
+                                        itemGo.transform.SetParent(helpView);
+                                        itemGo.transform.localScale = Vector3.one;
                                         // Each item calls back into OnFAQClick, which swaps the
                                         // displayed question and answer.
-                                        spell.GetComponent<UIHelpItem>().Init(proto.FAQList[i], OnFAQClick);
+                                        itemGo.GetComponent<UIHelpItem>().Init(proto.FAQList[i], OnFAQClick);
                                     }
 
                                     if (proto.Size > 0)

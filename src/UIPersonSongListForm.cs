@@ -217,10 +217,10 @@ public class UIPersonSongListForm : UIFormBase
                                     item.unlock = true;
                                     item.canPlay = true;
 
-                                    GameObject go2 = Instantiate(go);
-                                    go2.transform.SetParent(ContainerCourse);
-                                    go2.transform.localScale = Vector3.one;
-                                    go2.GetComponent<UICourseItem>().Init(item, OnCourseClick);
+                                    GameObject itemGo = Instantiate(go);
+                                    itemGo.transform.SetParent(ContainerCourse);
+                                    itemGo.transform.localScale = Vector3.one;
+                                    itemGo.GetComponent<UICourseItem>().Init(item, OnCourseClick);
                                 }
                                 // Reselects the cached course if it is still listed; otherwise
                                 // index stays 0 and the first course is loaded.
@@ -346,14 +346,14 @@ public class UIPersonSongListForm : UIFormBase
                                     item.lyricsFileUrl = proto.list[i].lyricsFileUrl;
                                     item.unlock = true;
 
-                                    GameObject go2 = Instantiate(go);
-                                    go2.transform.SetParent(ContainerSong);
+                                    GameObject itemGo = Instantiate(go);
+                                    itemGo.transform.SetParent(ContainerSong);
                                     // Uses the item's width before it is scaled, so every item is
                                     // assumed to have the same width. The content moves left to
                                     // show later items. Example: width 300 gives 0, -300, -600.
-                                    childPos.Add(-childPos.Count * (go2.transform as RectTransform).sizeDelta.x);
-                                    go2.transform.localScale = Vector3.one;
-                                    go2.GetComponent<UISongItem>().Init(item, OnSongClick);
+                                    childPos.Add(-childPos.Count * (itemGo.transform as RectTransform).sizeDelta.x);
+                                    itemGo.transform.localScale = Vector3.one;
+                                    itemGo.GetComponent<UISongItem>().Init(item, OnSongClick);
                                 }
                             }
                         }

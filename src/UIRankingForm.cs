@@ -275,10 +275,10 @@ public class UIRankingForm : UIFormBase, ILoadSprite
             }
             for (int i = 0; i < GameTypeList.Count; i++)
             {
-                GameObject go2 = Instantiate(go);
-                go2.transform.SetParent(rankingSelectView);
-                go2.transform.localScale = Vector3.one;
-                go2.GetComponent<UIRankSelectItem>().Init(GameTypeList[i],OnRankSelectClick);
+                GameObject itemGo = Instantiate(go);
+                itemGo.transform.SetParent(rankingSelectView);
+                itemGo.transform.localScale = Vector3.one;
+                itemGo.GetComponent<UIRankSelectItem>().Init(GameTypeList[i],OnRankSelectClick);
             }
         });
     }
@@ -296,10 +296,10 @@ public class UIRankingForm : UIFormBase, ILoadSprite
             // read at i - 1.
             for (int i = 1;i< TabList[index].Count + 1; i++)
             {
-                GameObject go2 = Instantiate(go);
-                go2.transform.SetParent(rankTabView);
-                go2.transform.localScale = Vector3.one;
-                go2.GetComponent<UIRankTabItem>().Init(i, index, TabList[index][i - 1].Text, TabList[index][i - 1].GameLevel, TabList[index][i - 1].bIsSingle, OnRankTabClick);
+                GameObject itemGo = Instantiate(go);
+                itemGo.transform.SetParent(rankTabView);
+                itemGo.transform.localScale = Vector3.one;
+                itemGo.GetComponent<UIRankTabItem>().Init(i, index, TabList[index][i - 1].Text, TabList[index][i - 1].GameLevel, TabList[index][i - 1].bIsSingle, OnRankTabClick);
             }
         });
     }
@@ -407,10 +407,10 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                                             item.levelId = proto.RankList[i].maxCourse;
                                             item.courseName = proto.RankList[i].courseName;
                                         }
-                                        GameObject go2 = Instantiate(go);
-                                        go2.transform.SetParent(rankingView);
-                                        go2.transform.localScale = Vector3.one;
-                                        go2.GetComponent<UIRankingItem>().Init(item, proto.RankList[i].vip);
+                                        GameObject itemGo = Instantiate(go);
+                                        itemGo.transform.SetParent(rankingView);
+                                        itemGo.transform.localScale = Vector3.one;
+                                        itemGo.GetComponent<UIRankingItem>().Init(item, proto.RankList[i].vip);
                                     }
 
                                 });
@@ -493,10 +493,10 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                                             item.rankPosition = proto.ChallengeRankList[i].rankPosition;
                                             item.name = proto.ChallengeRankList[i].userName;
                                             item.fraction = proto.ChallengeRankList[i].fraction;
-                                            GameObject go2 = Instantiate(go);
-                                            go2.transform.SetParent(rankingView);
-                                            go2.transform.localScale = Vector3.one;
-                                            go2.GetComponent<UIRankingItem>().Init(item, proto.ChallengeRankList[i].vip);
+                                            GameObject itemGo = Instantiate(go);
+                                            itemGo.transform.SetParent(rankingView);
+                                            itemGo.transform.localScale = Vector3.one;
+                                            itemGo.GetComponent<UIRankingItem>().Init(item, proto.ChallengeRankList[i].vip);
                                         }
 
                                     });
@@ -583,10 +583,10 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                                             item.name = proto.HitNailRankList[i].userName;
                                             item.fraction = proto.HitNailRankList[i].fraction;
                                             item.curriculumName = proto.HitNailRankList[i].curriculumName;
-                                            GameObject go2 = Instantiate(go);
-                                            go2.transform.SetParent(rankingView);
-                                            go2.transform.localScale = Vector3.one;
-                                            go2.GetComponent<UIHitNailRankingItem>().Init(item, proto.HitNailRankList[i].vip);
+                                            GameObject itemGo = Instantiate(go);
+                                            itemGo.transform.SetParent(rankingView);
+                                            itemGo.transform.localScale = Vector3.one;
+                                            itemGo.GetComponent<UIHitNailRankingItem>().Init(item, proto.HitNailRankList[i].vip);
                                         }
 
                                     });
@@ -619,18 +619,18 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                                 }
                                 for (int i = 0; i < proto.Size; i++)
                                 {
-                                    GameObject go2 = Instantiate(go);
-                                    go2.transform.SetParent(rankingView);
-                                    go2.transform.localScale = Vector3.one;
+                                    GameObject itemGo = Instantiate(go);
+                                    itemGo.transform.SetParent(rankingView);
+                                    itemGo.transform.localScale = Vector3.one;
                                     if (selectItem.CourseType == 1)
                                     {
                                         // For pass-course lists every row gets the same label.
                                         // Other types show each entry's own course type name.
-                                        go2.GetComponent<UIRankingSingleItem>().Init(proto.RankList[i], selectItem, GameEntry.Localization.GetString("Pass Courses"), UpdateRankListLevel2);
+                                        itemGo.GetComponent<UIRankingSingleItem>().Init(proto.RankList[i], selectItem, GameEntry.Localization.GetString("Pass Courses"), UpdateRankListLevel2);
                                     }
                                     else 
                                     {
-                                        go2.GetComponent<UIRankingSingleItem>().Init(proto.RankList[i], selectItem, proto.RankList[i].courseTypeName ,UpdateRankListLevel2);
+                                        itemGo.GetComponent<UIRankingSingleItem>().Init(proto.RankList[i], selectItem, proto.RankList[i].courseTypeName ,UpdateRankListLevel2);
                                     }
                                 }
                             });
@@ -705,10 +705,10 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                                 rankingItem.rankPosition = proto.RankList[i].rankPosition;
                                 rankingItem.name = proto.RankList[i].userName;
                                 rankingItem.fraction = proto.RankList[i].fraction;
-                                GameObject go2 = Instantiate(go);
-                                go2.transform.SetParent(rankingView);
-                                go2.transform.localScale = Vector3.one;
-                                go2.GetComponent<UIRankingItem>().Init(rankingItem, proto.RankList[i].vip);
+                                GameObject itemGo = Instantiate(go);
+                                itemGo.transform.SetParent(rankingView);
+                                itemGo.transform.localScale = Vector3.one;
+                                itemGo.GetComponent<UIRankingItem>().Init(rankingItem, proto.RankList[i].vip);
                             }
 
                         });

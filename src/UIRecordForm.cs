@@ -97,10 +97,10 @@ public class UIRecordForm : PridaVia.UIFormBase
 
                         for (int i = 0; i < proto.RecordList.Count; i++)
                         {
-                            GameObject go2 = GameObject.Instantiate(go);
-                            go2.transform.SetParent(Container);
-                            go2.transform.localScale = Vector3.one;
-                            go2.GetComponent<UIStatisticsItem>().Init(proto.RecordList[i], i);
+                            GameObject itemGo = GameObject.Instantiate(go);
+                            itemGo.transform.SetParent(Container);
+                            itemGo.transform.localScale = Vector3.one;
+                            itemGo.GetComponent<UIStatisticsItem>().Init(proto.RecordList[i], i);
                         }
                     });
                 }
