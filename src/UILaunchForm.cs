@@ -41,7 +41,7 @@ public class UILaunchForm : UIFormBase
         GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.PreloadProgress, OnPreloadUpdate);
         GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.PreloadComplete, OnPreloadComplete);
 
-        string url = "";
+        string extraDataArg = "";
         string[] args = System.Environment.GetCommandLineArgs();
 
         for (int i = 0; i < args.Length; i++)
@@ -53,20 +53,20 @@ public class UILaunchForm : UIFormBase
 
             if (args[i].IndexOf("--extraData=") != -1)
             {
-                url = args[i];
+                extraDataArg = args[i];
             }
         }
 
-        if (!String.IsNullOrEmpty(url))
+        if (!String.IsNullOrEmpty(extraDataArg))
         {
-            ThirdPartyUser thatUser = LitJson.JsonMapper.ToObject<ThirdPartyUser>(System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(url.Substring(12))));
-            if (!String.IsNullOrEmpty(thatUser.name) && !String.IsNullOrEmpty(thatUser.uuid))
+            ThirdPartyUser thirdPartyUser = LitJson.JsonMapper.ToObject<ThirdPartyUser>(System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(extraDataArg.Substring(12))));
+            if (!String.IsNullOrEmpty(thirdPartyUser.name) && !String.IsNullOrEmpty(thirdPartyUser.uuid))
             {
                 GameEntry.Data.Cache.IsQuickLogin = true;
                 GameEntry.Http.SendProto(new QuickLoginProto()
                 {
-                    UuId = thatUser.uuid,
-                    NickName = thatUser.name
+                    UuId = thirdPartyUser.uuid,
+                    NickName = thirdPartyUser.name
                 }, OnQuickLogin);
             }
             else
