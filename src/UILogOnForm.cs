@@ -32,7 +32,7 @@ public class UILogOnForm : UIFormBase, ILoadSprite
     [SerializeField] private Sprite SpriteLogoEn;
     [SerializeField] private Image ImgLogo;
 
-    private int index;
+    private int languageIndex;
 
     protected override void OnInit(object userData)
     {
@@ -81,20 +81,20 @@ public class UILogOnForm : UIFormBase, ILoadSprite
 
         if (GameEntry.Localization.CurrLanguage == Language.Chinese)
         {
-            index = 0;
-            DropdownLanguage.value = index;
+            languageIndex = 0;
+            DropdownLanguage.value = languageIndex;
         }
         else
         {
-            index = 1;
-            DropdownLanguage.value = index;
+            languageIndex = 1;
+            DropdownLanguage.value = languageIndex;
         }
         DropdownLanguage.onValueChanged.AddListener(OnDropDownValueChange);
     }
 
     private void OnDropDownValueChange(int i)
     {
-        if (i == index) return;
+        if (i == languageIndex) return;
         GameEntry.UI.OpenDialogForm(DialogFormType.Confirm, GameEntry.Localization.GetString("Common.ChangeLanguage"), GameEntry.Localization.GetString("Dialog.Title"), 
             new BaseAction(() =>
         {
@@ -109,7 +109,7 @@ public class UILogOnForm : UIFormBase, ILoadSprite
             Application.Quit();
         }), new BaseAction(() =>
         {
-            DropdownLanguage.value = index;
+            DropdownLanguage.value = languageIndex;
         }));
     }
 
