@@ -16,9 +16,9 @@ public class UIMetronomeSettingForm : UIFormBase
     Meter mMeter;            //节奏器拍子
     Note mNote;              //音符
     int mBpm;                //速度
-    Meter tmpMeter;
-    Note tmpNote;
-    int tmpBpm;
+    Meter savedMeter;
+    Note savedNote;
+    int savedBpm;
 
     protected override void OnInit(object userData)
     {
@@ -43,9 +43,9 @@ public class UIMetronomeSettingForm : UIFormBase
         mBpm = GameEntry.Data.Cache.Bpm;
 
         // A snapshot taken on open, which BtnClose sends back to undo the preview.
-        tmpMeter = GameEntry.Data.Cache.Meter;
-        tmpNote = GameEntry.Data.Cache.Note;
-        tmpBpm = GameEntry.Data.Cache.Bpm;
+        savedMeter = GameEntry.Data.Cache.Meter;
+        savedNote = GameEntry.Data.Cache.Note;
+        savedBpm = GameEntry.Data.Cache.Bpm;
 
         // Integer division, so a cached Bpm of 125 puts the slider at 12. The label still shows
         // 125.
@@ -129,7 +129,7 @@ public class UIMetronomeSettingForm : UIFormBase
                 GameEntry.Bluetooth.MetronomeSet(mMeter, mNote, mBpm, null, true);
                 break;
             case "BtnClose":
-                GameEntry.Bluetooth.MetronomeSet(tmpMeter, tmpNote, tmpBpm, null, true);
+                GameEntry.Bluetooth.MetronomeSet(savedMeter, savedNote, savedBpm, null, true);
                 GameEntry.UI.CloseUIForm(this);
                 break;
             case "BtnStart":
