@@ -108,12 +108,12 @@ public class UIPersonSongListForm : UIFormBase
         this.MusicList.Clear();
         UpdateCourseList();
 
-        Text text1 = BtnBasic.GetComponentInChildren<Text>();
-        Text text2 = BtnPractice.GetComponentInChildren<Text>();
-        if (text1 != null && text2 != null)
+        Text textBasic = BtnBasic.GetComponentInChildren<Text>();
+        Text textPractice = BtnPractice.GetComponentInChildren<Text>();
+        if (textBasic != null && textPractice != null)
         {
-            text1.text = GameEntry.Localization.GetString("GameList.ButtonBasic");
-            text2.text = GameEntry.Localization.GetString("GameList.ButtonPractice");
+            textBasic.text = GameEntry.Localization.GetString("GameList.ButtonBasic");
+            textPractice.text = GameEntry.Localization.GetString("GameList.ButtonPractice");
         }
     }
 
