@@ -408,9 +408,9 @@ public class UIGameListForm : UIFormBase
                         // This measures the last item, which takes its height plus its y position.
                         // With height 200 and y -900, the result is -700, and the content
                         // offsetMin.y is added to that.
-                        var highItem= ContainerSong.GetChild(ContainerSong.childCount-1).GetComponent<RectTransform>();
-                        float hight= highItem.sizeDelta.y + highItem.anchoredPosition.y;
-                        songScrollRect.content.sizeDelta = new Vector2(songScrollRect.content.sizeDelta.x, hight+ songScrollRect.content.offsetMin.y);
+                        var lastItem= ContainerSong.GetChild(ContainerSong.childCount-1).GetComponent<RectTransform>();
+                        float height= lastItem.sizeDelta.y + lastItem.anchoredPosition.y;
+                        songScrollRect.content.sizeDelta = new Vector2(songScrollRect.content.sizeDelta.x, height+ songScrollRect.content.offsetMin.y);
                         MusicList = proto.MusicList;
                     });
                 }
