@@ -58,11 +58,11 @@ public class UIRecordForm : PridaVia.UIFormBase
         };
         PridaVia.GameEntry.Http.SendProto(proto, OnGameRecord);
 
-        var proto2 = new GameRecordTotalProto
+        var totalProto = new GameRecordTotalProto
         {
             UserId = PridaVia.GameEntry.Data.User.AccountId,
         };
-        PridaVia.GameEntry.Http.SendProto(proto2, OnGameTotalRecord);
+        PridaVia.GameEntry.Http.SendProto(totalProto, OnGameTotalRecord);
     }
 
     private void OnGameTotalRecord(PridaVia.HttpCallBackArgs args)
