@@ -40,8 +40,7 @@ public class UIHitNailCourseSelect : UIFormBase,ILoadSprite
     protected override void OnBtnClick(GameObject go)
     {
         base.OnBtnClick(go);
-        var name = go.name;
-        switch (name)
+        switch (go.name)
         {
             case nameof(BtnEartrain):
                 // The course type must be set before UI_HitNailList opens, since the game form reads it
