@@ -216,11 +216,8 @@ public class UIMainForm : UIFormBase, ILoadSprite
         {
             RetGetVersionProto.GetEntity(value, (proto) =>
             {
-                string version = "";
-                string url = "";
-
-                version = proto.item.pcVersion;
-                url = proto.item.pcUrl;
+                string version = proto.item.pcVersion;
+                string url = proto.item.pcUrl;
 
                 // After the user answers the update dialog either way, it is not shown again on
                 // the same calendar day. The check compares the stored "yyyy-MM-dd" text with
