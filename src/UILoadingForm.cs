@@ -42,8 +42,8 @@ public class UILoadingForm : UIFormBase
 
     private void OnLoadingProgressChange(object userData)
     {
-        VarFloat progress = userData as VarFloat;
-        TxtProgress.SetText(progress.Value.ToString("f2") + "%");
+        VarFloat sceneProgress = userData as VarFloat;
+        TxtProgress.SetText(sceneProgress.Value.ToString("f2") + "%");
     }
 
     /// <summary>
