@@ -85,25 +85,25 @@ public class UICourseSelect : UIFormBase, ILoadSprite {
                 // levelId 1 to 4 map to Initiation, Primary, Middle and High; other ids are
                 // ignored, and a level missing from the list keeps its current icon state.
                 for (int i = 0; i < proto.Size; i++) {
-                    if (proto.CourseList[i].levelId == 1) {
+                    if (proto.CourseList[i].levelId == (int)CourseLevel.Initiation) {
                         if (proto.CourseList[i].unlock) {
                             ImgLockInitiation.gameObject.SetActive (false);
                         } else {
                             ImgLockInitiation.gameObject.SetActive (true);
                         }
-                    } else if (proto.CourseList[i].levelId == 2) {
+                    } else if (proto.CourseList[i].levelId == (int)CourseLevel.Primary) {
                         if (proto.CourseList[i].unlock) {
                             ImgLockPrimary.gameObject.SetActive (false);
                         } else {
                             ImgLockPrimary.gameObject.SetActive (true);
                         }
-                    } else if (proto.CourseList[i].levelId == 3) {
+                    } else if (proto.CourseList[i].levelId == (int)CourseLevel.Middle) {
                         if (proto.CourseList[i].unlock) {
                             ImgLockMiddle.gameObject.SetActive (false);
                         } else {
                             ImgLockMiddle.gameObject.SetActive (true);
                         }
-                    } else if (proto.CourseList[i].levelId == 4) {
+                    } else if (proto.CourseList[i].levelId == (int)CourseLevel.High) {
                         if (proto.CourseList[i].unlock) {
                             ImgLockHigh.gameObject.SetActive (false);
                         } else {
@@ -120,20 +120,20 @@ public class UICourseSelect : UIFormBase, ILoadSprite {
             case "BtnInitiation":
                 // The cache id and the int passed to the unit form are the same level number and
                 // must stay in step.
-                GameEntry.Data.Cache.CourseLevelId = 1;
-                GameEntry.UI.OpenUIForm (UIFormId.UIGameList, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (1));
+                GameEntry.Data.Cache.CourseLevelId = (int)CourseLevel.Initiation;
+                GameEntry.UI.OpenUIForm (UIFormId.UIGameList, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt ((int)CourseLevel.Initiation));
                 break;
             case "BtnPrimary":
-                GameEntry.Data.Cache.CourseLevelId = 2;
-                GameEntry.UI.OpenUIForm (UIFormId.UIGameList, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (2));
+                GameEntry.Data.Cache.CourseLevelId = (int)CourseLevel.Primary;
+                GameEntry.UI.OpenUIForm (UIFormId.UIGameList, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt ((int)CourseLevel.Primary));
                 break;
             case "BtnMiddle":
-                GameEntry.Data.Cache.CourseLevelId = 3;
-                GameEntry.UI.OpenUIForm (UIFormId.UIGameList, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (3));
+                GameEntry.Data.Cache.CourseLevelId = (int)CourseLevel.Middle;
+                GameEntry.UI.OpenUIForm (UIFormId.UIGameList, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt ((int)CourseLevel.Middle));
                 break;
             case "BtnHigh":
-                GameEntry.Data.Cache.CourseLevelId = 4;
-                GameEntry.UI.OpenUIForm (UIFormId.UIGameList, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt (4));
+                GameEntry.Data.Cache.CourseLevelId = (int)CourseLevel.High;
+                GameEntry.UI.OpenUIForm (UIFormId.UIGameList, GameEntry.Pool.DequeueClassObject<BaseParams> ().Reset ().SetInt ((int)CourseLevel.High));
                 break;
             // The "top" object and the close button both go back to the main teaching form.
             case "top":

@@ -69,19 +69,19 @@ public class UIPersonCourseLevelForm : UIFormBase
         GameDetail = new List<RetGetExclusiveMusicProto.ExclusiveMusicItem>();
         var itemInitiation = new RetGetExclusiveMusicProto.ExclusiveMusicItem();
         itemInitiation.courseLevelName = GameEntry.Localization.GetString("CourseSelect.Initiation");
-        itemInitiation.level = 1;
+        itemInitiation.level = (int)CourseLevel.Initiation;
         GameDetail.Add(itemInitiation);
         var itemPrimary=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
         itemPrimary.courseLevelName=GameEntry.Localization.GetString("CourseSelect.Primary");
-        itemPrimary.level=2;
+        itemPrimary.level=(int)CourseLevel.Primary;
         GameDetail.Add(itemPrimary);
         var itemMiddle=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
         itemMiddle.courseLevelName=GameEntry.Localization.GetString("CourseSelect.Middle");
-        itemMiddle.level=3;
+        itemMiddle.level=(int)CourseLevel.Middle;
         GameDetail.Add(itemMiddle);
         var itemHigh=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
         itemHigh.courseLevelName=GameEntry.Localization.GetString("CourseSelect.High");
-        itemHigh.level=4;
+        itemHigh.level=(int)CourseLevel.High;
         GameDetail.Add(itemHigh);
         GameEntry.Resource.LoadAsset(ResourceCategory.UIItem, "UIPersonCourseLevelItem", (go) =>
         {

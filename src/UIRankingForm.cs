@@ -760,19 +760,19 @@ public class UIRankingForm : UIFormBase, ILoadSprite
 
     private string GetMaxCourse(int courseLevel) 
     {
-        if (courseLevel == 1) 
+        if (courseLevel == (int)CourseLevel.Initiation) 
         {
             return GameEntry.Localization.GetString("CourseSelect.Initiation");
         }
-        else if (courseLevel == 2)
+        else if (courseLevel == (int)CourseLevel.Primary)
         {
             return GameEntry.Localization.GetString("CourseSelect.Primary");
         }
-        else if (courseLevel == 3)
+        else if (courseLevel == (int)CourseLevel.Middle)
         {
             return GameEntry.Localization.GetString("CourseSelect.Middle");
         }
-        else if (courseLevel == 4)
+        else if (courseLevel == (int)CourseLevel.High)
         {
             return GameEntry.Localization.GetString("CourseSelect.High");
         }
