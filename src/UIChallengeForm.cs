@@ -84,7 +84,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
         BtnRhythm.GetComponentInChildren<Text>().text = GameEntry.Localization.GetString("PKCourse.RhythmTitle");
         // Speed is the default tab: level id 2 and the Speed highlight are set together with the
         // list request for game type 2, and the Speed tab click repeats the same three steps.
-        GameEntry.Data.Cache.CourseLevelId = 2;
+        GameEntry.Data.Cache.CourseLevelId = (int)PkCourse.Speed;
         BtnSpeed.GetComponentInChildren<Image>().sprite = ImgSelect;
         BtnRhythm.GetComponentInChildren<Image>().sprite = ImgMask;
         UpdateChallengeResultList(CourseType.Speed);
@@ -241,7 +241,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
             case "Speed":
             {
                 OnChallengeTabClick(CourseType.Speed);
-                GameEntry.Data.Cache.CourseLevelId = 2;
+                GameEntry.Data.Cache.CourseLevelId = (int)PkCourse.Speed;
                 BtnSpeed.GetComponentInChildren<Image>().sprite = ImgSelect;
                 BtnRhythm.GetComponentInChildren<Image>().sprite = ImgMask;
                 break;
@@ -249,7 +249,7 @@ public class UIChallengeForm : UIFormBase, ILoadSprite
             case "Rhythm":
             {
                 OnChallengeTabClick(CourseType.Rhythm);
-                GameEntry.Data.Cache.CourseLevelId = 3;
+                GameEntry.Data.Cache.CourseLevelId = (int)PkCourse.Rhythm;
                 BtnSpeed.GetComponentInChildren<Image>().sprite = ImgMask;
                 BtnRhythm.GetComponentInChildren<Image>().sprite = ImgSelect;
                 break;
