@@ -189,70 +189,70 @@ public class UIRankingForm : UIFormBase, ILoadSprite
         RetRankProto.RankProtoItem itemSpeed = default;
         itemSpeed.RankSelectId = 1;
         itemSpeed.CourseType = 2;
-        itemSpeed.GameType = 2;
+        itemSpeed.GameType = (int)PkCourse.Speed;
         itemSpeed.rankSelectName = GameEntry.Localization.GetString("PKCourse.SpeedTitle");
         GameTypeList.Add(itemSpeed);
 
         RetRankProto.RankProtoItem itemRhythm = default;
         itemRhythm.RankSelectId = 2;
         itemRhythm.CourseType = 2;
-        itemRhythm.GameType = 3;
+        itemRhythm.GameType = (int)PkCourse.Rhythm;
         itemRhythm.rankSelectName = GameEntry.Localization.GetString("PKCourse.RhythmTitle");
         GameTypeList.Add(itemRhythm);
 
         RetRankProto.RankProtoItem itemEndurance = default;
         itemEndurance.RankSelectId = 3;
         itemEndurance.CourseType = 2;
-        itemEndurance.GameType = 4;
+        itemEndurance.GameType = (int)PkCourse.Endurance;
         itemEndurance.rankSelectName = GameEntry.Localization.GetString("PKCourse.EnduranceTitle");
         GameTypeList.Add(itemEndurance);
 
         RetRankProto.RankProtoItem itemMaster = default;
         itemMaster.RankSelectId = 4;
         itemMaster.CourseType = 2;
-        itemMaster.GameType = 6;
+        itemMaster.GameType = (int)PersonCourse.Master;
         itemMaster.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Master");
         GameTypeList.Add(itemMaster);
 
         RetRankProto.RankProtoItem itemChampion = default;
         itemChampion.RankSelectId = 5;
         itemChampion.CourseType = 2;
-        itemChampion.GameType = 5;
+        itemChampion.GameType = (int)PersonCourse.Champion;
         itemChampion.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Champion");
         GameTypeList.Add(itemChampion);
 
         RetRankProto.RankProtoItem itemGrade = default;
         itemGrade.RankSelectId = 6;
         itemGrade.CourseType = 2;
-        itemGrade.GameType = 8;
+        itemGrade.GameType = (int)PersonCourse.Grade;
         itemGrade.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Grade");
         GameTypeList.Add(itemGrade);
 
         RetRankProto.RankProtoItem itemHanqi = default;
         itemHanqi.RankSelectId = 7;
         itemHanqi.CourseType = 2;
-        itemHanqi.GameType = 9;
+        itemHanqi.GameType = (int)PersonCourse.Hanqi;
         itemHanqi.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Hanqi");
         GameTypeList.Add(itemHanqi);
 
         RetRankProto.RankProtoItem itemOrganization = default;
         itemOrganization.RankSelectId = 8;
         itemOrganization.CourseType = 2;
-        itemOrganization.GameType = 7;
+        itemOrganization.GameType = (int)PersonCourse.Oganization;
         itemOrganization.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Oganization");
         GameTypeList.Add(itemOrganization);
 
         RetRankProto.RankProtoItem itemSpeedPk = default;
         itemSpeedPk.RankSelectId = 9;
         itemSpeedPk.CourseType = 2;
-        itemSpeedPk.GameType = 2;
+        itemSpeedPk.GameType = CourseType.Speed;
         itemSpeedPk.rankSelectName = GameEntry.Localization.GetString("Challenge.SpeedPK");
         GameTypeList.Add(itemSpeedPk);
 
         RetRankProto.RankProtoItem itemRhythmPk = default;
         itemRhythmPk.RankSelectId = 10;
         itemRhythmPk.CourseType = 2;
-        itemRhythmPk.GameType = 3;
+        itemRhythmPk.GameType = CourseType.Rhythm;
         itemRhythmPk.rankSelectName = GameEntry.Localization.GetString("Challenge.RhythmPK");
         GameTypeList.Add(itemRhythmPk);
 
