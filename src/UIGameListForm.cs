@@ -248,10 +248,10 @@ public class UIGameListForm : UIFormBase
                         {
                             if (is_update)
                             {
-                                var obj = Instantiate(go);
-                                obj.transform.SetParent(ContainerCourse);
-                                obj.transform.localScale = Vector3.one;
-                                obj.GetComponent<UICourseItem>().Init(proto.CourseList[i], OnCourseClick);
+                                var itemGo = Instantiate(go);
+                                itemGo.transform.SetParent(ContainerCourse);
+                                itemGo.transform.localScale = Vector3.one;
+                                itemGo.GetComponent<UICourseItem>().Init(proto.CourseList[i], OnCourseClick);
                             }
 
                             // Only a positive cached CourseId is looked up. Zero or below means no
@@ -396,11 +396,11 @@ public class UIGameListForm : UIFormBase
                         RemoveAllChild(ContainerSong);
                         for (int i = 0; i < proto.MusicList.Count; i++)
                         {
-                            var obj = Instantiate(go);
-                            obj.transform.name = i.ToString();
-                            obj.transform.SetParent(ContainerSong);
-                            obj.transform.localScale = Vector3.one;
-                            obj.GetComponent<UISongItem>().Init(proto.MusicList[i], OnSongClick);
+                            var itemGo = Instantiate(go);
+                            itemGo.transform.name = i.ToString();
+                            itemGo.transform.SetParent(ContainerSong);
+                            itemGo.transform.localScale = Vector3.one;
+                            itemGo.GetComponent<UISongItem>().Init(proto.MusicList[i], OnSongClick);
                         }
                         // The layout must be rebuilt now so the last child's anchoredPosition is
                         // final before it is used to size the content.

@@ -57,16 +57,16 @@ public class UIPersonSongListForm : UIFormBase
     {
         get
         {
-            GameObject obj = null;
+            GameObject child = null;
             if(ContainerSong != null)
             {
                 if(curCenterChildIndex >= 0  && curCenterChildIndex < ContainerSong.childCount)
                 {
-                    obj = ContainerSong.GetChild(curCenterChildIndex).gameObject;
+                    child = ContainerSong.GetChild(curCenterChildIndex).gameObject;
                 }
                 
             }
-            return obj;
+            return child;
         }
     }
     public int curCenterChildIndex = 0;

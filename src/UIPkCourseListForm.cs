@@ -75,10 +75,10 @@ public class UIPkCourseListForm : UIFormBase
                             }
                             for (int i = 0; i < proto.gameDetail.Count; i++)
                             {
-                                var obj = Instantiate(go);
-                                obj.transform.SetParent(ContainerCourse);
-                                obj.transform.localScale = Vector3.one;
-                                obj.GetComponent<UIPkCourseItem>().Init(proto.gameDetail[i],OnCourseClick,(int)pkCourseType,i);
+                                var itemGo = Instantiate(go);
+                                itemGo.transform.SetParent(ContainerCourse);
+                                itemGo.transform.localScale = Vector3.one;
+                                itemGo.GetComponent<UIPkCourseItem>().Init(proto.gameDetail[i],OnCourseClick,(int)pkCourseType,i);
                             }
                         });
                 }

@@ -106,10 +106,10 @@ public class UIPkCourseSelectLevel2Form : UIFormBase
 
                 for (int i = 0; i < listPkDetail.Count; i++)
                 {
-                    var obj = Instantiate(go);
-                    obj.transform.SetParent(ContainerCourse);
-                    obj.transform.localScale = Vector3.one;
-                    obj.GetComponent<UIPkCourseSelectItem>().Init(listPkDetail[i],OnCourseClick,GameType,i);
+                    var itemGo = Instantiate(go);
+                    itemGo.transform.SetParent(ContainerCourse);
+                    itemGo.transform.localScale = Vector3.one;
+                    itemGo.GetComponent<UIPkCourseSelectItem>().Init(listPkDetail[i],OnCourseClick,GameType,i);
                 }
             });
     }
