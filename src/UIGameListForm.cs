@@ -76,7 +76,7 @@ public class UIGameListForm : UIFormBase
     protected override void OnBeforeDestroy()
     {
         base.OnBeforeDestroy();
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
     }
 
     /// <summary>
@@ -132,8 +132,8 @@ public class UIGameListForm : UIFormBase
 
         // Another screen can raise OnRefreshMyNoteSong to make this one refetch the lesson list. The
         // listener is removed in OnBeforeDestroy, and before it is added again on the next open.
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
         
         UpdateCourseList();
 
@@ -248,10 +248,10 @@ public class UIGameListForm : UIFormBase
                         {
                             if (is_update)
                             {
-                                var obj = Instantiate(go);
-                                obj.transform.SetParent(ContainerCourse);
-                                obj.transform.localScale = Vector3.one;
-                                obj.GetComponent<UICourseItem>().Init(proto.CourseList[i], OnCourseClick);
+                                var itemGo = Instantiate(go);
+                                itemGo.transform.SetParent(ContainerCourse);
+                                itemGo.transform.localScale = Vector3.one;
+                                itemGo.GetComponent<UICourseItem>().Init(proto.CourseList[i], OnCourseClick);
                             }
 
                             // Only a positive cached CourseId is looked up. Zero or below means no
@@ -347,7 +347,7 @@ public class UIGameListForm : UIFormBase
         UpdateMusicList(item.courseId);
 
         BaseParams gameParams = GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId, 0, 0, 0, 0);
-        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.CourseSelect, gameParams);
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.CourseSelect, gameParams);
     }
     
     /// <summary>
@@ -374,7 +374,7 @@ public class UIGameListForm : UIFormBase
         UpdateMusicList(item.courseId);
 
         BaseParams gameParams = GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId, 0, 0, 0, 0);
-        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.CourseSelect, gameParams);
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.CourseSelect, gameParams);
     }
     
     /// <summary>
@@ -396,11 +396,11 @@ public class UIGameListForm : UIFormBase
                         RemoveAllChild(ContainerSong);
                         for (int i = 0; i < proto.MusicList.Count; i++)
                         {
-                            var obj = Instantiate(go);
-                            obj.transform.name = i.ToString();
-                            obj.transform.SetParent(ContainerSong);
-                            obj.transform.localScale = Vector3.one;
-                            obj.GetComponent<UISongItem>().Init(proto.MusicList[i], OnSongClick);
+                            var itemGo = Instantiate(go);
+                            itemGo.transform.name = i.ToString();
+                            itemGo.transform.SetParent(ContainerSong);
+                            itemGo.transform.localScale = Vector3.one;
+                            itemGo.GetComponent<UISongItem>().Init(proto.MusicList[i], OnSongClick);
                         }
                         // The layout must be rebuilt now so the last child's anchoredPosition is
                         // final before it is used to size the content.
@@ -408,9 +408,9 @@ public class UIGameListForm : UIFormBase
                         // This measures the last item, which takes its height plus its y position.
                         // With height 200 and y -900, the result is -700, and the content
                         // offsetMin.y is added to that.
-                        var highItem= ContainerSong.GetChild(ContainerSong.childCount-1).GetComponent<RectTransform>();
-                        float hight= highItem.sizeDelta.y + highItem.anchoredPosition.y;
-                        songScrollRect.content.sizeDelta = new Vector2(songScrollRect.content.sizeDelta.x, hight+ songScrollRect.content.offsetMin.y);
+                        var lastItem= ContainerSong.GetChild(ContainerSong.childCount-1).GetComponent<RectTransform>();
+                        float height= lastItem.sizeDelta.y + lastItem.anchoredPosition.y;
+                        songScrollRect.content.sizeDelta = new Vector2(songScrollRect.content.sizeDelta.x, height+ songScrollRect.content.offsetMin.y);
                         MusicList = proto.MusicList;
                     });
                 }

@@ -22,7 +22,7 @@ public class UIHelpCenterForm : UIFormBase, ILoadSprite
     {
         base.OnOpen(userData);
         helpTitleTop.SetText(GameEntry.Localization.GetString("HelpCenter.HelpTitleTop"));
-        GameEntry.Http.SendProto((WebProto)new FindFAQProto()
+        GameEntry.Http.SendProto(new FindFAQProto()
         {
             Limit = 50
         }, (args =>
@@ -52,21 +52,21 @@ public class UIHelpCenterForm : UIFormBase, ILoadSprite
                                     // four items are created.
                                     for (int i = 1; i < proto.Size; i++)
                                     {
-                                        GameObject spell = Instantiate(go);
-                                        spell.transform.SetParent(helpView);
-                                        spell.transform.localScale = Vector3.one;
+                                        GameObject itemGo = Instantiate(go);
+                                        itemGo.transform.SetParent(helpView);
+                                        itemGo.transform.localScale = Vector3.one;
                                         // Each item calls back into OnFAQClick, which swaps the
                                         // displayed question and answer.
-                                        spell.GetComponent<UIHelpItem>().Init(proto.FAQList[i], OnFAQClick);
+                                        itemGo.GetComponent<UIHelpItem>().Init(proto.FAQList[i], OnFAQClick);
                                     }
 
                                     if (proto.Size > 0)
                                     {
                                         helpTitle.SetText(proto.FAQList[0].question);
                                         helpText.SetText(proto.FAQList[0].answer);
-                                        // Event 2020 is sent with the FAQ id of the shown entry.
+                                        // HelpSelect is sent with the FAQ id of the shown entry.
                                         GameEntry.Event.CommonEvent.Dispatch(
-                                            2020,
+                                            CommonEventId.HelpSelect,
                                             GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(proto.FAQList[0].FAQId));
                                     }
                                 });
@@ -82,7 +82,7 @@ public class UIHelpCenterForm : UIFormBase, ILoadSprite
     {
         helpTitle.SetText(item.question);
         helpText.SetText(item.answer);
-        GameEntry.Event.CommonEvent.Dispatch(2020,
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.HelpSelect,
             GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.FAQId));
     }
 }

@@ -54,8 +54,8 @@ public class UIMainForm : UIFormBase, ILoadSprite
         base.OnBeforeDestroy();
         // These must match the listeners added in OnInit, or the destroyed form keeps getting
         // events.
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.UserSettingSuccess, OnUserSettingSuccess);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.MidiCountChange, OnMidiCountChange);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.UserSettingSuccess, OnUserSettingSuccess);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.MidiCountChange, OnMidiCountChange);
 
         TxtNick = null;
         TxtId = null;
@@ -66,8 +66,8 @@ public class UIMainForm : UIFormBase, ILoadSprite
     protected override void OnInit(object userData)
     {
         base.OnInit(userData);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.UserSettingSuccess, OnUserSettingSuccess);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.MidiCountChange, OnMidiCountChange);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.UserSettingSuccess, OnUserSettingSuccess);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.MidiCountChange, OnMidiCountChange);
 
         TxtCourse.SetText(GameEntry.Localization.GetString("Main.Course"));
         TxtCourseDescribe.SetText(GameEntry.Localization.GetString("Main.CourseDescribe"));
@@ -216,11 +216,8 @@ public class UIMainForm : UIFormBase, ILoadSprite
         {
             RetGetVersionProto.GetEntity(value, (proto) =>
             {
-                string version = "";
-                string url = "";
-
-                version = proto.item.pcVersion;
-                url = proto.item.pcUrl;
+                string version = proto.item.pcVersion;
+                string url = proto.item.pcUrl;
 
                 // After the user answers the update dialog either way, it is not shown again on
                 // the same calendar day. The check compares the stored "yyyy-MM-dd" text with
@@ -267,7 +264,7 @@ public class UIMainForm : UIFormBase, ILoadSprite
                 if(proto.goodsCount > 0)
                 {
                     // Only items with goodsType 1 count as pets.
-                    lstPet = proto.goodsList.Where(p => p.goodsType == 1).ToList();
+                    lstPet = proto.goodsList.Where(p => p.goodsType == ShopType.Spirit).ToList();
                     UpdateSpirit();
                 }
             });
@@ -376,7 +373,7 @@ public class UIMainForm : UIFormBase, ILoadSprite
                                 GameEntry.Data.User.AccountEntity.Vip = 1;
                                 // Dispatching the event makes OnUserSettingSuccess redraw the VIP
                                 // border.
-                                GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.UserSettingSuccess);
+                                GameEntry.Event.CommonEvent.Dispatch(CommonEventId.UserSettingSuccess);
                             }
                         });
                     });

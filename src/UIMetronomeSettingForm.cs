@@ -16,9 +16,9 @@ public class UIMetronomeSettingForm : UIFormBase
     Meter mMeter;            //节奏器拍子
     Note mNote;              //音符
     int mBpm;                //速度
-    Meter tmpMeter;
-    Note tmpNote;
-    int tmpBpm;
+    Meter savedMeter;
+    Note savedNote;
+    int savedBpm;
 
     protected override void OnInit(object userData)
     {
@@ -43,9 +43,9 @@ public class UIMetronomeSettingForm : UIFormBase
         mBpm = GameEntry.Data.Cache.Bpm;
 
         // A snapshot taken on open, which BtnClose sends back to undo the preview.
-        tmpMeter = GameEntry.Data.Cache.Meter;
-        tmpNote = GameEntry.Data.Cache.Note;
-        tmpBpm = GameEntry.Data.Cache.Bpm;
+        savedMeter = GameEntry.Data.Cache.Meter;
+        savedNote = GameEntry.Data.Cache.Note;
+        savedBpm = GameEntry.Data.Cache.Bpm;
 
         // Integer division, so a cached Bpm of 125 puts the slider at 12. The label still shows
         // 125.
@@ -55,16 +55,16 @@ public class UIMetronomeSettingForm : UIFormBase
         TCNote.UpdateTab((int)GameEntry.Data.Cache.Note);
 
         // The listeners live only while the form is open and are removed in OnClose.
-        GameEntry.Event.BluetoothEvent.AddEventListener((ushort)BluetoothEventId.MetronomeSetting, MetronomeSetting);
-        GameEntry.Event.BluetoothEvent.AddEventListener((ushort)BluetoothEventId.MetronomeCtrl, MetronomeCtrl);
+        GameEntry.Event.BluetoothEvent.AddEventListener(BluetoothEventId.MetronomeSetting, MetronomeSetting);
+        GameEntry.Event.BluetoothEvent.AddEventListener(BluetoothEventId.MetronomeCtrl, MetronomeCtrl);
     }
 
     protected override void OnClose()
     {
         base.OnClose();
 
-        GameEntry.Event.BluetoothEvent.RemoveEventListener((ushort)BluetoothEventId.MetronomeSetting, MetronomeSetting);
-        GameEntry.Event.BluetoothEvent.RemoveEventListener((ushort)BluetoothEventId.MetronomeCtrl, MetronomeCtrl);
+        GameEntry.Event.BluetoothEvent.RemoveEventListener(BluetoothEventId.MetronomeSetting, MetronomeSetting);
+        GameEntry.Event.BluetoothEvent.RemoveEventListener(BluetoothEventId.MetronomeCtrl, MetronomeCtrl);
     }
 
     /// <summary>
@@ -129,7 +129,7 @@ public class UIMetronomeSettingForm : UIFormBase
                 GameEntry.Bluetooth.MetronomeSet(mMeter, mNote, mBpm, null, true);
                 break;
             case "BtnClose":
-                GameEntry.Bluetooth.MetronomeSet(tmpMeter, tmpNote, tmpBpm, null, true);
+                GameEntry.Bluetooth.MetronomeSet(savedMeter, savedNote, savedBpm, null, true);
                 GameEntry.UI.CloseUIForm(this);
                 break;
             case "BtnStart":
@@ -147,7 +147,7 @@ public class UIMetronomeSettingForm : UIFormBase
     {
         mMeter = GameEntry.Data.Cache.Meter = (Meter)buffer[1];
         mNote = GameEntry.Data.Cache.Note = (Note)buffer[2];
-        mBpm = GameEntry.Data.Cache.Bpm = (int)(buffer[3]);
+        mBpm = GameEntry.Data.Cache.Bpm = buffer[3];
 
         SlBpm.SetSliderValue(GameEntry.Data.Cache.Bpm / 10);
         TxtBpm.SetText(GameEntry.Data.Cache.Bpm.ToString());

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 /// <summary>
 /// Shows the four fixed difficulty tiers (1 to 4) for one category and level, and passes the chosen
-/// tier on to form 39.
+/// tier on to UI_PersonSongList.
 /// </summary>
 public class UIPersonCourseLevelForm : UIFormBase
 {
@@ -34,17 +34,17 @@ public class UIPersonCourseLevelForm : UIFormBase
 
     /// <summary>
     /// Expects a BaseParams: IntParam1 course type, IntParam2 category, IntParam3 level,
-    /// StringParam1 level name; any other userData makes par1 null and throws.
+    /// StringParam1 level name; any other userData makes param null and throws.
     /// </summary>
     protected override void OnOpen(object userData)
     {
         base.OnOpen(userData);
-        var par1 = userData as BaseParams;
-        CourseType = par1.IntParam1;
-        GameType =  par1.IntParam2;
-        level = par1.IntParam3;
-        levelName = par1.StringParam1;
-        TxtTitle.SetText(GameEntry.Localization.GetString("PersonCourse.LevelSelect")+par1.StringParam1);
+        var param = userData as BaseParams;
+        CourseType = param.IntParam1;
+        GameType =  param.IntParam2;
+        level = param.IntParam3;
+        levelName = param.StringParam1;
+        TxtTitle.SetText(GameEntry.Localization.GetString("PersonCourse.LevelSelect")+param.StringParam1);
         // The level and category are written to the session cache on every open, so later screens
         // read this choice even before a tier is picked.
         GameEntry.Data.Cache.CurrentPersonData.GameLevel = level;
@@ -67,22 +67,22 @@ public class UIPersonCourseLevelForm : UIFormBase
         // The tier list is rebuilt from local strings each time, so a language change shows up on
         // the next open without a server call.
         GameDetail = new List<RetGetExclusiveMusicProto.ExclusiveMusicItem>();
-        var item1 = new RetGetExclusiveMusicProto.ExclusiveMusicItem();
-        item1.courseLevelName = GameEntry.Localization.GetString("CourseSelect.Initiation");
-        item1.level = 1;
-        GameDetail.Add(item1);
-        var item2=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
-        item2.courseLevelName=GameEntry.Localization.GetString("CourseSelect.Primary");
-        item2.level=2;
-        GameDetail.Add(item2);
-        var item3=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
-        item3.courseLevelName=GameEntry.Localization.GetString("CourseSelect.Middle");
-        item3.level=3;
-        GameDetail.Add(item3);
-        var item4=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
-        item4.courseLevelName=GameEntry.Localization.GetString("CourseSelect.High");
-        item4.level=4;
-        GameDetail.Add(item4);
+        var itemInitiation = new RetGetExclusiveMusicProto.ExclusiveMusicItem();
+        itemInitiation.courseLevelName = GameEntry.Localization.GetString("CourseSelect.Initiation");
+        itemInitiation.level = (int)CourseLevel.Initiation;
+        GameDetail.Add(itemInitiation);
+        var itemPrimary=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
+        itemPrimary.courseLevelName=GameEntry.Localization.GetString("CourseSelect.Primary");
+        itemPrimary.level=(int)CourseLevel.Primary;
+        GameDetail.Add(itemPrimary);
+        var itemMiddle=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
+        itemMiddle.courseLevelName=GameEntry.Localization.GetString("CourseSelect.Middle");
+        itemMiddle.level=(int)CourseLevel.Middle;
+        GameDetail.Add(itemMiddle);
+        var itemHigh=new RetGetExclusiveMusicProto.ExclusiveMusicItem();
+        itemHigh.courseLevelName=GameEntry.Localization.GetString("CourseSelect.High");
+        itemHigh.level=(int)CourseLevel.High;
+        GameDetail.Add(itemHigh);
         GameEntry.Resource.LoadAsset(ResourceCategory.UIItem, "UIPersonCourseLevelItem", (go) =>
         {
             if (go == null)
@@ -108,8 +108,8 @@ public class UIPersonCourseLevelForm : UIFormBase
     private void OnCourseClick(RetGetExclusiveMusicProto.ExclusiveMusicItem item)
     {
         // Forwards all four ints in order (course type, category, level, tier) plus the level
-        // name; form 39 reads them by position.
-        GameEntry.UI.OpenUIForm(39,GameEntry.Pool.DequeueClassObject<BaseParams>().Reset()
+        // name; UI_PersonSongList reads them by position.
+        GameEntry.UI.OpenUIForm(UIFormId.UI_PersonSongList,GameEntry.Pool.DequeueClassObject<BaseParams>().Reset()
         .SetInt(CourseType,GameType,level,item.level)
         .SetString(levelName));
     }

@@ -7,7 +7,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// Loads the levels of one category from the server and opens form 48 for the level that is picked.
+/// Loads the levels of one category from the server and opens UI_PersonCourseLevel for the level
+/// that is picked.
 /// </summary>
 public class UIPersonCourseListForm : UIFormBase
 {
@@ -41,9 +42,9 @@ public class UIPersonCourseListForm : UIFormBase
     {
         base.OnOpen(userData);
        
-        var par1 = userData as BaseParams;
+        var param = userData as BaseParams;
         // Only IntParam2, the category, is read here; the course type stays at its default of 3.
-        GameType = (PersonCourse)par1.IntParam2;
+        GameType = (PersonCourse)param.IntParam2;
 
         // A zero category leaves the title and the list as they were and sends no request.
         if(GameType==0)
@@ -86,10 +87,10 @@ public class UIPersonCourseListForm : UIFormBase
             GameType=(int)GameType,
             Type=-1
 
-        }, OnGetPersonDetailByType);
+        }, OnGetExclusiveMusic);
     }
 
-    private void OnGetPersonDetailByType(HttpCallBackArgs args)
+    private void OnGetExclusiveMusic(HttpCallBackArgs args)
     {
         RetValue.Pass(args, value =>
         {
@@ -173,7 +174,7 @@ public class UIPersonCourseListForm : UIFormBase
     {
         // Passes the course type, category and level, in that order, with the level name as the
         // string parameter.
-        GameEntry.UI.OpenUIForm(48,GameEntry.Pool.DequeueClassObject<BaseParams>().Reset()
+        GameEntry.UI.OpenUIForm(UIFormId.UI_PersonCourseLevel,GameEntry.Pool.DequeueClassObject<BaseParams>().Reset()
         .SetInt(CourseType,(int)GameType,item.level)
         .SetString(item.courseLevelName));
     }

@@ -57,16 +57,16 @@ public class UIPersonSongListForm : UIFormBase
     {
         get
         {
-            GameObject obj = null;
+            GameObject child = null;
             if(ContainerSong != null)
             {
                 if(curCenterChildIndex >= 0  && curCenterChildIndex < ContainerSong.childCount)
                 {
-                    obj = ContainerSong.GetChild(curCenterChildIndex).gameObject;
+                    child = ContainerSong.GetChild(curCenterChildIndex).gameObject;
                 }
                 
             }
-            return obj;
+            return child;
         }
     }
     public int curCenterChildIndex = 0;
@@ -76,7 +76,7 @@ public class UIPersonSongListForm : UIFormBase
         base.OnBeforeDestroy();
         // Must match the AddEventListener in OnOpen so a destroyed form is not called by
         // OnRefreshMyNoteSong events.
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.OnRefreshMyNoteSong,OnUpdateCourse);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.OnRefreshMyNoteSong,OnUpdateCourse);
     }
 
     protected override void OnOpen(object userData)
@@ -102,18 +102,18 @@ public class UIPersonSongListForm : UIFormBase
         else if (courseLevel == CourseLevel.High)
             TxtTitle.SetText(GameEntry.Localization.GetString("CourseSelect.High") + "- " + baseParams.StringParam1);
 
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.OnRefreshMyNoteSong, OnUpdateCourse);
         this.RemoveAllChild(ContainerSong);
         this.CourseList.Clear();
         this.MusicList.Clear();
         UpdateCourseList();
 
-        Text text1 = BtnBasic.GetComponentInChildren<Text>();
-        Text text2 = BtnPractice.GetComponentInChildren<Text>();
-        if (text1 != null && text2 != null)
+        Text textBasic = BtnBasic.GetComponentInChildren<Text>();
+        Text textPractice = BtnPractice.GetComponentInChildren<Text>();
+        if (textBasic != null && textPractice != null)
         {
-            text1.text = GameEntry.Localization.GetString("GameList.ButtonBasic");
-            text2.text = GameEntry.Localization.GetString("GameList.ButtonPractice");
+            textBasic.text = GameEntry.Localization.GetString("GameList.ButtonBasic");
+            textPractice.text = GameEntry.Localization.GetString("GameList.ButtonPractice");
         }
     }
 
@@ -217,10 +217,10 @@ public class UIPersonSongListForm : UIFormBase
                                     item.unlock = true;
                                     item.canPlay = true;
 
-                                    GameObject go2 = Instantiate(go) as GameObject;
-                                    go2.transform.SetParent(ContainerCourse);
-                                    go2.transform.localScale = Vector3.one;
-                                    go2.GetComponent<UICourseItem>().Init(item, OnCourseClick);
+                                    GameObject itemGo = Instantiate(go);
+                                    itemGo.transform.SetParent(ContainerCourse);
+                                    itemGo.transform.localScale = Vector3.one;
+                                    itemGo.GetComponent<UICourseItem>().Init(item, OnCourseClick);
                                 }
                                 // Reselects the cached course if it is still listed; otherwise
                                 // index stays 0 and the first course is loaded.
@@ -261,7 +261,7 @@ public class UIPersonSongListForm : UIFormBase
         GameEntry.Data.Cache.CourseLevelId = (int)courseLevel;
         GameEntry.Data.Cache.MusicName = item.musicName;
         GameEntry.Data.Cache.PlayingGame = true;
-        GameEntry.UI.OpenUIForm(34, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(item.midiFileUrl, item.musicFileUrl, null, null, null));
+        GameEntry.UI.OpenUIForm(UIFormId.UIGameLoading, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetString(item.midiFileUrl, item.musicFileUrl, null, null, null));
     }
 
     private void LoadCourseData(RetGetExclusiveMusicProto.ExclusiveMusicItem item)
@@ -270,7 +270,7 @@ public class UIPersonSongListForm : UIFormBase
         GameEntry.Data.Cache.CourseId = courseId;
         UpdateMusicList(item.courseId);
         // Tells other views which course is now selected.
-        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.CourseSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId,0,0,0,0));
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.CourseSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId,0,0,0,0));
     }
 
     private void OnCourseClick(RetCourseListPackageProto.CourseItem item)
@@ -283,7 +283,7 @@ public class UIPersonSongListForm : UIFormBase
         courseId = item.courseId;
         GameEntry.Data.Cache.CourseId = courseId;
         UpdateMusicList(item.courseId);
-        GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.CourseSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId, 0, 0, 0, 0));
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.CourseSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(item.courseId, 0, 0, 0, 0));
     }
     private void OnMusicListPackage(HttpCallBackArgs args)
     {
@@ -346,14 +346,14 @@ public class UIPersonSongListForm : UIFormBase
                                     item.lyricsFileUrl = proto.list[i].lyricsFileUrl;
                                     item.unlock = true;
 
-                                    GameObject go2 = Instantiate(go) as GameObject;
-                                    go2.transform.SetParent(ContainerSong);
+                                    GameObject itemGo = Instantiate(go);
+                                    itemGo.transform.SetParent(ContainerSong);
                                     // Uses the item's width before it is scaled, so every item is
                                     // assumed to have the same width. The content moves left to
                                     // show later items. Example: width 300 gives 0, -300, -600.
-                                    childPos.Add(-childPos.Count * (go2.transform as RectTransform).sizeDelta.x);
-                                    go2.transform.localScale = Vector3.one;
-                                    go2.GetComponent<UISongItem>().Init(item, OnSongClick);
+                                    childPos.Add(-childPos.Count * (itemGo.transform as RectTransform).sizeDelta.x);
+                                    itemGo.transform.localScale = Vector3.one;
+                                    itemGo.GetComponent<UISongItem>().Init(item, OnSongClick);
                                 }
                             }
                         }

@@ -179,90 +179,90 @@ public class UIRankingForm : UIFormBase, ILoadSprite
 
         // CourseType 1 selects the pass-course layout: course title columns, course level and
         // course name in the player row and in each list row.
-        RetRankProto.RankProtoItem item = default;
-        item.RankSelectId = 0;
-        item.CourseType = 1;
-        item.GameType = 1;
-        item.rankSelectName = GameEntry.Localization.GetString("Ranking.PassCourse");
-        GameTypeList.Add(item);
+        RetRankProto.RankProtoItem itemPassCourse = default;
+        itemPassCourse.RankSelectId = 0;
+        itemPassCourse.CourseType = 1;
+        itemPassCourse.GameType = 1;
+        itemPassCourse.rankSelectName = GameEntry.Localization.GetString("Ranking.PassCourse");
+        GameTypeList.Add(itemPassCourse);
 
-        RetRankProto.RankProtoItem item1 = default;
-        item1.RankSelectId = 1;
-        item1.CourseType = 2;
-        item1.GameType = 2;
-        item1.rankSelectName = GameEntry.Localization.GetString("PKCourse.SpeedTitle");
-        GameTypeList.Add(item1);
+        RetRankProto.RankProtoItem itemSpeed = default;
+        itemSpeed.RankSelectId = 1;
+        itemSpeed.CourseType = 2;
+        itemSpeed.GameType = (int)PkCourse.Speed;
+        itemSpeed.rankSelectName = GameEntry.Localization.GetString("PKCourse.SpeedTitle");
+        GameTypeList.Add(itemSpeed);
 
-        RetRankProto.RankProtoItem item2 = default;
-        item2.RankSelectId = 2;
-        item2.CourseType = 2;
-        item2.GameType = 3;
-        item2.rankSelectName = GameEntry.Localization.GetString("PKCourse.RhythmTitle");
-        GameTypeList.Add(item2);
+        RetRankProto.RankProtoItem itemRhythm = default;
+        itemRhythm.RankSelectId = 2;
+        itemRhythm.CourseType = 2;
+        itemRhythm.GameType = (int)PkCourse.Rhythm;
+        itemRhythm.rankSelectName = GameEntry.Localization.GetString("PKCourse.RhythmTitle");
+        GameTypeList.Add(itemRhythm);
 
-        RetRankProto.RankProtoItem item3 = default;
-        item3.RankSelectId = 3;
-        item3.CourseType = 2;
-        item3.GameType = 4;
-        item3.rankSelectName = GameEntry.Localization.GetString("PKCourse.EnduranceTitle");
-        GameTypeList.Add(item3);
+        RetRankProto.RankProtoItem itemEndurance = default;
+        itemEndurance.RankSelectId = 3;
+        itemEndurance.CourseType = 2;
+        itemEndurance.GameType = (int)PkCourse.Endurance;
+        itemEndurance.rankSelectName = GameEntry.Localization.GetString("PKCourse.EnduranceTitle");
+        GameTypeList.Add(itemEndurance);
 
-        RetRankProto.RankProtoItem item4 = default;
-        item4.RankSelectId = 4;
-        item4.CourseType = 2;
-        item4.GameType = 6;
-        item4.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Master");
-        GameTypeList.Add(item4);
+        RetRankProto.RankProtoItem itemMaster = default;
+        itemMaster.RankSelectId = 4;
+        itemMaster.CourseType = 2;
+        itemMaster.GameType = (int)PersonCourse.Master;
+        itemMaster.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Master");
+        GameTypeList.Add(itemMaster);
 
-        RetRankProto.RankProtoItem item5 = default;
-        item5.RankSelectId = 5;
-        item5.CourseType = 2;
-        item5.GameType = 5;
-        item5.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Champion");
-        GameTypeList.Add(item5);
+        RetRankProto.RankProtoItem itemChampion = default;
+        itemChampion.RankSelectId = 5;
+        itemChampion.CourseType = 2;
+        itemChampion.GameType = (int)PersonCourse.Champion;
+        itemChampion.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Champion");
+        GameTypeList.Add(itemChampion);
 
-        RetRankProto.RankProtoItem item6 = default;
-        item6.RankSelectId = 6;
-        item6.CourseType = 2;
-        item6.GameType = 8;
-        item6.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Grade");
-        GameTypeList.Add(item6);
+        RetRankProto.RankProtoItem itemGrade = default;
+        itemGrade.RankSelectId = 6;
+        itemGrade.CourseType = 2;
+        itemGrade.GameType = (int)PersonCourse.Grade;
+        itemGrade.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Grade");
+        GameTypeList.Add(itemGrade);
 
-        RetRankProto.RankProtoItem item7 = default;
-        item7.RankSelectId = 7;
-        item7.CourseType = 2;
-        item7.GameType = 9;
-        item7.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Hanqi");
-        GameTypeList.Add(item7);
+        RetRankProto.RankProtoItem itemHanqi = default;
+        itemHanqi.RankSelectId = 7;
+        itemHanqi.CourseType = 2;
+        itemHanqi.GameType = (int)PersonCourse.Hanqi;
+        itemHanqi.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Hanqi");
+        GameTypeList.Add(itemHanqi);
 
-        RetRankProto.RankProtoItem item8 = default;
-        item8.RankSelectId = 8;
-        item8.CourseType = 2;
-        item8.GameType = 7;
-        item8.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Oganization");
-        GameTypeList.Add(item8);
+        RetRankProto.RankProtoItem itemOrganization = default;
+        itemOrganization.RankSelectId = 8;
+        itemOrganization.CourseType = 2;
+        itemOrganization.GameType = (int)PersonCourse.Oganization;
+        itemOrganization.rankSelectName = GameEntry.Localization.GetString("PersonCourse.Oganization");
+        GameTypeList.Add(itemOrganization);
 
-        RetRankProto.RankProtoItem item9 = default;
-        item9.RankSelectId = 9;
-        item9.CourseType = 2;
-        item9.GameType = 2;
-        item9.rankSelectName = GameEntry.Localization.GetString("Challenge.SpeedPK");
-        GameTypeList.Add(item9);
+        RetRankProto.RankProtoItem itemSpeedPk = default;
+        itemSpeedPk.RankSelectId = 9;
+        itemSpeedPk.CourseType = 2;
+        itemSpeedPk.GameType = CourseType.Speed;
+        itemSpeedPk.rankSelectName = GameEntry.Localization.GetString("Challenge.SpeedPK");
+        GameTypeList.Add(itemSpeedPk);
 
-        RetRankProto.RankProtoItem item10 = default;
-        item10.RankSelectId = 10;
-        item10.CourseType = 2;
-        item10.GameType = 3;
-        item10.rankSelectName = GameEntry.Localization.GetString("Challenge.RhythmPK");
-        GameTypeList.Add(item10);
+        RetRankProto.RankProtoItem itemRhythmPk = default;
+        itemRhythmPk.RankSelectId = 10;
+        itemRhythmPk.CourseType = 2;
+        itemRhythmPk.GameType = CourseType.Rhythm;
+        itemRhythmPk.rankSelectName = GameEntry.Localization.GetString("Challenge.RhythmPK");
+        GameTypeList.Add(itemRhythmPk);
 
         // Id 11 sets no GameType, so it stays 0. Its board is chosen by RankSelectId alone in
         // UpdateRankList.
-        RetRankProto.RankProtoItem item11 = default;
-        item11.RankSelectId = 11;
-        item11.CourseType = 4;
-        item11.rankSelectName = "打钉子";
-        GameTypeList.Add(item11);
+        RetRankProto.RankProtoItem itemHitNail = default;
+        itemHitNail.RankSelectId = 11;
+        itemHitNail.CourseType = 4;
+        itemHitNail.rankSelectName = "打钉子";
+        GameTypeList.Add(itemHitNail);
 
         // Loading is asynchronous. The buttons appear only after the prefab callback runs, but
         // GameTypeList is already complete when this method returns.
@@ -275,10 +275,10 @@ public class UIRankingForm : UIFormBase, ILoadSprite
             }
             for (int i = 0; i < GameTypeList.Count; i++)
             {
-                GameObject go2 = Instantiate(go);
-                go2.transform.SetParent(rankingSelectView);
-                go2.transform.localScale = Vector3.one;
-                go2.GetComponent<UIRankSelectItem>().Init(GameTypeList[i],OnRankSelectClick);
+                GameObject itemGo = Instantiate(go);
+                itemGo.transform.SetParent(rankingSelectView);
+                itemGo.transform.localScale = Vector3.one;
+                itemGo.GetComponent<UIRankSelectItem>().Init(GameTypeList[i],OnRankSelectClick);
             }
         });
     }
@@ -296,10 +296,10 @@ public class UIRankingForm : UIFormBase, ILoadSprite
             // read at i - 1.
             for (int i = 1;i< TabList[index].Count + 1; i++)
             {
-                GameObject go2 = Instantiate(go);
-                go2.transform.SetParent(rankTabView);
-                go2.transform.localScale = Vector3.one;
-                go2.GetComponent<UIRankTabItem>().Init(i, index, TabList[index][i - 1].Text, TabList[index][i - 1].GameLevel, TabList[index][i - 1].bIsSingle, OnRankTabClick);
+                GameObject itemGo = Instantiate(go);
+                itemGo.transform.SetParent(rankTabView);
+                itemGo.transform.localScale = Vector3.one;
+                itemGo.GetComponent<UIRankTabItem>().Init(i, index, TabList[index][i - 1].Text, TabList[index][i - 1].GameLevel, TabList[index][i - 1].bIsSingle, OnRankTabClick);
             }
         });
     }
@@ -317,8 +317,8 @@ public class UIRankingForm : UIFormBase, ILoadSprite
             if (selectItem.RankSelectId != 9 && selectItem.RankSelectId != 10 && selectItem.RankSelectId != 11 && selectItem.RankSelectId != 12) 
             {
                 GameEntry.Http.SendProto(new RankProto { CourseType = selectItem.CourseType, GameType = selectItem.GameType, LevelId = GameLevel },(args) => {
-                    (args as HttpCallBackArgs).Pass((value) => {
-                        RetRankProto.GetEntity(value as string, (proto) => {
+                    args.Pass((value) => {
+                        RetRankProto.GetEntity(value, (proto) => {
                             // Old rows are removed before the size check, so an empty response
                             // leaves the view empty rather than showing the previous board.
                             RemoveAllChild(rankingView);
@@ -407,10 +407,10 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                                             item.levelId = proto.RankList[i].maxCourse;
                                             item.courseName = proto.RankList[i].courseName;
                                         }
-                                        GameObject go2 = Instantiate(go);
-                                        go2.transform.SetParent(rankingView);
-                                        go2.transform.localScale = Vector3.one;
-                                        go2.GetComponent<UIRankingItem>().Init(item, proto.RankList[i].vip);
+                                        GameObject itemGo = Instantiate(go);
+                                        itemGo.transform.SetParent(rankingView);
+                                        itemGo.transform.localScale = Vector3.one;
+                                        itemGo.GetComponent<UIRankingItem>().Init(item, proto.RankList[i].vip);
                                     }
 
                                 });
@@ -428,14 +428,14 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                 // as the DateType string.
                 if (selectItem.RankSelectId == 9 || selectItem.RankSelectId == 10)
                 {
-                    int gameType = 2;
+                    int gameType = CourseType.Speed;
                     if (selectItem.RankSelectId == 10) 
                     {
-                        gameType = 3;
+                        gameType = CourseType.Rhythm;
                     }
                     GameEntry.Http.SendProto(new ChallengeRankProto { CourseType = 2, GameType = gameType, DateType = GameLevel.ToString() }, (args) => {
-                        (args as HttpCallBackArgs).Pass((value) => {
-                            RetChallengeRankProto.GetEntity(value as string, (proto) => {
+                        args.Pass((value) => {
+                            RetChallengeRankProto.GetEntity(value, (proto) => {
                                 RemoveAllChild(rankingView);
                                 if (proto.Size > 0)
                                 {
@@ -493,10 +493,10 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                                             item.rankPosition = proto.ChallengeRankList[i].rankPosition;
                                             item.name = proto.ChallengeRankList[i].userName;
                                             item.fraction = proto.ChallengeRankList[i].fraction;
-                                            GameObject go2 = Instantiate(go);
-                                            go2.transform.SetParent(rankingView);
-                                            go2.transform.localScale = Vector3.one;
-                                            go2.GetComponent<UIRankingItem>().Init(item, proto.ChallengeRankList[i].vip);
+                                            GameObject itemGo = Instantiate(go);
+                                            itemGo.transform.SetParent(rankingView);
+                                            itemGo.transform.localScale = Vector3.one;
+                                            itemGo.GetComponent<UIRankingItem>().Init(item, proto.ChallengeRankList[i].vip);
                                         }
 
                                     });
@@ -522,8 +522,8 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                     }
 
                     GameEntry.Http.SendProto(new HitNailRankProto { Type = hitNailType }, (args) => {
-                        (args as HttpCallBackArgs).Pass((value) => {
-                            RetHitNailRankProto.GetEntity(value as string, (proto) => {
+                        args.Pass((value) => {
+                            RetHitNailRankProto.GetEntity(value, (proto) => {
                                 RemoveAllChild(rankingView);
                                 if (proto.Size > 0)
                                 {
@@ -583,10 +583,10 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                                             item.name = proto.HitNailRankList[i].userName;
                                             item.fraction = proto.HitNailRankList[i].fraction;
                                             item.curriculumName = proto.HitNailRankList[i].curriculumName;
-                                            GameObject go2 = Instantiate(go);
-                                            go2.transform.SetParent(rankingView);
-                                            go2.transform.localScale = Vector3.one;
-                                            go2.GetComponent<UIHitNailRankingItem>().Init(item, proto.HitNailRankList[i].vip);
+                                            GameObject itemGo = Instantiate(go);
+                                            itemGo.transform.SetParent(rankingView);
+                                            itemGo.transform.localScale = Vector3.one;
+                                            itemGo.GetComponent<UIHitNailRankingItem>().Init(item, proto.HitNailRankList[i].vip);
                                         }
 
                                     });
@@ -605,8 +605,8 @@ public class UIRankingForm : UIFormBase, ILoadSprite
             // Fetches only page 1, capped at 1000 entries. Per-song rows have no "own record"
             // entry, so every entry from index 0 is shown.
             GameEntry.Http.SendProto(new SingleListProto { GameType = selectItem.GameType, Page = 1, Limit = 1000 }, (args) => {
-                (args as HttpCallBackArgs).Pass((value) => {
-                    RetSingleListProto.GetEntity(value as string, (proto) => {
+                args.Pass((value) => {
+                    RetSingleListProto.GetEntity(value, (proto) => {
                         RemoveAllChild(rankingView);
                         if (proto.Size > 0)
                         {
@@ -619,18 +619,18 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                                 }
                                 for (int i = 0; i < proto.Size; i++)
                                 {
-                                    GameObject go2 = Instantiate(go);
-                                    go2.transform.SetParent(rankingView);
-                                    go2.transform.localScale = Vector3.one;
+                                    GameObject itemGo = Instantiate(go);
+                                    itemGo.transform.SetParent(rankingView);
+                                    itemGo.transform.localScale = Vector3.one;
                                     if (selectItem.CourseType == 1)
                                     {
                                         // For pass-course lists every row gets the same label.
                                         // Other types show each entry's own course type name.
-                                        go2.GetComponent<UIRankingSingleItem>().Init(proto.RankList[i], selectItem, GameEntry.Localization.GetString("Pass Courses"), UpdateRankListLevel2);
+                                        itemGo.GetComponent<UIRankingSingleItem>().Init(proto.RankList[i], selectItem, GameEntry.Localization.GetString("Pass Courses"), UpdateRankListLevel2);
                                     }
                                     else 
                                     {
-                                        go2.GetComponent<UIRankingSingleItem>().Init(proto.RankList[i], selectItem, proto.RankList[i].courseTypeName ,UpdateRankListLevel2);
+                                        itemGo.GetComponent<UIRankingSingleItem>().Init(proto.RankList[i], selectItem, proto.RankList[i].courseTypeName ,UpdateRankListLevel2);
                                     }
                                 }
                             });
@@ -646,13 +646,13 @@ public class UIRankingForm : UIFormBase, ILoadSprite
     /// Opens the board of one song chosen from the per-song list. The return button is shown first,
     /// so the player can get back while the request is in flight.
     /// </summary>
-    private void UpdateRankListLevel2(RetSingleListProto.SingleListItem item2,RetRankProto.RankProtoItem item) 
+    private void UpdateRankListLevel2(RetSingleListProto.SingleListItem singleItem,RetRankProto.RankProtoItem selectItem) 
     {
         btnReturn.gameObject.SetActive(true);
         SetTitle(false);
-        GameEntry.Http.SendProto(new RankSingleProto { CourseType = item.CourseType, GameType = item.GameType, RefId = item2.refId }, (args) => {
-            (args as HttpCallBackArgs).Pass((value) => {
-                RetRankSingleProto.GetEntity(value as string, (proto) => {
+        GameEntry.Http.SendProto(new RankSingleProto { CourseType = selectItem.CourseType, GameType = selectItem.GameType, RefId = singleItem.refId }, (args) => {
+            args.Pass((value) => {
+                RetRankSingleProto.GetEntity(value, (proto) => {
                     RemoveAllChild(rankingView);
                     if (proto.Size > 0)
                     {
@@ -705,10 +705,10 @@ public class UIRankingForm : UIFormBase, ILoadSprite
                                 rankingItem.rankPosition = proto.RankList[i].rankPosition;
                                 rankingItem.name = proto.RankList[i].userName;
                                 rankingItem.fraction = proto.RankList[i].fraction;
-                                GameObject go2 = Instantiate(go);
-                                go2.transform.SetParent(rankingView);
-                                go2.transform.localScale = Vector3.one;
-                                go2.GetComponent<UIRankingItem>().Init(rankingItem, proto.RankList[i].vip);
+                                GameObject itemGo = Instantiate(go);
+                                itemGo.transform.SetParent(rankingView);
+                                itemGo.transform.localScale = Vector3.one;
+                                itemGo.GetComponent<UIRankingItem>().Init(rankingItem, proto.RankList[i].vip);
                             }
 
                         });
@@ -721,7 +721,7 @@ public class UIRankingForm : UIFormBase, ILoadSprite
 
         // This is stored after the request is sent. The return handler relies on it to know which
         // category's per-song list to reload.
-        GameRetrunType = item.GameType;
+        GameRetrunType = selectItem.GameType;
     }
 
     /// <summary>
@@ -760,19 +760,19 @@ public class UIRankingForm : UIFormBase, ILoadSprite
 
     private string GetMaxCourse(int courseLevel) 
     {
-        if (courseLevel == 1) 
+        if (courseLevel == (int)CourseLevel.Initiation) 
         {
             return GameEntry.Localization.GetString("CourseSelect.Initiation");
         }
-        else if (courseLevel == 2)
+        else if (courseLevel == (int)CourseLevel.Primary)
         {
             return GameEntry.Localization.GetString("CourseSelect.Primary");
         }
-        else if (courseLevel == 3)
+        else if (courseLevel == (int)CourseLevel.Middle)
         {
             return GameEntry.Localization.GetString("CourseSelect.Middle");
         }
-        else if (courseLevel == 4)
+        else if (courseLevel == (int)CourseLevel.High)
         {
             return GameEntry.Localization.GetString("CourseSelect.High");
         }
@@ -788,14 +788,14 @@ public class UIRankingForm : UIFormBase, ILoadSprite
         // TabList groups in OnOpen must match the ids 0 to 11 built in UpdateRankSelectList.
         // Inserting or reordering one list without the other shows the wrong tabs or a board for
         // another category.
-        GameEntry.Event.CommonEvent.Dispatch(2021, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(selectItem.RankSelectId));
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.RankSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(selectItem.RankSelectId));
         UpdateTabList(selectItem.RankSelectId);
         // GameLevel is set to the first tab's value before the request, so a new category always
         // opens on its first sub-tab. For example, the endurance group (id 3) starts at 80.
         GameLevel = TabList[selectItem.RankSelectId][0].GameLevel;
         // Tab numbers are 1-based, because UpdateTabList numbers its items from 1, so 1 marks the
         // first tab as selected.
-        GameEntry.Event.CommonEvent.Dispatch(2022, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1));
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.RankTabSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1));
         UpdateRankList(GameTypeList[selectItem.RankSelectId], false);
     }
 
@@ -807,7 +807,7 @@ public class UIRankingForm : UIFormBase, ILoadSprite
         // GameTypeList. GameLevel must be set before UpdateRankList, which reads it when building
         // the request.
         GameLevel = indexList[2];
-        GameEntry.Event.CommonEvent.Dispatch(2022, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(indexList[0]));
+        GameEntry.Event.CommonEvent.Dispatch(CommonEventId.RankTabSelect, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(indexList[0]));
         UpdateRankList(GameTypeList[indexList[1]], IsSingle);
     }
 
