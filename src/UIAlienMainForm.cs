@@ -298,15 +298,15 @@ public class UIAlienMainForm : UIFormBase
         // duplicate handlers.
         SignalConditionSlider.onValueChanged.AddListener(OnSignalConditionSlider);
         SignalConditionSlider.onValueChangedEnd = () => Save();
-        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnUpdateScore, OnUpdateTotalScore);
-        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
-        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
-        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_UpdataeMainData, OnUpdateAlienMain);
-        GameEntry.Event.CommonEvent.AddEventListener((int) CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateScore, OnUpdateTotalScore);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_UpdataeMainData, OnUpdateAlienMain);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
 
         // Drops note-ons left over from a previous session.
         messageQueue.Clear();
@@ -527,15 +527,15 @@ public class UIAlienMainForm : UIFormBase
         isInit = false;
         // Removals mirror the listeners added in OnOpen.
         skeleton.AnimationState.Complete -= CompleteEvent;
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnUpdateScore, OnUpdateTotalScore);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_UpdataeMainData, OnUpdateAlienMain);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((int) CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateScore, OnUpdateTotalScore);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_UpdataeMainData, OnUpdateAlienMain);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
         SignalConditionSlider.onValueChanged.RemoveListener(OnSignalConditionSlider);
     }
 

@@ -119,7 +119,7 @@ public class UIChallengePkSpeedForm : UIFormBase
         SkeletonTarget.AnimationState.Complete -= TargetCompleteEvent;
         GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
         GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.SongStart, OnSongStart);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort) CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
         GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
         GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
         SignalConditionSlider.onValueChanged.RemoveListener(OnSignalConditionSlider);
@@ -470,7 +470,7 @@ public class UIChallengePkSpeedForm : UIFormBase
         {
             if (Input.GetKeyDown(KeyCode.Space) || Input.GetMouseButtonDown(0))
             {
-                GameEntry.Event.CommonEvent.Dispatch((ushort) CommonEventId.Eve_OnMidiEventNoteOn, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1));
+                GameEntry.Event.CommonEvent.Dispatch(CommonEventId.Eve_OnMidiEventNoteOn, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1));
             }
         }
         // At most one queued shot plays per frame, so fast input spreads out over later frames

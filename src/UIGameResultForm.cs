@@ -250,7 +250,7 @@ public class UIGameResultForm : UIFormBase, ILoadSprite
             }
             else
             {
-                GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.OnRefreshMyNoteSong);
+                GameEntry.Event.CommonEvent.Dispatch(CommonEventId.OnRefreshMyNoteSong);
             }
         }
     }

@@ -89,14 +89,14 @@ public class UIPkEnduranceForm : UIFormBase
         // after the next open.
         Skeleton.AnimationState.Complete -= CompleteEvent;
         SkeletonSoilder.AnimationState.Complete -= SoilderCompleteEvent;
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_UpdataeMainData,OnUpdateMainData);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnMidiEventNoteOn,OnMidiEventNoteOn);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_UpdataeMainData,OnUpdateMainData);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnMidiEventNoteOn,OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
         
         SignalConditionSlider.onValueChanged.RemoveListener(OnSignalConditionSlider);
     }
@@ -127,14 +127,14 @@ public class UIPkEnduranceForm : UIFormBase
 
         Skeleton.AnimationState.Complete += CompleteEvent;
         SkeletonSoilder.AnimationState.Complete += SoilderCompleteEvent;
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
  
         // Taps left over from an earlier session are dropped so they are not replayed as hits.
         messageQueue.Clear();
@@ -586,7 +586,7 @@ public class UIPkEnduranceForm : UIFormBase
                     // The tap is sent as an event rather than queued directly, so it passes
                     // through OnMidiEventNoteOn and its start and pause checks like any other
                     // note-on source.
-                    GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.Eve_OnMidiEventNoteOn, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1, 1, 1));   
+                    GameEntry.Event.CommonEvent.Dispatch(CommonEventId.Eve_OnMidiEventNoteOn, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1, 1, 1));   
                 }
             }
         }

@@ -107,24 +107,24 @@ public class UIPkRhythmForm : UIFormBase
         SkeletonSoilder.AnimationState.Complete -= SoilderCompleteEvent;
 
         SkeletonTarget.AnimationState.Complete -= TargetCompleteEvent;
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
 
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
 
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
 
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
 
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
 
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
 
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
 
         // Errors and misses share one handler, and the display shows them as "misses+errors".
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
 
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
 
         SignalConditionSlider.onValueChanged.RemoveListener(OnSignalConditionSlider);
     }
@@ -159,23 +159,23 @@ public class UIPkRhythmForm : UIFormBase
 
         SkeletonTarget.AnimationState.Complete += TargetCompleteEvent;
 
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
 
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
 
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
 
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
 
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
 
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
 
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
 
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
 
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
 
         // Input queued before the close is dropped, and the progress bar and the end-of-song latch
         // are reset so a new song does not end at once.
@@ -601,7 +601,7 @@ public class UIPkRhythmForm : UIFormBase
                     // input raises, so OnMidiEventNoteOn queues one attack for it. Taps landing on
                     // any of the named controls are skipped, so pressing pause, back or the delay
                     // buttons does not count as a hit.
-                    GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.Eve_OnMidiEventNoteOn, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1,1,1,0,0));
+                    GameEntry.Event.CommonEvent.Dispatch(CommonEventId.Eve_OnMidiEventNoteOn, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1,1,1,0,0));
                 }
 
             }

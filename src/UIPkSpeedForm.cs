@@ -105,11 +105,11 @@ public class UIPkSpeedForm : UIFormBase
         SkeletonArcher.AnimationState.Complete -= CompleteArcherEvent;
         SkeletonPlayDrum.AnimationState.Complete -= PlayDrumCompleteEvent;
         SkeletonTarget.AnimationState.Complete -= TargetCompleteEvent;
-        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
-        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.SongStart, OnSongStart);
-        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
-        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
-        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.SongStart, OnSongStart);
+        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        PridaVia.GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
         SignalConditionSlider.onValueChanged.RemoveListener(OnSignalConditionSlider);
 
         for (int i = 0; i < listArrows.Count; i++)
@@ -135,11 +135,11 @@ public class UIPkSpeedForm : UIFormBase
         SkeletonArcher.AnimationState.Complete += CompleteArcherEvent;
         SkeletonPlayDrum.AnimationState.Complete += PlayDrumCompleteEvent;
         SkeletonTarget.AnimationState.Complete += TargetCompleteEvent;
-        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
-        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.SongStart, OnSongStart);
-        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
-        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
-        PridaVia.GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        PridaVia.GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        PridaVia.GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.SongStart, OnSongStart);
+        PridaVia.GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        PridaVia.GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        PridaVia.GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
         messageQueue.Clear();
         listProgress.Clear();
 
@@ -480,7 +480,7 @@ public class UIPkSpeedForm : UIFormBase
             // go through the pause check and the queue.
             if (Input.GetKeyDown(KeyCode.Space) || Input.GetMouseButtonDown(0))
             {
-                GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.Eve_OnMidiEventNoteOn, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1, 1, 1));
+                GameEntry.Event.CommonEvent.Dispatch(CommonEventId.Eve_OnMidiEventNoteOn, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1, 1, 1));
             }
          }
         if (messageQueue != null)
