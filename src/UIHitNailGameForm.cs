@@ -105,8 +105,8 @@ public class UIHitNailGameForm : UIFormBase
     }
 
     /// <summary>
-    /// Listens for event 3202, which Update also raises for keyboard and mouse taps, so both input
-    /// paths end here.
+    /// Listens for Eve_OnMidiEventNoteOn, which Update also raises for keyboard and mouse taps, so
+    /// both input paths end here.
     /// </summary>
     private void OnMidiEventNoteOn(object userData)
     {
@@ -124,16 +124,17 @@ public class UIHitNailGameForm : UIFormBase
     {
         isInit = false;
         Skeleton.AnimationState.Complete -= CompleteEvent;
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2013, OnUpdateSongTime);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2015, OnUpdateMainData);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(3202, OnMidiEventNoteOn);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2019, OnUpdateScore);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2008, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2009, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2010, OnUpdateMissCount);
-        // 2010 and 2023 both update the miss text, which shows misses and errors as "miss+error".
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2023, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2016, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        // Eve_OnUpdateMissCount and Eve_ErrorCount both update the miss text, which shows misses and
+        // errors as "miss+error".
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
         SignalConditionSlider.onValueChanged.RemoveListener(OnSignalConditionSlider);
     }
 
@@ -161,15 +162,15 @@ public class UIHitNailGameForm : UIFormBase
         // When the countdown animation finishes, CompleteEvent starts play; ExecutePlay also calls
         // it after a fixed wait.
         Skeleton.AnimationState.Complete += CompleteEvent;
-        GameEntry.Event.CommonEvent.AddEventListener(2013, OnUpdateSongTime);
-        GameEntry.Event.CommonEvent.AddEventListener(2015, OnUpdateMainData);
-        GameEntry.Event.CommonEvent.AddEventListener(3202, OnMidiEventNoteOn);
-        GameEntry.Event.CommonEvent.AddEventListener(2019, OnUpdateScore);
-        GameEntry.Event.CommonEvent.AddEventListener(2008, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.AddEventListener(2009, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.AddEventListener(2010, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener(2023, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener(2016, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
 
         messageQueue.Clear();
         TxtTotalScore.SetText(GameEntry.Data.Cache.CurrentHitNailData.TotalScore);
@@ -641,9 +642,9 @@ public class UIHitNailGameForm : UIFormBase
                 }
                 if (!passSexy)
                 {
-                    // Raised as the same 3202 event that MIDI input uses, so every tap goes
-                    // through one path.
-                    GameEntry.Event.CommonEvent.Dispatch(3202,
+                    // Raised as the same Eve_OnMidiEventNoteOn event that MIDI input uses, so every
+                    // tap goes through one path.
+                    GameEntry.Event.CommonEvent.Dispatch(CommonEventId.Eve_OnMidiEventNoteOn,
                    GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1, 1, 1));
                 }
             }
