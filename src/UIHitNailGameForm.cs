@@ -194,7 +194,7 @@ public class UIHitNailGameForm : UIFormBase
             StartCoroutine(ExecutePlay());
         }
         // Hides the mode picker that opened this form.
-        GameEntry.UI.HideUIForm(57);
+        GameEntry.UI.HideUIForm(UIFormId.UI_HitNailList);
     }
     /// <summary>
     /// Hides pause during the intro cue, then starts play after 7 seconds without waiting for the
@@ -495,15 +495,15 @@ public class UIHitNailGameForm : UIFormBase
     }
 
     /// <summary>
-    /// Stops input and playback, clears audio, closes this form (58) and opens form 59.
+    /// Stops input and playback, clears audio, closes this form and opens the hit-nail result form.
     /// </summary>
     private void OnBtnReturnClick()
     {
         isStart = false;
         Player.Pause();
         GameEntry.Audio.SetNull();
-        GameEntry.UI.CloseUIForm(58);
-        GameEntry.UI.OpenUIForm(59);
+        GameEntry.UI.CloseUIForm(UIFormId.UI_HitNailGame);
+        GameEntry.UI.OpenUIForm(UIFormId.UI_HitNailResult);
     }
     /// <summary>
     /// Counts each pop-up timer down by frame time and toggles its object only when the visibility

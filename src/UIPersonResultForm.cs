@@ -197,7 +197,7 @@ public class UIPersonResultForm : UIFormBase, ILoadSprite
                 // Clearing PlayingGame lets the song list accept a new song click again.
                 GameEntry.Data.Cache.PlayingGame = false;
                 GameEntry.Audio.StopAllAudio();
-                GameEntry.UI.CloseUIForm(32);
+                GameEntry.UI.CloseUIForm(UIFormId.UIGameResult);
                 break;
 
         }

@@ -431,8 +431,8 @@ public class UIPkEnduranceForm : UIFormBase
         // swapped.
         isStart = false;
         GameEntry.Audio.SetNull();
-        GameEntry.UI.CloseUIForm(43);
-        GameEntry.UI.OpenUIForm(46);
+        GameEntry.UI.CloseUIForm(UIFormId.UI_PkEndurance);
+        GameEntry.UI.OpenUIForm(UIFormId.UI_PkResult);
     }
     
     private void UpdateCombo()
