@@ -14,7 +14,7 @@ public class UIAlienMaskForm : UIFormBase
 
     private BaseAction onForward;
 
-    private BaseAction onBackwork;
+    private BaseAction onBackward;
 
     protected override void OnInit(object userData)
     {
@@ -40,7 +40,7 @@ public class UIAlienMaskForm : UIFormBase
         if (baseParams != null)
         {
             onForward = baseParams.ActionParam1;
-            onBackwork = baseParams.ActionParam2;
+            onBackward = baseParams.ActionParam2;
         }
 
         ImgMask.DOPlayForward();
@@ -55,7 +55,7 @@ public class UIAlienMaskForm : UIFormBase
 
     public void Backward()
     {
-        onBackwork?.Invoke();
+        onBackward?.Invoke();
         GameEntry.UI.CloseUIForm(this);
     }
 }
