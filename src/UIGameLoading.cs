@@ -35,9 +35,9 @@ public class UIGameLoading : UIFormBase
     {
         base.OnOpen(userData);
         progress = 0;
-        BaseParams  t = userData as BaseParams ;
-        urlJson = t.StringParam1;
-        urlMp3 = t.StringParam2;
+        BaseParams baseParams = userData as BaseParams;
+        urlJson = baseParams.StringParam1;
+        urlMp3 = baseParams.StringParam2;
         if (!urlJson.StartsWith("http",StringComparison.OrdinalIgnoreCase))
         {
             urlJson = "http://" + urlJson;
