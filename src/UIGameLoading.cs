@@ -191,8 +191,8 @@ public class UIGameLoading : UIFormBase
             // up to 90 in steps of 3, e.g. 0, 3, ... 90 takes 31 frames of at least 0.01 s.
             for (int i = progress; i <= 90; i += 3)
             {
-                var progress = i * 1.0f / 100;
-                TxtProgress.SetText(string.Format("{0:F0}% " + GameEntry.Localization.GetString("GameLoading.GameLoading"), (progress) * 100));
+                var fraction = i * 1.0f / 100;
+                TxtProgress.SetText(string.Format("{0:F0}% " + GameEntry.Localization.GetString("GameLoading.GameLoading"), (fraction) * 100));
                 yield return new WaitForSeconds(0.01f);
             }
             // The mp3 is decoded with NAudio and rewritten as a wav next to it, then loaded
