@@ -113,18 +113,18 @@ public class UIGameLoading : UIFormBase
         var musicPath = "file://" + SavePath() + "/" + fileMp3;
         var jsonPath = "file://" + SavePath() + "/" + fileJson;
 
-        var loadNotationDataLocalJson = true;
+        var loadNotationJson = true;
         // PK Speed and PkSpeed games don't use a chart file, so both loaders skip the json and
         // only the audio is needed.
         if (GameEntry.Data.Cache.CurrCourseType == Course.CourseTypePk && GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.Speed)
         {
-            loadNotationDataLocalJson = false;
+            loadNotationJson = false;
         }
         else if (GameEntry.Data.Cache.CurrCourseType == Course.CourseTypePk && GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.PkSpeed)
         {
-            loadNotationDataLocalJson = false;
+            loadNotationJson = false;
         }
-        if (loadNotationDataLocalJson)
+        if (loadNotationJson)
         {
             var uwrJson = UnityWebRequest.Get(jsonPath);
 
@@ -290,16 +290,16 @@ public class UIGameLoading : UIFormBase
         retryCount++;
 
         GameEntry.Log(LogCategory.RESOURCE, "load from net; name:" + musicName);
-        var loadNotationDataLocalJson = true;
+        var loadNotationJson = true;
         if (GameEntry.Data.Cache.CurrCourseType == Course.CourseTypePk && GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.Speed)
         {
-            loadNotationDataLocalJson = false;
+            loadNotationJson = false;
         }
         else if (GameEntry.Data.Cache.CurrCourseType == Course.CourseTypePk && GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.PkSpeed)
         {
-            loadNotationDataLocalJson = false;
+            loadNotationJson = false;
         }
-        if (loadNotationDataLocalJson)
+        if (loadNotationJson)
         {
             using (var uwr = UnityWebRequest.Get(urlJson))
             {
