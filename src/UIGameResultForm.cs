@@ -84,7 +84,7 @@ public class UIGameResultForm : UIFormBase, ILoadSprite
             ImageRanking.sprite = SpriteRanking;
         }
         var score = GameEntry.Data.Cache.CurrentNormalModeData.Score;
-        var totoalScore = GameEntry.Data.Cache.CurrentNormalModeData.TotalScore;
+        var totalScore = GameEntry.Data.Cache.CurrentNormalModeData.TotalScore;
         var maxCombo = GameEntry.Data.Cache.CurrentNormalModeData.MaxComboCount;
         var perfect = GameEntry.Data.Cache.CurrentNormalModeData.PerfectCount;
         var good = GameEntry.Data.Cache.CurrentNormalModeData.GoodCount;
@@ -99,7 +99,7 @@ public class UIGameResultForm : UIFormBase, ILoadSprite
         if (GameEntry.Data.Cache.Mode == MusicMode.ListenMode || GameEntry.Data.Cache.Mode == MusicMode.KingMode)
         {
             score = AlienGameManager.Instance.Score;
-            totoalScore = AlienGameManager.Instance.TotalScore;
+            totalScore = AlienGameManager.Instance.TotalScore;
             maxCombo = AlienGameManager.Instance.MaxComboCount;
             perfect = AlienGameManager.Instance.PerfectCount;
             good = AlienGameManager.Instance.GoodCount;
@@ -111,7 +111,7 @@ public class UIGameResultForm : UIFormBase, ILoadSprite
         }
         TxtMusic.SetText(GameEntry.Localization.GetString("GameResult.Music"));
         TxtPassrate.SetText(GameEntry.Localization.GetString("GameResult.PassRate"));
-        Score.SetText(score + "/" + totoalScore);
+        Score.SetText(score + "/" + totalScore);
         MusicName.SetText(GameEntry.Data.Cache.MusicName);
         Name.SetText(GameEntry.Data.User.AccountEntity.NickName);
         TxtMaxCombo.SetText("X" + maxCombo);
