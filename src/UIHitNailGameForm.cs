@@ -569,7 +569,7 @@ public class UIHitNailGameForm : UIFormBase
             // using the UI does not score a hit.
             if (Input.GetKeyDown(KeyCode.Space) || Input.GetMouseButtonDown(0))
             {
-                bool passSexy = false;
+                bool isOnButton = false;
                 if (Input.GetMouseButtonDown(0))
                 {
                     //如果是鼠标点击 射线检测
@@ -583,64 +583,64 @@ public class UIHitNailGameForm : UIFormBase
                         {
                             if (results[i].gameObject.name == "BtnAddSpeed")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnMinusSpeed")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnBack")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnPause")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnPlay")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnAdd")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnMinus")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnDelay")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BackGround")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
 
                             if (results[i].gameObject.name == "HandleSlideArea")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BgScroilBar")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                         }
                     }
                 }
-                if (!passSexy)
+                if (!isOnButton)
                 {
                     // Raised as the same Eve_OnMidiEventNoteOn event that MIDI input uses, so every
                     // tap goes through one path.
