@@ -220,20 +220,20 @@ public class UIHitNailGameForm : UIFormBase
         if (GameEntry.Data.Cache.CurrentHitNailData.ComboCount > 3)
         {
             TrackEntry trackEntry = SkeletonTips.AnimationState.GetCurrent(0);
-            string[] strings = { "hit1", "hit2", "hit3", "hit4"};
+            string[] hitAnimations = { "hit1", "hit2", "hit3", "hit4"};
             // A hit animation starts only if nothing is playing or the current animation is not a
             // hit or clear one, so they do not cut each other off.
             if (trackEntry != null && !trackEntry.IsComplete)
             {
                 var name = trackEntry.Animation.Name;
-                string[] strings1 = { "clear1", "clear2", "clear3", "clear4" };
-                if (!strings.Contains(name) && !strings1.Contains(name))
+                string[] clearAnimations = { "clear1", "clear2", "clear3", "clear4" };
+                if (!hitAnimations.Contains(name) && !clearAnimations.Contains(name))
                 {
                     if (!SkeletonTips.gameObject.activeSelf)
                     {
                         SkeletonTips.gameObject.SetActive(true);
                     }
-                    SkeletonTips.AnimationState.SetAnimation(0, strings[UnityEngine.Random.Range(0,strings.Length)], false);
+                    SkeletonTips.AnimationState.SetAnimation(0, hitAnimations[UnityEngine.Random.Range(0,hitAnimations.Length)], false);
                 }
             }
             else
@@ -242,7 +242,7 @@ public class UIHitNailGameForm : UIFormBase
                 {
                     SkeletonTips.gameObject.SetActive(true);
                 }
-                SkeletonTips.AnimationState.SetAnimation(0, strings[UnityEngine.Random.Range(0, strings.Length)], false);
+                SkeletonTips.AnimationState.SetAnimation(0, hitAnimations[UnityEngine.Random.Range(0, hitAnimations.Length)], false);
             }
 
         }
@@ -274,19 +274,19 @@ public class UIHitNailGameForm : UIFormBase
         PerfectShowTime = 0;
         GoodShowTime = 0;
         var trackEntry = SkeletonTips.AnimationState.GetCurrent(0);
-        string[] strings = { "Miss1", "Miss2", "Miss3", "Miss4", "Miss5", "Miss6", "Miss7" };
+        string[] missAnimations = { "Miss1", "Miss2", "Miss3", "Miss4", "Miss5", "Miss6", "Miss7" };
         // Same rule as combos: a running Miss or clear animation is not replaced.
         if (trackEntry != null && !trackEntry.IsComplete)
         {
             var name = trackEntry.Animation.Name;
-            string[] strings1 = { "clear1", "clear2", "clear3", "clear4" };
-            if (!strings.Contains(name) && !strings1.Contains(name))
+            string[] clearAnimations = { "clear1", "clear2", "clear3", "clear4" };
+            if (!missAnimations.Contains(name) && !clearAnimations.Contains(name))
             {
                 if (!SkeletonTips.gameObject.activeSelf)
                 {
                     SkeletonTips.gameObject.SetActive(true);
                 }
-                SkeletonTips.AnimationState.SetAnimation(0, strings[UnityEngine.Random.Range(0, strings.Length)], false);
+                SkeletonTips.AnimationState.SetAnimation(0, missAnimations[UnityEngine.Random.Range(0, missAnimations.Length)], false);
             }
         }
         else
@@ -295,7 +295,7 @@ public class UIHitNailGameForm : UIFormBase
             {
                 SkeletonTips.gameObject.SetActive(true);
             }
-            SkeletonTips.AnimationState.SetAnimation(0, strings[UnityEngine.Random.Range(0, strings.Length)], false);
+            SkeletonTips.AnimationState.SetAnimation(0, missAnimations[UnityEngine.Random.Range(0, missAnimations.Length)], false);
         }
 
 
@@ -436,12 +436,12 @@ public class UIHitNailGameForm : UIFormBase
         if (!pass95 && GameEntry.Data.Cache.CurrentHitNailData.Progress >= 95)
         {
             pass95 = true;
-            string[] strings = { "clear1", "clear2", "clear3", "clear4" };
+            string[] clearAnimations = { "clear1", "clear2", "clear3", "clear4" };
             if (!SkeletonTips.gameObject.activeSelf)
             {
                 SkeletonTips.gameObject.SetActive(true);
             }
-            SkeletonTips.AnimationState.SetAnimation(0, strings[UnityEngine.Random.Range(0, strings.Length)], false);
+            SkeletonTips.AnimationState.SetAnimation(0, clearAnimations[UnityEngine.Random.Range(0, clearAnimations.Length)], false);
         }
     }
 
