@@ -388,7 +388,7 @@ public class UIHitNailGameForm : UIFormBase
         // The cache is updated before the request, so the new delay applies locally even if the
         // server call fails.
         GameEntry.Data.Cache.MidiDelay = (int)delayValue;
-        GameEntry.Http.SendProto((WebProto)new MidiSettingSetProto()
+        GameEntry.Http.SendProto(new MidiSettingSetProto()
         {
             UserId = GameEntry.Data.User.AccountId,
             DelayValue = GameEntry.Data.Cache.MidiDelay,

@@ -169,7 +169,7 @@ public class UIPersonResultForm : UIFormBase, ILoadSprite
                         {
                             for (int i = 0; i < proto.RankList.Count; i++)
                             {
-                                GameObject go2 = Instantiate(go) as GameObject;
+                                GameObject go2 = Instantiate(go);
                                 go2.transform.SetParent(Container);
                                 go2.transform.localScale = Vector3.one;
                                 // The second argument marks the row belonging to the logged-in
