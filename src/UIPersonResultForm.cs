@@ -169,12 +169,12 @@ public class UIPersonResultForm : UIFormBase, ILoadSprite
                         {
                             for (int i = 0; i < proto.RankList.Count; i++)
                             {
-                                GameObject go2 = Instantiate(go);
-                                go2.transform.SetParent(Container);
-                                go2.transform.localScale = Vector3.one;
+                                GameObject itemGo = Instantiate(go);
+                                itemGo.transform.SetParent(Container);
+                                itemGo.transform.localScale = Vector3.one;
                                 // The second argument marks the row belonging to the logged-in
                                 // account.
-                                go2.GetComponent<UIResultRankingItem>().SetData(proto.RankList[i], proto.RankList[i].userId == GameEntry.Data.User.AccountId);
+                                itemGo.GetComponent<UIResultRankingItem>().SetData(proto.RankList[i], proto.RankList[i].userId == GameEntry.Data.User.AccountId);
                             }
                         }
                     });
