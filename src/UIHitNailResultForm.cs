@@ -87,31 +87,31 @@ public class UIHitNailResultForm : UIFormBase, ILoadSprite
         // Shown as misses plus errors, for example "3+1".
         TxtMiss.SetText(string.Format("{0}+{1}", GameEntry.Data.Cache.CurrentHitNailData.MissCount, GameEntry.Data.Cache.CurrentHitNailData.ErrorCount));
         
-        int num = GameEntry.Data.Cache.CurrentHitNailData.PassRate;
-        Passrate.SetText(num + "%");
+        int passRate = GameEntry.Data.Cache.CurrentHitNailData.PassRate;
+        Passrate.SetText(passRate + "%");
         TxtPassrate.SetText(GameEntry.Localization.GetString("GameResult.PassRate"));
         // 90 is the success line, which is also the third star's threshold, so a success always
         // shows at least three lit stars.
-        if (num >= 90)
+        if (passRate >= 90)
         {
             Title.transform.GetComponent<Text>().SetText(GameEntry.Localization.GetString("GameResult.Success")); 
-            string[] clrs = new string[] { "TaiBangLe", "GuoGuanChengGong", "GongXiGuoguan", "WanMeiTongGuan" };
+            string[] voiceClips = new string[] { "TaiBangLe", "GuoGuanChengGong", "GongXiGuoguan", "WanMeiTongGuan" };
             // Random.Range with int arguments excludes the upper bound, so every index is valid.
-            GameEntry.Audio.PlayEFM(clrs[UnityEngine.Random.Range(0, clrs.Length)]);
+            GameEntry.Audio.PlayEFM(voiceClips[UnityEngine.Random.Range(0, voiceClips.Length)]);
             GameEntry.Audio.PlayEFM("LastSuccess");
         }
         else
         {
             Title.transform.GetComponent<Text>().SetText(GameEntry.Localization.GetString("GameResult.Failed"));
-            string[] clrs = new string[] { "ZheCi", "ShiBai" };
-            GameEntry.Audio.PlayEFM(clrs[UnityEngine.Random.Range(0, clrs.Length)]);
+            string[] voiceClips = new string[] { "ZheCi", "ShiBai" };
+            GameEntry.Audio.PlayEFM(voiceClips[UnityEngine.Random.Range(0, voiceClips.Length)]);
             GameEntry.Audio.PlayEFM("Failed");
 
         }
         // Stops at the shorter array, so extra star images or thresholds are ignored.
         for (int i = 0; i < ListStar.Length && i < PassRates.Length; i++)
         {
-            if (PassRates[i] <= num)
+            if (PassRates[i] <= passRate)
             {
                 ListStar[i].sprite = ImgStarLight;
             }
@@ -120,7 +120,7 @@ public class UIHitNailResultForm : UIFormBase, ILoadSprite
                 ListStar[i].sprite = ImgStarDark;
             }
         }
-        float num2 = GameEntry.Data.Cache.CurrNoteData.bpm;
+        float bpm = GameEntry.Data.Cache.CurrNoteData.bpm;
         // The record upload ignores its response; the ranking request below is sent separately and
         // does not wait for it.
         GameEntry.Http.SendProto(new AddHitNailRecordProto
@@ -129,7 +129,7 @@ public class UIHitNailResultForm : UIFormBase, ILoadSprite
             Fraction = GameEntry.Data.Cache.CurrentHitNailData.Score,
             PassRate = GameEntry.Data.Cache.CurrentHitNailData.PassRate,
             Time = (int)GameEntry.Data.Cache.CurrentHitNailData.Time,
-            Bpm = num2,
+            Bpm = bpm,
             Hits = GameEntry.Data.Cache.CurrentHitNailData.HitedCount,
             Type = (int)GameEntry.Data.Cache.CurrentHitNailData.HitNailCourseType,
         }, (HttpCallBackArgs args) => {
