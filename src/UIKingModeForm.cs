@@ -295,8 +295,7 @@ public class UIKingModeForm : UIFormBase
     {
         if (isStart && !isPause)
         {
-            var flag = 1;
-            messageQueue.Enqueue(flag);
+            messageQueue.Enqueue(1);
         }
     }
 
