@@ -527,7 +527,7 @@ public class UIKingModeForm : UIFormBase
                 OnBtnPlay();
                 break;
             case "BtnAddSpeed":
-                OnBtnAddSpeedClick(); ;
+                OnBtnAddSpeedClick();
                 break;
             case "BtnMinusSpeed":
                 OnBtnMinusSpeedClick();
