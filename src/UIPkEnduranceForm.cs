@@ -553,25 +553,25 @@ public class UIPkEnduranceForm : UIFormBase
  
  
                     //射线检测
-                    List<RaycastResult> list = new List<RaycastResult>();
-                    EventSystem.current.RaycastAll(eventData, list);
+                    List<RaycastResult> results = new List<RaycastResult>();
+                    EventSystem.current.RaycastAll(eventData, results);
                     // A click landing on any of these controls is a button press, not a tap, so it
                     // must not count as a note hit. Adding a control to the screen without listing
                     // its name here would make clicking it also register a tap.
-                    if (list.Count > 0){
-                        for (int i = 0; i < list.Count; i++){
-                            var obj = list[i].gameObject;
-                            if (obj.name == "BtnAddSpeed" ||
-                                obj.name == "BtnMinusSpeed" ||
-                                obj.name == "BtnBack" ||
-                                obj.name == "BtnPause" ||
-                                obj.name == "BtnPlay" ||
-                                obj.name == "BtnAdd" ||
-                                obj.name == "BtnMinus" ||
-                                obj.name == "BtnDelay" ||
-                                obj.name == "BackGround" ||
-                                obj.name == "HandleSlideArea" ||
-                                obj.name == "BgScroilBar"
+                    if (results.Count > 0){
+                        for (int i = 0; i < results.Count; i++){
+                            var hitObject = results[i].gameObject;
+                            if (hitObject.name == "BtnAddSpeed" ||
+                                hitObject.name == "BtnMinusSpeed" ||
+                                hitObject.name == "BtnBack" ||
+                                hitObject.name == "BtnPause" ||
+                                hitObject.name == "BtnPlay" ||
+                                hitObject.name == "BtnAdd" ||
+                                hitObject.name == "BtnMinus" ||
+                                hitObject.name == "BtnDelay" ||
+                                hitObject.name == "BackGround" ||
+                                hitObject.name == "HandleSlideArea" ||
+                                hitObject.name == "BgScroilBar"
                                 )
                             {
                                 isOnButton = true;
