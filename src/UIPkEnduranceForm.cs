@@ -499,11 +499,11 @@ public class UIPkEnduranceForm : UIFormBase
         {
             return;
         }
-        var space = Time.deltaTime * speed;
+        var distance = Time.deltaTime * speed;
         
-        ImgBg0.anchoredPosition = new Vector2(ImgBg0.anchoredPosition.x + space, ImgBg0.anchoredPosition.y);
-        ImgBg1.anchoredPosition = new Vector2(ImgBg1.anchoredPosition.x + space, ImgBg1.anchoredPosition.y);
-        ImgBg2.anchoredPosition = new Vector2(ImgBg2.anchoredPosition.x + space, ImgBg2.anchoredPosition.y);
+        ImgBg0.anchoredPosition = new Vector2(ImgBg0.anchoredPosition.x + distance, ImgBg0.anchoredPosition.y);
+        ImgBg1.anchoredPosition = new Vector2(ImgBg1.anchoredPosition.x + distance, ImgBg1.anchoredPosition.y);
+        ImgBg2.anchoredPosition = new Vector2(ImgBg2.anchoredPosition.x + distance, ImgBg2.anchoredPosition.y);
 
         // Only one strip is recycled per frame, and it is placed one backgroundSize to the right
         // of the strip that precedes it in the cycle 2→0→1→2. The left limit reuses showTime, so a
@@ -522,10 +522,10 @@ public class UIPkEnduranceForm : UIFormBase
             ImgBg2.anchoredPosition = new Vector2(ImgBg1.anchoredPosition.x + backgroundSize, ImgBg1.anchoredPosition.y);        
         } 
         
-        var space2 = Time.deltaTime * speedGrass;
-        ImgGrass0.anchoredPosition = new Vector2(ImgGrass0.anchoredPosition.x + space2, ImgGrass0.anchoredPosition.y);
-        ImgGrass1.anchoredPosition = new Vector2(ImgGrass1.anchoredPosition.x + space2, ImgGrass1.anchoredPosition.y);
-        ImgGrass2.anchoredPosition = new Vector2(ImgGrass2.anchoredPosition.x + space2, ImgGrass2.anchoredPosition.y);
+        var distanceGrass = Time.deltaTime * speedGrass;
+        ImgGrass0.anchoredPosition = new Vector2(ImgGrass0.anchoredPosition.x + distanceGrass, ImgGrass0.anchoredPosition.y);
+        ImgGrass1.anchoredPosition = new Vector2(ImgGrass1.anchoredPosition.x + distanceGrass, ImgGrass1.anchoredPosition.y);
+        ImgGrass2.anchoredPosition = new Vector2(ImgGrass2.anchoredPosition.x + distanceGrass, ImgGrass2.anchoredPosition.y);
 
         if (ImgGrass0.anchoredPosition.x < -backgroundSize * showTime)
         {
