@@ -568,10 +568,10 @@ public class UIPkRhythmForm : UIFormBase
                 bool isUI = false;
                 if (Input.GetMouseButtonDown(0))
                 {
-                    PointerEventData m_PointerEventData = new PointerEventData(EventSystem.current);
-                    m_PointerEventData.position = Input.mousePosition;
+                    PointerEventData eventData = new PointerEventData(EventSystem.current);
+                    eventData.position = Input.mousePosition;
                     List<RaycastResult> results = new List<RaycastResult>();
-                    EventSystem.current.RaycastAll(m_PointerEventData, results);
+                    EventSystem.current.RaycastAll(eventData, results);
                     if (results.Count > 0)
                     {
                         for (int i = 0; i < results.Count; i++)
