@@ -430,28 +430,28 @@ public class UIChallengePkSpeedForm : UIFormBase
         // Integer percent of the target score. For example, Score 7 of TotalScore 20 gives 35, and
         // a TotalScore of 0 throws. Only the first unmet milestone in the chain can fire on each
         // shot, so the 40% cue waits until the 20% flag is already set.
-        int value = (GameEntry.Data.Cache.CurrentPkData.Score) * 100 / GameEntry.Data.Cache.CurrentPkData.TotalScore;
-        if (value >= 20 && listProgress[0] == false)
+        int percent = (GameEntry.Data.Cache.CurrentPkData.Score) * 100 / GameEntry.Data.Cache.CurrentPkData.TotalScore;
+        if (percent >= 20 && listProgress[0] == false)
         {
             listProgress[0] = true;
             GameEntry.Audio.PlayEFM("Great");
         }
-        else if (value >= 40 && listProgress[1] == false)
+        else if (percent >= 40 && listProgress[1] == false)
         {
             listProgress[1] = true;
             GameEntry.Audio.PlayEFM("Closer");
         }
-        else if (value >= 50 && listProgress[2] == false)
+        else if (percent >= 50 && listProgress[2] == false)
         {
             listProgress[2] = true;
             GameEntry.Audio.PlayEFM("Half");
         }
-        else if (value >= 80 && listProgress[3] == false)
+        else if (percent >= 80 && listProgress[3] == false)
         {
             listProgress[3] = true;
             GameEntry.Audio.PlayEFM("HoldOn");
         }
-        else if (value >= 100 && listProgress[4] == false)
+        else if (percent >= 100 && listProgress[4] == false)
         {
             SkeletonTarget.AnimationState.AddAnimation(0, "liekai", false, 0);
             listProgress[4] = true;
