@@ -254,7 +254,7 @@ public class UIChallengePkSpeedForm : UIFormBase
         TxtTotalScore.SetText(GameEntry.Data.Cache.CurrentPkData.TotalScore);
         OnUpdateSongTime(null);
         // Only the first call after opening starts the music and the countdown. Later
-        // UpdateMainDataUI events only refresh the text.
+        // Eve_UpdataeMainData events only refresh the text.
         if (isInit)
         {
             return;
