@@ -171,11 +171,11 @@ public class UIHitNailResultForm : UIFormBase, ILoadSprite
                         }
                         for (int i = 0; i < proto.HitNailRankList.Count; i++)
                         {
-                            GameObject tmpgo = Instantiate(itemgo);
-                            tmpgo.transform.SetParent(Container);
-                            tmpgo.transform.localScale = Vector3.one;
+                            GameObject itemRank = Instantiate(itemgo);
+                            itemRank.transform.SetParent(Container);
+                            itemRank.transform.localScale = Vector3.one;
                             // The second argument marks the current user's own row.
-                            tmpgo.GetComponent<UIHitNailResultRankingItem>().Init(proto.HitNailRankList[i], proto.HitNailRankList[i].uid == GameEntry.Data.User.AccountId);
+                            itemRank.GetComponent<UIHitNailResultRankingItem>().Init(proto.HitNailRankList[i], proto.HitNailRankList[i].uid == GameEntry.Data.User.AccountId);
 
                         }
                     });
