@@ -35,9 +35,9 @@ public class UIGameLoading : UIFormBase
     {
         base.OnOpen(userData);
         progress = 0;
-        BaseParams  t = userData as BaseParams ;
-        urlJson = t.StringParam1;
-        urlMp3 = t.StringParam2;
+        BaseParams baseParams = userData as BaseParams;
+        urlJson = baseParams.StringParam1;
+        urlMp3 = baseParams.StringParam2;
         if (!urlJson.StartsWith("http",StringComparison.OrdinalIgnoreCase))
         {
             urlJson = "http://" + urlJson;
@@ -113,18 +113,18 @@ public class UIGameLoading : UIFormBase
         var musicPath = "file://" + SavePath() + "/" + fileMp3;
         var jsonPath = "file://" + SavePath() + "/" + fileJson;
 
-        var loadNotationDataLocalJson = true;
+        var loadNotationJson = true;
         // PK Speed and PkSpeed games don't use a chart file, so both loaders skip the json and
         // only the audio is needed.
         if (GameEntry.Data.Cache.CurrCourseType == Course.CourseTypePk && GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.Speed)
         {
-            loadNotationDataLocalJson = false;
+            loadNotationJson = false;
         }
         else if (GameEntry.Data.Cache.CurrCourseType == Course.CourseTypePk && GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.PkSpeed)
         {
-            loadNotationDataLocalJson = false;
+            loadNotationJson = false;
         }
-        if (loadNotationDataLocalJson)
+        if (loadNotationJson)
         {
             var uwrJson = UnityWebRequest.Get(jsonPath);
 
@@ -191,8 +191,8 @@ public class UIGameLoading : UIFormBase
             // up to 90 in steps of 3, e.g. 0, 3, ... 90 takes 31 frames of at least 0.01 s.
             for (int i = progress; i <= 90; i += 3)
             {
-                var progress = i * 1.0f / 100;
-                TxtProgress.SetText(string.Format("{0:F0}% " + GameEntry.Localization.GetString("GameLoading.GameLoading"), (progress) * 100));
+                var fraction = i * 1.0f / 100;
+                TxtProgress.SetText(string.Format("{0:F0}% " + GameEntry.Localization.GetString("GameLoading.GameLoading"), (fraction) * 100));
                 yield return new WaitForSeconds(0.01f);
             }
             // The mp3 is decoded with NAudio and rewritten as a wav next to it, then loaded
@@ -290,16 +290,16 @@ public class UIGameLoading : UIFormBase
         retryCount++;
 
         GameEntry.Log(LogCategory.RESOURCE, "load from net; name:" + musicName);
-        var loadNotationDataLocalJson = true;
+        var loadNotationJson = true;
         if (GameEntry.Data.Cache.CurrCourseType == Course.CourseTypePk && GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.Speed)
         {
-            loadNotationDataLocalJson = false;
+            loadNotationJson = false;
         }
         else if (GameEntry.Data.Cache.CurrCourseType == Course.CourseTypePk && GameEntry.Data.Cache.CurrentPkData.PkCourseType == PkCourse.PkSpeed)
         {
-            loadNotationDataLocalJson = false;
+            loadNotationJson = false;
         }
-        if (loadNotationDataLocalJson)
+        if (loadNotationJson)
         {
             using (var uwr = UnityWebRequest.Get(urlJson))
             {

@@ -105,8 +105,8 @@ public class UIHitNailGameForm : UIFormBase
     }
 
     /// <summary>
-    /// Listens for event 3202, which Update also raises for keyboard and mouse taps, so both input
-    /// paths end here.
+    /// Listens for Eve_OnMidiEventNoteOn, which Update also raises for keyboard and mouse taps, so
+    /// both input paths end here.
     /// </summary>
     private void OnMidiEventNoteOn(object userData)
     {
@@ -124,16 +124,17 @@ public class UIHitNailGameForm : UIFormBase
     {
         isInit = false;
         Skeleton.AnimationState.Complete -= CompleteEvent;
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2013, OnUpdateSongTime);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2015, OnUpdateMainData);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(3202, OnMidiEventNoteOn);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2019, OnUpdateScore);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2008, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2009, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2010, OnUpdateMissCount);
-        // 2010 and 2023 both update the miss text, which shows misses and errors as "miss+error".
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2023, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr(2016, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        // Eve_OnUpdateMissCount and Eve_ErrorCount both update the miss text, which shows misses and
+        // errors as "miss+error".
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
         SignalConditionSlider.onValueChanged.RemoveListener(OnSignalConditionSlider);
     }
 
@@ -161,15 +162,15 @@ public class UIHitNailGameForm : UIFormBase
         // When the countdown animation finishes, CompleteEvent starts play; ExecutePlay also calls
         // it after a fixed wait.
         Skeleton.AnimationState.Complete += CompleteEvent;
-        GameEntry.Event.CommonEvent.AddEventListener(2013, OnUpdateSongTime);
-        GameEntry.Event.CommonEvent.AddEventListener(2015, OnUpdateMainData);
-        GameEntry.Event.CommonEvent.AddEventListener(3202, OnMidiEventNoteOn);
-        GameEntry.Event.CommonEvent.AddEventListener(2019, OnUpdateScore);
-        GameEntry.Event.CommonEvent.AddEventListener(2008, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.AddEventListener(2009, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.AddEventListener(2010, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener(2023, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener(2016, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateSongTime, OnUpdateSongTime);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
 
         messageQueue.Clear();
         TxtTotalScore.SetText(GameEntry.Data.Cache.CurrentHitNailData.TotalScore);
@@ -193,7 +194,7 @@ public class UIHitNailGameForm : UIFormBase
             StartCoroutine(ExecutePlay());
         }
         // Hides the mode picker that opened this form.
-        GameEntry.UI.HideUIForm(57);
+        GameEntry.UI.HideUIForm(UIFormId.UI_HitNailList);
     }
     /// <summary>
     /// Hides pause during the intro cue, then starts play after 7 seconds without waiting for the
@@ -219,20 +220,20 @@ public class UIHitNailGameForm : UIFormBase
         if (GameEntry.Data.Cache.CurrentHitNailData.ComboCount > 3)
         {
             TrackEntry trackEntry = SkeletonTips.AnimationState.GetCurrent(0);
-            string[] strings = { "hit1", "hit2", "hit3", "hit4"};
+            string[] hitAnimations = { "hit1", "hit2", "hit3", "hit4"};
             // A hit animation starts only if nothing is playing or the current animation is not a
             // hit or clear one, so they do not cut each other off.
             if (trackEntry != null && !trackEntry.IsComplete)
             {
                 var name = trackEntry.Animation.Name;
-                string[] strings1 = { "clear1", "clear2", "clear3", "clear4" };
-                if (!strings.Contains(name) && !strings1.Contains(name))
+                string[] clearAnimations = { "clear1", "clear2", "clear3", "clear4" };
+                if (!hitAnimations.Contains(name) && !clearAnimations.Contains(name))
                 {
                     if (!SkeletonTips.gameObject.activeSelf)
                     {
                         SkeletonTips.gameObject.SetActive(true);
                     }
-                    SkeletonTips.AnimationState.SetAnimation(0, strings[UnityEngine.Random.Range(0,strings.Length)], false);
+                    SkeletonTips.AnimationState.SetAnimation(0, hitAnimations[UnityEngine.Random.Range(0,hitAnimations.Length)], false);
                 }
             }
             else
@@ -241,7 +242,7 @@ public class UIHitNailGameForm : UIFormBase
                 {
                     SkeletonTips.gameObject.SetActive(true);
                 }
-                SkeletonTips.AnimationState.SetAnimation(0, strings[UnityEngine.Random.Range(0, strings.Length)], false);
+                SkeletonTips.AnimationState.SetAnimation(0, hitAnimations[UnityEngine.Random.Range(0, hitAnimations.Length)], false);
             }
 
         }
@@ -273,19 +274,19 @@ public class UIHitNailGameForm : UIFormBase
         PerfectShowTime = 0;
         GoodShowTime = 0;
         var trackEntry = SkeletonTips.AnimationState.GetCurrent(0);
-        string[] strings = { "Miss1", "Miss2", "Miss3", "Miss4", "Miss5", "Miss6", "Miss7" };
+        string[] missAnimations = { "Miss1", "Miss2", "Miss3", "Miss4", "Miss5", "Miss6", "Miss7" };
         // Same rule as combos: a running Miss or clear animation is not replaced.
         if (trackEntry != null && !trackEntry.IsComplete)
         {
             var name = trackEntry.Animation.Name;
-            string[] strings1 = { "clear1", "clear2", "clear3", "clear4" };
-            if (!strings.Contains(name) && !strings1.Contains(name))
+            string[] clearAnimations = { "clear1", "clear2", "clear3", "clear4" };
+            if (!missAnimations.Contains(name) && !clearAnimations.Contains(name))
             {
                 if (!SkeletonTips.gameObject.activeSelf)
                 {
                     SkeletonTips.gameObject.SetActive(true);
                 }
-                SkeletonTips.AnimationState.SetAnimation(0, strings[UnityEngine.Random.Range(0, strings.Length)], false);
+                SkeletonTips.AnimationState.SetAnimation(0, missAnimations[UnityEngine.Random.Range(0, missAnimations.Length)], false);
             }
         }
         else
@@ -294,7 +295,7 @@ public class UIHitNailGameForm : UIFormBase
             {
                 SkeletonTips.gameObject.SetActive(true);
             }
-            SkeletonTips.AnimationState.SetAnimation(0, strings[UnityEngine.Random.Range(0, strings.Length)], false);
+            SkeletonTips.AnimationState.SetAnimation(0, missAnimations[UnityEngine.Random.Range(0, missAnimations.Length)], false);
         }
 
 
@@ -387,7 +388,7 @@ public class UIHitNailGameForm : UIFormBase
         // The cache is updated before the request, so the new delay applies locally even if the
         // server call fails.
         GameEntry.Data.Cache.MidiDelay = (int)delayValue;
-        GameEntry.Http.SendProto((WebProto)new MidiSettingSetProto()
+        GameEntry.Http.SendProto(new MidiSettingSetProto()
         {
             UserId = GameEntry.Data.User.AccountId,
             DelayValue = GameEntry.Data.Cache.MidiDelay,
@@ -435,12 +436,12 @@ public class UIHitNailGameForm : UIFormBase
         if (!pass95 && GameEntry.Data.Cache.CurrentHitNailData.Progress >= 95)
         {
             pass95 = true;
-            string[] strings = { "clear1", "clear2", "clear3", "clear4" };
+            string[] clearAnimations = { "clear1", "clear2", "clear3", "clear4" };
             if (!SkeletonTips.gameObject.activeSelf)
             {
                 SkeletonTips.gameObject.SetActive(true);
             }
-            SkeletonTips.AnimationState.SetAnimation(0, strings[UnityEngine.Random.Range(0, strings.Length)], false);
+            SkeletonTips.AnimationState.SetAnimation(0, clearAnimations[UnityEngine.Random.Range(0, clearAnimations.Length)], false);
         }
     }
 
@@ -494,15 +495,15 @@ public class UIHitNailGameForm : UIFormBase
     }
 
     /// <summary>
-    /// Stops input and playback, clears audio, closes this form (58) and opens form 59.
+    /// Stops input and playback, clears audio, closes this form and opens the hit-nail result form.
     /// </summary>
     private void OnBtnReturnClick()
     {
         isStart = false;
         Player.Pause();
         GameEntry.Audio.SetNull();
-        GameEntry.UI.CloseUIForm(58);
-        GameEntry.UI.OpenUIForm(59);
+        GameEntry.UI.CloseUIForm(UIFormId.UI_HitNailGame);
+        GameEntry.UI.OpenUIForm(UIFormId.UI_HitNailResult);
     }
     /// <summary>
     /// Counts each pop-up timer down by frame time and toggles its object only when the visibility
@@ -568,7 +569,7 @@ public class UIHitNailGameForm : UIFormBase
             // using the UI does not score a hit.
             if (Input.GetKeyDown(KeyCode.Space) || Input.GetMouseButtonDown(0))
             {
-                bool passSexy = false;
+                bool isOnButton = false;
                 if (Input.GetMouseButtonDown(0))
                 {
                     //如果是鼠标点击 射线检测
@@ -582,68 +583,68 @@ public class UIHitNailGameForm : UIFormBase
                         {
                             if (results[i].gameObject.name == "BtnAddSpeed")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnMinusSpeed")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnBack")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnPause")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnPlay")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnAdd")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnMinus")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BtnDelay")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BackGround")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
 
                             if (results[i].gameObject.name == "HandleSlideArea")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                             if (results[i].gameObject.name == "BgScroilBar")
                             {
-                                passSexy = true;
+                                isOnButton = true;
                                 break;
                             }
                         }
                     }
                 }
-                if (!passSexy)
+                if (!isOnButton)
                 {
-                    // Raised as the same 3202 event that MIDI input uses, so every tap goes
-                    // through one path.
-                    GameEntry.Event.CommonEvent.Dispatch(3202,
+                    // Raised as the same Eve_OnMidiEventNoteOn event that MIDI input uses, so every
+                    // tap goes through one path.
+                    GameEntry.Event.CommonEvent.Dispatch(CommonEventId.Eve_OnMidiEventNoteOn,
                    GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1, 1, 1));
                 }
             }

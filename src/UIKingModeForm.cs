@@ -295,8 +295,7 @@ public class UIKingModeForm : UIFormBase
     {
         if (isStart && !isPause)
         {
-            var flag = 1;
-            messageQueue.Enqueue(flag);
+            messageQueue.Enqueue(1);
         }
     }
 
@@ -528,7 +527,7 @@ public class UIKingModeForm : UIFormBase
                 OnBtnPlay();
                 break;
             case "BtnAddSpeed":
-                OnBtnAddSpeedClick(); ;
+                OnBtnAddSpeedClick();
                 break;
             case "BtnMinusSpeed":
                 OnBtnMinusSpeedClick();

@@ -169,12 +169,12 @@ public class UIPersonResultForm : UIFormBase, ILoadSprite
                         {
                             for (int i = 0; i < proto.RankList.Count; i++)
                             {
-                                GameObject go2 = Instantiate(go) as GameObject;
-                                go2.transform.SetParent(Container);
-                                go2.transform.localScale = Vector3.one;
+                                GameObject itemGo = Instantiate(go);
+                                itemGo.transform.SetParent(Container);
+                                itemGo.transform.localScale = Vector3.one;
                                 // The second argument marks the row belonging to the logged-in
                                 // account.
-                                go2.GetComponent<UIResultRankingItem>().SetData(proto.RankList[i], proto.RankList[i].userId == GameEntry.Data.User.AccountId);
+                                itemGo.GetComponent<UIResultRankingItem>().SetData(proto.RankList[i], proto.RankList[i].userId == GameEntry.Data.User.AccountId);
                             }
                         }
                     });
@@ -197,7 +197,7 @@ public class UIPersonResultForm : UIFormBase, ILoadSprite
                 // Clearing PlayingGame lets the song list accept a new song click again.
                 GameEntry.Data.Cache.PlayingGame = false;
                 GameEntry.Audio.StopAllAudio();
-                GameEntry.UI.CloseUIForm(32);
+                GameEntry.UI.CloseUIForm(UIFormId.UIGameResult);
                 break;
 
         }

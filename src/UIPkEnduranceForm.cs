@@ -89,14 +89,14 @@ public class UIPkEnduranceForm : UIFormBase
         // after the next open.
         Skeleton.AnimationState.Complete -= CompleteEvent;
         SkeletonSoilder.AnimationState.Complete -= SoilderCompleteEvent;
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_UpdataeMainData,OnUpdateMainData);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnMidiEventNoteOn,OnMidiEventNoteOn);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.RemoveEventListenr((ushort)CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_UpdataeMainData,OnUpdateMainData);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnMidiEventNoteOn,OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.RemoveEventListenr(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
         
         SignalConditionSlider.onValueChanged.RemoveListener(OnSignalConditionSlider);
     }
@@ -127,14 +127,14 @@ public class UIPkEnduranceForm : UIFormBase
 
         Skeleton.AnimationState.Complete += CompleteEvent;
         SkeletonSoilder.AnimationState.Complete += SoilderCompleteEvent;
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
-        GameEntry.Event.CommonEvent.AddEventListener((ushort)CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_UpdataeMainData, OnUpdateMainData);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnMidiEventNoteOn, OnMidiEventNoteOn);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateScore, OnUpdateScore);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdatePerfectCount, OnUpdatePerfectCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateGoodCount, OnUpdateGoodCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateMissCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_ErrorCount, OnUpdateMissCount);
+        GameEntry.Event.CommonEvent.AddEventListener(CommonEventId.Eve_OnUpdateNormalCount, OnUpdateNormalCount);
  
         // Taps left over from an earlier session are dropped so they are not replayed as hits.
         messageQueue.Clear();
@@ -431,8 +431,8 @@ public class UIPkEnduranceForm : UIFormBase
         // swapped.
         isStart = false;
         GameEntry.Audio.SetNull();
-        GameEntry.UI.CloseUIForm(43);
-        GameEntry.UI.OpenUIForm(46);
+        GameEntry.UI.CloseUIForm(UIFormId.UI_PkEndurance);
+        GameEntry.UI.OpenUIForm(UIFormId.UI_PkResult);
     }
     
     private void UpdateCombo()
@@ -499,11 +499,11 @@ public class UIPkEnduranceForm : UIFormBase
         {
             return;
         }
-        var space = Time.deltaTime * speed;
+        var distance = Time.deltaTime * speed;
         
-        ImgBg0.anchoredPosition = new Vector2(ImgBg0.anchoredPosition.x + space, ImgBg0.anchoredPosition.y);
-        ImgBg1.anchoredPosition = new Vector2(ImgBg1.anchoredPosition.x + space, ImgBg1.anchoredPosition.y);
-        ImgBg2.anchoredPosition = new Vector2(ImgBg2.anchoredPosition.x + space, ImgBg2.anchoredPosition.y);
+        ImgBg0.anchoredPosition = new Vector2(ImgBg0.anchoredPosition.x + distance, ImgBg0.anchoredPosition.y);
+        ImgBg1.anchoredPosition = new Vector2(ImgBg1.anchoredPosition.x + distance, ImgBg1.anchoredPosition.y);
+        ImgBg2.anchoredPosition = new Vector2(ImgBg2.anchoredPosition.x + distance, ImgBg2.anchoredPosition.y);
 
         // Only one strip is recycled per frame, and it is placed one backgroundSize to the right
         // of the strip that precedes it in the cycle 2→0→1→2. The left limit reuses showTime, so a
@@ -522,10 +522,10 @@ public class UIPkEnduranceForm : UIFormBase
             ImgBg2.anchoredPosition = new Vector2(ImgBg1.anchoredPosition.x + backgroundSize, ImgBg1.anchoredPosition.y);        
         } 
         
-        var space2 = Time.deltaTime * speedGrass;
-        ImgGrass0.anchoredPosition = new Vector2(ImgGrass0.anchoredPosition.x + space2, ImgGrass0.anchoredPosition.y);
-        ImgGrass1.anchoredPosition = new Vector2(ImgGrass1.anchoredPosition.x + space2, ImgGrass1.anchoredPosition.y);
-        ImgGrass2.anchoredPosition = new Vector2(ImgGrass2.anchoredPosition.x + space2, ImgGrass2.anchoredPosition.y);
+        var distanceGrass = Time.deltaTime * speedGrass;
+        ImgGrass0.anchoredPosition = new Vector2(ImgGrass0.anchoredPosition.x + distanceGrass, ImgGrass0.anchoredPosition.y);
+        ImgGrass1.anchoredPosition = new Vector2(ImgGrass1.anchoredPosition.x + distanceGrass, ImgGrass1.anchoredPosition.y);
+        ImgGrass2.anchoredPosition = new Vector2(ImgGrass2.anchoredPosition.x + distanceGrass, ImgGrass2.anchoredPosition.y);
 
         if (ImgGrass0.anchoredPosition.x < -backgroundSize * showTime)
         {
@@ -553,25 +553,25 @@ public class UIPkEnduranceForm : UIFormBase
  
  
                     //射线检测
-                    List<RaycastResult> list = new List<RaycastResult>();
-                    EventSystem.current.RaycastAll(eventData, list);
+                    List<RaycastResult> results = new List<RaycastResult>();
+                    EventSystem.current.RaycastAll(eventData, results);
                     // A click landing on any of these controls is a button press, not a tap, so it
                     // must not count as a note hit. Adding a control to the screen without listing
                     // its name here would make clicking it also register a tap.
-                    if (list.Count > 0){
-                        for (int i = 0; i < list.Count; i++){
-                            var obj = list[i].gameObject;
-                            if (obj.name == "BtnAddSpeed" ||
-                                obj.name == "BtnMinusSpeed" ||
-                                obj.name == "BtnBack" ||
-                                obj.name == "BtnPause" ||
-                                obj.name == "BtnPlay" ||
-                                obj.name == "BtnAdd" ||
-                                obj.name == "BtnMinus" ||
-                                obj.name == "BtnDelay" ||
-                                obj.name == "BackGround" ||
-                                obj.name == "HandleSlideArea" ||
-                                obj.name == "BgScroilBar"
+                    if (results.Count > 0){
+                        for (int i = 0; i < results.Count; i++){
+                            var hitObject = results[i].gameObject;
+                            if (hitObject.name == "BtnAddSpeed" ||
+                                hitObject.name == "BtnMinusSpeed" ||
+                                hitObject.name == "BtnBack" ||
+                                hitObject.name == "BtnPause" ||
+                                hitObject.name == "BtnPlay" ||
+                                hitObject.name == "BtnAdd" ||
+                                hitObject.name == "BtnMinus" ||
+                                hitObject.name == "BtnDelay" ||
+                                hitObject.name == "BackGround" ||
+                                hitObject.name == "HandleSlideArea" ||
+                                hitObject.name == "BgScroilBar"
                                 )
                             {
                                 isOnButton = true;
@@ -586,7 +586,7 @@ public class UIPkEnduranceForm : UIFormBase
                     // The tap is sent as an event rather than queued directly, so it passes
                     // through OnMidiEventNoteOn and its start and pause checks like any other
                     // note-on source.
-                    GameEntry.Event.CommonEvent.Dispatch((ushort)CommonEventId.Eve_OnMidiEventNoteOn, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1, 1, 1));   
+                    GameEntry.Event.CommonEvent.Dispatch(CommonEventId.Eve_OnMidiEventNoteOn, GameEntry.Pool.DequeueClassObject<BaseParams>().Reset().SetInt(1, 1, 1));   
                 }
             }
         }
