@@ -173,14 +173,7 @@ namespace Game.Tests
                 File.WriteAllText(Path.Combine(game.SaveDir, "music", "course1001.json"), "not base64 {");
                 File.WriteAllText(Path.Combine(game.SaveDir, "music", "course1001.mp3"), "");
                 // A hit-nail round makes the loading form before the song list exists.
-                game.WaitForScreen("[UIMainForm]");
-                game.Send("plug");
-                game.Tip("VIP unlocked");
-                game.Send("click BtnHitNail");
-                game.WaitForScreen("[UIHitNailCourseSelect]");
-                game.Send("click BtnEartrain");
-                game.WaitForScreen("UIHitNailMusicNameItem");
-                game.Send("wait 0.1");
+                HitNailTests.OpenStyles(game, "BtnEartrain", "UIHitNailMusicNameItem");
                 game.Send("click UIHitNailMusicNameItem 1");
                 game.WaitForScreen("BtnBack [button]");
                 game.Send("click BtnBack");

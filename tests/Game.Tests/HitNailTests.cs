@@ -81,7 +81,7 @@ namespace Game.Tests
         /// <summary>
         /// From the main form to the style list of a mode, once the list shows the text.
         /// </summary>
-        private static string OpenStyles(GameProcess game, string mode, string text)
+        internal static string OpenStyles(GameProcess game, string mode, string text)
         {
             game.WaitForScreen("[UIMainForm]");
             game.Send("plug");
